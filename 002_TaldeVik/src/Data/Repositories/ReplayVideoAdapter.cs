@@ -1,0 +1,10 @@
+namespace Data.Repositories
+{
+	public class ReplayVideoAdapter
+	{
+		public ReplayVideoAdapter()
+		{
+		
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using SolveTor;
+
+public class GamePOVRepository
+{
+
+    public GamePOVRepository()
+    {
+    }
+
+
+    public GamePOV CurrentGamePOV { get; set; }
+}

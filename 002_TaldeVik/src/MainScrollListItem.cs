@@ -1,0 +1,72 @@
+using System;
+using System.Globalization;
+using TaldeVik.Types;
+using TaldeVik.UI;
+using TaldeVik.States;
+using TMPro;
+using Toast;
+using UnityEngine;
+using UnityEngine.UI;
+using Zenject;
+
+public interface IElementItem
+{
+}
+
+public class ElementItem : MonoBehaviour, IElementItem, IDataScrollElement<Results>
+{
+    [SerializeField]
+    private TextMeshProUGUI dateTimeText;
+    
+    [SerializeField]
+    private TextMeshProUGUI opponentA;
+    
+    [SerializeField]
+    private TextMeshProUGUI opponentB;
+
+    [SerializeField] private Button matchDetailsData;
+
+    [Inject] private DataRoomState dataRoomResultState;
+
+    [Inject] private Redux.Store store;
+    
+    private string matchDataUrl = string.Empty;
+    
+    public class Pool : ScrollElementPool<ElementItem> {}
+
+    void Start()
+    {
+        matchDetailsData.onClick.AddListener(() =>
+        {
+            store.Dispatch(new TaldeVik.States.DataRoomUIActions.SetMatchUrl(matchDataUrl), dataRoomResultState);
+        });
+    }
+    
+    public RectTransform RectTransform
+    {
+        get { return transform as RectTransform; }
+    }
+
+    public void Clear()
+    {
+    }
+
+    public void Receive(Results item)
+    {
+        opponentA.SetText(item.teams[0].name);
+        opponentB.SetText(item.teams[1].name);
+        
+        DateTime tempDate;
+        if (DateTime.TryParse(item.scheduledAt, out tempDate))
+        {
+            CultureInfo cultureInfo = new CultureInfo("fr-FR");
+            string timeString = tempDate.ToString("h:mm tt", cultureInfo); 
+            CultureInfo t = new CultureInfo("fr-FR");
+            string val = tempDate.ToString("r", cultureInfo);
+            string title = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(val);
+            dateTimeText.text = title.Substring(5, 11) + "   " + tempDate.ToString("h:mm tt", cultureInfo);
+        }
+
+        matchDataUrl = item.matchURL;
+    }
+}

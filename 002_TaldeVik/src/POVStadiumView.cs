@@ -1,0 +1,19 @@
+using TaldeVik.Environment;
+using UnityEngine;
+using Zenject;
+
+public class POVStadiumView : MonoBehaviour
+{
+    [System.Serializable]
+    public class UIPin
+    {
+        public Transform pin;
+        public GameObject uiPrefab;
+
+        public class Factory : Factory<UIPin, GameObject> {}
+    }
+
+    public class Factory : Factory<UiSource, POVStadiumView> {}
+    [SerializeField] public UIPin[] uiPins;
+
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class RandomIdleSMB : StateMachineBehaviour {
+
+    public int numberOfStates = 7;
+    
+    private readonly int randomIdleHash = Animator.StringToHash("RandomIdle");
+
+ 
+    public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
+       
+        int randomIdle = Random.Range(0, numberOfStates);
+        animator.SetInteger(randomIdleHash, randomIdle);
+        
+    }
+}

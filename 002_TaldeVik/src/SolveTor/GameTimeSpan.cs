@@ -1,0 +1,7 @@
+namespace SolveTor {
+    [System.Serializable]
+    public class GameTimeSpan {
+        public string startTime;
+        public string endTime;
+    }
+}

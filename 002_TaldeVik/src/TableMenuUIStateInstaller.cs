@@ -1,0 +1,10 @@
+using TaldeVik.States;
+using Zenject;
+
+public class TableMenuUIStateInstaller : MonoInstaller<TableMenuUIStateInstaller>
+{
+    public override void InstallBindings()
+    {
+        Container.BindInterfacesAndSelfTo<TableMenuUIState>().AsSingle();
+    }
+}

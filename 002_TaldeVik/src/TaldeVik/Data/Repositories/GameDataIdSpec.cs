@@ -1,0 +1,18 @@
+using System;
+
+namespace TaldeVik.Data.Repositories
+{
+    public class GameDataIdSpec : ISpecification<BaseGameData>
+    {
+        private readonly string id;
+        public GameDataIdSpec(string id)
+        {
+            this.id = id;
+        }
+
+        public Func<BaseGameData, bool> IsSatisifiedBy()
+        {
+            return x => x.id == id;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using Zenject;
+
+namespace TaldeVik.HighlightCenter
+{
+    public class MediaFinishedSignal : Signal<MediaFinishedSignal> {}
+}

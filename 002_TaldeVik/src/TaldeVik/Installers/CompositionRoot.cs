@@ -1,0 +1,12 @@
+using Zenject;
+
+namespace TaldeVik.Installers
+{
+    public class CompositionRoot : MonoInstaller<CompositionRoot>
+    {
+        public override void InstallBindings()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace TaldeVik
+{
+    public class LLEvent<T> where T : EventArgs
+    {
+
+    }
+}

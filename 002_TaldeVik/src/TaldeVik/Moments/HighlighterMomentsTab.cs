@@ -1,0 +1,71 @@
+using RenderHeads.Media.AVProVideo;
+using System.Collections;
+using UnityEngine;
+using Zenject;
+
+namespace TaldeVik.Moments
+{
+    public class HighlighterMomentsTab : Coroutiner
+    {
+        [SerializeField]
+        private GameObject highlightRoot;
+        [SerializeField]
+        private GameObject gOToDeactivateWhenHighlighted;
+
+        private ActionMoment activeActionMoment;
+
+        private const float selectRefreshTimeSec = 0.5f;
+        private bool coroutineStarted;
+
+        [Inject(Optional = true)]
+        private MediaPlayer mediaPlayer;
+        [Inject]
+        private Environment.EnvironmentProvider environmentProvider;
+
+        public void Activated(ActionMoment actionMoment)
+        {
+            activeActionMoment = actionMoment;
+            if (coroutineStarted == false)
+            {
+                StartPersistentCoroutine(HighlightElementCoroutine());
+            }
+        }
+
+        private IEnumerator HighlightElementCoroutine()
+        {
+            coroutineStarted = true;
+            float timeWhenSelect = 0;
+            while (true)
+            {
+                if (timeWhenSelect + selectRefreshTimeSec > Time.realtimeSinceStartup)
+                {
+                    yield return null;
+                }
+                else
+                {
+                    timeWhenSelect = Time.realtimeSinceStartup;
+
+                    bool isAcitve = IsMomentActive(activeActionMoment, mediaPlayer);
+                    if (highlightRoot.activeSelf != isAcitve)
+                    {
+                        GameObjectUtils.SetActiveSafely(highlightRoot, isAcitve);
+                        GameObjectUtils.SetActiveSafely(gOToDeactivateWhenHighlighted, !isAcitve);
+                    }
+                }
+                yield return null;
+            }
+        }
+
+        private bool IsMomentActive(ActionMoment actionMoment, MediaPlayer mediaPlayerBase)
+        {
+            bool isActive = false;
+            var currentContentVideo = environmentProvider.CurrentContentVideo.Value;
+            var momentInfo = actionMoment.moment;
+            bool isFake = momentInfo.is_fake;
+            if (currentContentVideo != null && isFake == false)
+            {
+            }
+            return isActive;
+        }
+    }
+}

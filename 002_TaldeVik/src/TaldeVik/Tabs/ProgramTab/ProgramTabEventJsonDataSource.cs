@@ -1,0 +1,8 @@
+using TaldeVik.Core;
+
+namespace TaldeVik.Tabs.ProgramTab
+{
+    public class ProgramTabEventJsonDataSource : GenericPaginatedDataSource<ProgramTabEventList>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using TaldeVik.Core;
+
+namespace TaldeVik.Tabs.ResultsTab
+{
+    public class ResultDataSource : GenericPaginatedDataSource<ResultsInfoJson>
+    {
+    }
+}

@@ -1,0 +1,21 @@
+using DG.Tweening;
+using TaldeVik.Stats;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TaldeVik.Tabs.Stats
+{
+    public class LiveStatsSlider : MonoBehaviour, ILiveStatsUI
+    {
+        [SerializeField] private Slider           slider;
+        [SerializeField] private TextMeshProUGUI  sliderValue;
+
+        public void SetValue(string value)
+        {
+            slider.DOValue(int.Parse(value), 1);
+            
+            sliderValue.text = value + "%";
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Zenject;
+
+namespace TaldeVik.UI
+{
+
+public class ScrollDataInterfaceInstaller : MonoInstaller<ScrollDataInterfaceInstaller>
+{
+    [UnityEngine.SerializeField]
+    private SnappingScroll scroll;
+
+    public override void InstallBindings()
+    {
+        Container.DeclareSignal<RefreshScrollListSignal>();
+        Container.DeclareSignal<ClearScrollListSignal>();
+        Container.BindInstance(scroll);
+        Container.Bind<ScrollDataInterface>().AsSingle().NonLazy();
+    }
+}
+}

@@ -1,0 +1,6 @@
+using Zenject;
+
+namespace TaldeVik.UI
+{
+  public class ScrollJumpSignal : Signal<ScrollJumpSignal, int>{}
+}

@@ -1,0 +1,11 @@
+using TaldeVik.Data.Repositories;
+using UnityEngine;
+using Zenject;
+
+public class TaldeVikSceneRepositoriesInstaller : MonoInstaller<TaldeVikSceneRepositoriesInstaller>
+{
+  public override void InstallBindings()
+  {
+    Container.Bind<ImageAssetRepository>().AsSingle();
+  }
+}

@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public class Teams
+{
+    public string name;
+
+    public string flagName;
+
+    public string logoImage;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class VoiceStatus
+{
+    public bool isMuted;
+    public VoiceStatus(bool isMuted)
+    {
+        this.isMuted = isMuted;
+    }
+}

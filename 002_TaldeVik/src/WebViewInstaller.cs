@@ -1,0 +1,45 @@
+/*
+ * Registers WebViewProvider as a singleton and binds WebViewFactory to choose a prefab by
+ * platform. Each prefab is instantiated through the container, so injected fields such as the
+ * keyboard signal are filled.
+ */
+using UnityEngine;
+using Zenject;
+
+[CreateAssetMenu(menuName = "Web View")]
+public class WebViewInstaller : ScriptableObjectInstaller
+{
+	public UniWebViewController uniWebViewController;
+	public VrWebViewController vrWebViewController;
+
+	public override void InstallBindings()
+	{
+		Container.BindInterfacesAndSelfTo<WebViewProvider>().AsSingle();
+
+		Container.BindFactory<IWebView, WebViewFactory>().FromMethod((container) =>
+		{
+            // The editor is checked first, so it always gets the UniWebView prefab whatever
+            // platform is set.
+            if (Application.isEditor)
+            {
+                var webview = container.InstantiatePrefabForComponent<UniWebViewController>(uniWebViewController);
+                return webview;
+            }
+            
+            if (PlatformManager.IsOVR() || PlatformManager.IsDaydream())
+			{
+                var webview = container.InstantiatePrefabForComponent<VrWebViewController>(vrWebViewController);
+                return webview;
+			}
+
+			if (PlatformManager.IsCardboard() || PlatformManager.IsMagicWindow())
+			{
+                var webview = container.InstantiatePrefabForComponent<UniWebViewController>(uniWebViewController);
+                return webview;
+            }
+
+			// Any other platform gets null from the factory.
+			return null;
+		});
+	}
+}
