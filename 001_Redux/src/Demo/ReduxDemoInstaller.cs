@@ -1,5 +1,6 @@
 /*
- * Binds a single DemoCountState, created with new, to its own type and to all its interfaces.
+ * Binds a single DemoThunkState (the counter state), created with new, to its own type and to all
+ * its interfaces.
  */
 using Zenject;
 
@@ -9,7 +10,7 @@ namespace Redux.Demo
     {
         public override void InstallBindings()
         {
-            Container.BindInterfacesAndSelfTo<DemoCountState>().FromNew().AsSingle();
+            Container.BindInterfacesAndSelfTo<DemoThunkState>().FromNew().AsSingle();
         }
     }
 }

@@ -1,0 +1,136 @@
+// Stand-in for UniRx's schedulers: MainThread runs queued and timed work on EngineLoop's frames
+// against game time (MainThreadIgnoreTimeScale against unscaled time), so tests step time.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Concurrency;
+using System.Reactive.Disposables;
+using UnityEngine;
+
+namespace UniRx
+{
+    internal sealed class FrameScheduler : IScheduler, ISchedulerPeriodic
+    {
+        static readonly DateTimeOffset Epoch = new DateTimeOffset(2000, 1, 1, 0, 0, 0, TimeSpan.Zero);
+
+        sealed class Item
+        {
+            public double Due;
+            public long Seq;
+            public System.Action Run;
+            public bool Cancelled;
+        }
+
+        readonly bool unscaled;
+        readonly List<Item> items = new List<Item>();
+        long seq;
+
+        internal FrameScheduler(bool unscaled)
+        {
+            this.unscaled = unscaled;
+            EngineLoop.AfterUpdate += Tick;
+            EngineLoop.ResetHooks += () => items.Clear();
+        }
+
+        double Clock
+        {
+            get { return unscaled ? Time.unscaledTime : Time.time; }
+        }
+
+        public DateTimeOffset Now
+        {
+            get { return Epoch.AddSeconds(Clock); }
+        }
+
+        Item Add(double due, System.Action run)
+        {
+            var item = new Item { Due = due, Seq = seq++, Run = run };
+            items.Add(item);
+            return item;
+        }
+
+        public IDisposable Schedule<TState>(TState state, Func<IScheduler, TState, IDisposable> action)
+        {
+            return Schedule(state, TimeSpan.Zero, action);
+        }
+
+        public IDisposable Schedule<TState>(TState state, TimeSpan dueTime, Func<IScheduler, TState, IDisposable> action)
+        {
+            var inner = new SerialDisposable();
+            Item item = null;
+            item = Add(Clock + Math.Max(0, dueTime.TotalSeconds), () => inner.Disposable = action(this, state));
+            return Disposable.Create(() =>
+            {
+                item.Cancelled = true;
+                inner.Dispose();
+            });
+        }
+
+        public IDisposable Schedule<TState>(TState state, DateTimeOffset dueTime, Func<IScheduler, TState, IDisposable> action)
+        {
+            return Schedule(state, dueTime - Now, action);
+        }
+
+        public IDisposable SchedulePeriodic<TState>(TState state, TimeSpan period, Func<TState, TState> action)
+        {
+            var current = state;
+            var cancelled = false;
+            Item item = null;
+            System.Action run = null;
+            run = () =>
+            {
+                current = action(current);
+                if (!cancelled) item = Add(item.Due + Math.Max(period.TotalSeconds, 1e-6), run);
+            };
+            item = Add(Clock + period.TotalSeconds, run);
+            return Disposable.Create(() =>
+            {
+                cancelled = true;
+                item.Cancelled = true;
+            });
+        }
+
+        internal void Tick()
+        {
+            var now = Clock + 1e-5;
+            var limit = seq;
+            var ready = items.Where(i => i.Due <= now && i.Seq < limit).OrderBy(i => i.Due).ThenBy(i => i.Seq).ToList();
+            foreach (var item in ready)
+            {
+                items.Remove(item);
+                if (!item.Cancelled) item.Run();
+            }
+        }
+    }
+
+    public static partial class Scheduler
+    {
+        static readonly FrameScheduler mainThread = new FrameScheduler(false);
+        static readonly FrameScheduler mainThreadIgnoreTimeScale = new FrameScheduler(true);
+
+        public static IScheduler MainThread
+        {
+            get { return mainThread; }
+        }
+
+        public static IScheduler MainThreadIgnoreTimeScale
+        {
+            get { return mainThreadIgnoreTimeScale; }
+        }
+
+        public static IScheduler Immediate
+        {
+            get { return ImmediateScheduler.Instance; }
+        }
+
+        public static IScheduler CurrentThread
+        {
+            get { return CurrentThreadScheduler.Instance; }
+        }
+
+        public static IScheduler ThreadPool
+        {
+            get { return System.Reactive.Concurrency.ThreadPoolScheduler.Instance; }
+        }
+    }
+}

@@ -1,0 +1,221 @@
+// Stand-in for UnityEngine.SceneManagement: scenes are handles; LoadScene finishes on the next
+// frame by unloading the current scene's objects and running the scene table's builder
+// (EngineLoop.Scenes) for the new one, then waking its objects.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode
+    {
+        Single,
+        Additive
+    }
+
+    public struct Scene
+    {
+        readonly int handleField;
+
+        internal Scene(int handle)
+        {
+            handleField = handle;
+        }
+
+        public int handle { get { return handleField; } }
+        public string name { get { return SceneManager.NameOf(handleField); } }
+        public string path { get { return name; } }
+        public int buildIndex { get { return EngineLoop.Scenes.Keys.ToList().IndexOf(name); } }
+        public bool isLoaded { get { return SceneManager.IsLoaded(handleField); } }
+        public bool IsValid() { return handleField != 0; }
+
+        public GameObject[] GetRootGameObjects()
+        {
+            var h = handleField;
+            return EngineLoop.SceneObjects().Where(g => g.sceneHandle == h && g.transform.parent == null).ToArray();
+        }
+
+        public int rootCount { get { return GetRootGameObjects().Length; } }
+
+        public static bool operator ==(Scene a, Scene b) { return a.handleField == b.handleField; }
+        public static bool operator !=(Scene a, Scene b) { return a.handleField != b.handleField; }
+        public override bool Equals(object o) { return o is Scene && ((Scene)o).handleField == handleField; }
+        public override int GetHashCode() { return handleField; }
+    }
+
+    public static class SceneManager
+    {
+        internal const int FirstSceneHandle = 1;
+        internal const int DontDestroyOnLoadHandle = -1;
+        static readonly Dictionary<int, string> loaded = new Dictionary<int, string>();
+        static readonly List<KeyValuePair<string, LoadSceneMode>> pending = new List<KeyValuePair<string, LoadSceneMode>>();
+        static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
+        static int activeHandle = FirstSceneHandle;
+        static int nextHandle = FirstSceneHandle + 1;
+
+        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        public static event UnityAction<Scene> sceneUnloaded;
+        public static event UnityAction<Scene, Scene> activeSceneChanged;
+
+        static SceneManager()
+        {
+            Reset();
+        }
+
+        internal static void Reset()
+        {
+            loaded.Clear();
+            loaded[FirstSceneHandle] = "";
+            loaded[DontDestroyOnLoadHandle] = "DontDestroyOnLoad";
+            pending.Clear();
+            pendingOps.Clear();
+            activeHandle = FirstSceneHandle;
+            nextHandle = FirstSceneHandle + 1;
+        }
+
+        internal static string NameOf(int handle)
+        {
+            string n;
+            return loaded.TryGetValue(handle, out n) ? n : null;
+        }
+
+        internal static bool IsLoaded(int handle)
+        {
+            return loaded.ContainsKey(handle);
+        }
+
+        public static int sceneCount { get { return loaded.Keys.Count(h => h > 0); } }
+        public static int sceneCountInBuildSettings { get { return EngineLoop.Scenes.Count; } }
+
+        public static Scene GetActiveScene()
+        {
+            return new Scene(activeHandle);
+        }
+
+        public static bool SetActiveScene(Scene scene)
+        {
+            if (!scene.isLoaded) return false;
+            var old = GetActiveScene();
+            activeHandle = scene.handle;
+            EngineLoop.NewObjectScene = activeHandle;
+            var handler = activeSceneChanged;
+            if (handler != null) handler(old, scene);
+            return true;
+        }
+
+        public static Scene GetSceneByName(string name)
+        {
+            foreach (var pair in loaded)
+            {
+                if (pair.Key > 0 && pair.Value == name) return new Scene(pair.Key);
+            }
+            return new Scene(0);
+        }
+
+        public static Scene GetSceneAt(int index)
+        {
+            return new Scene(loaded.Keys.Where(h => h > 0).ElementAt(index));
+        }
+
+        public static void LoadScene(string sceneName)
+        {
+            LoadScene(sceneName, LoadSceneMode.Single);
+        }
+
+        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        {
+            if (!EngineLoop.Scenes.ContainsKey(sceneName))
+            {
+                Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
+                return;
+            }
+            pending.Add(new KeyValuePair<string, LoadSceneMode>(sceneName, mode));
+            pendingOps.Add(null);
+        }
+
+        public static void LoadScene(int sceneBuildIndex)
+        {
+            LoadScene(EngineLoop.Scenes.Keys.ElementAt(sceneBuildIndex));
+        }
+
+        public static AsyncOperation LoadSceneAsync(string sceneName)
+        {
+            return LoadSceneAsync(sceneName, LoadSceneMode.Single);
+        }
+
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        {
+            var op = new AsyncOperation();
+            LoadScene(sceneName, mode);
+            if (pendingOps.Count > 0) pendingOps[pendingOps.Count - 1] = op;
+            return op;
+        }
+
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
+        {
+            return LoadSceneAsync(EngineLoop.Scenes.Keys.ElementAt(sceneBuildIndex));
+        }
+
+        public static AsyncOperation UnloadSceneAsync(string sceneName)
+        {
+            var scene = GetSceneByName(sceneName);
+            if (scene.IsValid()) Unload(scene.handle);
+            var op = new AsyncOperation();
+            op.Complete();
+            return op;
+        }
+
+        internal static void ProcessPendingLoads()
+        {
+            while (pending.Count > 0)
+            {
+                var request = pending[0];
+                var op = pendingOps[0];
+                pending.RemoveAt(0);
+                pendingOps.RemoveAt(0);
+                if (request.Value == LoadSceneMode.Single)
+                {
+                    foreach (var h in loaded.Keys.Where(h => h > 0).ToList()) Unload(h);
+                }
+                var handle = nextHandle++;
+                loaded[handle] = request.Key;
+                var previous = EngineLoop.NewObjectScene;
+                EngineLoop.NewObjectScene = handle;
+                EngineLoop.Loading = true;
+                try
+                {
+                    EngineLoop.Scenes[request.Key]();
+                }
+                finally
+                {
+                    EngineLoop.Loading = false;
+                }
+                if (request.Value == LoadSceneMode.Single)
+                {
+                    activeHandle = handle;
+                    Time.LevelLoaded();
+                }
+                else
+                {
+                    EngineLoop.NewObjectScene = previous;
+                }
+                EngineLoop.AwakeScene(handle);
+                var handler = sceneLoaded;
+                if (handler != null) handler(new Scene(handle), request.Value);
+                if (op != null) op.Complete();
+            }
+        }
+
+        static void Unload(int handle)
+        {
+            foreach (var go in EngineLoop.SceneObjects().Where(g => g.sceneHandle == handle && g.transform.parent == null).ToList())
+            {
+                go.DestroyNow();
+            }
+            loaded.Remove(handle);
+            var handler = sceneUnloaded;
+            if (handler != null) handler(new Scene(handle));
+        }
+    }
+}
