@@ -121,9 +121,7 @@ namespace Zenject
 
         public ConcreteIdBinderGeneric<TContract> FromNewComponentOnRoot()
         {
-            var type = binding.Concrete;
-            binding.Create = ctx => ctx.Container.InstantiateComponent(type, ctx.Container.CreateEmptyGameObject(type.Name), binding.Args);
-            return this;
+            return FromNewComponentOnNewGameObject();
         }
 
         public ConcreteIdBinderGeneric<TContract> FromComponentOn(GameObject gameObject)

@@ -500,14 +500,22 @@ namespace Zenject
 
         public GameObject InstantiatePrefab(Object prefab, Transform parentTransform)
         {
+            bool wasActive;
+            var copy = CloneInactive(prefab, parentTransform, out wasActive);
+            InjectGameObject(copy);
+            copy.SetActive(wasActive);
+            return copy;
+        }
+
+        /// <summary>Copies a prefab while it is inactive, so that its objects are injected before Awake.</summary>
+        static GameObject CloneInactive(Object prefab, Transform parentTransform, out bool wasActive)
+        {
             var source = prefab as GameObject ?? ((Component)prefab).gameObject;
-            bool wasActive = source.activeSelf;
+            wasActive = source.activeSelf;
             source.SetActive(false);
             var copy = Object.Instantiate(source, parentTransform);
             source.SetActive(wasActive);
             copy.name = source.name;
-            InjectGameObject(copy);
-            copy.SetActive(wasActive);
             return copy;
         }
 
@@ -528,12 +536,8 @@ namespace Zenject
 
         public T InstantiatePrefabForComponent<T>(Object prefab, Transform parentTransform, IEnumerable<object> extraArgs)
         {
-            var source = prefab as GameObject ?? ((Component)prefab).gameObject;
-            bool wasActive = source.activeSelf;
-            source.SetActive(false);
-            var copy = Object.Instantiate(source, parentTransform);
-            source.SetActive(wasActive);
-            copy.name = source.name;
+            bool wasActive;
+            var copy = CloneInactive(prefab, parentTransform, out wasActive);
             var target = copy.GetComponentInChildren<T>(true);
             Inject(target, extraArgs);
             InjectGameObject(copy);
