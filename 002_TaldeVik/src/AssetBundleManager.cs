@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using TaldeVik.Internal;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;

@@ -3,6 +3,11 @@ using UnityEngine;
 
 public static class AudioPermissionChecker
 {
+    public enum PermissionState
+    {
+        Authorized = 0
+    }
+
 #if UNITY_ANDROID && !UNITY_EDITOR
     private static bool hasSocial{
         get {
@@ -11,7 +16,7 @@ public static class AudioPermissionChecker
     }    
 #endif
 
-    public static int GetAudioPermissionState()
+    public static PermissionState GetAudioPermissionState()
     {
 #if UNITY_ANDROID && !UNITY_EDITOR
         if(!hasSocial){
@@ -19,7 +24,7 @@ public static class AudioPermissionChecker
         }
 
         AndroidJavaClass cls_people = new AndroidJavaClass("com.taldevikvr.permissionmanager.PermissionManager");
-        return cls_people.CallStatic<int>("GetPermissionState", "android.permission.RECORD_AUDIO");
+        return (PermissionState)cls_people.CallStatic<int>("GetPermissionState", "android.permission.RECORD_AUDIO");
 #endif
         return 0;
     }

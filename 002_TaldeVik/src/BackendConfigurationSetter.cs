@@ -97,7 +97,7 @@ public class BackendConfigurationSetter : MonoBehaviour
         store.Dispatch(new FetchSettings());
 
         //If Magic Window, load SplashScreen and if not load CardboardModeSelect
-        if (ConfigurationManager.BuildConfiguration.Hmd == VrHeadset.MagicWindow)
+        if (ConfigurationManager.BuildConfiguration.Hmd == HeadsetType.MagicWindow)
         {
             SceneManager.LoadScene("SplashScreen");
         }

@@ -39,7 +39,7 @@ public class SROptions
     [AttributeUsageAttribute(
         AttributeTargets.Property,
         AllowMultiple = false)]
-    public sealed class NumberRangeAttribute : Attribute
+    public sealed class NumberRangeAttribute : System.Attribute
     {
         /// <summary>
         /// Maximum value
@@ -68,7 +68,7 @@ public class SROptions
     [AttributeUsageAttribute(
         AttributeTargets.Property,
         AllowMultiple = false)]
-    public sealed class IncrementAttribute : Attribute
+    public sealed class IncrementAttribute : System.Attribute
     {
         /// <summary>
         /// Increment value
@@ -89,7 +89,7 @@ public class SROptions
     /// </summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Method,
         AllowMultiple = false)]
-    public sealed class SortAttribute : Attribute
+    public sealed class SortAttribute : System.Attribute
     {
         public readonly int SortPriority;
 
@@ -107,7 +107,7 @@ public class SROptions
     /// </summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Method,
         AllowMultiple = false)]
-    public sealed class DisplayNameAttribute : Attribute
+    public sealed class DisplayNameAttribute : System.Attribute
     {
         public readonly string Name;
 

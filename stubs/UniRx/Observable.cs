@@ -13,37 +13,37 @@ namespace UniRx
         // Factories
         public static IObservable<long> Timer(TimeSpan dueTime)
         {
-            return Rx.Timer(dueTime, Scheduler.MainThread);
+            return Rx.Timer(dueTime, Scheduler.MainThread.AsRx());
         }
 
         public static IObservable<long> Timer(TimeSpan dueTime, TimeSpan period)
         {
-            return Rx.Timer(dueTime, period, Scheduler.MainThread);
+            return Rx.Timer(dueTime, period, Scheduler.MainThread.AsRx());
         }
 
         public static IObservable<long> Timer(TimeSpan dueTime, IScheduler scheduler)
         {
-            return Rx.Timer(dueTime, scheduler);
+            return Rx.Timer(dueTime, scheduler.AsRx());
         }
 
         public static IObservable<long> Interval(TimeSpan period)
         {
-            return Rx.Interval(period, Scheduler.MainThread);
+            return Rx.Interval(period, Scheduler.MainThread.AsRx());
         }
 
         public static IObservable<long> Interval(TimeSpan period, IScheduler scheduler)
         {
-            return Rx.Interval(period, scheduler);
+            return Rx.Interval(period, scheduler.AsRx());
         }
 
         public static IObservable<T> Return<T>(T value)
         {
-            return Rx.Return(value, Scheduler.Immediate);
+            return Rx.Return(value, Scheduler.Immediate.AsRx());
         }
 
         public static IObservable<T> Empty<T>()
         {
-            return Rx.Empty<T>(Scheduler.Immediate);
+            return Rx.Empty<T>(Scheduler.Immediate.AsRx());
         }
 
         public static IObservable<T> Never<T>()
@@ -53,7 +53,7 @@ namespace UniRx
 
         public static IObservable<T> Throw<T>(Exception error)
         {
-            return Rx.Throw<T>(error, Scheduler.Immediate);
+            return Rx.Throw<T>(error, Scheduler.Immediate.AsRx());
         }
 
         public static IObservable<T> Create<T>(Func<IObserver<T>, IDisposable> subscribe)
@@ -151,12 +151,12 @@ namespace UniRx
 
         public static IObservable<T> ObserveOn<T>(this IObservable<T> source, IScheduler scheduler)
         {
-            return Rx.ObserveOn(source, scheduler);
+            return Rx.ObserveOn(source, scheduler.AsRx());
         }
 
         public static IObservable<T> ObserveOnMainThread<T>(this IObservable<T> source)
         {
-            return Rx.ObserveOn(source, Scheduler.MainThread);
+            return Rx.ObserveOn(source, Scheduler.MainThread.AsRx());
         }
 
         // Subscribe, in UniRx's namespace so the app needs no System.Reactive import.

@@ -1,15 +1,38 @@
 // Stand-in for UniRx's schedulers: MainThread runs queued and timed work on EngineLoop's frames
 // against game time (MainThreadIgnoreTimeScale against unscaled time), so tests step time.
+// The app sees only UniRx's IScheduler; the stand-ins hand System.Reactive's on (AsRx).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using UnityEngine;
+using RxIScheduler = System.Reactive.Concurrency.IScheduler;
 
 namespace UniRx
 {
-    internal sealed class FrameScheduler : IScheduler, ISchedulerPeriodic
+    public interface IScheduler
+    {
+        DateTimeOffset Now { get; }
+    }
+
+    /// <summary>One of System.Reactive's schedulers seen as UniRx's.</summary>
+    internal sealed class RxSchedulerRef : IScheduler
+    {
+        internal readonly RxIScheduler Inner;
+
+        internal RxSchedulerRef(RxIScheduler inner)
+        {
+            Inner = inner;
+        }
+
+        public DateTimeOffset Now
+        {
+            get { return Inner.Now; }
+        }
+    }
+
+    internal sealed class FrameScheduler : IScheduler, RxIScheduler, ISchedulerPeriodic
     {
         static readonly DateTimeOffset Epoch = new DateTimeOffset(2000, 1, 1, 0, 0, 0, TimeSpan.Zero);
 
@@ -49,12 +72,12 @@ namespace UniRx
             return item;
         }
 
-        public IDisposable Schedule<TState>(TState state, Func<IScheduler, TState, IDisposable> action)
+        public IDisposable Schedule<TState>(TState state, Func<RxIScheduler, TState, IDisposable> action)
         {
             return Schedule(state, TimeSpan.Zero, action);
         }
 
-        public IDisposable Schedule<TState>(TState state, TimeSpan dueTime, Func<IScheduler, TState, IDisposable> action)
+        public IDisposable Schedule<TState>(TState state, TimeSpan dueTime, Func<RxIScheduler, TState, IDisposable> action)
         {
             var inner = new SerialDisposable();
             Item item = null;
@@ -66,7 +89,7 @@ namespace UniRx
             });
         }
 
-        public IDisposable Schedule<TState>(TState state, DateTimeOffset dueTime, Func<IScheduler, TState, IDisposable> action)
+        public IDisposable Schedule<TState>(TState state, DateTimeOffset dueTime, Func<RxIScheduler, TState, IDisposable> action)
         {
             return Schedule(state, dueTime - Now, action);
         }
@@ -107,6 +130,9 @@ namespace UniRx
     {
         static readonly FrameScheduler mainThread = new FrameScheduler(false);
         static readonly FrameScheduler mainThreadIgnoreTimeScale = new FrameScheduler(true);
+        static readonly IScheduler immediate = new RxSchedulerRef(ImmediateScheduler.Instance);
+        static readonly IScheduler currentThread = new RxSchedulerRef(CurrentThreadScheduler.Instance);
+        static readonly IScheduler threadPool = new RxSchedulerRef(System.Reactive.Concurrency.ThreadPoolScheduler.Instance);
 
         public static IScheduler MainThread
         {
@@ -120,17 +146,24 @@ namespace UniRx
 
         public static IScheduler Immediate
         {
-            get { return ImmediateScheduler.Instance; }
+            get { return immediate; }
         }
 
         public static IScheduler CurrentThread
         {
-            get { return CurrentThreadScheduler.Instance; }
+            get { return currentThread; }
         }
 
         public static IScheduler ThreadPool
         {
-            get { return System.Reactive.Concurrency.ThreadPoolScheduler.Instance; }
+            get { return threadPool; }
+        }
+
+        /// <summary>The System.Reactive scheduler behind one of UniRx's.</summary>
+        internal static RxIScheduler AsRx(this IScheduler scheduler)
+        {
+            var rx = scheduler as RxIScheduler;
+            return rx ?? ((RxSchedulerRef)scheduler).Inner;
         }
     }
 }

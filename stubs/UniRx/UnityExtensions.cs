@@ -23,7 +23,7 @@ namespace UniRx
         }
     }
 
-    public static class ObservableTriggerExtensions
+    public static partial class ObservableTriggerExtensions
     {
         public static IObservable<Unit> OnDestroyAsObservable(this GameObject gameObject)
         {

@@ -13,9 +13,20 @@ namespace UnityEngine
         Exception
     }
 
+    /// <summary>The logger behind Debug; a tag goes in front of the message.</summary>
+    public class Logger
+    {
+        public void LogWarning(string tag, object message)
+        {
+            Debug.LogWarning(tag + ": " + message);
+        }
+    }
+
     public static class Debug
     {
         public static bool isDebugBuild { get { return true; } }
+
+        public static Logger unityLogger { get; } = new Logger();
 
         static void Write(LogType type, object message)
         {

@@ -123,6 +123,11 @@ namespace UnityEngine
             return objects.Where(g => g.InLoadedScene && !g.destroyed).ToList();
         }
 
+        internal static IEnumerable<GameObject> AllObjects()
+        {
+            return objects.Where(g => !g.destroyed).ToList();
+        }
+
         internal static void Register(GameObject go)
         {
             objects.Add(go);

@@ -1,5 +1,5 @@
 // Stand-ins for Unity's math value types (Mathf, Vector2/3/4, Quaternion, Color, Color32, Rect)
-// with real arithmetic.
+// with real arithmetic, and Random.
 using System;
 
 namespace UnityEngine
@@ -134,6 +134,22 @@ namespace UnityEngine
         public static Vector3 Project(Vector3 v, Vector3 n) { var s = Dot(n, n); return s < Mathf.Epsilon ? zero : n * Dot(v, n) / s; }
         public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) { return v - Project(v, n); }
         public static float Angle(Vector3 a, Vector3 b) { var d = Mathf.Sqrt(a.sqrMagnitude * b.sqrMagnitude); return d < 1E-15f ? 0f : Mathf.Acos(Mathf.Clamp(Dot(a, b) / d, -1f, 1f)) * Mathf.Rad2Deg; }
+        public static Vector3 Reflect(Vector3 direction, Vector3 normal) { return direction - 2f * Dot(normal, direction) * normal; }
+
+        /// <summary>Turns current towards target by at most maxRadiansDelta, its length moving by at most maxMagnitudeDelta.</summary>
+        public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
+        {
+            float a = current.magnitude, b = target.magnitude;
+            var length = Mathf.MoveTowards(a, b, maxMagnitudeDelta);
+            if (a < 1E-05f || b < 1E-05f) return MoveTowards(current, target, maxMagnitudeDelta);
+            var angle = Angle(current, target) * Mathf.Deg2Rad;
+            if (angle < 1E-05f) return current / a * length;
+            var axis = Cross(current, target);
+            if (axis.sqrMagnitude < 1E-10f) axis = Cross(current, Mathf.Abs(current.normalized.y) < 0.9f ? up : right);
+            var step = Mathf.Min(angle, maxRadiansDelta) * Mathf.Rad2Deg;
+            return Quaternion.AngleAxis(step, axis) * (current / a) * length;
+        }
+
         public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z)); }
         public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z)); }
         public override bool Equals(object o) { return o is Vector3 && this == (Vector3)o; }
@@ -304,5 +320,19 @@ namespace UnityEngine
         public float xMax { get { return x + width; } }
         public float yMax { get { return y + height; } }
         public bool Contains(Vector2 p) { return p.x >= x && p.x < xMax && p.y >= y && p.y < yMax; }
+    }
+
+    /// <summary>Stand-in for UnityEngine.Random: System.Random behind Unity's ranges.</summary>
+    public static class Random
+    {
+        static readonly System.Random random = new System.Random();
+
+        public static float value { get { return (float)random.NextDouble(); } }
+
+        /// <summary>An int from min up to but not including max.</summary>
+        public static int Range(int min, int max) { return max > min ? random.Next(min, max) : min; }
+
+        /// <summary>A float from min to max, both included.</summary>
+        public static float Range(float min, float max) { return min + (max - min) * value; }
     }
 }

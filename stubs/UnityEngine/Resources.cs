@@ -79,7 +79,12 @@ namespace UnityEngine
         public static Object Load(string path, Type systemTypeInstance)
         {
             Object registered;
-            if (EngineLoop.Assets.TryGetValue(path, out registered) && systemTypeInstance.IsInstanceOfType(registered)) return registered;
+            if (EngineLoop.Assets.TryGetValue(path, out registered))
+            {
+                if (systemTypeInstance.IsInstanceOfType(registered)) return registered;
+                var prefab = registered as GameObject;
+                if (prefab != null && typeof(Component).IsAssignableFrom(systemTypeInstance)) return prefab.GetComponent(systemTypeInstance);
+            }
             var key = systemTypeInstance.FullName + ":" + path;
             Object cached;
             if (loaded.TryGetValue(key, out cached)) return cached;
@@ -91,11 +96,14 @@ namespace UnityEngine
         static Object LoadFile(string path, Type type)
         {
             var basePath = Path.Combine(Path.Combine(Application.dataPath, "Resources"), path);
-            if (typeof(ScriptableObject).IsAssignableFrom(type) && File.Exists(basePath + ".json"))
+            if ((typeof(ScriptableObject).IsAssignableFrom(type) || type == typeof(Object)) && File.Exists(basePath + ".json"))
             {
-                var so = ScriptableObject.CreateInstance(type);
+                var json = File.ReadAllText(basePath + ".json");
+                var concrete = ScriptType(json) ?? type;
+                if (!type.IsAssignableFrom(concrete) || concrete.IsAbstract || !typeof(ScriptableObject).IsAssignableFrom(concrete)) return null;
+                var so = ScriptableObject.CreateInstance(concrete);
                 so.name = Path.GetFileName(path);
-                JsonUtility.FromJsonOverwrite(File.ReadAllText(basePath + ".json"), so);
+                JsonUtility.FromJsonOverwrite(json, so);
                 return so;
             }
             if (type == typeof(TextAsset) || type == typeof(Object))
@@ -106,8 +114,18 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>The class an asset file names in "m_Script", as Unity's asset files name their script.</summary>
+        internal static Type ScriptType(string json)
+        {
+            var name = (string)JObject.Parse(json)["m_Script"];
+            if (string.IsNullOrEmpty(name)) return null;
+            return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
+        }
+
         public static T[] LoadAll<T>(string path) where T : Object
         {
+            var single = Load<T>(path);
+            if (single != null) return new[] { single };
             var dir = Path.Combine(Path.Combine(Application.dataPath, "Resources"), path);
             var found = EngineLoop.Assets.Where(p => p.Key.StartsWith(path) && p.Value is T).Select(p => (T)p.Value).ToList();
             if (Directory.Exists(dir))
@@ -133,6 +151,11 @@ namespace UnityEngine
             var request = new ResourceRequest { asset = Load(path) };
             request.Complete();
             return request;
+        }
+
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            return EngineLoop.AllObjects().SelectMany(g => g.components.Cast<Object>().Concat(new Object[] { g })).OfType<T>().ToArray();
         }
 
         public static void UnloadAsset(Object assetToUnload)
@@ -161,7 +184,10 @@ namespace UnityEngine
                 var property = base.CreateProperty(member, memberSerialization);
                 property.Readable = true;
                 property.Writable = true;
-                if (typeof(Object).IsAssignableFrom(property.PropertyType)) property.Converter = new ObjectReferenceConverter();
+                var type = property.PropertyType;
+                var element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+                if (typeof(Object).IsAssignableFrom(type)) property.Converter = new ObjectReferenceConverter();
+                else if (element != null && typeof(Object).IsAssignableFrom(element)) property.ItemConverter = new ObjectReferenceConverter();
                 return property;
             }
 
@@ -196,7 +222,7 @@ namespace UnityEngine
                 }
                 if (token.Type == JTokenType.Object && typeof(ScriptableObject).IsAssignableFrom(objectType))
                 {
-                    var so = ScriptableObject.CreateInstance(objectType);
+                    var so = ScriptableObject.CreateInstance(Resources.ScriptType(token.ToString()) ?? objectType);
                     JsonConvert.PopulateObject(token.ToString(), so, Settings);
                     return so;
                 }

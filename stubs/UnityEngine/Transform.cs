@@ -232,6 +232,13 @@ namespace UnityEngine
             Rotate(new Vector3(x, y, z));
         }
 
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
+        {
+            var q = Quaternion.AngleAxis(angle, axis);
+            position = point + q * (position - point);
+            rotation = q * rotation;
+        }
+
         public void LookAt(Vector3 worldPosition)
         {
             var dir = worldPosition - position;

@@ -1,4 +1,4 @@
-// Stand-ins for Zenject's injection attributes and lifecycle interfaces.
+// Stand-ins for Zenject's injection attributes and lifecycle interfaces, and ModestTree's Assert and IsEmpty.
 using System;
 
 namespace Zenject
@@ -90,6 +90,14 @@ namespace Zenject
 
 namespace ModestTree
 {
+    public static class LinqExtensions
+    {
+        public static bool IsEmpty<T>(this System.Collections.Generic.IEnumerable<T> source)
+        {
+            using (var e = source.GetEnumerator()) return !e.MoveNext();
+        }
+    }
+
     public static class Assert
     {
         static string Format(string message, object[] args)

@@ -143,7 +143,13 @@ namespace Zenject
             var type = binding.Concrete;
             binding.Create = ctx =>
             {
-                var go = ctx.Container.InstantiatePrefab(prefab);
+                // AsSingle bindings from one prefab share one copy of it, as in Zenject.
+                GameObject go;
+                if (binding.Scope != BindScope.Single || !container.singlePrefabCopies.TryGetValue(prefab, out go) || go == null)
+                {
+                    go = ctx.Container.InstantiatePrefab(prefab);
+                    if (binding.Scope == BindScope.Single) container.singlePrefabCopies[prefab] = go;
+                }
                 return go.GetComponentsInChildren<Component>(true).FirstOrDefault(c => type.IsInstanceOfType(c));
             };
             return this;

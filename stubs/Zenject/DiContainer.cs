@@ -42,6 +42,9 @@ namespace Zenject
         readonly List<object> injectQueue = new List<object>();
         readonly HashSet<object> injected = new HashSet<object>();
 
+        /// <summary>Prefab copies shared by the AsSingle bindings made from the same prefab.</summary>
+        internal readonly Dictionary<Object, GameObject> singlePrefabCopies = new Dictionary<Object, GameObject>();
+
         public DiContainer() : this(null)
         {
         }
@@ -120,6 +123,12 @@ namespace Zenject
         public void BindInstances(params object[] instances)
         {
             foreach (var i in instances) Bind(i.GetType()).FromInstance(i);
+        }
+
+        /// <summary>Binds the signal once, so that every injection gets the same instance.</summary>
+        public ConcreteIdBinderGeneric<TSignal> DeclareSignal<TSignal>()
+        {
+            return Bind<TSignal>().AsCached();
         }
 
         public bool HasBinding<TContract>()

@@ -17,9 +17,16 @@ namespace TaldeVik.Tests
         protected readonly List<string> Warnings = new List<string>();
         readonly Application.LogCallback logHandler;
 
+        static EngineTest()
+        {
+            var persistent = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "TaldeVik.Tests." + System.Diagnostics.Process.GetCurrentProcess().Id);
+            System.Environment.SetEnvironmentVariable("TALDEVIK_PERSISTENT", persistent);
+        }
+
         protected EngineTest()
         {
             EngineLoop.Reset();
+            PlayerPrefs.DeleteAll();
             EngineLoop.Scenes.Clear();
             logHandler = (text, stack, type) =>
             {

@@ -132,7 +132,7 @@ namespace TaldeVik
         {
             var headers = new Dictionary<string, string>()
             {
-                { "TaldeVik-Version", ApplicationSettings.ImplementationVersion.ToString() }
+                { "TaldeVik-Version", MainMenuGames.CurrentVersion.ToString() }
             };
 
             return ObservableWWW

@@ -2,7 +2,6 @@ using TaldeVik.Moments;
 using TaldeVik;
 using TaldeVik.Environment;
 using SolveTor;
-using UnityExtension;
 
 namespace TaldeVik
 {

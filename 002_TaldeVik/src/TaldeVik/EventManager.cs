@@ -38,7 +38,8 @@ namespace TaldeVik
         {
             _eventsDict.Clear();
             _onceEventsDict.Clear();
-            _instance = null;
+            if (_instance == this)
+                _instance = null;
         }
 
         internal void AddListener(TKey key, EventHandler<TEventArgs> eventHandler, bool forceRegistry = false)

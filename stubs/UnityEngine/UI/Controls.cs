@@ -1,5 +1,6 @@
 // Stand-ins for the UnityEngine.UI controls: they keep their state and fire their events
-// (a Button fires onClick when clicked while active and interactable; Text keeps its string).
+// (a Button fires onClick when clicked while active and interactable; Text keeps its string;
+// Image and RawImage keep what they show).
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -65,6 +66,35 @@ namespace UnityEngine.UI
         {
             get { return m_FontSize; }
             set { m_FontSize = value; }
+        }
+    }
+
+    public class Image : MaskableGraphic
+    {
+        [SerializeField] Sprite m_Sprite;
+        [SerializeField] float m_FillAmount = 1f;
+
+        public Sprite sprite
+        {
+            get { return m_Sprite; }
+            set { m_Sprite = value; }
+        }
+
+        public float fillAmount
+        {
+            get { return m_FillAmount; }
+            set { m_FillAmount = Mathf.Clamp01(value); }
+        }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField] Texture m_Texture;
+
+        public Texture texture
+        {
+            get { return m_Texture; }
+            set { m_Texture = value; }
         }
     }
 

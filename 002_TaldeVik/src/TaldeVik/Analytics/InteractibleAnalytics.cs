@@ -1,5 +1,5 @@
 using System;
-using TaldeVik.AssetBundles.Customization;
+using AssetBundles.Customization;
 using UnityEngine;
 using Zenject;
 

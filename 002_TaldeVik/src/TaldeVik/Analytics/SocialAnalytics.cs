@@ -48,13 +48,13 @@ namespace TaldeVik.Analytics
 
         private void RoomTypeChanged(State state)
         {
-            // Any move to NotInRoom with a known previous state is reported as leaving the
+            // Any move to RoomType.None with a known previous state is reported as leaving the
             // previous room.
-            if (state.RoomType == State.RoomTypes.NotInRoom && previousState != null)
+            if (state.RoomType == RoomType.None && previousState != null)
             {
                 LogEvent_RoomLeft(previousState);
             }
-            else if (state.RoomType != State.RoomTypes.NotInRoom && previousState != null && previousState.RoomType != State.RoomTypes.NotInRoom)
+            else if (state.RoomType != RoomType.None && previousState != null && previousState.RoomType != RoomType.None)
             {
                 // For a direct room-to-room switch, the leave must be logged before the join,
                 // because the join resets roomJoinedTime and the leave's TimeSpent would otherwise
@@ -62,10 +62,10 @@ namespace TaldeVik.Analytics
                 LogEvent_RoomLeft(previousState);
                 LogEvent_RoomJoined(state);
             }
-            else if (state.RoomType != State.RoomTypes.NotInRoom)
+            else if (state.RoomType != RoomType.None)
             {
-                // The first state seen, or a step out of NotInRoom, counts as a plain join.
-                if (previousState == null || previousState.RoomType == State.RoomTypes.NotInRoom)
+                // The first state seen, or a step out of RoomType.None, counts as a plain join.
+                if (previousState == null || previousState.RoomType == RoomType.None)
                 {
                     LogEvent_RoomJoined(state);
                 }

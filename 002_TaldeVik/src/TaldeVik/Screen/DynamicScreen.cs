@@ -5,6 +5,7 @@ using TaldeVik.Environment;
 using TaldeVik.Security;
 using TaldeVik.Services.VrInput;
 using TaldeVik.States;
+using ScreenActions = TaldeVik.States.ScreenActions;
 using RenderHeads.Media.AVProVideo;
 using Redux;
 using System;

@@ -7,7 +7,7 @@ using UniRx;
 
 namespace TaldeVik.States
 {
-    public class ScreenState : EpicState<ScreenState>
+    public class ScreenState : EpicState<ScreenState>, IEpicState
     {
         public static readonly TimeSpan TransitionTime = new TimeSpan(0, 0, 1);
         public bool autoExitedFullScreen = false;

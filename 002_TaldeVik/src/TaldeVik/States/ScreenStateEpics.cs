@@ -1,3 +1,4 @@
+using System;
 using TaldeVik.States.ScreenActions;
 using Redux;
 using UniRx;

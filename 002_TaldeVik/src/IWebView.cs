@@ -1,0 +1,13 @@
+/*
+ * An in-app web page (UniWebViewController on phones, VrWebViewController in the headset): opens
+ * a URL and reports the app-scheme URLs the page navigates to.
+ */
+using System;
+
+public interface IWebView
+{
+  void OpenUrl(string url, bool clearCookies = false);
+  void AddScheme(string scheme);
+  void Close();
+  IObservable<Uri> OnMessageReceieved();
+}

@@ -1,0 +1,9 @@
+/*
+ * The authorization service of the Akamai-protected streams (BackendAkamaiAuthorizationService).
+ */
+namespace TaldeVik.Security
+{
+    public interface IAkamaiAuthorizationService : IAuthorizationService
+    {
+    }
+}

@@ -1,0 +1,9 @@
+/*
+ * The authorization service of the Fox streams (BackendFoxAuthorizationService).
+ */
+namespace TaldeVik.Security
+{
+    public interface IFoxAuthorizationService : IAuthorizationService
+    {
+    }
+}

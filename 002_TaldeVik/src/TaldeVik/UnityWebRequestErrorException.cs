@@ -1,0 +1,20 @@
+/*
+ * A web request the server answered with an HTTP error (raised by UniRxRestClient); callers
+ * branch on StatusCode.
+ */
+using System;
+using System.Net;
+using UnityEngine.Networking;
+
+namespace TaldeVik
+{
+    public class UnityWebRequestErrorException : Exception
+    {
+        public HttpStatusCode StatusCode { get; private set; }
+
+        public UnityWebRequestErrorException(UnityWebRequest request, string error) : base(error)
+        {
+            StatusCode = (HttpStatusCode)request.responseCode;
+        }
+    }
+}

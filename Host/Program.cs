@@ -1,0 +1,33 @@
+/*
+ * The start: does what Unity does for this code and no more. It builds the ProjectContext, loads
+ * the first scene from the scene table and runs the frame loop, sixty frames a second. Given
+ * "--frames N" it runs N frames as fast as it can and stops (a bounded run, e.g. for a smoke check).
+ */
+using System;
+using System.Diagnostics;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace TaldeVik.Host
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            int frames = args.Length == 2 && args[0] == "--frames" ? int.Parse(args[1]) : -1;
+            SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[Host] Loaded scene \"" + scene.name + "\"");
+            SceneTable.Start();
+            var clock = Stopwatch.StartNew();
+            for (long frame = 0; frames < 0 || frame < frames; frame++)
+            {
+                EngineLoop.Step();
+                if (frames >= 0) continue;
+                var wait = (frame + 1) * EngineLoop.DefaultDeltaTime * 1000 - clock.ElapsedMilliseconds;
+                if (wait > 0) Thread.Sleep((int)wait);
+            }
+            Console.WriteLine("[Host] Stopped in scene \"" + SceneManager.GetActiveScene().name + "\" after " + Time.frameCount + " frames");
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,130 @@
+/*
+ * What Unity holds in its scene files and prefabs, for the scenes the code loads: each scene name
+ * gives the scene's context with its installers and the start components the scene holds, their
+ * serialized references filled with blank placeholder objects. The ProjectContext runs
+ * BuildConfigurationInstaller, which installs the installers that ActiveConfiguration names.
+ */
+using System;
+using System.Reflection;
+using RenderHeads.Media.AVProVideo;
+using Services.VrInput;
+using TaldeVik.Services.VrInput;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Zenject;
+
+namespace TaldeVik.Host
+{
+    public static class SceneTable
+    {
+        /// <summary>The scene the build opens first.</summary>
+        public const string FirstScene = "Start";
+
+        /// <summary>Registers the prefabs and scenes, builds the ProjectContext and asks for the first scene.</summary>
+        public static void Start()
+        {
+            Register();
+            BuildProjectContext();
+            SceneManager.LoadScene(FirstScene);
+        }
+
+        public static void Register()
+        {
+            EngineLoop.Assets["Prefabs/Cardboard"] = CardboardPrefab();
+            EngineLoop.Scenes[FirstScene] = StartScene;
+            EngineLoop.Scenes["CardboardModeSelect"] = CardboardModeSelectScene;
+            EngineLoop.Scenes["SplashScreen"] = SplashScreen;
+            EngineLoop.Scenes["Taldevik"] = TaldevikScene;
+        }
+
+        public static ProjectContext BuildProjectContext()
+        {
+            var go = new GameObject("ProjectContext");
+            go.SetActive(false);
+            var context = go.AddComponent<ProjectContext>();
+            context.Installers = new MonoInstaller[] { go.AddComponent<BuildConfigurationInstaller>() };
+            go.SetActive(true);
+            return context;
+        }
+
+        static GameObject CardboardPrefab()
+        {
+            var prefab = EngineLoop.NewAsset("Cardboard");
+            var magicWindow = new GameObject("MagicWindow");
+            magicWindow.transform.SetParent(prefab.transform, false);
+            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            camera.transform.SetParent(magicWindow.transform, false);
+            var cardboard = prefab.AddComponent<Cardboard>();
+            Set(cardboard, "mainCamera", camera.AddComponent<Camera>());
+            Set(cardboard, "magicWindowTransform", magicWindow.transform);
+            prefab.AddComponent<HeadPointer>();
+            return prefab;
+        }
+
+        static SceneContext SceneContext()
+        {
+            return new GameObject("SceneContext").AddComponent<SceneContext>();
+        }
+
+        static void StartScene()
+        {
+            SceneContext();
+            var canvas = new GameObject("Canvas").AddComponent<Canvas>();
+            var setup = new GameObject("ProjectSetup");
+            Set(setup.AddComponent<BackendConfigurationSetter>(), "displayCanvas", canvas);
+            setup.AddComponent<ProjectInitializer>();
+        }
+
+        static void CardboardModeSelectScene()
+        {
+            SceneContext();
+            var controller = new GameObject("ModeSelect").AddComponent<CardboardModeSelectSceneController>();
+            var select = new GameObject("SelectExperience");
+            select.SetActive(false);
+            Child<Button>(select, "VR").onClick.AddListener(controller.SelectVRMode);
+            Child<Button>(select, "MagicWindow").onClick.AddListener(controller.SelectMagicWindowMode);
+            Set(controller, "selectExperienceUI", select);
+            Set(controller, "brandLogo", Child<Image>(controller.gameObject, "BrandLogo"));
+            Set(controller, "background", Child<Image>(controller.gameObject, "Background"));
+        }
+
+        static void SplashScreen()
+        {
+            SceneContext();
+            var manager = new GameObject("SplashScreen").AddComponent<SplashScreenManager>();
+            Set(manager, "waitTimeOut", 3f);
+            Set(manager, "enableTutorial", true);
+            Set(manager, "tutorialVideoPath", "Tutorial.mp4");
+            Set(manager, "mediaPlayer", Child<MediaPlayer>(manager.gameObject, "MediaPlayer"));
+            var ui = new GameObject("SplashUI");
+            Set(manager, "gazeFollow", ui.AddComponent<GazeFollow>());
+            Set(manager, "skipButton", Child<Button>(ui, "Skip"));
+        }
+
+        static void TaldevikScene()
+        {
+            SceneContext();
+        }
+
+        static T Child<T>(GameObject parent, string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>Fills a serialized field, as the scene file does.</summary>
+        public static void Set(object target, string field, object value)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f == null) continue;
+                f.SetValue(target, value);
+                return;
+            }
+            throw new MissingFieldException(target.GetType().Name, field);
+        }
+    }
+}

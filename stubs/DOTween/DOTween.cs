@@ -1,0 +1,99 @@
+// Stand-in for DOTween (DG.Tweening): tweens of a float or a colour's alpha that run on the frame
+// loop's game time, linearly, and call OnComplete when they reach their end value.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace DG.Tweening
+{
+    public delegate T DOGetter<out T>();
+    public delegate void DOSetter<in T>(T value);
+    public delegate void TweenCallback();
+
+    public abstract class Tween
+    {
+        float elapsed;
+        internal float duration;
+        internal TweenCallback onComplete;
+
+        public bool IsComplete { get; private set; }
+
+        protected abstract void Apply(float fraction);
+
+        internal void Step(float deltaTime)
+        {
+            elapsed += deltaTime;
+            var fraction = duration <= 0f ? 1f : Mathf.Clamp01(elapsed / duration);
+            Apply(fraction);
+            if (fraction < 1f) return;
+            IsComplete = true;
+            if (onComplete != null) onComplete();
+        }
+    }
+
+    public class Tweener : Tween
+    {
+        readonly Action<float> apply;
+
+        internal Tweener(Action<float> apply)
+        {
+            this.apply = apply;
+        }
+
+        protected override void Apply(float fraction)
+        {
+            apply(fraction);
+        }
+    }
+
+    public static class TweenSettingsExtensions
+    {
+        public static T OnComplete<T>(this T tween, TweenCallback action) where T : Tween
+        {
+            tween.onComplete = action;
+            return tween;
+        }
+    }
+
+    public static class DOTween
+    {
+        static readonly List<Tween> running = new List<Tween>();
+        static bool hooked;
+
+        public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
+        {
+            var start = getter();
+            return Start(new Tweener(f => setter(start + (endValue - start) * f)), duration);
+        }
+
+        public static Tweener ToAlpha(DOGetter<Color> getter, DOSetter<Color> setter, float endValue, float duration)
+        {
+            var start = getter();
+            return Start(new Tweener(f =>
+            {
+                var c = getter();
+                c.a = start.a + (endValue - start.a) * f;
+                setter(c);
+            }), duration);
+        }
+
+        static Tweener Start(Tweener tween, float duration)
+        {
+            if (!hooked)
+            {
+                hooked = true;
+                EngineLoop.AfterUpdate += Update;
+                EngineLoop.ResetHooks += () => running.Clear();
+            }
+            tween.duration = duration;
+            running.Add(tween);
+            return tween;
+        }
+
+        static void Update()
+        {
+            foreach (var tween in running.ToArray()) tween.Step(Time.deltaTime);
+            running.RemoveAll(t => t.IsComplete);
+        }
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for the Oculus Utilities (OVRManager, OVRInput): no Oculus headset is present here, so
+// there is no manager instance and no controller is connected.
+using UnityEngine;
+
+public class OVRManager : MonoBehaviour
+{
+    public static OVRManager instance { get; private set; }
+
+    /// <summary>The platform's quit dialog; there is none here.</summary>
+    public static void PlatformUIConfirmQuit()
+    {
+    }
+}
+
+public static class OVRInput
+{
+    [System.Flags]
+    public enum Controller
+    {
+        LTrackedRemote = 0x01000000,
+        RTrackedRemote = 0x02000000
+    }
+
+    public static bool IsControllerConnected(Controller controller)
+    {
+        return false;
+    }
+}

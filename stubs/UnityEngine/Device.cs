@@ -1,0 +1,113 @@
+// Stand-ins for the device facts and inputs: Screen (a phone screen unless the Host sets other
+// values), Input with no key, button or touch down, SystemInfo, and AndroidJNIHelper and
+// AndroidJavaObject/Class, which answer defaults since there is no Java VM here (a Java object
+// asked for is a new blank stand-in, so calls chained on it do nothing rather than throw).
+using System;
+
+namespace UnityEngine
+{
+    public static class Screen
+    {
+        public static int width { get; set; } = 1920;
+        public static int height { get; set; } = 1080;
+        public static float dpi { get; set; } = 400f;
+        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+
+        static Screen()
+        {
+            EngineLoop.ResetHooks += () =>
+            {
+                width = 1920;
+                height = 1080;
+                dpi = 400f;
+                sleepTimeout = SleepTimeout.SystemSetting;
+            };
+        }
+    }
+
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
+
+    public enum KeyCode
+    {
+        None = 0,
+        Escape = 27
+    }
+
+    public enum DeviceOrientation
+    {
+        Unknown,
+        Portrait,
+        PortraitUpsideDown,
+        LandscapeLeft,
+        LandscapeRight,
+        FaceUp,
+        FaceDown
+    }
+
+    public static class Input
+    {
+        public static DeviceOrientation deviceOrientation { get; set; } = DeviceOrientation.LandscapeLeft;
+
+        static Input()
+        {
+            EngineLoop.ResetHooks += () => deviceOrientation = DeviceOrientation.LandscapeLeft;
+        }
+
+        public static int touchCount { get { return 0; } }
+        public static bool GetKeyUp(KeyCode key) { return false; }
+        public static bool GetMouseButton(int button) { return false; }
+        public static bool GetMouseButtonDown(int button) { return false; }
+        public static float GetAxis(string axisName) { return 0f; }
+    }
+
+    public static class SystemInfo
+    {
+        public static string deviceModel { get { return "TaldeVik Host"; } }
+    }
+
+    public static class AndroidJNIHelper
+    {
+        public static bool debug { get; set; }
+    }
+
+    public class AndroidJavaObject : IDisposable
+    {
+        public AndroidJavaObject(string className, params object[] args)
+        {
+        }
+
+        public void Call(string methodName, params object[] args)
+        {
+        }
+
+        public T GetStatic<T>(string fieldName)
+        {
+            return Blank<T>();
+        }
+
+        internal static T Blank<T>()
+        {
+            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("java.lang.Object") : default(T);
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className)
+        {
+        }
+
+        public T CallStatic<T>(string methodName, params object[] args)
+        {
+            return Blank<T>();
+        }
+    }
+}

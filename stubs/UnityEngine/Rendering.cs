@@ -1,0 +1,378 @@
+// Stand-ins for Unity's rendering side: textures keep their size, format and raw bytes, materials
+// keep the values set on them, renderers, cameras and canvases keep their settings and draw
+// nothing. Camera keeps the list of live enabled cameras (allCameras, main). Animator animates
+// nothing; AnimationCurve interpolates linearly between its keys.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum TextureFormat
+    {
+        Alpha8 = 1,
+        RGB24 = 3,
+        RGBA32 = 4,
+        ARGB32 = 5
+    }
+
+    public class Texture : Object
+    {
+        [SerializeField] internal int m_Width, m_Height;
+
+        public virtual int width { get { return m_Width; } }
+        public virtual int height { get { return m_Height; } }
+    }
+
+    public class Texture2D : Texture
+    {
+        [SerializeField] TextureFormat m_Format = TextureFormat.RGBA32;
+        [NonSerialized] byte[] data = new byte[0];
+
+        Texture2D()
+        {
+        }
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
+        {
+        }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        {
+            m_Width = width;
+            m_Height = height;
+            m_Format = textureFormat;
+        }
+
+        public TextureFormat format
+        {
+            get { return m_Format; }
+        }
+
+        public void LoadRawTextureData(byte[] data)
+        {
+            this.data = (byte[])data.Clone();
+        }
+
+        public byte[] GetRawTextureData()
+        {
+            return (byte[])data.Clone();
+        }
+
+        public void Apply()
+        {
+        }
+
+        /// <summary>Takes an encoded PNG or JPEG: its size and format are read from the header, its bytes kept as they are.</summary>
+        internal bool LoadImage(byte[] image)
+        {
+            int w, h;
+            bool png = image.Length > 24 && image[0] == 0x89 && image[1] == 'P' && image[2] == 'N' && image[3] == 'G';
+            if (png)
+            {
+                w = BigEndian(image, 16);
+                h = BigEndian(image, 20);
+            }
+            else if (!JpegSize(image, out w, out h))
+            {
+                return false;
+            }
+            m_Width = w;
+            m_Height = h;
+            m_Format = png ? TextureFormat.RGBA32 : TextureFormat.RGB24;
+            LoadRawTextureData(image);
+            return true;
+        }
+
+        static int BigEndian(byte[] b, int i)
+        {
+            return (b[i] << 24) | (b[i + 1] << 16) | (b[i + 2] << 8) | b[i + 3];
+        }
+
+        static bool JpegSize(byte[] b, out int w, out int h)
+        {
+            w = h = 0;
+            if (b.Length < 4 || b[0] != 0xFF || b[1] != 0xD8) return false;
+            for (int i = 2; i + 9 < b.Length;)
+            {
+                if (b[i] != 0xFF) return false;
+                int marker = b[i + 1];
+                int length = (b[i + 2] << 8) | b[i + 3];
+                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+                {
+                    h = (b[i + 5] << 8) | b[i + 6];
+                    w = (b[i + 7] << 8) | b[i + 8];
+                    return true;
+                }
+                i += 2 + length;
+            }
+            return false;
+        }
+    }
+
+    public class RenderTexture : Texture
+    {
+        RenderTexture()
+        {
+        }
+
+        public RenderTexture(int width, int height, int depth)
+        {
+            m_Width = width;
+            m_Height = height;
+        }
+    }
+
+    public class Sprite : Object
+    {
+    }
+
+    public sealed class Shader : Object
+    {
+        static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
+
+        /// <summary>Every shader name is found: there are no shader sources here to miss.</summary>
+        public static Shader Find(string name)
+        {
+            Shader shader;
+            if (!shaders.TryGetValue(name ?? "", out shader)) shaders[name ?? ""] = shader = new Shader { name = name };
+            return shader;
+        }
+    }
+
+    public class Material : Object
+    {
+        [NonSerialized] readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        Material()
+        {
+        }
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+        }
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            name = source.name;
+            foreach (var pair in source.values) values[pair.Key] = pair.Value;
+        }
+
+        public Shader shader { get; set; }
+
+        /// <summary>True for any name: with no shader sources here, every property a script asks about is taken to exist.</summary>
+        public bool HasProperty(string name)
+        {
+            return true;
+        }
+
+        T Get<T>(string name)
+        {
+            object value;
+            return values.TryGetValue(name, out value) && value is T ? (T)value : default(T);
+        }
+
+        public float GetFloat(string name) { return Get<float>(name); }
+        public void SetFloat(string name, float value) { values[name] = value; }
+        public Color GetColor(string name) { return Get<Color>(name); }
+        public void SetColor(string name, Color value) { values[name] = value; }
+        public void SetTexture(string name, Texture value) { values[name] = value; }
+    }
+
+    public class Renderer : Component
+    {
+        [SerializeField] bool m_Enabled = true;
+        [SerializeField] Material m_Material;
+        [NonSerialized] bool instanced;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set { m_Enabled = value; }
+        }
+
+        public Material sharedMaterial
+        {
+            get
+            {
+                if (m_Material == null) m_Material = new Material(Shader.Find("Standard"));
+                return m_Material;
+            }
+            set
+            {
+                m_Material = value;
+                instanced = false;
+            }
+        }
+
+        /// <summary>This renderer's own copy of its shared material, made on first use, as Unity does.</summary>
+        public Material material
+        {
+            get
+            {
+                if (!instanced)
+                {
+                    m_Material = new Material(sharedMaterial);
+                    instanced = true;
+                }
+                return m_Material;
+            }
+        }
+    }
+
+    public class MeshRenderer : Renderer
+    {
+    }
+
+    public class SkinnedMeshRenderer : Renderer
+    {
+        [NonSerialized] readonly Dictionary<int, float> weights = new Dictionary<int, float>();
+
+        public float GetBlendShapeWeight(int index)
+        {
+            float w;
+            return weights.TryGetValue(index, out w) ? w : 0f;
+        }
+
+        public void SetBlendShapeWeight(int index, float value)
+        {
+            weights[index] = value;
+        }
+    }
+
+    public sealed class Camera : Behaviour
+    {
+        static readonly List<Camera> live = new List<Camera>();
+
+        public RenderTexture targetTexture { get; set; }
+
+        /// <summary>The enabled cameras on active objects, in the order they were enabled.</summary>
+        public static Camera[] allCameras
+        {
+            get { return live.ToArray(); }
+        }
+
+        /// <summary>The first enabled camera tagged "MainCamera".</summary>
+        public static Camera main
+        {
+            get { return live.FirstOrDefault(c => c.CompareTag("MainCamera")); }
+        }
+
+        void OnEnable()
+        {
+            if (!live.Contains(this)) live.Add(this);
+        }
+
+        void OnDisable()
+        {
+            live.Remove(this);
+        }
+
+        public void ResetAspect()
+        {
+        }
+
+        public void Render()
+        {
+        }
+    }
+
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay,
+        ScreenSpaceCamera,
+        WorldSpace
+    }
+
+    public sealed class Canvas : Behaviour
+    {
+        [SerializeField] RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
+
+        public RenderMode renderMode
+        {
+            get { return m_RenderMode; }
+            set { m_RenderMode = value; }
+        }
+    }
+
+    public class Animator : Behaviour
+    {
+        public void SetFloat(string name, float value)
+        {
+        }
+
+        /// <summary>Steps the animation by deltaTime seconds: nothing to step here.</summary>
+        public void Update(float deltaTime)
+        {
+        }
+    }
+
+    [Serializable]
+    public struct Keyframe
+    {
+        public float time, value;
+
+        public Keyframe(float time, float value)
+        {
+            this.time = time;
+            this.value = value;
+        }
+    }
+
+    [Serializable]
+    public class AnimationCurve
+    {
+        public Keyframe[] keys;
+
+        public AnimationCurve(params Keyframe[] keys)
+        {
+            this.keys = keys ?? new Keyframe[0];
+        }
+
+        /// <summary>The value at time, linear between keys and held beyond the first and last.</summary>
+        public float Evaluate(float time)
+        {
+            if (keys == null || keys.Length == 0) return 0f;
+            var sorted = keys.OrderBy(k => k.time).ToArray();
+            if (time <= sorted[0].time) return sorted[0].value;
+            for (int i = 1; i < sorted.Length; i++)
+            {
+                if (time <= sorted[i].time)
+                {
+                    var a = sorted[i - 1];
+                    var b = sorted[i];
+                    return b.time > a.time ? Mathf.LerpUnclamped(a.value, b.value, (time - a.time) / (b.time - a.time)) : b.value;
+                }
+            }
+            return sorted[sorted.Length - 1].value;
+        }
+    }
+
+    public static class ColorUtility
+    {
+        static readonly Dictionary<string, Color> named = new Dictionary<string, Color>
+        {
+            { "red", Color.red }, { "green", Color.green }, { "blue", Color.blue }, { "white", Color.white },
+            { "black", Color.black }, { "yellow", Color.yellow }, { "cyan", Color.cyan }, { "magenta", Color.magenta },
+            { "grey", Color.gray }, { "gray", Color.gray }, { "clear", Color.clear }
+        };
+
+        /// <summary>Reads "#RGB", "#RGBA", "#RRGGBB", "#RRGGBBAA" or a colour name.</summary>
+        public static bool TryParseHtmlString(string htmlString, out Color color)
+        {
+            color = new Color(0, 0, 0, 1);
+            if (string.IsNullOrEmpty(htmlString)) return false;
+            if (!htmlString.StartsWith("#")) return named.TryGetValue(htmlString.ToLowerInvariant(), out color);
+            var hex = htmlString.Substring(1);
+            if (hex.Length == 3 || hex.Length == 4) hex = string.Concat(hex.Select(c => new string(c, 2)));
+            uint v;
+            if ((hex.Length != 6 && hex.Length != 8) || !uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out v)) return false;
+            if (hex.Length == 6) v = (v << 8) | 0xFF;
+            color = new Color32((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
+            return true;
+        }
+    }
+}

@@ -1,0 +1,52 @@
+// Stand-ins for Zenject's signals (declared with DiContainer.DeclareSignal, one instance per
+// container): Fire hands the arguments to everyone subscribed to AsObservable at that moment.
+using System;
+using UniRx;
+
+namespace Zenject
+{
+    public abstract class Signal<TDerived> where TDerived : Signal<TDerived>
+    {
+        readonly Subject<Unit> stream = new Subject<Unit>();
+
+        public IObservable<Unit> AsObservable
+        {
+            get { return stream.AsObservable(); }
+        }
+
+        public void Fire()
+        {
+            stream.OnNext(Unit.Default);
+        }
+    }
+
+    public abstract class Signal<TDerived, TParam1> where TDerived : Signal<TDerived, TParam1>
+    {
+        readonly Subject<TParam1> stream = new Subject<TParam1>();
+
+        public IObservable<TParam1> AsObservable
+        {
+            get { return stream.AsObservable(); }
+        }
+
+        public void Fire(TParam1 p1)
+        {
+            stream.OnNext(p1);
+        }
+    }
+
+    public abstract class Signal<TDerived, TParam1, TParam2> where TDerived : Signal<TDerived, TParam1, TParam2>
+    {
+        readonly Subject<Tuple<TParam1, TParam2>> stream = new Subject<Tuple<TParam1, TParam2>>();
+
+        public IObservable<Tuple<TParam1, TParam2>> AsObservable
+        {
+            get { return stream.AsObservable(); }
+        }
+
+        public void Fire(TParam1 p1, TParam2 p2)
+        {
+            stream.OnNext(Tuple.Create(p1, p2));
+        }
+    }
+}

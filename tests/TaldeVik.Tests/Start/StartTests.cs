@@ -1,0 +1,156 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Redux;
+using RenderHeads.Media.AVProVideo;
+using TaldeVik.ApplicationActions;
+using TaldeVik.Configuration;
+using TaldeVik.Deeplinking;
+using TaldeVik.Host;
+using TaldeVik.Services.VrInput;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Zenject;
+
+namespace TaldeVik.Tests.Start
+{
+    /// <summary>The start as the Host joins it: ProjectContext from the settings, then the scene table.</summary>
+    public class StartTests : EngineTest
+    {
+        public class FetchSpy : State<FetchSpy>
+        {
+            public int Fetches;
+
+            protected override List<IReducer<FetchSpy>> GetReducers()
+            {
+                return new List<IReducer<FetchSpy>> { ReducerUtils<FetchSpy>.GenerateReducer<FetchSettings>((s, a) => { s.Fetches++; return s; }) };
+            }
+        }
+
+        public StartTests()
+        {
+            typeof(ConfigurationManager).GetField("_buildConfiguration", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            EventManager.RemoveAllListeners();
+        }
+
+        static string Scene
+        {
+            get { return SceneManager.GetActiveScene().name; }
+        }
+
+        static FetchSpy Boot()
+        {
+            SceneTable.Register();
+            SceneTable.BuildProjectContext();
+            var spy = new FetchSpy();
+            ProjectContext.Instance.Container.Inject(spy);
+            spy.Initialize();
+            SceneManager.LoadScene(SceneTable.FirstScene);
+            EngineLoop.Step();
+            EngineLoop.Step();
+            return spy;
+        }
+
+        static T Find<T>(string name) where T : Component
+        {
+            return Resources.FindObjectsOfTypeAll<T>().First(c => c.name == name);
+        }
+
+        [Fact]
+        public void FirstRunWaitsForAPartnerThenFetchesSettingsStoresTheFlagAndOpensModeSelect()
+        {
+            var spy = Boot();
+            Assert.Equal("Start", Scene);
+            Assert.Equal(0, spy.Fetches);
+
+            Object.FindObjectOfType<BackendConfigurationSetter>().SetDALTETECConfiguration();
+            EngineLoop.Step();
+            Assert.Equal(1, spy.Fetches);
+            Assert.Equal("true", PlayerPrefs.GetString("CONFIGURATION_HAS_BEEN_SETUP"));
+            Assert.Equal("daltetec-vr", ConfigurationManager.BuildConfiguration.ClientId);
+            Assert.Equal("CardboardModeSelect", Scene);
+        }
+
+        [Theory]
+        [InlineData("Dalvedor-VR", "dalvedor-vr", "CardboardModeSelect")]
+        [InlineData("someone-else", "taldevik-vr", "Start")]
+        public void ADeepLinkWithAPartnerClientIdConfiguresTheBackendAndAnyOtherChangesNothing(string clientId, string expectedClient, string expectedScene)
+        {
+            var spy = Boot();
+            var args = ScriptableObject.CreateInstance<DeeplinksArgs>();
+            args.tormetro_client_id = clientId;
+            args.RaiseDeeplinkReceived();
+            EngineLoop.Step();
+            Assert.Equal(expectedClient, ConfigurationManager.BuildConfiguration.ClientId);
+            Assert.Equal(expectedScene, Scene);
+            Assert.Equal(expectedScene == "Start" ? 0 : 1, spy.Fetches);
+            Assert.Equal(expectedScene == "Start" ? "false" : "true", PlayerPrefs.GetString("CONFIGURATION_HAS_BEEN_SETUP", "false"));
+        }
+
+        [Fact]
+        public void AStoredFlagGoesStraightOn()
+        {
+            PlayerPrefs.SetString("CONFIGURATION_HAS_BEEN_SETUP", "true");
+            var spy = Boot();
+            Assert.Equal("CardboardModeSelect", Scene);
+            Assert.Equal(1, spy.Fetches);
+        }
+
+        [Fact]
+        public void ModeSelectOnAPhoneWaitsForTheChoiceThenOpensTheSplash()
+        {
+            PlayerPrefs.SetString("CONFIGURATION_HAS_BEEN_SETUP", "true");
+            Boot();
+            EngineLoop.Step();
+            var vr = Find<Button>("VR");
+            Assert.True(vr.gameObject.activeInHierarchy);
+            Assert.Equal("CardboardModeSelect", Scene);
+
+            vr.onClick.Invoke();
+            EngineLoop.Step();
+            Assert.Equal("SplashScreen", Scene);
+            Assert.False(ProjectContext.Instance.Container.Resolve<IVrHeadset>().IsMagicWindow);
+        }
+
+        [Fact]
+        public void SplashPlaysTheTutorialOnceAndThenOpensTaldevik()
+        {
+            PlayerPrefs.SetString("CONFIGURATION_HAS_BEEN_SETUP", "true");
+            Boot();
+            EngineLoop.Step();
+            Find<Button>("MagicWindow").onClick.Invoke();
+            EngineLoop.Step();
+            Assert.Equal("SplashScreen", Scene);
+
+            EngineLoop.Run(3.1f);
+            var skip = Find<Button>("Skip");
+            Assert.True(skip.gameObject.activeInHierarchy);
+            var player = Object.FindObjectOfType<MediaPlayer>();
+            player.Events.Invoke(player, MediaPlayerEvent.EventType.FinishedPlaying, default(ErrorCode));
+            EngineLoop.Step();
+            Assert.Equal("Taldevik", Scene);
+            Assert.Equal(1, PlayerPrefs.GetInt("TutorialComplete", 0));
+
+            SceneManager.LoadScene("SplashScreen");
+            EngineLoop.Run(3.1f);
+            EngineLoop.Step();
+            Assert.Equal("Taldevik", Scene);
+        }
+
+        [Fact]
+        public void SkippingTheTutorialMarksItCompleteAndOpensTaldevik()
+        {
+            PlayerPrefs.SetString("CONFIGURATION_HAS_BEEN_SETUP", "true");
+            Boot();
+            EngineLoop.Step();
+            Find<Button>("MagicWindow").onClick.Invoke();
+            EngineLoop.Run(3.2f);
+            Find<Button>("Skip").onClick.Invoke();
+            EngineLoop.Step();
+            Assert.Equal("Taldevik", Scene);
+            Assert.Equal(1, PlayerPrefs.GetInt("TutorialComplete", 0));
+        }
+    }
+}
