@@ -2,6 +2,7 @@
  * The start: does what Unity does for this code and no more. It builds the ProjectContext, loads
  * the first scene from the scene table and runs the frame loop, sixty frames a second. Given
  * "--frames N" it runs N frames as fast as it can and stops (a bounded run, e.g. for a smoke check).
+ * The Unity player's own "-screen-width W" and "-screen-height H" set the screen's size.
  */
 using System;
 using System.Diagnostics;
@@ -15,7 +16,13 @@ namespace TaldeVik.Host
     {
         public static int Main(string[] args)
         {
-            int frames = args.Length == 2 && args[0] == "--frames" ? int.Parse(args[1]) : -1;
+            int frames = -1;
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                if (args[i] == "--frames") frames = int.Parse(args[i + 1]);
+                else if (args[i] == "-screen-width") UnityEngine.Screen.width = int.Parse(args[i + 1]);
+                else if (args[i] == "-screen-height") UnityEngine.Screen.height = int.Parse(args[i + 1]);
+            }
             SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[Host] Loaded scene \"" + scene.name + "\"");
             SceneTable.Start();
             var clock = Stopwatch.StartNew();

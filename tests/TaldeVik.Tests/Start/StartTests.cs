@@ -115,6 +115,86 @@ namespace TaldeVik.Tests.Start
         }
 
         [Fact]
+        public void ModeSelectOnATabletGoesStraightToTheSplashInMagicWindow()
+        {
+            UnityEngine.Screen.width = 2560;
+            UnityEngine.Screen.height = 1600;
+            PlayerPrefs.SetString("CONFIGURATION_HAS_BEEN_SETUP", "true");
+            Boot();
+            EngineLoop.Step();
+            Assert.Equal("SplashScreen", Scene);
+            Assert.True(ProjectContext.Instance.Container.Resolve<IVrHeadset>().IsMagicWindow);
+        }
+
+        [Theory]
+        [InlineData(SystemLanguage.French, "telroria-vr-fr")]
+        [InlineData(SystemLanguage.English, "taldevik-vr")]
+        public void TheOtherBuildsSetterPicksTheClientByLanguageAndFetches(SystemLanguage language, string clientId)
+        {
+            Application.systemLanguage = language;
+            SceneTable.Register();
+            SceneTable.BuildProjectContext();
+            var spy = new FetchSpy();
+            ProjectContext.Instance.Container.Inject(spy);
+            spy.Initialize();
+            LoadScene("TelroriaStart", () =>
+            {
+                new GameObject("SceneContext").AddComponent<SceneContext>();
+                new GameObject("Setter").AddComponent<MiriTro.TELRORIABackendSetter>();
+            });
+            EngineLoop.Step();
+            Assert.Equal(clientId, PlayerPrefs.GetString("ClientId"));
+            Assert.Equal(1, spy.Fetches);
+            Assert.Equal("CardboardModeSelect", Scene);
+        }
+
+        static void LoadOtherSplash()
+        {
+            SceneTable.Register();
+            SceneTable.BuildProjectContext();
+            LoadScene("OtherSplash", () =>
+            {
+                var go = new GameObject("Splash");
+                go.SetActive(false);
+                var player = go.AddComponent<SplashscreenPlayer>();
+                SceneTable.Set(player, "videoPlayer", go.AddComponent<UnityEngine.Video.VideoPlayer>());
+                SceneTable.Set(player, "skipButton", new GameObject("Skip").AddComponent<Button>());
+                SceneTable.Set(player, "EntitlementErrorDialog", new GameObject("EntitlementError"));
+                go.SetActive(true);
+            });
+        }
+
+        [Fact]
+        public void TheOtherSplashPlaysEachConfiguredClipThenOpensTaldevik()
+        {
+            var clip = new UnityEngine.Video.VideoClip();
+            clip.length = 1;
+            ConfigurationManager.BuildConfiguration.SplashscreenVideos = new List<SplashscreenVideo>
+            {
+                new SplashscreenVideo { VideoClip = clip, canBeSkipped = false },
+                new SplashscreenVideo { VideoClip = clip, canBeSkipped = true }
+            };
+            LoadOtherSplash();
+            var skip = Find<Button>("Skip");
+            Assert.False(skip.gameObject.activeSelf);
+            EngineLoop.Run(1.1f);
+            Assert.True(skip.gameObject.activeSelf);
+            skip.onClick.Invoke();
+            EngineLoop.Step();
+            Assert.Equal("Taldevik", Scene);
+        }
+
+        [Fact]
+        public void TheOtherSplashStopsOnTheErrorDialogWhenTheEntitlementIsRefused()
+        {
+            ConfigurationManager.BuildConfiguration.OculusPlatformTools = true;
+            LoadOtherSplash();
+            EngineLoop.Run(2f);
+            Assert.True(GameObject.Find("EntitlementError") != null);
+            Assert.Equal("OtherSplash", Scene);
+        }
+
+        [Fact]
         public void SplashPlaysTheTutorialOnceAndThenOpensTaldevik()
         {
             PlayerPrefs.SetString("CONFIGURATION_HAS_BEEN_SETUP", "true");
