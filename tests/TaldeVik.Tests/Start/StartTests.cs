@@ -194,8 +194,8 @@ namespace TaldeVik.Tests.Start
             Assert.Equal("OtherSplash", Scene);
         }
 
-        [Fact]
-        public void SplashPlaysTheTutorialOnceAndThenOpensTaldevik()
+        /// <summary>A returning user picks magic window and waits out the splash.</summary>
+        static void OpenSplashAndWait()
         {
             PlayerPrefs.SetString("CONFIGURATION_HAS_BEEN_SETUP", "true");
             Boot();
@@ -203,8 +203,13 @@ namespace TaldeVik.Tests.Start
             Find<Button>("MagicWindow").onClick.Invoke();
             EngineLoop.Step();
             Assert.Equal("SplashScreen", Scene);
-
             EngineLoop.Run(3.1f);
+        }
+
+        [Fact]
+        public void SplashPlaysTheTutorialOnceAndThenOpensTaldevik()
+        {
+            OpenSplashAndWait();
             var skip = Find<Button>("Skip");
             Assert.True(skip.gameObject.activeInHierarchy);
             var player = Object.FindObjectOfType<MediaPlayer>();
@@ -222,11 +227,7 @@ namespace TaldeVik.Tests.Start
         [Fact]
         public void SkippingTheTutorialMarksItCompleteAndOpensTaldevik()
         {
-            PlayerPrefs.SetString("CONFIGURATION_HAS_BEEN_SETUP", "true");
-            Boot();
-            EngineLoop.Step();
-            Find<Button>("MagicWindow").onClick.Invoke();
-            EngineLoop.Run(3.2f);
+            OpenSplashAndWait();
             Find<Button>("Skip").onClick.Invoke();
             EngineLoop.Step();
             Assert.Equal("Taldevik", Scene);
