@@ -8,6 +8,8 @@ using System;
 using System.Reflection;
 using RenderHeads.Media.AVProVideo;
 using Services.VrInput;
+using TaldeVik.Multiplayer;
+using TaldeVik.Multiplayer.Customization;
 using TaldeVik.Services.VrInput;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -32,6 +34,10 @@ namespace TaldeVik.Host
         public static void Register()
         {
             EngineLoop.Assets["Prefabs/Cardboard"] = CardboardPrefab();
+            EngineLoop.Assets["Prefabs/LivatarBuilder"] = LivatarBuilderPrefab();
+            EngineLoop.Assets["Prefabs/LivatarHalo"] = LivatarHaloPrefab();
+            EngineLoop.Assets["Prefabs/UniWebView"] = UniWebViewPrefab();
+            EngineLoop.Assets["Prefabs/VrWebView"] = VrWebViewPrefab();
             EngineLoop.Scenes[FirstScene] = StartScene;
             EngineLoop.Scenes["CardboardModeSelect"] = CardboardModeSelectScene;
             EngineLoop.Scenes["SplashScreen"] = SplashScreen;
@@ -59,6 +65,47 @@ namespace TaldeVik.Host
             Set(cardboard, "mainCamera", camera.AddComponent<Camera>());
             Set(cardboard, "magicWindowTransform", magicWindow.transform);
             prefab.AddComponent<HeadPointer>();
+            return prefab;
+        }
+
+        static GameObject LivatarBuilderPrefab()
+        {
+            var prefab = EngineLoop.NewAsset("LivatarBuilder");
+            var builder = prefab.AddComponent<LivatarBuilder>();
+            builder.shaderController = prefab.AddComponent<AvatarShaderController>();
+            var selfieCamera = EngineLoop.NewAsset("SelfieCamera");
+            selfieCamera.AddComponent<SelfieCamera>();
+            Set(builder, "selfieCameraPrefab", selfieCamera);
+            return prefab;
+        }
+
+        static GameObject LivatarHaloPrefab()
+        {
+            var prefab = EngineLoop.NewAsset("LivatarHalo");
+            var halo = prefab.AddComponent<LivatarHaloUI>();
+            Set(halo, "_playerIcon", Child<PlayerIcon>(prefab, "PlayerIcon"));
+            Set(halo, "_nameText", Child<Text>(prefab, "Name"));
+            var mute = Child<OtherUserMuteStatusView>(prefab, "MuteStatus");
+            Set(mute, "_regularMutedStatusObject", Child<Transform>(mute.gameObject, "Muted").gameObject);
+            Set(halo, "_muteStatus", mute);
+            return prefab;
+        }
+
+        static GameObject UniWebViewPrefab()
+        {
+            var prefab = EngineLoop.NewAsset("UniWebView");
+            Set(prefab.AddComponent<UniWebViewController>(), "currentWebViewInstance", prefab.AddComponent<UniWebView>());
+            return prefab;
+        }
+
+        static GameObject VrWebViewPrefab()
+        {
+            var prefab = EngineLoop.NewAsset("VrWebView");
+            var controller = prefab.AddComponent<VrWebViewController>();
+            Set(controller, "webViewAnimator", Child<Animator>(prefab, "WebView"));
+            Set(controller, "keyboardAnimator", Child<Animator>(prefab, "Keyboard"));
+            Set(controller, "browserBarCloseButton", Child<Button>(prefab, "Close"));
+            Set(controller, "browserBarBackButton", Child<Button>(prefab, "Back"));
             return prefab;
         }
 

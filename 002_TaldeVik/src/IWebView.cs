@@ -3,6 +3,7 @@
  * a URL and reports the app-scheme URLs the page navigates to.
  */
 using System;
+using UniRx;
 
 public interface IWebView
 {
@@ -10,4 +11,5 @@ public interface IWebView
   void AddScheme(string scheme);
   void Close();
   IObservable<Uri> OnMessageReceieved();
+  IReadOnlyReactiveProperty<bool> IsActive { get; }
 }

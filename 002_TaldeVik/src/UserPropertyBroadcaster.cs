@@ -29,6 +29,11 @@ public class UserPropertyBroadcaster<T>
         handler(controller.MyValue);
     }
 
+    public void UnsubscribeMy(Action<T> handler)
+    {
+        controller.MyValueChanged -= handler;
+    }
+
     public void SubscribeOther(Action<Dictionary<string, T>> handler)
     {
         controller.OtherValuesChanged += handler;

@@ -6,7 +6,6 @@
  */
 using System;
 using DG.Tweening;
-using Google.MiniJSON;
 using TaldeVik;
 using TaldeVik.Keyboard;
 using UniRx;

@@ -1,4 +1,4 @@
-// Stand-in for the Oculus Utilities (OVRManager, OVRInput): no Oculus headset is present here, so
+// Stand-in for the Oculus Utilities (OVRManager, OVRInput, OVRPlugin): no Oculus headset is present here, so
 // there is no manager instance and no controller is connected.
 using UnityEngine;
 
@@ -22,6 +22,24 @@ public static class OVRInput
     }
 
     public static bool IsControllerConnected(Controller controller)
+    {
+        return false;
+    }
+}
+
+public static class OVRPlugin
+{
+    public enum PlatformUI
+    {
+        None = -1,
+        ConfirmQuit = 1
+    }
+
+    /// <summary>No one wears a headset here.</summary>
+    public static bool userPresent { get { return false; } }
+
+    /// <summary>The platform's own UI; there is none here.</summary>
+    public static bool ShowUI(PlatformUI ui)
     {
         return false;
     }

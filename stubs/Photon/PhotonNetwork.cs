@@ -1,17 +1,47 @@
-// Stand-in for Photon PUN classic on one machine: not connected and in no room until a room is
-// set; the room, its players and its custom properties are kept in memory.
+// Stand-in for Photon PUN classic on one machine: not connected and in no room at start.
+// Connecting, creating, joining and leaving rooms work in memory: the result arrives on a later
+// frame as PUN's callback messages (OnConnectedToMaster, OnJoinedRoom, OnLeftRoom, the
+// On...Failed ones), sent to every active MonoBehaviour that has the method, as PUN does.
+// No other machine exists, so a room can only be created: joining by name or at random fails.
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using ExitGames.Client.Photon;
 using UnityEngine;
 
-/// <summary>Why a connection ended; the app names no member, and nothing connects here.</summary>
+/// <summary>Why a connection ended; the app names no member, and nothing disconnects here.</summary>
 public enum DisconnectCause
 {
 }
 
+public enum MatchmakingMode : byte
+{
+    FillRoom = 0,
+    SerialMatching = 1,
+    RandomMatching = 2
+}
+
+public class TypedLobby
+{
+    public static readonly TypedLobby Default = new TypedLobby();
+}
+
 public class ServerSettings
 {
+    public string AppID;
     public string ChatAppID;
+    public string VoiceAppID;
+}
+
+public class RoomOptions
+{
+    public bool IsOpen = true;
+    public bool IsVisible = true;
+    public bool PublishUserId;
+    public byte MaxPlayers;
+    public Hashtable CustomRoomProperties;
+    public string[] CustomRoomPropertiesForLobby;
 }
 
 public class PhotonPlayer
@@ -31,39 +61,153 @@ public class PhotonPlayer
 
 public class Room
 {
-    public string name { get; private set; }
-    public int maxPlayers { get; set; }
-    public readonly List<PhotonPlayer> Players = new List<PhotonPlayer>();
     readonly Hashtable properties = new Hashtable();
+    internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
 
-    public Room(string roomName, int maxPlayers)
+    public Room(string roomName, RoomOptions options)
     {
-        name = roomName;
-        this.maxPlayers = maxPlayers;
+        Name = roomName;
+        maxPlayers = options.MaxPlayers;
+        IsOpen = options.IsOpen;
+        IsVisible = options.IsVisible;
+        if (options.CustomRoomProperties != null)
+        {
+            foreach (var pair in options.CustomRoomProperties) properties[pair.Key] = pair.Value;
+        }
     }
 
-    public int PlayerCount { get { return Players.Count; } }
-    public int playerCount { get { return Players.Count; } }
+    public string Name { get; private set; }
+    public string name { get { return Name; } }
+    public int maxPlayers { get; private set; }
+    public bool IsOpen { get; private set; }
+    public bool IsVisible { get; private set; }
+    public int PlayerCount { get { return players.Count; } }
+    public int playerCount { get { return players.Count; } }
     public Hashtable CustomProperties { get { return properties; } }
     public Hashtable customProperties { get { return properties; } }
 
     public override string ToString()
     {
-        return string.Format("Room: '{0}' {1}/{2} players.", name, PlayerCount, maxPlayers);
+        return string.Format("Room: '{0}' {1}/{2} players.", Name, PlayerCount, maxPlayers);
     }
 }
 
 public static class PhotonNetwork
 {
+    static readonly Queue<Action> pending = new Queue<Action>();
+    static readonly PhotonPlayer localPlayer = new PhotonPlayer(Guid.NewGuid().ToString());
+    static bool hooked;
+
     public static readonly ServerSettings PhotonServerSettings = new ServerSettings();
 
-    /// <summary>The room joined on this machine; null while in no room.</summary>
-    public static Room room { get; set; }
-
+    public static bool autoJoinLobby = true;
+    public static bool connected { get; private set; }
+    public static bool connectedAndReady { get { return connected; } }
+    public static bool insideLobby { get; private set; }
+    public static Room room { get; private set; }
     public static bool inRoom { get { return room != null; } }
 
-    static PhotonNetwork()
+    public static PhotonPlayer[] otherPlayers
     {
-        EngineLoop.ResetHooks += () => room = null;
+        get { return room == null ? new PhotonPlayer[0] : room.players.Where(p => p != localPlayer).ToArray(); }
+    }
+
+    public static bool ConnectUsingSettings(string gameVersion)
+    {
+        if (connected) return false;
+        Later(() =>
+        {
+            connected = true;
+            Send("OnConnectedToMaster");
+            if (autoJoinLobby) JoinLobby();
+        });
+        return true;
+    }
+
+    public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
+    {
+        if (!connected || inRoom) return false;
+        Later(() =>
+        {
+            room = new Room(roomName ?? Guid.NewGuid().ToString(), roomOptions ?? new RoomOptions());
+            room.players.Add(localPlayer);
+            insideLobby = false;
+            Send("OnCreatedRoom");
+            Send("OnJoinedRoom");
+        });
+        return true;
+    }
+
+    public static bool JoinRoom(string roomName)
+    {
+        if (!connected || inRoom) return false;
+        Later(() => Send("OnPhotonJoinRoomFailed", new object[] { Photon.ErrorCode.GameDoesNotExist, "Game does not exist" }));
+        return true;
+    }
+
+    public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte maxPlayers, MatchmakingMode matchingType,
+        TypedLobby typedLobby, string sqlLobbyFilter, string[] expectedUsers = null)
+    {
+        if (!connected || inRoom) return false;
+        Later(() => Send("OnPhotonRandomJoinFailed", new object[] { Photon.ErrorCode.NoRandomMatchFound, "No match found" }));
+        return true;
+    }
+
+    public static bool LeaveRoom()
+    {
+        if (!inRoom) return false;
+        Later(() =>
+        {
+            room = null;
+            Send("OnLeftRoom");
+            if (autoJoinLobby) JoinLobby();
+        });
+        return true;
+    }
+
+    static void JoinLobby()
+    {
+        insideLobby = true;
+        Send("OnJoinedLobby");
+    }
+
+    static void Later(Action action)
+    {
+        if (!hooked)
+        {
+            hooked = true;
+            EngineLoop.AfterUpdate += () =>
+            {
+                var count = pending.Count;
+                for (int i = 0; i < count; i++) pending.Dequeue()();
+            };
+            EngineLoop.ResetHooks += () =>
+            {
+                pending.Clear();
+                connected = false;
+                insideLobby = false;
+                room = null;
+                autoJoinLobby = true;
+            };
+        }
+        pending.Enqueue(action);
+    }
+
+    /// <summary>Calls the named callback, with the argument if one is given, on every active MonoBehaviour.</summary>
+    static void Send(string method, object argument = null)
+    {
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        var paramCount = argument == null ? 0 : 1;
+        foreach (var behaviour in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+        {
+            for (var type = behaviour.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                var m = type.GetMethods(flags | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == paramCount);
+                if (m == null) continue;
+                m.Invoke(behaviour, argument == null ? null : new[] { argument });
+                break;
+            }
+        }
     }
 }

@@ -228,6 +228,11 @@ namespace UniRx
             return Observable.FromCoroutine<T>(observer => WaitFor(asyncOperation, observer));
         }
 
+        public static IObservable<T> AsAsyncOperationObservable<T>(this T asyncOperation, IProgress<float> progress = null) where T : AsyncOperation
+        {
+            return Observable.FromCoroutine<T>(observer => WaitFor(asyncOperation, observer));
+        }
+
         static IEnumerator WaitFor<T>(T asyncOperation, IObserver<T> observer) where T : AsyncOperation
         {
             while (!asyncOperation.isDone) yield return null;

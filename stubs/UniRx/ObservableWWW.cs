@@ -27,6 +27,18 @@ namespace UniRx
             return Rx.Select(Request(() => new WWW(url, postData, headers ?? new Dictionary<string, string>()), progress), www => www.text);
         }
 
+        public static IObservable<WWW> PostWWW(string url, byte[] postData, Dictionary<string, string> headers, IProgress<float> progress = null)
+        {
+            return Request(() => new WWW(url, postData, headers ?? new Dictionary<string, string>()), progress);
+        }
+
+        public static IObservable<string> Post(string url, WWWForm content, Dictionary<string, string> headers, IProgress<float> progress = null)
+        {
+            var all = new Dictionary<string, string>(headers ?? new Dictionary<string, string>());
+            foreach (var h in content.headers) all[h.Key] = h.Value;
+            return Post(url, content.data, all, progress);
+        }
+
         static IObservable<WWW> Request(Func<WWW> start, IProgress<float> progress)
         {
             return Observable.FromCoroutine<WWW>(observer => Fetch(start(), observer, progress));

@@ -76,6 +76,13 @@ namespace UniRx
             return Rx.Do(source, _ => { }, onCompleted);
         }
 
+        /// <summary>On an error of type TException goes on with the stream the handler gives.</summary>
+        public static IObservable<T> Catch<T, TException>(this IObservable<T> source, Func<TException, IObservable<T>> errorHandler)
+            where TException : Exception
+        {
+            return Rx.Catch(source, errorHandler);
+        }
+
         /// <summary>On an error of type TException calls onError and completes quietly.</summary>
         public static IObservable<T> CatchIgnore<T, TException>(this IObservable<T> source, Action<TException> onError)
             where TException : Exception

@@ -25,6 +25,16 @@ namespace UnityEngine
         }
     }
 
+    public enum ScreenOrientation
+    {
+        Unknown = 0,
+        Portrait = 1,
+        PortraitUpsideDown = 2,
+        LandscapeLeft = 3,
+        LandscapeRight = 4,
+        AutoRotation = 5
+    }
+
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
@@ -58,6 +68,8 @@ namespace UnityEngine
         }
 
         public static int touchCount { get { return 0; } }
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
@@ -67,6 +79,12 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceModel { get { return "TaldeVik Host"; } }
+
+        /// <summary>A fixed id for this machine (a hash of its name), as a device's id is fixed.</summary>
+        public static string deviceUniqueIdentifier
+        {
+            get { return ((uint)Environment.MachineName.GetHashCode()).ToString("x8") + new string('0', 24); }
+        }
     }
 
     public static class AndroidJNIHelper
@@ -108,6 +126,10 @@ namespace UnityEngine
         public T CallStatic<T>(string methodName, params object[] args)
         {
             return Blank<T>();
+        }
+
+        public void CallStatic(string methodName, params object[] args)
+        {
         }
     }
 }

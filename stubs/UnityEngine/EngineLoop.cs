@@ -1,6 +1,7 @@
 // The engine's part that the Host and the tests drive (not a Unity API): the frame loop that sends
 // MonoBehaviour messages in Unity's order, steps coroutines and the UniRx main-thread queue,
-// carries out Destroy and scene loads, and the scene table that SceneManager.LoadScene asks.
+// carries out Destroy and scene loads, and the scene table that SceneManager.LoadScene asks;
+// Pause and Quit send the application's pause and quit messages.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,6 +45,7 @@ namespace UnityEngine
             NewObjectScene = SceneManager.FirstSceneHandle;
             Loading = false;
             InFrame = false;
+            quitSent = false;
             ResetHooks?.Invoke();
         }
 
@@ -98,7 +100,32 @@ namespace UnityEngine
                 InFrame = false;
             }
             ProcessDestroys();
+            if (Application.QuitRequested) Quit();
         }
+
+        /// <summary>Sends OnApplicationPause(paused) to every live MonoBehaviour, as the player does when
+        /// the app goes to the background (true) and comes back (false).</summary>
+        public static void Pause(bool paused)
+        {
+            foreach (var b in Live().ToList())
+            {
+                if (IsLive(b)) SendMessage(b, "OnApplicationPause", paused);
+            }
+        }
+
+        /// <summary>Sends OnApplicationQuit to every live MonoBehaviour, once, as the player does before it
+        /// closes (after the frame in which Application.Quit was called, or when the Host stops).</summary>
+        public static void Quit()
+        {
+            if (quitSent) return;
+            quitSent = true;
+            foreach (var b in Live().ToList())
+            {
+                if (IsLive(b)) SendMessage(b, "OnApplicationQuit");
+            }
+        }
+
+        static bool quitSent;
 
         /// <summary>Runs frames until the given seconds of game time have passed.</summary>
         public static void Run(float seconds)

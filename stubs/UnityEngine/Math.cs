@@ -1,4 +1,4 @@
-// Stand-ins for Unity's math value types (Mathf, Vector2/3/4, Quaternion, Color, Color32, Rect)
+// Stand-ins for Unity's math value types (Mathf, Vector2/3/4, Quaternion, Color, Color32, Rect, Ray, Bounds)
 // with real arithmetic, and Random.
 using System;
 
@@ -85,6 +85,7 @@ namespace UnityEngine
         public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
         public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
+        public void Scale(Vector2 scale) { x *= scale.x; y *= scale.y; }
         public override bool Equals(object o) { return o is Vector2 && this == (Vector2)o; }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
         public override string ToString() { return string.Format("({0:F1}, {1:F1})", x, y); }
@@ -320,6 +321,47 @@ namespace UnityEngine
         public float xMax { get { return x + width; } }
         public float yMax { get { return y + height; } }
         public bool Contains(Vector2 p) { return p.x >= x && p.x < xMax && p.y >= y && p.y < yMax; }
+    }
+
+    public struct Ray
+    {
+        public Vector3 origin, direction;
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+        public Vector3 GetPoint(float distance) { return origin + direction * distance; }
+    }
+
+    public struct Bounds
+    {
+        public Vector3 center, size;
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
+        public Vector3 extents { get { return size * 0.5f; } }
+        public Vector3 min { get { return center - extents; } }
+        public Vector3 max { get { return center + extents; } }
+
+        /// <summary>Slab test: the distance along the ray to the box, if the ray meets it.</summary>
+        public bool IntersectRay(Ray ray, out float distance)
+        {
+            float near = float.NegativeInfinity, far = float.PositiveInfinity;
+            distance = 0f;
+            for (int i = 0; i < 3; i++)
+            {
+                float o = i == 0 ? ray.origin.x : i == 1 ? ray.origin.y : ray.origin.z;
+                float d = i == 0 ? ray.direction.x : i == 1 ? ray.direction.y : ray.direction.z;
+                float lo = i == 0 ? min.x : i == 1 ? min.y : min.z;
+                float hi = i == 0 ? max.x : i == 1 ? max.y : max.z;
+                if (Math.Abs(d) < 1E-09f)
+                {
+                    if (o < lo || o > hi) return false;
+                    continue;
+                }
+                float t1 = (lo - o) / d, t2 = (hi - o) / d;
+                near = Math.Max(near, Math.Min(t1, t2));
+                far = Math.Min(far, Math.Max(t1, t2));
+            }
+            if (near > far || far < 0f) return false;
+            distance = Math.Max(near, 0f);
+            return true;
+        }
     }
 
     /// <summary>Stand-in for UnityEngine.Random: System.Random behind Unity's ranges.</summary>

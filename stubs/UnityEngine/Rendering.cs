@@ -304,6 +304,10 @@ namespace UnityEngine
         {
         }
 
+        public void SetTrigger(string name)
+        {
+        }
+
         /// <summary>Steps the animation by deltaTime seconds: nothing to step here.</summary>
         public void Update(float deltaTime)
         {

@@ -66,13 +66,13 @@ namespace Zenject
         public ConcreteIdBinderGeneric<TContract> FromResolve()
         {
             var concrete = binding.Concrete;
-            binding.Create = ctx => ctx.Container.Resolve(concrete == typeof(TContract) || concrete == null ? ctx.MemberType : concrete);
+            binding.Create = ctx => container.Resolve(concrete == typeof(TContract) || concrete == null ? ctx.MemberType : concrete);
             return this;
         }
 
         public ConcreteIdBinderGeneric<TContract> FromResolveGetter<TObj>(Func<TObj, TContract> getter)
         {
-            binding.Create = ctx => getter(ctx.Container.Resolve<TObj>());
+            binding.Create = ctx => getter(container.Resolve<TObj>());
             return this;
         }
 
@@ -108,14 +108,14 @@ namespace Zenject
         public ConcreteIdBinderGeneric<TContract> FromNewComponentOnNewGameObject()
         {
             var type = binding.Concrete;
-            binding.Create = ctx => ctx.Container.InstantiateComponent(type, ctx.Container.CreateEmptyGameObject(type.Name), binding.Args);
+            binding.Create = ctx => container.InstantiateComponent(type, container.CreateEmptyGameObject(type.Name), binding.Args);
             return this;
         }
 
         public ConcreteIdBinderGeneric<TContract> FromNewComponentOn(GameObject gameObject)
         {
             var type = binding.Concrete;
-            binding.Create = ctx => ctx.Container.InstantiateComponent(type, gameObject, binding.Args);
+            binding.Create = ctx => container.InstantiateComponent(type, gameObject, binding.Args);
             return this;
         }
 
@@ -147,7 +147,7 @@ namespace Zenject
                 GameObject go;
                 if (binding.Scope != BindScope.Single || !container.singlePrefabCopies.TryGetValue(prefab, out go) || go == null)
                 {
-                    go = ctx.Container.InstantiatePrefab(prefab);
+                    go = container.InstantiatePrefab(prefab);
                     if (binding.Scope == BindScope.Single) container.singlePrefabCopies[prefab] = go;
                 }
                 return go.GetComponentsInChildren<Component>(true).FirstOrDefault(c => type.IsInstanceOfType(c));
@@ -160,7 +160,7 @@ namespace Zenject
             var type = binding.Concrete;
             binding.Create = ctx =>
             {
-                var go = ctx.Container.InstantiatePrefab(Resources.Load<GameObject>(resourcePath));
+                var go = container.InstantiatePrefab(Resources.Load<GameObject>(resourcePath));
                 return go.GetComponentsInChildren<Component>(true).FirstOrDefault(c => type.IsInstanceOfType(c));
             };
             return this;
@@ -172,7 +172,7 @@ namespace Zenject
             binding.Create = ctx =>
             {
                 var so = Object.Instantiate(Resources.Load(resourcePath, type));
-                ctx.Container.Inject(so);
+                container.Inject(so);
                 return so;
             };
             return this;
@@ -184,7 +184,7 @@ namespace Zenject
             binding.Create = ctx =>
             {
                 var so = Resources.Load(resourcePath, type);
-                ctx.Container.Inject(so);
+                container.Inject(so);
                 return so;
             };
             return this;
@@ -208,9 +208,21 @@ namespace Zenject
             return this;
         }
 
-        public ConcreteIdBinderGeneric<TContract> WithArguments(params object[] args)
+        public ConcreteIdBinderGeneric<TContract> WithArguments<TParam1>(TParam1 param1)
         {
-            binding.Args = args;
+            binding.Args = new object[] { TypedArg.Of(param1) };
+            return this;
+        }
+
+        public ConcreteIdBinderGeneric<TContract> WithArguments<TParam1, TParam2>(TParam1 param1, TParam2 param2)
+        {
+            binding.Args = new object[] { TypedArg.Of(param1), TypedArg.Of(param2) };
+            return this;
+        }
+
+        public ConcreteIdBinderGeneric<TContract> WithArguments<TParam1, TParam2, TParam3>(TParam1 param1, TParam2 param2, TParam3 param3)
+        {
+            binding.Args = new object[] { TypedArg.Of(param1), TypedArg.Of(param2), TypedArg.Of(param3) };
             return this;
         }
 

@@ -1,6 +1,7 @@
 // Stand-ins for Zenject's contexts. A context builds its container from its installers, injects
 // the objects it holds, creates the NonLazy bindings, then on Start initializes every local
 // IInitializable, ticks ITickable/ILateTickable each frame and disposes IDisposable on destroy.
+// The project and GameObject contexts place the objects their container makes under themselves.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,9 +42,15 @@ namespace Zenject
 
         protected abstract IEnumerable<GameObject> InjectableRoots();
 
+        /// <summary>Where the container puts the prefab copies and new objects it makes (null: the scene's root).</summary>
+        protected virtual Transform DefaultParentTransform
+        {
+            get { return null; }
+        }
+
         protected void Install()
         {
-            Container = new DiContainer(ParentContainer()) { OwnerContext = this };
+            Container = new DiContainer(ParentContainer()) { OwnerContext = this, DefaultParent = DefaultParentTransform };
             Container.Bind<Context>().FromInstance(this);
             foreach (var installer in normalInstallers)
             {
@@ -172,6 +179,12 @@ namespace Zenject
             return null;
         }
 
+        /// <summary>Objects the project container makes live under it, so they outlive scene loads.</summary>
+        protected override Transform DefaultParentTransform
+        {
+            get { return transform; }
+        }
+
         protected override IEnumerable<GameObject> InjectableRoots()
         {
             return new[] { gameObject };
@@ -200,6 +213,11 @@ namespace Zenject
         protected override DiContainer ParentContainer()
         {
             return parentContainer;
+        }
+
+        protected override Transform DefaultParentTransform
+        {
+            get { return transform; }
         }
 
         protected override IEnumerable<GameObject> InjectableRoots()

@@ -32,15 +32,51 @@ namespace Zenject
         public bool HasCached;
         public object Cached;
         public Action<InjectContext, object> OnInstantiated;
+        public bool Creating;
     }
 
-    public class DiContainer
+    /// <summary>An extra argument given with its declared type, so that a null one still fills a
+    /// member of that type (Zenject's WithArguments and factory parameters keep the type).</summary>
+    internal sealed class TypedArg
+    {
+        public readonly Type Type;
+        public readonly object Value;
+
+        public TypedArg(Type type, object value)
+        {
+            Type = type;
+            Value = value;
+        }
+
+        public static TypedArg Of<T>(T value)
+        {
+            return new TypedArg(typeof(T), value);
+        }
+    }
+
+    /// <summary>Compares objects by identity, whatever Equals the app's classes declare.</summary>
+    internal sealed class SameObject : IEqualityComparer<object>
+    {
+        public static readonly SameObject Comparer = new SameObject();
+
+        public new bool Equals(object a, object b)
+        {
+            return ReferenceEquals(a, b);
+        }
+
+        public int GetHashCode(object o)
+        {
+            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(o);
+        }
+    }
+
+    public partial class DiContainer
     {
         readonly DiContainer parent;
         internal readonly List<Binding> bindings = new List<Binding>();
         readonly Dictionary<Type, object> singletons = new Dictionary<Type, object>();
         readonly List<object> injectQueue = new List<object>();
-        readonly HashSet<object> injected = new HashSet<object>();
+        readonly HashSet<object> injected = new HashSet<object>(SameObject.Comparer);
 
         /// <summary>Prefab copies shared by the AsSingle bindings made from the same prefab.</summary>
         internal readonly Dictionary<Object, GameObject> singlePrefabCopies = new Dictionary<Object, GameObject>();
@@ -199,20 +235,45 @@ namespace Zenject
                 b.HasCached = true;
                 return singleKeyInstance;
             }
-            object instance;
-            if (b.Create != null)
+            if (b.Creating)
             {
-                instance = b.Create(ctx);
+                throw new ZenjectException("Found circular dependency when creating type '" + concrete + "'"
+                    + (ctx.ObjectType != null ? " while building object with type '" + ctx.ObjectType + "'" : ""));
             }
-            else
+            // A new object is kept (for cached and single scopes) before its fields are injected, so
+            // that fields, properties and [Inject] methods may point back at it, as in Zenject.
+            Action<object> keep = o =>
             {
-                instance = Instantiate(concrete, b.Args);
-            }
-            if (b.Scope != BindScope.Transient)
-            {
-                b.Cached = instance;
+                if (b.Scope == BindScope.Transient) return;
+                b.Cached = o;
                 b.HasCached = true;
-                if (b.Scope == BindScope.Single && b.Create == null) singletons[concrete] = instance;
+                if (b.Scope == BindScope.Single && b.Create == null) singletons[concrete] = o;
+            };
+            object instance;
+            b.Creating = true;
+            try
+            {
+                if (b.Create != null)
+                {
+                    instance = b.Create(ctx);
+                    keep(instance);
+                }
+                else
+                {
+                    instance = Instantiate(concrete, b.Args, o => { b.Creating = b.Scope == BindScope.Transient; keep(o); });
+                }
+            }
+            catch
+            {
+                // A failed creation leaves nothing behind, so a later resolve tries again.
+                b.HasCached = false;
+                b.Cached = null;
+                if (b.Scope == BindScope.Single && b.Create == null) singletons.Remove(concrete);
+                throw;
+            }
+            finally
+            {
+                b.Creating = false;
             }
             if (b.OnInstantiated != null) b.OnInstantiated(ctx, instance);
             return instance;
@@ -313,6 +374,12 @@ namespace Zenject
 
         public object Instantiate(Type type, IEnumerable<object> extraArgs)
         {
+            return Instantiate(type, extraArgs, null);
+        }
+
+        /// <summary>Makes the object, tells onConstructed of it, then injects its members.</summary>
+        object Instantiate(Type type, IEnumerable<object> extraArgs, Action<object> onConstructed)
+        {
             if (typeof(Component).IsAssignableFrom(type))
             {
                 throw new ZenjectException("Cannot instantiate the component '" + type + "' with new: bind it from a GameObject");
@@ -320,6 +387,7 @@ namespace Zenject
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
                 var so = ScriptableObject.CreateInstance(type);
+                if (onConstructed != null) onConstructed(so);
                 Inject(so, extraArgs);
                 return so;
             }
@@ -348,6 +416,7 @@ namespace Zenject
                     throw new ZenjectException("Error occurred while instantiating object of type '" + type.Name + "'", e.InnerException);
                 }
             }
+            if (onConstructed != null) onConstructed(instance);
             Inject(instance, args);
             return instance;
         }
@@ -367,9 +436,11 @@ namespace Zenject
         {
             for (int i = 0; i < args.Count; i++)
             {
-                if (args[i] != null && memberType.IsInstanceOfType(args[i]) && (attr == null || attr.Id == null))
+                var typed = args[i] as TypedArg;
+                bool fits = typed != null ? memberType.IsAssignableFrom(typed.Type) : args[i] != null && memberType.IsInstanceOfType(args[i]);
+                if (fits && (attr == null || attr.Id == null))
                 {
-                    var a = args[i];
+                    var a = typed != null ? typed.Value : args[i];
                     args.RemoveAt(i);
                     return a;
                 }
@@ -419,7 +490,7 @@ namespace Zenject
         {
             if (injectable == null) return;
             injected.Add(injectable);
-            injectQueue.Remove(injectable);
+            injectQueue.RemoveAll(o => ReferenceEquals(o, injectable));
             var args = (extraArgs ?? new object[0]).ToList();
             var type = injectable.GetType();
             var hierarchy = new List<Type>();
@@ -439,7 +510,18 @@ namespace Zenject
                     var attr = (InjectAttribute)p.GetCustomAttributes(typeof(InjectAttribute), true).FirstOrDefault();
                     if (attr == null) continue;
                     var value = ResolveMember(type, injectable, p.PropertyType, p.Name, attr, attr.Optional, args);
-                    if (value != null || !attr.Optional) p.SetValue(injectable, value, null);
+                    if (value == null && attr.Optional) continue;
+                    if (p.CanWrite)
+                    {
+                        p.SetValue(injectable, value, null);
+                    }
+                    else
+                    {
+                        // A get-only auto-property is filled through its backing field, as Zenject does.
+                        var backing = t.GetField("<" + p.Name + ">k__BackingField", flags);
+                        if (backing == null) throw new ZenjectException("Cannot inject the get-only property '" + t.Name + "." + p.Name + "'");
+                        backing.SetValue(injectable, value);
+                    }
                 }
             }
             foreach (var t in hierarchy)
@@ -463,8 +545,14 @@ namespace Zenject
         /// <summary>Injects every MonoBehaviour on the object and below it.</summary>
         public void InjectGameObject(GameObject gameObject)
         {
+            InjectGameObject(gameObject, null);
+        }
+
+        void InjectGameObject(GameObject gameObject, object alreadyInjected)
+        {
             foreach (var mb in gameObject.GetComponentsInChildren<MonoBehaviour>(true))
             {
+                if (ReferenceEquals(mb, alreadyInjected)) continue;
                 if (mb == OwnerContext || (mb is Context && !(mb is GameObjectContext))) continue;
                 var boundary = mb.GetComponentInParent<GameObjectContext>();
                 if (!(mb is GameObjectContext) && boundary != null && boundary != OwnerContext) continue;
@@ -494,12 +582,12 @@ namespace Zenject
 
         public T InstantiateComponentOnNewGameObject<T>() where T : Component
         {
-            return InstantiateComponent<T>(new GameObject(typeof(T).Name));
+            return InstantiateComponent<T>(CreateEmptyGameObject(typeof(T).Name));
         }
 
         public T InstantiateComponentOnNewGameObject<T>(string name) where T : Component
         {
-            return InstantiateComponent<T>(new GameObject(name));
+            return InstantiateComponent<T>(CreateEmptyGameObject(name));
         }
 
         public GameObject InstantiatePrefab(Object prefab)
@@ -519,6 +607,7 @@ namespace Zenject
         /// <summary>Copies a prefab while it is inactive, so that its objects are injected before Awake.</summary>
         static GameObject CloneInactive(Object prefab, Transform parentTransform, out bool wasActive)
         {
+            if (prefab == null) throw new ZenjectException("Received a null prefab to instantiate (is the installer's prefab field set?)");
             var source = prefab as GameObject ?? ((Component)prefab).gameObject;
             wasActive = source.activeSelf;
             source.SetActive(false);
@@ -549,7 +638,7 @@ namespace Zenject
             var copy = CloneInactive(prefab, parentTransform, out wasActive);
             var target = copy.GetComponentInChildren<T>(true);
             Inject(target, extraArgs);
-            InjectGameObject(copy);
+            InjectGameObject(copy, target);
             copy.SetActive(wasActive);
             return target;
         }

@@ -1,24 +1,90 @@
-// Stand-ins for Zenject's Factory<…> bases: Create makes a new object through the container that
-// injected the factory, handing the parameters on as extra arguments.
+// Stand-ins for Zenject's Factory<…> bases and BindFactory: Create makes a new object the way the
+// factory's binding says (new, a method, a copy of a prefab), injected by the container that holds
+// the binding, handing the parameters on as extra arguments.
+using System;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
 namespace Zenject
 {
-    public abstract class Factory<TValue>
+    public abstract class FactoryBase
     {
-        [Inject] DiContainer container = null;
+        [Inject] internal DiContainer container = null;
 
-        public virtual TValue Create()
+        /// <summary>Set by BindFactory: makes one object from the extra arguments.</summary>
+        internal Func<object[], object> make;
+
+        internal object Make(Type valueType, object[] args)
         {
-            return container.Instantiate<TValue>();
+            return make != null ? make(args) : container.Instantiate(valueType, args);
         }
     }
 
-    public abstract class Factory<TParam1, TValue>
+    public abstract class Factory<TValue> : FactoryBase
     {
-        [Inject] DiContainer container = null;
+        public virtual TValue Create()
+        {
+            return (TValue)Make(typeof(TValue), new object[0]);
+        }
+    }
 
+    public abstract class Factory<TParam1, TValue> : FactoryBase
+    {
         public virtual TValue Create(TParam1 param)
         {
-            return container.Instantiate<TValue>(new object[] { param });
+            return (TValue)Make(typeof(TValue), new object[] { TypedArg.Of(param) });
+        }
+    }
+
+    /// <summary>Says how a bound factory makes its objects (FromNew unless told otherwise).</summary>
+    public class FactoryFromBinder<TValue>
+    {
+        internal Func<DiContainer, object[], object> Provider = (c, args) => c.Instantiate(typeof(TValue), args);
+
+        public FactoryFromBinder<TValue> FromNew()
+        {
+            Provider = (c, args) => c.Instantiate(typeof(TValue), args);
+            return this;
+        }
+
+        public FactoryFromBinder<TValue> FromMethod(Func<DiContainer, TValue> method)
+        {
+            Provider = (c, args) => method(c);
+            return this;
+        }
+
+        public FactoryFromBinder<TValue> FromComponentInNewPrefab(Object prefab)
+        {
+            Provider = (c, args) => c.InstantiatePrefabForComponent<TValue>(prefab, args);
+            return this;
+        }
+    }
+
+    public partial class DiContainer
+    {
+        public FactoryFromBinder<TValue> BindFactory<TValue, TFactory>() where TFactory : Factory<TValue>
+        {
+            return BindFactoryType<TValue>(typeof(TFactory));
+        }
+
+        public FactoryFromBinder<TValue> BindFactory<TParam1, TValue, TFactory>() where TFactory : Factory<TParam1, TValue>
+        {
+            return BindFactoryType<TValue>(typeof(TFactory));
+        }
+
+        /// <summary>Binds the factory once (cached) with the way of making its objects.</summary>
+        FactoryFromBinder<TValue> BindFactoryType<TValue>(Type factoryType)
+        {
+            var binder = new FactoryFromBinder<TValue>();
+            var binding = AddBinding(new[] { factoryType }, factoryType);
+            binding.Scope = BindScope.Cached;
+            binding.Create = ctx =>
+            {
+                var factory = (FactoryBase)Instantiate(factoryType);
+                factory.make = args => binder.Provider(this, args);
+                return factory;
+            };
+            return binder;
         }
     }
 }

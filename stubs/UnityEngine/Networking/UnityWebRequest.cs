@@ -39,6 +39,23 @@ namespace UnityEngine.Networking
         }
     }
 
+    public class UploadHandler : IDisposable
+    {
+        public byte[] data { get; protected set; }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public sealed class UploadHandlerRaw : UploadHandler
+    {
+        public UploadHandlerRaw(byte[] data)
+        {
+            this.data = data;
+        }
+    }
+
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
         public UnityWebRequest webRequest { get; internal set; }
@@ -62,12 +79,16 @@ namespace UnityEngine.Networking
         public string url { get; set; }
         public string method { get; set; }
         public DownloadHandler downloadHandler { get; set; }
+        public UploadHandler uploadHandler { get; set; }
         public bool isDone { get { return result != null; } }
         public float downloadProgress { get { return isDone ? 1f : 0f; } }
         public long responseCode { get { return result == null ? 0 : result.status; } }
 
         /// <summary>True when no HTTP answer came (refused connection, missing file, …).</summary>
         public bool isNetworkError { get { return result != null && result.networkError != null; } }
+
+        /// <summary>True when the answer's status is 400 or above.</summary>
+        public bool isHttpError { get { return result != null && result.networkError == null && result.status >= 400; } }
 
         public string error
         {
@@ -96,6 +117,11 @@ namespace UnityEngine.Networking
             return new UnityWebRequest(uri, kHttpVerbPUT) { downloadHandler = new DownloadHandlerBuffer(), body = bodyData };
         }
 
+        public static UnityWebRequest Put(string uri, string bodyData)
+        {
+            return Put(uri, Encoding.UTF8.GetBytes(bodyData));
+        }
+
         public static UnityWebRequest GetAssetBundle(string uri, uint version, uint crc)
         {
             return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerAssetBundle() };
@@ -108,11 +134,23 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation Send()
         {
-            result = Http.Send(method, url, body, requestHeaders);
+            result = Http.Send(method, url, uploadHandler != null ? uploadHandler.data : body, requestHeaders);
             if (downloadHandler != null && result.networkError == null) downloadHandler.Receive(result.body, url);
             var operation = new UnityWebRequestAsyncOperation { webRequest = this };
             operation.Complete();
             return operation;
+        }
+
+        /// <summary>A header of the answer (null before the answer or when it has none).</summary>
+        public string GetResponseHeader(string name)
+        {
+            string value;
+            return result != null && result.headers.TryGetValue(name, out value) ? value : null;
+        }
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            return Send();
         }
 
         public void Abort()

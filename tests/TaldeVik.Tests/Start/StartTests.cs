@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Text;
 using System.Reflection;
 using Redux;
 using RenderHeads.Media.AVProVideo;
@@ -56,6 +58,33 @@ namespace TaldeVik.Tests.Start
         static T Find<T>(string name) where T : Component
         {
             return Resources.FindObjectsOfTypeAll<T>().First(c => c.name == name);
+        }
+
+        [Fact]
+        public void TheProjectContextStartsAndFetchesTheSettingsFromTheConfiguredServer()
+        {
+            using (var server = new HttpListener())
+            {
+                server.Prefixes.Add("http://127.0.0.1:5080/");
+                server.Start();
+                string asked = null;
+                server.BeginGetContext(result =>
+                {
+                    var context = server.EndGetContext(result);
+                    asked = context.Request.Url.AbsolutePath + " " + context.Request.Headers["Accept-Language"];
+                    var body = Encoding.UTF8.GetBytes("{\"name\":\"TaldeVik\",\"settings\":{\"mainMenuPollInterval\":30,\"unityAssets\":[]}}");
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }, null);
+
+                Boot();
+                var state = ProjectContext.Instance.Container.Resolve<ApplicationState>();
+                Assert.True(EngineLoop.RunUntil(() => state.Settings.Value != null, 10));
+                EngineLoop.Step();
+                Assert.StartsWith("/api/v2/applications/taldevik-vr", asked);
+                Assert.Equal(30, state.Settings.Value.mainMenuPollInterval);
+                Assert.False(state.IsLoading.Value);
+            }
         }
 
         [Fact]

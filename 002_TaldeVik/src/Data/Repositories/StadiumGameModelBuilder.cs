@@ -44,7 +44,7 @@ namespace Data.Repositories
 
                     getGameStatus.Subscribe(game =>
                     {
-                        store.Dispatch(new ApplicationActions.SetCurrentGame()
+                        store.Dispatch(new TaldeVik.ApplicationActions.SetCurrentGame()
                         {
                             CurrentGame = game
                         });

@@ -39,7 +39,7 @@ namespace Data.Repositories
 
             return getGameStatus.CombineLatest(getPovsMetadata, (games, povs) =>
             {
-                store.Dispatch(new ApplicationActions.SetCurrentGame
+                store.Dispatch(new TaldeVik.ApplicationActions.SetCurrentGame
                 {
                     CurrentGame = games
                 });

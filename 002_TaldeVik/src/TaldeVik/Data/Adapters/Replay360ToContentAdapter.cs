@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TaldeVik.Repositories;
 using TaldeVik.Data.Repositories;
 using SolveTor;
 

@@ -52,7 +52,7 @@ namespace TaldeVik.Data.Repositories
 		public IObservable<IList<Content>> FindCollection(PaginationSpec<Content> pageSpec)
 		{
 			int startIndex = pageSpec.PageIndex * pageSpec.PageCount;
-			return GetThreeSixty().Select(_ => threeSixtyContent.GetRange(startIndex, pageSpec.PageCount));
+			return ApplicationSettings.SelectMany(settings => GetThreeSixty(settings)).Select(_ => threeSixtyContent.GetRange(startIndex, pageSpec.PageCount));
 		}
 
 		public int CollectionPageNumber(PaginationSpec<Content> pageSpec)

@@ -8,6 +8,7 @@ namespace TaldeVik.Data.Repositories
 {
 	public interface ICalibrationGroupRepository : IRepository<CalibrationGroup>
 	{
+		void AddForContent(CalibrationGroup item, string contentId);
 		IObservable<CalibrationGroup> FindForContent(string contentId, string contentVideoId);
 	}
 }

@@ -8,5 +8,6 @@ namespace TaldeVik.Data.Repositories
 	public interface IRepository<T>
 	{
 		IObservable<T> Find(ISpecification<T> spec);
+		void Add(T item);
 	}
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TaldeVik.Data;
 using TaldeVik.Data.Repositories;
-using TaldeVik.Data.VO;
 using TaldeVik.Discovery;
 using UnityEngine;
 using Zenject;

@@ -8,5 +8,10 @@ namespace Services.VrInput
 {
 	public class HeadPointer : MonoBehaviour, IVrDevicePointer
 	{
+		// The ray starts at this object and points along its forward axis.
+		public Transform PointerTransform { get { return transform; } }
+
+		// No physics raycast here: the point 100 units along the ray (the crosshair's default depth).
+		public Vector3 RayHitWorldPosition { get { return transform.position + transform.forward.normalized * 100f; } }
 	}
 }

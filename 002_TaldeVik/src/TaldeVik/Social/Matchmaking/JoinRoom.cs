@@ -54,7 +54,7 @@ namespace TaldeVik.Social.Matchmaking
                 joinRoom.OnNext(new State()
                 {
                     InRoom = PhotonNetwork.inRoom,
-                    MatchmakingParams = new ContentMatchmaking(roomType: roomType, embedContentId: PhotonNetwork.room.customProperties["GAME"].ToString()),
+                    MatchmakingParams = new ContentMatchmaking(roomType: roomType, contentId: PhotonNetwork.room.customProperties["GAME"].ToString()),
                     PlayerCount = PhotonNetwork.room.playerCount,
                     RoomId = PhotonNetwork.room.Name,
                     RoomType = roomType

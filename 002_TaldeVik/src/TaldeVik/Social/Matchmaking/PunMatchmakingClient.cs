@@ -72,7 +72,7 @@ namespace TaldeVik.Social.Matchmaking
         {
             // LeaveRoom() runs at once, before subscription, so an existing room is left
             // immediately; the join waits for the lobby and a ready master connection.
-            return ConnectToMasterServer(LeaveRoom())
+            return PhotonRxExtensions.ConnectToMasterServer(LeaveRoom())
                 .SelectMany(_ => joinRoomFactory.Create().Execute(roomId))
                 .Do(state =>
                 {
@@ -83,7 +83,7 @@ namespace TaldeVik.Social.Matchmaking
 
         public IObservable<State> JoinRandomOrCreate(IMatchmakingParams matchmakingParams)
         {
-            return ConnectToMasterServer(LeaveRoom())
+            return PhotonRxExtensions.ConnectToMasterServer(LeaveRoom())
                 .SelectMany(_ => joinRandomRoomFactory.Create().Execute(matchmakingParams))
                 .Catch((MatchmakingJoinRandomFailed ex) => createRoomFactory.Create().Execute(matchmakingParams))
                 .Do(state =>
@@ -118,7 +118,7 @@ namespace TaldeVik.Social.Matchmaking
         public IObservable<State> CreateRoom(IMatchmakingParams matchmakingParams)
         {
             // Only RoomState is set here; PlayerList is refreshed by the OnJoinedRoom callback.
-            return ConnectToMasterServer(LeaveRoom())
+            return PhotonRxExtensions.ConnectToMasterServer(LeaveRoom())
                 .SelectMany(_ => createRoomFactory.Create().Execute(matchmakingParams))
                 .Do(state => roomState.Value = state);
         }

@@ -1,0 +1,13 @@
+/*
+ * Leads the user through sign-in for a protected stream (StartAuth with that stream's
+ * authorization service); AutomaticAuthViewController and CDIAuthViewController implement it.
+ */
+using System;
+
+namespace TaldeVik.Security
+{
+	public interface IAuthViewController : IDisposable
+	{
+		void StartAuth(IAuthorizationService authorizationService);
+	}
+}
