@@ -33,6 +33,7 @@ namespace TaldeVik.Host
                 var wait = (frame + 1) * EngineLoop.DefaultDeltaTime * 1000 - clock.ElapsedMilliseconds;
                 if (wait > 0) Thread.Sleep((int)wait);
             }
+            EngineLoop.Quit();
             Console.WriteLine("[Host] Stopped in scene \"" + SceneManager.GetActiveScene().name + "\" after " + Time.frameCount + " frames");
             return 0;
         }
