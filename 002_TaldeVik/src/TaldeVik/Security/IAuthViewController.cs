@@ -1,6 +1,6 @@
 /*
  * Leads the user through sign-in for a protected stream (StartAuth with that stream's
- * authorization service); AutomaticAuthViewController and CDIAuthViewController implement it.
+ * authorization service); AutomaticAuthViewController implements it.
  */
 using System;
 
