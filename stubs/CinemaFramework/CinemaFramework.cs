@@ -48,11 +48,6 @@ public class CinemaFramework
         if (colon > 0 && schemes.Contains(url.Substring(0, colon)) && handler != null) handler(url);
     }
 
-    public void SetKeyboardText(string text)
-    {
-        KeyboardText = text;
-    }
-
     public void CloseKeyboard(bool submit)
     {
     }

@@ -35,9 +35,6 @@ public static class OVRPlugin
         ConfirmQuit = 1
     }
 
-    /// <summary>No one wears a headset here.</summary>
-    public static bool userPresent { get { return false; } }
-
     /// <summary>The platform's own UI; there is none here.</summary>
     public static bool ShowUI(PlatformUI ui)
     {

@@ -31,7 +31,6 @@ public class OSSubscriptionStateChanges
 
 public class OSPermissionState
 {
-    public bool hasPrompted;
     public int status;
 }
 

@@ -7,9 +7,4 @@ public static class UniClipboard
     {
         text = value ?? string.Empty;
     }
-
-    public static string GetText()
-    {
-        return text;
-    }
 }

@@ -39,7 +39,6 @@ namespace UnityEngine
             get { return System.IO.Path.Combine(dataPath, "StreamingAssets"); }
         }
 
-        public static bool isPlaying { get { return true; } }
         public static bool isEditor { get { return false; } }
 
         /// <summary>TALDEVIK_PERSISTENT if set, else a folder under the system temp dir; made if missing.</summary>

@@ -158,10 +158,6 @@ namespace UnityEngine
             return EngineLoop.AllObjects().SelectMany(g => g.components.Cast<Object>().Concat(new Object[] { g })).OfType<T>().ToArray();
         }
 
-        public static void UnloadAsset(Object assetToUnload)
-        {
-        }
-
         public static AsyncOperation UnloadUnusedAssets()
         {
             var op = new AsyncOperation();

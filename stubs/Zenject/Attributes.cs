@@ -52,16 +52,6 @@ namespace Zenject
         void LateTick();
     }
 
-    public interface IFixedTickable
-    {
-        void FixedTick();
-    }
-
-    public interface ILateDisposable
-    {
-        void LateDispose();
-    }
-
     public class ZenjectException : Exception
     {
         public ZenjectException(string message) : base(message)
@@ -84,7 +74,6 @@ namespace Zenject
         public object Identifier { get; set; }
         public bool Optional { get; set; }
         public InjectSources SourceType { get; set; }
-        public InjectContext ParentContext { get; set; }
     }
 }
 
@@ -131,16 +120,6 @@ namespace ModestTree
         public static void IsNull(object value)
         {
             if (value != null) throw new Zenject.ZenjectException("Assert hit! Expected null");
-        }
-
-        public static void IsEqual(object left, object right)
-        {
-            if (!Equals(left, right)) throw new Zenject.ZenjectException("Assert hit! Expected '" + right + "' but found '" + left + "'");
-        }
-
-        public static void IsNotEqual(object left, object right)
-        {
-            if (Equals(left, right)) throw new Zenject.ZenjectException("Assert hit! Expected values to differ: '" + left + "'");
         }
     }
 }

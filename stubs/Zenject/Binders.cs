@@ -63,78 +63,16 @@ namespace Zenject
             return this;
         }
 
-        public ConcreteIdBinderGeneric<TContract> FromResolve()
-        {
-            var concrete = binding.Concrete;
-            binding.Create = ctx => container.Resolve(concrete == typeof(TContract) || concrete == null ? ctx.MemberType : concrete);
-            return this;
-        }
-
         public ConcreteIdBinderGeneric<TContract> FromResolveGetter<TObj>(Func<TObj, TContract> getter)
         {
             binding.Create = ctx => getter(container.Resolve<TObj>());
             return this;
         }
 
-        public ConcreteIdBinderGeneric<TContract> FromComponentInHierarchy(bool includeInactive = true)
-        {
-            var type = binding.Concrete;
-            binding.Create = ctx =>
-            {
-                var found = EngineLoop_FindAll(type, includeInactive).FirstOrDefault();
-                if (found == null && !ctx.Optional) throw new ZenjectException("Could not find component of type '" + type + "' in the hierarchy");
-                return found;
-            };
-            return this;
-        }
-
-        public ConcreteIdBinderGeneric<TContract> FromComponentsInHierarchy(bool includeInactive = true)
-        {
-            return FromComponentInHierarchy(includeInactive);
-        }
-
-        static IEnumerable<object> EngineLoop_FindAll(Type type, bool includeInactive)
-        {
-            foreach (var root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects()
-                .Concat(new UnityEngine.SceneManagement.Scene(-1).GetRootGameObjects()))
-            {
-                foreach (var c in root.GetComponentsInChildren<Component>(includeInactive))
-                {
-                    if (type.IsInstanceOfType(c)) yield return c;
-                }
-            }
-        }
-
         public ConcreteIdBinderGeneric<TContract> FromNewComponentOnNewGameObject()
         {
             var type = binding.Concrete;
             binding.Create = ctx => container.InstantiateComponent(type, container.CreateEmptyGameObject(type.Name), binding.Args);
-            return this;
-        }
-
-        public ConcreteIdBinderGeneric<TContract> FromNewComponentOn(GameObject gameObject)
-        {
-            var type = binding.Concrete;
-            binding.Create = ctx => container.InstantiateComponent(type, gameObject, binding.Args);
-            return this;
-        }
-
-        public ConcreteIdBinderGeneric<TContract> FromNewComponentOnRoot()
-        {
-            return FromNewComponentOnNewGameObject();
-        }
-
-        public ConcreteIdBinderGeneric<TContract> FromComponentOn(GameObject gameObject)
-        {
-            var type = binding.Concrete;
-            binding.Create = ctx => gameObject.GetComponent(type);
-            return this;
-        }
-
-        public ConcreteIdBinderGeneric<TContract> FromComponentSibling()
-        {
-            var type = binding.Concrete;
-            binding.Create = ctx => ((Component)ctx.ObjectInstance).GetComponent(type);
             return this;
         }
 
@@ -155,41 +93,6 @@ namespace Zenject
             return this;
         }
 
-        public ConcreteIdBinderGeneric<TContract> FromComponentInNewPrefabResource(string resourcePath)
-        {
-            var type = binding.Concrete;
-            binding.Create = ctx =>
-            {
-                var go = container.InstantiatePrefab(Resources.Load<GameObject>(resourcePath));
-                return go.GetComponentsInChildren<Component>(true).FirstOrDefault(c => type.IsInstanceOfType(c));
-            };
-            return this;
-        }
-
-        public ConcreteIdBinderGeneric<TContract> FromNewScriptableObjectResource(string resourcePath)
-        {
-            var type = binding.Concrete;
-            binding.Create = ctx =>
-            {
-                var so = Object.Instantiate(Resources.Load(resourcePath, type));
-                container.Inject(so);
-                return so;
-            };
-            return this;
-        }
-
-        public ConcreteIdBinderGeneric<TContract> FromScriptableObjectResource(string resourcePath)
-        {
-            var type = binding.Concrete;
-            binding.Create = ctx =>
-            {
-                var so = Resources.Load(resourcePath, type);
-                container.Inject(so);
-                return so;
-            };
-            return this;
-        }
-
         public ConcreteIdBinderGeneric<TContract> AsSingle()
         {
             binding.Scope = BindScope.Single;
@@ -199,12 +102,6 @@ namespace Zenject
         public ConcreteIdBinderGeneric<TContract> AsCached()
         {
             binding.Scope = BindScope.Cached;
-            return this;
-        }
-
-        public ConcreteIdBinderGeneric<TContract> AsTransient()
-        {
-            binding.Scope = BindScope.Transient;
             return this;
         }
 
@@ -264,11 +161,6 @@ namespace Zenject
         public ConcreteIdBinderGeneric<TContract> Lazy()
         {
             binding.NonLazy = false;
-            return this;
-        }
-
-        public ConcreteIdBinderGeneric<TContract> CopyIntoAllSubContainers()
-        {
             return this;
         }
     }

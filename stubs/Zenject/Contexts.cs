@@ -13,7 +13,6 @@ namespace Zenject
     {
         [SerializeField] List<ScriptableObjectInstaller> _scriptableObjectInstallers = new List<ScriptableObjectInstaller>();
         [SerializeField] List<MonoInstaller> _monoInstallers = new List<MonoInstaller>();
-        [NonSerialized] readonly List<InstallerBase> normalInstallers = new List<InstallerBase>();
         [NonSerialized] List<ITickable> tickables = new List<ITickable>();
         [NonSerialized] List<ILateTickable> lateTickables = new List<ILateTickable>();
         [NonSerialized] List<IDisposable> disposables = new List<IDisposable>();
@@ -33,11 +32,6 @@ namespace Zenject
             set { _scriptableObjectInstallers = value.ToList(); }
         }
 
-        public void AddNormalInstaller(InstallerBase installer)
-        {
-            normalInstallers.Add(installer);
-        }
-
         protected abstract DiContainer ParentContainer();
 
         protected abstract IEnumerable<GameObject> InjectableRoots();
@@ -52,11 +46,6 @@ namespace Zenject
         {
             Container = new DiContainer(ParentContainer()) { OwnerContext = this, DefaultParent = DefaultParentTransform };
             Container.Bind<Context>().FromInstance(this);
-            foreach (var installer in normalInstallers)
-            {
-                Container.Inject(installer);
-                installer.InstallBindings();
-            }
             foreach (var installer in _scriptableObjectInstallers)
             {
                 ModestTree.Assert.IsNotNull(installer, "Found null installer in '{0}'", GetType());
@@ -128,11 +117,6 @@ namespace Zenject
         protected override IEnumerable<GameObject> InjectableRoots()
         {
             return gameObject.scene.GetRootGameObjects();
-        }
-
-        public bool HasInstalled
-        {
-            get { return hasRun; }
         }
 
         void Awake()

@@ -98,20 +98,10 @@ namespace Zenject
             get { return parent; }
         }
 
-        public DiContainer[] ParentContainers
-        {
-            get { return parent == null ? new DiContainer[0] : new[] { parent }; }
-        }
-
         internal Context OwnerContext;
 
         /// <summary>The transform under which prefabs made by this container are placed.</summary>
         public Transform DefaultParent { get; set; }
-
-        public DiContainer CreateSubContainer()
-        {
-            return new DiContainer(this);
-        }
 
         internal Binding AddBinding(IEnumerable<Type> contracts, Type concrete)
         {
@@ -154,11 +144,6 @@ namespace Zenject
         public ConcreteIdBinderGeneric<TContract> BindInstance<TContract>(TContract instance)
         {
             return Bind<TContract>().FromInstance(instance);
-        }
-
-        public void BindInstances(params object[] instances)
-        {
-            foreach (var i in instances) Bind(i.GetType()).FromInstance(i);
         }
 
         /// <summary>Binds the signal once, so that every injection gets the same instance.</summary>
@@ -641,11 +626,6 @@ namespace Zenject
             InjectGameObject(copy, target);
             copy.SetActive(wasActive);
             return target;
-        }
-
-        public GameObject InstantiatePrefabResource(string resourcePath)
-        {
-            return InstantiatePrefab(Resources.Load<GameObject>(resourcePath));
         }
 
         public T InstantiatePrefabResourceForComponent<T>(string resourcePath)

@@ -101,12 +101,5 @@ namespace Zenject
 
     public class ScriptableObjectInstaller<TDerived> : ScriptableObjectInstaller where TDerived : ScriptableObjectInstaller<TDerived>
     {
-        public static TDerived InstallFromResource(string resourcePath, DiContainer container)
-        {
-            var installer = Object.Instantiate(Resources.Load<TDerived>(resourcePath));
-            container.Inject(installer);
-            installer.InstallBindings();
-            return installer;
-        }
     }
 }

@@ -21,7 +21,6 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public GameObject selectedObject { get; set; }
         public bool used { get; private set; }
 
         public void Use()
@@ -36,10 +35,7 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
         public Vector2 position { get; set; }
-        public int clickCount { get; set; }
     }
 
     public interface IEventSystemHandler

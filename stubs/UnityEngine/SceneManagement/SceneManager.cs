@@ -26,17 +26,12 @@ namespace UnityEngine.SceneManagement
         public int handle { get { return handleField; } }
         public string name { get { return SceneManager.NameOf(handleField); } }
         public string path { get { return name; } }
-        public int buildIndex { get { return EngineLoop.Scenes.Keys.ToList().IndexOf(name); } }
-        public bool isLoaded { get { return SceneManager.IsLoaded(handleField); } }
-        public bool IsValid() { return handleField != 0; }
 
         public GameObject[] GetRootGameObjects()
         {
             var h = handleField;
             return EngineLoop.SceneObjects().Where(g => g.sceneHandle == h && g.transform.parent == null).ToArray();
         }
-
-        public int rootCount { get { return GetRootGameObjects().Length; } }
 
         public static bool operator ==(Scene a, Scene b) { return a.handleField == b.handleField; }
         public static bool operator !=(Scene a, Scene b) { return a.handleField != b.handleField; }
@@ -56,7 +51,6 @@ namespace UnityEngine.SceneManagement
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         static SceneManager()
         {
@@ -80,42 +74,10 @@ namespace UnityEngine.SceneManagement
             return loaded.TryGetValue(handle, out n) ? n : null;
         }
 
-        internal static bool IsLoaded(int handle)
-        {
-            return loaded.ContainsKey(handle);
-        }
-
-        public static int sceneCount { get { return loaded.Keys.Count(h => h > 0); } }
-        public static int sceneCountInBuildSettings { get { return EngineLoop.Scenes.Count; } }
 
         public static Scene GetActiveScene()
         {
             return new Scene(activeHandle);
-        }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            var old = GetActiveScene();
-            activeHandle = scene.handle;
-            EngineLoop.NewObjectScene = activeHandle;
-            var handler = activeSceneChanged;
-            if (handler != null) handler(old, scene);
-            return true;
-        }
-
-        public static Scene GetSceneByName(string name)
-        {
-            foreach (var pair in loaded)
-            {
-                if (pair.Key > 0 && pair.Value == name) return new Scene(pair.Key);
-            }
-            return new Scene(0);
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            return new Scene(loaded.Keys.Where(h => h > 0).ElementAt(index));
         }
 
         public static void LoadScene(string sceneName)
@@ -157,15 +119,6 @@ namespace UnityEngine.SceneManagement
             return LoadSceneAsync(EngineLoop.Scenes.Keys.ElementAt(sceneBuildIndex));
         }
 
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            var scene = GetSceneByName(sceneName);
-            if (scene.IsValid()) Unload(scene.handle);
-            var op = new AsyncOperation();
-            op.Complete();
-            return op;
-        }
-
         internal static void ProcessPendingLoads()
         {
             while (pending.Count > 0)
@@ -194,7 +147,6 @@ namespace UnityEngine.SceneManagement
                 if (request.Value == LoadSceneMode.Single)
                 {
                     activeHandle = handle;
-                    Time.LevelLoaded();
                 }
                 else
                 {
