@@ -18,6 +18,8 @@ using Zenject;
 
 namespace TaldeVik.Host
 {
+    using MediaPlayer = RenderHeads.Media.AVProVideo.MediaPlayer;
+
     public static class SceneTable
     {
         /// <summary>The scene the build opens first.</summary>

@@ -13,7 +13,7 @@ static class MediaPlayerUtils
 		switch (tokenType)
 		{
 			case "akamai":
-				videoUri += "?" + authorizationService.AuthorizationToken;
+				videoUri += "?" + authorizationService.AuthorizationToken.Value;
 				break;
 			case "zentatia_epg":
 				string platformOptionsJson = $"{{ \"Authorization\": \"{authorizationService.AuthorizationToken.Value}\" }}";

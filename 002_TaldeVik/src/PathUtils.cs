@@ -1,6 +1,7 @@
 /*
  * Turns a content path from the data into something a loader can open: web addresses stay as
- * they are, other paths are taken relative to the streaming assets folder.
+ * they are, other paths are taken relative to the streaming assets folder (a rooted file path
+ * stays as it is for ConvertContentPathToAbsolute).
  */
 using System.IO;
 using UnityEngine;
@@ -20,5 +21,15 @@ public static class PathUtils
         }
 
         return Path.Combine(Application.streamingAssetsPath, path);
+    }
+
+    public static string ConvertContentPathToAbsolute(string path)
+    {
+        if (path == null)
+        {
+            return null;
+        }
+
+        return Path.IsPathRooted(path) ? path : Path.Combine(Application.streamingAssetsPath, path);
     }
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TaldeVik.Multiplayer;
 using TaldeVik.Multiplayer.Customization;
-using TaldeVik.UI.Base;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using TaldeVik.Core;
 
 /// <summary>
 /// Shared static queue: urls to load, then in-flight downloads, then finished ones, with delivery
@@ -114,7 +115,7 @@ public class URLImagesManager : Coroutiner
 			if (spritesToAdd.Count > 0)
 			{
 				Pair<WWW, URLImage> newPair = spritesToAdd[0];
-				newPair.second.SetLoadedImage(newPair.first);
+				newPair.second.SetImage(newPair.first.url);
 			    spritesToAdd.RemoveAt(0);
 			}
 			            

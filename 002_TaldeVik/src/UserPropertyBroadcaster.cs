@@ -2,10 +2,12 @@
  * Lets views follow a per-user property: a subscriber to this user's value gets the current value
  * at once and every later one; a subscriber to the other users gets the values known so far and
  * then each change as a map of user id to new value (the default value when a user is gone); a
- * subscriber to one other user gets that user's known value and later changes.
+ * subscriber to one other user gets that user's known value and later changes. ToObservable gives
+ * one user's value (this user's when isMine) as a stream of the same kind.
  */
 using System;
 using System.Collections.Generic;
+using UniRx;
 
 public class UserPropertyBroadcaster<T>
 {
@@ -77,6 +79,22 @@ public class UserPropertyBroadcaster<T>
                 userHandlers[userId] = handlers;
             }
         }
+    }
+
+    public IObservable<T> ToObservable(string userId, bool isMine)
+    {
+        return Observable.Create<T>(observer =>
+        {
+            Action<T> handler = observer.OnNext;
+            if (isMine)
+            {
+                SubscribeMy(handler);
+                return Disposable.Create(() => UnsubscribeMy(handler));
+            }
+
+            SubscribeOther(userId, handler);
+            return Disposable.Create(() => UnsubscribeOther(userId, handler));
+        });
     }
 
     private void HandleOtherValuesChanged(Dictionary<string, T> diff)

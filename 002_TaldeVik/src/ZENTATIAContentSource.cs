@@ -11,8 +11,6 @@ using Zenject;
 using TaldeVik.Data.Repositories;
 using TaldeVik;
 using TaldeVik.Data.Adapters;
-using ContentModelBuilder;
-using UnityEngine.Assertions;
 using Data.Repositories;
 
 public class ZENTATIAContentSource : ITvContentSource, IDisposable
@@ -56,7 +54,8 @@ public class ZENTATIAContentSource : ITvContentSource, IDisposable
         refreshProcess?.Dispose();
 
         refreshProcess = refreshTime.DistinctUntilChanged()
-            .SelectMany(refreshHint => refreshTimer.SetRefreshHint(refreshHint))
+            .Select(refreshHint => refreshTimer.SetRefreshHint(refreshHint))
+            .Switch()
             .SelectMany(_ => GetLatestProgramming())
             .Subscribe();
     }
@@ -115,7 +114,7 @@ public class ProgrammingRequest : IProgrammingInfoRequest
 
                 return restClient
                     .Get(builder.Uri.AbsoluteUri, headers)
-                    .Select(JsonUtility.FromJson<ZENTATIADataClass.ZENTATIAGameDataClass>);
+                    .Select(JsonUtility.FromJson<SolveTor.ZENTATIADataClass.ZENTATIAGameDataClass>);
             })
             .SelectMany(data => Api.GetReplays(data.main_menu_game.replaysURL, this.foxAuth), (zentatiaData, replays) => new { zentatiaData, replays })
             .Select(zentatiaDataAndReplays =>

@@ -8,6 +8,13 @@ namespace RenderHeads.Media.AVProVideo
     {
         [SerializeField] MediaPlayer _media;
         [SerializeField] Renderer _mesh;
+        [SerializeField] Texture _defaultTexture;
+
+        public Texture DefaultTexture
+        {
+            get { return _defaultTexture; }
+            set { _defaultTexture = value; }
+        }
 
         public MediaPlayer Player
         {

@@ -1,6 +1,7 @@
 // Stand-in for RenderHeads AVPro Video's MediaPlayer (with its Control/Info): no video is decoded.
-// Opening a file keeps its path and, when it autoplays, fires Started and FirstFrameReady on the
-// next Update; the playback clock runs on game time while playing; the length is unknown (0), so
+// Opening a file keeps its path and the HTTP headers it was opened with (the platform options'
+// httpHeaderJson for the running platform) and fires MetaDataReady on the next Update, with
+// Started and FirstFrameReady when it autoplays; the playback clock runs on game time while playing; the length is unknown (0), so
 // nothing finishes by itself (a test can fire FinishedPlaying through Events.Invoke).
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,11 +19,14 @@ namespace RenderHeads.Media.AVProVideo
         void Pause();
         void SeekFast(float timeMs);
         float GetCurrentTimeMs();
+        void SetVolume(float volume);
+        void SetAudioTrack(int index);
     }
 
     public interface IMediaInfo
     {
         float GetDurationMs();
+        int GetAudioTrackCount();
     }
 
     [System.Serializable]
@@ -30,10 +34,12 @@ namespace RenderHeads.Media.AVProVideo
     {
         public enum EventType
         {
+            MetaDataReady,
             Started,
             FirstFrameReady,
             FinishedPlaying,
-            Closing
+            Closing,
+            Error
         }
     }
 
@@ -50,6 +56,8 @@ namespace RenderHeads.Media.AVProVideo
         {
             public string httpHeaderJson;
         }
+
+        public bool m_Loop;
 
         public PlatformOptions PlatformOptionsIOS = new PlatformOptions();
         public PlatformOptions PlatformOptionsMacOSX = new PlatformOptions();
@@ -72,6 +80,21 @@ namespace RenderHeads.Media.AVProVideo
         public FileLocation VideoLocation { get; private set; }
         public string VideoPath { get; private set; }
 
+        /// <summary>Not AVPro's: the httpHeaderJson the open video was requested with (null when none).</summary>
+        public string OpenedHttpHeaderJson { get; private set; }
+
+        /// <summary>Not AVPro's: the volume and audio track last set through Control.</summary>
+        public float Volume { get { return playback.Volume; } }
+        public int AudioTrack { get { return playback.AudioTrack; } }
+
+        /// <summary>Not AVPro's: no stream is read, so the Host or a test says how many audio tracks
+        /// the opened video has (Info.GetAudioTrackCount); one, as a plain video file has, unless set.</summary>
+        public int AudioTrackCount
+        {
+            get { return playback.audioTrackCount; }
+            set { playback.audioTrackCount = value; }
+        }
+
         public IMediaControl Control { get { return playback; } }
         public IMediaInfo Info { get { return playback; } }
 
@@ -81,7 +104,9 @@ namespace RenderHeads.Media.AVProVideo
             CloseVideo();
             VideoLocation = location;
             VideoPath = path;
+            OpenedHttpHeaderJson = CurrentPlatformOptions().httpHeaderJson;
             playback.Reset();
+            pendingEvents.Enqueue(MediaPlayerEvent.EventType.MetaDataReady);
             if (autoPlay)
             {
                 playback.Play();
@@ -97,7 +122,22 @@ namespace RenderHeads.Media.AVProVideo
             if (VideoPath == null) return;
             Events.Invoke(this, MediaPlayerEvent.EventType.Closing, ErrorCode.None);
             VideoPath = null;
+            OpenedHttpHeaderJson = null;
             playback.Reset();
+        }
+
+        PlatformOptions CurrentPlatformOptions()
+        {
+            switch (Application.platform)
+            {
+                case RuntimePlatform.IPhonePlayer:
+                    return PlatformOptionsIOS;
+                case RuntimePlatform.OSXPlayer:
+                case RuntimePlatform.OSXEditor:
+                    return PlatformOptionsMacOSX;
+                default:
+                    return PlatformOptionsAndroid;
+            }
         }
 
         public void Stop()
@@ -120,6 +160,9 @@ namespace RenderHeads.Media.AVProVideo
         {
             bool playing;
             float timeMs;
+            float volume = 1f;
+            int audioTrack;
+            internal int audioTrackCount = 1;
 
             public void Reset() { playing = false; timeMs = 0f; }
             public void Advance(float ms) { timeMs += ms; }
@@ -129,6 +172,12 @@ namespace RenderHeads.Media.AVProVideo
             public void SeekFast(float ms) { timeMs = Mathf.Max(0f, ms); }
             public float GetCurrentTimeMs() { return timeMs; }
             public float GetDurationMs() { return 0f; }
+            public void SetVolume(float v) { volume = Mathf.Clamp01(v); }
+            public float Volume { get { return volume; } }
+            public void SetAudioTrack(int index) { audioTrack = index; }
+            public int AudioTrack { get { return audioTrack; } }
+
+            public int GetAudioTrackCount() { return audioTrackCount; }
         }
     }
 }

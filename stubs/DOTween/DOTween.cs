@@ -1,5 +1,6 @@
 // Stand-in for DOTween (DG.Tweening): tweens of a float or a colour's alpha that run on the frame
-// loop's game time, linearly, and call OnComplete when they reach their end value.
+// loop's game time, linearly, and call OnComplete when they reach their end value; sequences of
+// them (Sequence.cs).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,9 +17,23 @@ namespace DG.Tweening
         internal float duration;
         internal TweenCallback onComplete;
 
+        internal bool killed;
+
         public bool IsComplete { get; private set; }
 
         protected abstract void Apply(float fraction);
+
+        internal void ApplyAt(float fraction)
+        {
+            Apply(fraction);
+        }
+
+        internal void Complete()
+        {
+            Apply(1f);
+            IsComplete = true;
+            if (onComplete != null) onComplete();
+        }
 
         internal void Step(float deltaTime)
         {
@@ -77,7 +92,18 @@ namespace DG.Tweening
             }), duration);
         }
 
-        static Tweener Start(Tweener tween, float duration)
+        /// <summary>An empty sequence: the tweens appended to it run one after another on its timeline.</summary>
+        public static Sequence Sequence()
+        {
+            return Start(new Sequence(), 0f);
+        }
+
+        internal static void Detach(Tween tween)
+        {
+            running.Remove(tween);
+        }
+
+        internal static T Start<T>(T tween, float duration) where T : Tween
         {
             if (!hooked)
             {
@@ -92,8 +118,11 @@ namespace DG.Tweening
 
         static void Update()
         {
-            foreach (var tween in running.ToArray()) tween.Step(Time.deltaTime);
-            running.RemoveAll(t => t.IsComplete);
+            foreach (var tween in running.ToArray())
+            {
+                if (!tween.killed) tween.Step(Time.deltaTime);
+            }
+            running.RemoveAll(t => t.IsComplete || t.killed);
         }
     }
 }

@@ -64,4 +64,12 @@ namespace Sirenix.OdinInspector
         public ButtonAttribute() { ButtonSize = ButtonSizes.Small; }
         public ButtonAttribute(ButtonSizes size) { ButtonSize = size; }
     }
+
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+    public class RequiredAttribute : Attribute
+    {
+        public string ErrorMessage;
+        public RequiredAttribute() { }
+        public RequiredAttribute(string errorMessage) { ErrorMessage = errorMessage; }
+    }
 }

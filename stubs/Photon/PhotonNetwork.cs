@@ -46,7 +46,14 @@ public class RoomOptions
 
 public class PhotonPlayer
 {
+    readonly Hashtable customProperties = new Hashtable();
+
     public string UserId { get; set; }
+
+    /// <summary>True for the player of this client.</summary>
+    public bool IsLocal { get { return PhotonNetwork.IsLocalPlayer(this); } }
+
+    public Hashtable CustomProperties { get { return customProperties; } }
 
     public PhotonPlayer(string userId)
     {
@@ -106,6 +113,17 @@ public static class PhotonNetwork
     public static bool insideLobby { get; private set; }
     public static Room room { get; private set; }
     public static bool inRoom { get { return room != null; } }
+
+    /// <summary>The players in the room, this client's among them; none outside a room.</summary>
+    public static PhotonPlayer[] playerList
+    {
+        get { return room == null ? new PhotonPlayer[0] : room.players.ToArray(); }
+    }
+
+    internal static bool IsLocalPlayer(PhotonPlayer player)
+    {
+        return player == localPlayer;
+    }
 
     public static PhotonPlayer[] otherPlayers
     {

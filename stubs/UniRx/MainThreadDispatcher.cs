@@ -163,6 +163,16 @@ namespace UniRx
             if (onEnd != null) onEnd();
         }
 
+        /// <summary>One Unit on the next frame, then the end.</summary>
+        public static IObservable<Unit> NextFrame(FrameCountType frameCountType = FrameCountType.Update)
+        {
+            return Rx.Create<Unit>(observer => AfterFrames(1, () =>
+            {
+                observer.OnNext(Unit.Default);
+                observer.OnCompleted();
+            }));
+        }
+
         /// <summary>Hands each value and the completion on the given number of frames later.</summary>
         public static IObservable<T> DelayFrame<T>(this IObservable<T> source, int frameCount, FrameCountType frameCountType = FrameCountType.Update)
         {
@@ -194,6 +204,11 @@ namespace UniRx
         public static IObservable<T> TakeUntilDisable<T>(this IObservable<T> source, Component target)
         {
             return Rx.TakeUntil(source, target.OnDisableAsObservable());
+        }
+
+        public static IObservable<T> TakeUntilDisable<T>(this IObservable<T> source, GameObject target)
+        {
+            return Rx.TakeUntil(source, target.transform.OnDisableAsObservable());
         }
     }
 

@@ -26,6 +26,17 @@ namespace UniRx
             return Rx.Timer(dueTime, scheduler.AsRx());
         }
 
+        public static IObservable<long> Timer(TimeSpan dueTime, TimeSpan period, IScheduler scheduler)
+        {
+            return Rx.Timer(dueTime, period, scheduler.AsRx());
+        }
+
+        /// <summary>Each value the event hands its handlers, while subscribed.</summary>
+        public static IObservable<T> FromEvent<T>(Action<Action<T>> addHandler, Action<Action<T>> removeHandler)
+        {
+            return Rx.FromEvent<T>(addHandler, removeHandler);
+        }
+
         public static IObservable<long> Interval(TimeSpan period)
         {
             return Rx.Interval(period, Scheduler.MainThread.AsRx());

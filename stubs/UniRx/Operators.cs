@@ -71,9 +71,55 @@ namespace UniRx
             return Rx.Do(source, _ => { }, onError);
         }
 
+        /// <summary>Runs the action once the source ends, fails or is unsubscribed.</summary>
+        public static IObservable<T> Finally<T>(this IObservable<T> source, System.Action finallyAction)
+        {
+            return Rx.Finally(source, finallyAction);
+        }
+
         public static IObservable<T> DoOnCompleted<T>(this IObservable<T> source, System.Action onCompleted)
         {
             return Rx.Do(source, _ => { }, onCompleted);
+        }
+
+        /// <summary>Runs the action each time the source is subscribed to, before subscribing.</summary>
+        public static IObservable<T> DoOnSubscribe<T>(this IObservable<T> source, System.Action onSubscribe)
+        {
+            return Rx.Defer(() =>
+            {
+                onSubscribe();
+                return source;
+            });
+        }
+
+        /// <summary>Runs the action when the subscription is disposed before the source ends or fails.</summary>
+        public static IObservable<T> DoOnCancel<T>(this IObservable<T> source, System.Action onCancel)
+        {
+            return Rx.Create<T>(observer =>
+            {
+                var ended = false;
+                var subscription = source.Subscribe(
+                    observer.OnNext,
+                    error => { ended = true; observer.OnError(error); },
+                    () => { ended = true; observer.OnCompleted(); });
+                return System.Reactive.Disposables.Disposable.Create(() =>
+                {
+                    subscription.Dispose();
+                    if (!ended) onCancel();
+                });
+            });
+        }
+
+        /// <summary>The values of the latest inner stream, dropping the one before it.</summary>
+        public static IObservable<T> Switch<T>(this IObservable<IObservable<T>> sources)
+        {
+            return Rx.Switch(sources);
+        }
+
+        /// <summary>The value first, then the source's values.</summary>
+        public static IObservable<T> StartWith<T>(this IObservable<T> source, T value)
+        {
+            return Rx.StartWith(source, value);
         }
 
         /// <summary>On an error of type TException goes on with the stream the handler gives.</summary>

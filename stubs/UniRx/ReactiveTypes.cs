@@ -29,6 +29,18 @@ namespace UniRx
         }
     }
 
+    [Serializable]
+    public class StringReactiveProperty : ReactiveProperty<string>
+    {
+        public StringReactiveProperty()
+        {
+        }
+
+        public StringReactiveProperty(string initialValue) : base(initialValue)
+        {
+        }
+    }
+
     /// <summary>Hands each reported value to its subscribers at once.</summary>
     public class ScheduledNotifier<T> : IObservable<T>, IProgress<T>
     {

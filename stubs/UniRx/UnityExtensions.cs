@@ -68,6 +68,18 @@ namespace UniRx
                 return System.Reactive.Disposables.Disposable.Create(() => button.onClick.RemoveListener(call));
             });
         }
+
+        /// <summary>The toggle's current isOn on subscribe, then each change.</summary>
+        public static IObservable<bool> OnValueChangedAsObservable(this Toggle toggle)
+        {
+            return Rx.Create<bool>(observer =>
+            {
+                observer.OnNext(toggle.isOn);
+                UnityEngine.Events.UnityAction<bool> call = observer.OnNext;
+                toggle.onValueChanged.AddListener(call);
+                return System.Reactive.Disposables.Disposable.Create(() => toggle.onValueChanged.RemoveListener(call));
+            });
+        }
     }
 
     public static class DisposableExtensions

@@ -54,6 +54,9 @@ namespace UnityEngine
         }
 
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+
+        /// <summary>Kept as set; the Host's frame loop keeps its own rate.</summary>
+        public static int targetFrameRate { get; set; } = -1;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         static SystemLanguage? language;

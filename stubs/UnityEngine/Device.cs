@@ -1,5 +1,6 @@
 // Stand-ins for the device facts and inputs: Screen (a phone screen unless the Host sets other
-// values), Input with no key, button or touch down, SystemInfo, and AndroidJNIHelper and
+// values), Input with no button or touch down and no key held (a key press is given by the Host
+// or a test through Input.PressKey), SystemInfo, and AndroidJNIHelper and
 // AndroidJavaObject/Class, which answer defaults since there is no Java VM here (a Java object
 // asked for is a new blank stand-in, so calls chained on it do nothing rather than throw).
 using System;
@@ -64,12 +65,31 @@ namespace UnityEngine
 
         static Input()
         {
-            EngineLoop.ResetHooks += () => deviceOrientation = DeviceOrientation.LandscapeLeft;
+            EngineLoop.ResetHooks += () =>
+            {
+                deviceOrientation = DeviceOrientation.LandscapeLeft;
+                pressedAtFrame.Clear();
+            };
         }
 
         public static int touchCount { get { return 0; } }
         public static Vector3 mousePosition { get { return Vector3.zero; } }
         public static bool GetKey(KeyCode key) { return false; }
+
+        static readonly System.Collections.Generic.Dictionary<KeyCode, int> pressedAtFrame = new System.Collections.Generic.Dictionary<KeyCode, int>();
+
+        /// <summary>Not Unity's: the engine's side (the Host, a test) presses a key; GetKeyDown is true for
+        /// it during the next frame only.</summary>
+        public static void PressKey(KeyCode key)
+        {
+            pressedAtFrame[key] = Time.frameCount + 1;
+        }
+
+        public static bool GetKeyDown(KeyCode key)
+        {
+            int frame;
+            return pressedAtFrame.TryGetValue(key, out frame) && frame == Time.frameCount;
+        }
         public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
@@ -102,6 +122,21 @@ namespace UnityEngine
         {
         }
 
+        public T Call<T>(string methodName, params object[] args)
+        {
+            return Blank<T>();
+        }
+
+        public IntPtr GetRawClass()
+        {
+            return IntPtr.Zero;
+        }
+
+        public IntPtr GetRawObject()
+        {
+            return IntPtr.Zero;
+        }
+
         public T GetStatic<T>(string fieldName)
         {
             return Blank<T>();
@@ -129,6 +164,28 @@ namespace UnityEngine
         }
 
         public void CallStatic(string methodName, params object[] args)
+        {
+        }
+    }
+
+    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Explicit)]
+    public struct jvalue
+    {
+        [System.Runtime.InteropServices.FieldOffset(0)] public bool z;
+        [System.Runtime.InteropServices.FieldOffset(0)] public int i;
+        [System.Runtime.InteropServices.FieldOffset(0)] public long j;
+        [System.Runtime.InteropServices.FieldOffset(0)] public IntPtr l;
+    }
+
+    /// <summary>No Java VM here: method lookups find nothing and calls do nothing.</summary>
+    public static class AndroidJNI
+    {
+        public static IntPtr GetMethodID(IntPtr clazz, string name, string sig)
+        {
+            return IntPtr.Zero;
+        }
+
+        public static void CallVoidMethod(IntPtr obj, IntPtr methodID, jvalue[] args)
         {
         }
     }

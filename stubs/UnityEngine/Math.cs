@@ -10,6 +10,7 @@ namespace UnityEngine
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
         public const float Epsilon = float.Epsilon;
+        public const float Infinity = float.PositiveInfinity;
 
         public static float Abs(float f) { return Math.Abs(f); }
         public static int Abs(int i) { return Math.Abs(i); }
@@ -305,6 +306,10 @@ namespace UnityEngine
     {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
+        public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
+        public Vector2 min { get { return new Vector2(x, y); } }
+        public Vector2 max { get { return new Vector2(xMax, yMax); } }
         public Vector2 position { get { return new Vector2(x, y); } }
         public Vector2 size { get { return new Vector2(width, height); } }
         public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
@@ -327,6 +332,15 @@ namespace UnityEngine
         public Vector3 extents { get { return size * 0.5f; } }
         public Vector3 min { get { return center - extents; } }
         public Vector3 max { get { return center + extents; } }
+
+        /// <summary>Grows this box to hold the other box too.</summary>
+        public void Encapsulate(Bounds bounds)
+        {
+            var lo = Vector3.Min(min, bounds.min);
+            var hi = Vector3.Max(max, bounds.max);
+            center = (lo + hi) * 0.5f;
+            size = hi - lo;
+        }
 
         /// <summary>Slab test: the distance along the ray to the box, if the ray meets it.</summary>
         public bool IntersectRay(Ray ray, out float distance)

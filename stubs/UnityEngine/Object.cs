@@ -175,6 +175,8 @@ namespace UnityEngine
         static GameObject CloneHierarchy(GameObject source, Transform parent, Dictionary<Object, Object> map)
         {
             var copy = new GameObject(source.name, parent);
+            // A RectTransform (or other Transform kind) stays one in the copy.
+            if (source.transform.GetType() != typeof(Transform)) copy.ReplaceTransform((Transform)Activator.CreateInstance(source.transform.GetType(), true));
             copy.activeSelfField = false;
             copy.tag = source.tag;
             copy.layer = source.layer;

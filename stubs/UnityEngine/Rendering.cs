@@ -21,6 +21,12 @@ namespace UnityEngine
     {
         [SerializeField] internal int m_Width, m_Height;
 
+        /// <summary>No graphics device here: there is no native texture.</summary>
+        public IntPtr GetNativeTexturePtr()
+        {
+            return IntPtr.Zero;
+        }
+
         public virtual int width { get { return m_Width; } }
         public virtual int height { get { return m_Height; } }
     }
@@ -126,6 +132,7 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
+        public Texture2D texture { get; set; }
     }
 
     public sealed class Shader : Object
@@ -180,6 +187,24 @@ namespace UnityEngine
         public Color GetColor(string name) { return Get<Color>(name); }
         public void SetColor(string name, Color value) { values[name] = value; }
         public void SetTexture(string name, Texture value) { values[name] = value; }
+
+        public Texture mainTexture
+        {
+            get { return Get<Texture>("_MainTex"); }
+            set { values["_MainTex"] = value; }
+        }
+
+        public Vector2 mainTextureScale
+        {
+            get { return values.ContainsKey("_MainTex_Scale") ? Get<Vector2>("_MainTex_Scale") : Vector2.one; }
+            set { values["_MainTex_Scale"] = value; }
+        }
+
+        public Vector2 mainTextureOffset
+        {
+            get { return Get<Vector2>("_MainTex_Offset"); }
+            set { values["_MainTex_Offset"] = value; }
+        }
     }
 
     public class Renderer : Component
@@ -192,6 +217,19 @@ namespace UnityEngine
         {
             get { return m_Enabled; }
             set { m_Enabled = value; }
+        }
+
+        /// <summary>The world box around the object's mesh (its MeshFilter's), axis-aligned; an
+        /// empty box at the object's position when it has no mesh.</summary>
+        public Bounds bounds
+        {
+            get
+            {
+                var filter = GetComponent<MeshFilter>();
+                var local = filter != null && filter.sharedMesh != null ? filter.sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.zero);
+                var size = Vector3.Scale(local.size, transform.lossyScale);
+                return new Bounds(transform.TransformPoint(local.center), new Vector3(Math.Abs(size.x), Math.Abs(size.y), Math.Abs(size.z)));
+            }
         }
 
         public Material sharedMaterial
@@ -247,7 +285,42 @@ namespace UnityEngine
     {
         static readonly List<Camera> live = new List<Camera>();
 
+        public enum MonoOrStereoscopicEye
+        {
+            Left,
+            Right,
+            Mono
+        }
+
+        [SerializeField] float m_FieldOfView = 60f;
+
         public RenderTexture targetTexture { get; set; }
+
+        /// <summary>The vertical field of view, in degrees.</summary>
+        public float fieldOfView
+        {
+            get { return m_FieldOfView; }
+            set { m_FieldOfView = value; }
+        }
+
+        /// <summary>Width over height of the screen.</summary>
+        public float aspect
+        {
+            get { return Screen.height > 0 ? (float)Screen.width / Screen.height : 1f; }
+        }
+
+        /// <summary>The four corners (bottom left, top left, top right, bottom right) of the viewport
+        /// part of the view at distance z, in camera space.</summary>
+        public void CalculateFrustumCorners(Rect viewport, float z, MonoOrStereoscopicEye eye, Vector3[] outCorners)
+        {
+            var halfHeight = z * Mathf.Tan(m_FieldOfView * 0.5f * Mathf.Deg2Rad);
+            var halfWidth = halfHeight * aspect;
+            System.Func<float, float, Vector3> at = (u, v) => new Vector3((u * 2f - 1f) * halfWidth, (v * 2f - 1f) * halfHeight, z);
+            outCorners[0] = at(viewport.x, viewport.y);
+            outCorners[1] = at(viewport.x, viewport.yMax);
+            outCorners[2] = at(viewport.xMax, viewport.yMax);
+            outCorners[3] = at(viewport.xMax, viewport.y);
+        }
 
         /// <summary>The enabled cameras on active objects, in the order they were enabled.</summary>
         public static Camera[] allCameras
@@ -290,22 +363,65 @@ namespace UnityEngine
     public sealed class Canvas : Behaviour
     {
         [SerializeField] RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
+        [SerializeField] int m_SortingOrder;
+        [SerializeField] bool m_OverrideSorting;
+
+        public bool overrideSorting
+        {
+            get { return m_OverrideSorting; }
+            set { m_OverrideSorting = value; }
+        }
 
         public RenderMode renderMode
         {
             get { return m_RenderMode; }
             set { m_RenderMode = value; }
         }
+
+        public int sortingOrder
+        {
+            get { return m_SortingOrder; }
+            set { m_SortingOrder = value; }
+        }
     }
 
     public class Animator : Behaviour
     {
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        {
+        }
+
         public void SetFloat(string name, float value)
         {
         }
 
         public void SetTrigger(string name)
         {
+        }
+
+        public void SetTrigger(int id)
+        {
+        }
+
+        public void SetBool(int id, bool value)
+        {
+        }
+
+        public void SetBool(string name, bool value)
+        {
+        }
+
+        /// <summary>A parameter name's id: the same name always gives the same id.</summary>
+        public static int StringToHash(string name)
+        {
+            unchecked
+            {
+                int hash = (int)2166136261;
+                foreach (var c in name ?? string.Empty) hash = (hash ^ c) * 16777619;
+                return hash;
+            }
         }
 
         /// <summary>Steps the animation by deltaTime seconds: nothing to step here.</summary>

@@ -30,6 +30,11 @@ namespace UnityEngine
             return children.ToList().GetEnumerator();
         }
 
+        public Transform GetChild(int index)
+        {
+            return children[index];
+        }
+
         internal List<Transform> ToList()
         {
             return children.ToList();
@@ -62,6 +67,14 @@ namespace UnityEngine
             localPosition = source.localPosition;
             localRotation = source.localRotation;
             localScale = source.localScale;
+            var rect = this as RectTransform;
+            var sourceRect = source as RectTransform;
+            if (rect == null || sourceRect == null) return;
+            rect.sizeDelta = sourceRect.sizeDelta;
+            rect.pivot = sourceRect.pivot;
+            rect.anchorMin = sourceRect.anchorMin;
+            rect.anchorMax = sourceRect.anchorMax;
+            rect.anchoredPosition = sourceRect.anchoredPosition;
         }
 
         public void SetParent(Transform p)
@@ -81,6 +94,14 @@ namespace UnityEngine
                 rotation = rot;
             }
             EngineLoop.RefreshActivation(gameObject);
+        }
+
+        /// <summary>Moves this transform to the end of its parent's children.</summary>
+        public void SetAsLastSibling()
+        {
+            if (parentField == null) return;
+            parentField.children.Remove(this);
+            parentField.children.Add(this);
         }
 
         public Transform Find(string path)
@@ -133,6 +154,16 @@ namespace UnityEngine
         public Vector3 up
         {
             get { return rotation * Vector3.up; }
+            set
+            {
+                // The shortest turn that carries the current up onto the new one.
+                var from = up.normalized;
+                var to = value.normalized;
+                var axis = Vector3.Cross(from, to);
+                var angle = Mathf.Acos(Mathf.Clamp(Vector3.Dot(from, to), -1f, 1f)) * Mathf.Rad2Deg;
+                if (axis.sqrMagnitude < 1e-12f) axis = angle > 90f ? rotation * Vector3.forward : Vector3.up;
+                rotation = Quaternion.AngleAxis(angle, axis.normalized) * rotation;
+            }
         }
 
         public Vector3 right

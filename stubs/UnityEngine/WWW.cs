@@ -142,7 +142,7 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         readonly HttpResult result;
-        Texture2D texture;
+        Texture2D loadedTexture;
 
         public WWW(string url) : this(url, (byte[])null, null)
         {
@@ -196,16 +196,21 @@ namespace UnityEngine
             }
         }
 
+        public Texture2D texture
+        {
+            get { return textureNonReadable; }
+        }
+
         public Texture2D textureNonReadable
         {
             get
             {
-                if (texture == null)
+                if (loadedTexture == null)
                 {
-                    texture = new Texture2D(2, 2);
-                    LoadImageIntoTexture(texture);
+                    loadedTexture = new Texture2D(2, 2);
+                    LoadImageIntoTexture(loadedTexture);
                 }
-                return texture;
+                return loadedTexture;
             }
         }
 

@@ -274,6 +274,12 @@ namespace Zenject
                 throw new ZenjectException("Unable to resolve '" + ctx.MemberType + (ctx.Identifier != null ? "' with ID '" + ctx.Identifier : "")
                     + "'" + (ctx.ObjectType != null ? " while building object with type '" + ctx.ObjectType + "'" : ""));
             }
+            if (matches.Count > 1 && matches.Count(m => m.Condition != null) == 1)
+            {
+                // As in Zenject, a binding with a condition that holds (WhenInjectedInto, ...) wins
+                // over the unconditional ones for the same contract.
+                matches = matches.Where(m => m.Condition != null).ToList();
+            }
             if (matches.Count > 1)
             {
                 throw new ZenjectException("Found multiple matches when only one was expected for type '" + ctx.MemberType + "'"

@@ -2,6 +2,8 @@
 // factory's binding says (new, a method, a copy of a prefab), injected by the container that holds
 // the binding, handing the parameters on as extra arguments.
 using System;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -36,6 +38,12 @@ namespace Zenject
         }
     }
 
+    /// <summary>A factory class of the app's own, named by FromFactory.</summary>
+    public interface IFactory<TParam1, TValue>
+    {
+        TValue Create(TParam1 param);
+    }
+
     /// <summary>Says how a bound factory makes its objects (FromNew unless told otherwise).</summary>
     public class FactoryFromBinder<TValue>
     {
@@ -56,6 +64,31 @@ namespace Zenject
         public FactoryFromBinder<TValue> FromComponentInNewPrefab(Object prefab)
         {
             Provider = (c, args) => c.InstantiatePrefabForComponent<TValue>(prefab, args);
+            return this;
+        }
+
+        /// <summary>Hands each Create on to one TFactory (an IFactory of the app), made and injected
+        /// by the container on first use.</summary>
+        public FactoryFromBinder<TValue> FromFactory<TFactory>() where TFactory : class
+        {
+            TFactory factory = null;
+            var create = typeof(TFactory).GetInterfaces()
+                .First(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IFactory<,>))
+                .GetMethod("Create");
+            Provider = (c, args) =>
+            {
+                if (factory == null) factory = c.Instantiate<TFactory>();
+                var values = args.Select(a => a is TypedArg ? ((TypedArg)a).Value : a).ToArray();
+                try
+                {
+                    return create.Invoke(factory, values);
+                }
+                catch (TargetInvocationException e)
+                {
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                    throw;
+                }
+            };
             return this;
         }
     }

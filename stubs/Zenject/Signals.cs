@@ -1,6 +1,8 @@
 // Stand-ins for Zenject's signals (declared with DiContainer.DeclareSignal, one instance per
-// container): Fire hands the arguments to everyone subscribed to AsObservable at that moment.
+// container): Fire hands the arguments to everyone subscribed to AsObservable at that moment, and
+// to the handlers added with += (removed with -=).
 using System;
+using System.Collections.Generic;
 using UniRx;
 
 namespace Zenject
@@ -32,6 +34,27 @@ namespace Zenject
         public void Fire(TParam1 p1)
         {
             stream.OnNext(p1);
+        }
+
+        readonly List<KeyValuePair<Action<TParam1>, IDisposable>> listeners = new List<KeyValuePair<Action<TParam1>, IDisposable>>();
+
+        /// <summary>signal += handler: the handler is called on each Fire from now on.</summary>
+        public static TDerived operator +(Signal<TDerived, TParam1> signal, Action<TParam1> listener)
+        {
+            signal.listeners.Add(new KeyValuePair<Action<TParam1>, IDisposable>(listener, UniRx.Observable.Subscribe(signal.stream, listener)));
+            return (TDerived)signal;
+        }
+
+        /// <summary>signal -= handler: the handler (added with +=) is called no more.</summary>
+        public static TDerived operator -(Signal<TDerived, TParam1> signal, Action<TParam1> listener)
+        {
+            var index = signal.listeners.FindIndex(l => l.Key == listener);
+            if (index >= 0)
+            {
+                signal.listeners[index].Value.Dispose();
+                signal.listeners.RemoveAt(index);
+            }
+            return (TDerived)signal;
         }
     }
 

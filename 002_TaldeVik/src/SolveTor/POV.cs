@@ -73,7 +73,10 @@ namespace SolveTor
             Sphere,
             Flat,
             StereoSphere,
-            LatLongSphere
+            LatLongSphere,
+            // Reshaped like LatLongSphere: ScreenController and ScreenMorpher name these two.
+            LatLongSphereInverted,
+            TerminatorSphere
         }
 
         public enum ShaderType

@@ -11,7 +11,7 @@ namespace TaldeVik
         public static VideoManager Instance { get; private set; }
 
         [Inject(Optional = true)]
-        private MediaPlayer mediaPlayer;
+        private RenderHeads.Media.AVProVideo.MediaPlayer mediaPlayer;
         [Inject]
         private Environment.EnvironmentProvider environmentProvider;
         public LinkedListNode<Moments.ActionMoment> playingMoment;

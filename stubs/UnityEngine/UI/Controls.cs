@@ -70,6 +70,19 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         [SerializeField] bool m_Interactable = true;
+        [SerializeField] Graphic m_TargetGraphic;
+
+        public Graphic targetGraphic
+        {
+            get { return m_TargetGraphic; }
+            set { m_TargetGraphic = value; }
+        }
+
+        public Image image
+        {
+            get { return m_TargetGraphic as Image; }
+            set { m_TargetGraphic = value; }
+        }
 
         public bool interactable
         {

@@ -18,6 +18,8 @@ using Zenject;
 
 namespace TaldeVik.Tests.Start
 {
+    using MediaPlayer = RenderHeads.Media.AVProVideo.MediaPlayer;
+
     /// <summary>The start as the Host joins it: ProjectContext from the settings, then the scene table.</summary>
     public class StartTests : EngineTest
     {

@@ -1,4 +1,3 @@
-using TaldeVik.Repositories;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -44,6 +44,7 @@ namespace TaldeVik.Discovery
             disposables = new CompositeDisposable();
             currentPageSpec = PaginationSpec<Content>.Creat(0, elementsPerPage);
             
+            lastChainCall?.Dispose();
             lastChainCall = CurrentPageIndex.Select(pageNumber =>
                 {
                     var spec = PaginationSpec<Content>.Creat(pageNumber, elementsPerPage);
@@ -69,6 +70,8 @@ namespace TaldeVik.Discovery
         private void PagedScrollRectOnOnActivePageChanged(RectTransform activepage, int activepageindex,
             RectTransform previouspage, int previouspageindex)
         {
+            CurrentPageIndex.Value = activepageindex;
+
             if (activepageindex > previouspageindex)
             {
                 analytics.LogEvent_NextPage(activepageindex);
@@ -82,6 +85,7 @@ namespace TaldeVik.Discovery
 
         public void Disable()
         {
+            lastChainCall?.Dispose();
             disposables?.Dispose();
             disposables?.Clear();
             gameSource?.Clear();

@@ -76,7 +76,7 @@ namespace TaldeVik.Discovery
                     Debug.Log("LOADED: " + s);
                     environmentProvider.LoadContent(content.id);
                     currentPage.Activate();
-                });
+                }, error => { Debug.LogException(error); contentLoadErrorSignal.Fire(); });
             }
             else
             {

@@ -87,7 +87,7 @@ namespace TaldeVik.Environment
 				.Interval(TimeSpan.FromSeconds(CheckForErrorTimerSec), Scheduler.ThreadPool)
 				.TakeUntilDestroy(this)
 				.ObserveOnMainThread()
-				.SelectMany(Api.GetLatestPovs())
+				.SelectMany(_ => Api.GetLatestPovs())
 				.Where(povs => povs != null)
 				.Where(_ => !SkipErrorCatch)
 				.OnErrorRetry()
@@ -99,7 +99,7 @@ namespace TaldeVik.Environment
 
 						string debugMessage = string.Empty;
 
-						VideoData currentVideo = newVideos[0];
+						VideoData currentVideo = environmentProvider.CurrentContentVideo.Value?.Videos?.FirstOrDefault();
 
 						if ((currentVideo == null && newVideos.Length > 0) || (currentVideo != null && newVideos.Length < 1))
 						{

@@ -174,11 +174,11 @@ namespace TaldeVik.Fullscreen
             iconButton.onClick.AddListener(() =>
             {
                 var currentlySelected = fullscreenUIState.PlayerIconSelected.Value;
-                store.Dispatch(new FullscreenUIActions.SetButtonSelected(!currentlySelected), fullscreenUIState);
+                store.Dispatch(new States.FullscreenUIActions.SetButtonSelected(!currentlySelected), fullscreenUIState);
 
                 if (!currentlySelected)
                 {
-                    store.Dispatch(new FullscreenUIActions.SetSelectedButtonIndex(slotIndex), fullscreenUIState);
+                    store.Dispatch(new States.FullscreenUIActions.SetSelectedButtonIndex(slotIndex), fullscreenUIState);
                 }
             });
 

@@ -45,7 +45,7 @@ namespace TaldeVik.Fullscreen
             // Setup logic for auto hiding the UI
             IDisposable autoHideTimer = null;
 
-            Action startHidingTimer = () =>
+            System.Action startHidingTimer = () =>
             {
                 autoHideTimer = Observable.Timer(TimeSpan.FromSeconds(TimeToHide))
                     .TakeUntilDestroy(this)
@@ -55,7 +55,7 @@ namespace TaldeVik.Fullscreen
                     });
             };
 
-            Action stopHidingTimer = () =>
+            System.Action stopHidingTimer = () =>
             {
                 autoHideTimer?.Dispose();
             };

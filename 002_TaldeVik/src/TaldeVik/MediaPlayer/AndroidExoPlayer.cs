@@ -53,7 +53,7 @@ namespace TaldeVik.MediaPlayer
         private bool playOnPrepare;
         private Format mediaFormat = Format.OTHER;
         private SolveTor.VideoData videoParams;
-        private SolveTor.AccountTokens tokens;
+        private TaldeVik.Security.AccountTokens tokens;
         private AndroidJavaObject mediaPlayer;
         private System.Action prepareCallback;
         private ExoPlaybackState exoState = ExoPlaybackState.Idle;
@@ -76,7 +76,7 @@ namespace TaldeVik.MediaPlayer
             base.OnDestroy();
         }
 
-        public override void Prepare(AudioSource[] audioSources, SolveTor.VideoData videoParams, SolveTor.AccountTokens tokens, System.Action callback)
+        public override void Prepare(AudioSource[] audioSources, SolveTor.VideoData videoParams, TaldeVik.Security.AccountTokens tokens, System.Action callback)
         {
             base.Prepare(audioSources, videoParams, tokens, callback);
             this.tokens = tokens;

@@ -33,7 +33,7 @@ namespace TaldeVik.MediaPlayer
         private System.Action prepareCallback;
 
       
-        public override void Prepare(AudioSource[] ospSources, SolveTor.VideoData videoParams, SolveTor.AccountTokens tokens, System.Action callback)
+        public override void Prepare(AudioSource[] ospSources, SolveTor.VideoData videoParams, TaldeVik.Security.AccountTokens tokens, System.Action callback)
         {
             base.Prepare(ospSources, videoParams, tokens, callback);
 

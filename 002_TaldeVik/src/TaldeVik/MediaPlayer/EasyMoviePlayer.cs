@@ -49,7 +49,7 @@ namespace TaldeVik.MediaPlayer
         private long nextSeekPosition;
         private bool seekingRequested;
 
-        public override void Prepare(AudioSource[] ospSources, SolveTor.VideoData videoParams, SolveTor.AccountTokens tokens, System.Action callback)
+        public override void Prepare(AudioSource[] ospSources, SolveTor.VideoData videoParams, TaldeVik.Security.AccountTokens tokens, System.Action callback)
         {
             base.Prepare(ospSources, videoParams, tokens, callback);
 

@@ -34,7 +34,7 @@ namespace TaldeVik.MediaPlayer
         {
         }
 
-        public override void Prepare(AudioSource[] ospSources, SolveTor.VideoData videoParams, SolveTor.AccountTokens tokens, Action callback)
+        public override void Prepare(AudioSource[] ospSources, SolveTor.VideoData videoParams, TaldeVik.Security.AccountTokens tokens, Action callback)
         {
             base.Prepare(ospSources, videoParams, tokens, callback);
 

@@ -44,7 +44,7 @@ namespace TaldeVik.MediaPlayer
 
         public abstract void SetInitialTexture (WWW textureWWW);
 
-        public virtual void Prepare (AudioSource[] ospSources, SolveTor.VideoData videoParams, SolveTor.AccountTokens tokens, Action callback)
+        public virtual void Prepare (AudioSource[] ospSources, SolveTor.VideoData videoParams, TaldeVik.Security.AccountTokens tokens, Action callback)
         {
             audioSources = ospSources;
         }

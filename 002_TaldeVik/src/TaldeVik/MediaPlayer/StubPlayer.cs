@@ -46,7 +46,7 @@ namespace TaldeVik.MediaPlayer
             renderer.material.mainTexture = mainTexture;
         }
             
-        public override void Prepare (AudioSource[] ospSources, SolveTor.VideoData videoParams, SolveTor.AccountTokens tokens, Action callback)
+        public override void Prepare (AudioSource[] ospSources, SolveTor.VideoData videoParams, TaldeVik.Security.AccountTokens tokens, Action callback)
         {
             SetState(PlayerState.Preparing);
             StartCoroutine(StartVideoPlayer(callback));

@@ -41,7 +41,7 @@ namespace TaldeVik.POVNavigation
                 var homePov = universe.ContentVideos.FirstOrDefault(pov => pov.VideoId.ToLower().Contains(homeAddress));
                 if (homePov != null)
                 {
-                    routingId = homePov.ContentId;
+                    routingId = homePov.VideoId;
                 }
                 else
                 {

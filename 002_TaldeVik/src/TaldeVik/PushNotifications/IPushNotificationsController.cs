@@ -1,7 +1,7 @@
 /*
  * The push-notification provider (OneSignalManager or LocalyticsManager, chosen by
- * PushNotificationsInstaller): opt-in events for analytics, the opt-in state, and the debug
- * panel's commands.
+ * PushNotificationsInstaller): opt-in events for analytics, the opt-in state, the debug
+ * panel's commands, and the local reminder a content tile schedules.
  */
 using System;
 
@@ -16,5 +16,6 @@ namespace TaldeVik.PushNotifications
         bool AreNotificationsActivated();
         void SendTestNotification();
         string GetUserId();
+        void SendLocalNotification(DateTime scheduledTime, string title, string body, string gameId = null);
     }
 }

@@ -81,7 +81,7 @@ namespace TaldeVik.RSN
 			{
 				var url = $"{ConfigurationManager.BuildConfiguration.ServerUrl}/fsvr/v2/programs/{ex.ContentId}";
 				webRequestDisposable = ObservableWWW.Get(url)
-					.SelectMany(json => Observable.Start(() => JsonUtility.FromJson<ZENTATIADataClass.ZENTATIAContentAvailabiliy>(json)))
+					.SelectMany(json => Observable.Start(() => JsonUtility.FromJson<SolveTor.ZENTATIADataClass.ZENTATIAContentAvailabiliy>(json)))
 					.ObserveOnMainThread()
 					.SkipWhile(availabiliy => availabiliy.available)
 					.DoOnError(exception =>
@@ -135,7 +135,7 @@ namespace TaldeVik.RSN
 			}
 		}
 
-		private string GetAvailabilityString(ZENTATIADataClass.ZENTATIAContentAvailabiliy zentatiaContentAvailabiliy)
+		private string GetAvailabilityString(SolveTor.ZENTATIADataClass.ZENTATIAContentAvailabiliy zentatiaContentAvailabiliy)
 		{
 			if (DateTime.TryParse(zentatiaContentAvailabiliy.start, out DateTime start))
 			{

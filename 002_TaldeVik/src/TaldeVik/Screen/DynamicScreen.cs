@@ -17,6 +17,7 @@ using UniRx;
 
 namespace TaldeVik.Screen
 {
+    using MediaPlayer = RenderHeads.Media.AVProVideo.MediaPlayer;
     public class DynamicScreen : MonoBehaviour, IScreen
     {
         [SerializeField]
@@ -311,7 +312,7 @@ namespace TaldeVik.Screen
 
         private IObservable<Unit> Fade(bool show)
         {
-            var showObserver = new Subject<Unit>();
+            var showObserver = new AsyncSubject<Unit>();
             float alpha = show ? 1 : 0;
             if (skinnedMeshRenderer.material.GetColor(shaderFadeColorName).a.AlmostEquals(alpha, float.Epsilon))
             {

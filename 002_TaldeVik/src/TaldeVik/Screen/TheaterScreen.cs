@@ -9,6 +9,7 @@ using Zenject;
 
 namespace TaldeVik.Screen
 {
+    using MediaPlayer = RenderHeads.Media.AVProVideo.MediaPlayer;
     public class TheaterScreen : MonoBehaviour, IScreen
     {
         [Inject]

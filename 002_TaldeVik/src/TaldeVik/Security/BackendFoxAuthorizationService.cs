@@ -55,7 +55,7 @@ namespace TaldeVik.Security
                     if (ex is WWWErrorException)
                     {
                         var error = ex as WWWErrorException;
-                        if (error.StatusCode == 401 || error.StatusCode == 403)
+                        if ((int)error.StatusCode == 401 || (int)error.StatusCode == 403)
                         {
                             Debug.LogWarning("[Authentication] Auth To be Reset in the Web request");
                         }

@@ -1,6 +1,7 @@
 using TaldeVik.States.StatsActions;
 using Redux;
 using System;
+using TaldeVik.Stats;
 using TaldeVik.Utils;
 using UnityEngine;
 using UniRx;

@@ -1,7 +1,6 @@
 using TaldeVik;
 using TaldeVik.Analytics;
 using TaldeVik.Configuration;
-using TaldeVik.LiveEvents;
 using TaldeVik.Utils;
 using RenderHeads.Media.AVProVideo;
 using System;
@@ -13,6 +12,7 @@ using Zenject;
 
 namespace TaldeVik.VideoMosaic
 {
+    using MediaPlayer = RenderHeads.Media.AVProVideo.MediaPlayer;
     public class MosaicPlaybackManager : IDisposable
     {
         [Inject]
@@ -100,7 +100,7 @@ namespace TaldeVik.VideoMosaic
             Debug.Log("Create new screen");
             screenSetup = Container.InstantiatePrefab(setup.gameObject).GetComponent<MosaicScreenSetup>();
             screenSetup.transform.SetParent(moviePlayer.transform);
-            TransformUtils.Reset(screenSetup.transform);
+            screenSetup.transform.Reset();
 
             screenSetup.OnScreenClickCallback += SwitchHeroFeed;
             screenSetup.OnAudioSwitchCallback += SwitchAudioFeed;
@@ -117,7 +117,7 @@ namespace TaldeVik.VideoMosaic
                 return;
             }
 
-            var track = videoQuad.audioTracks.Find(track => track.clientId == ConfigurationManager.BuildConfiguration.ClientId);
+            var track = videoQuad.audioTracks.Find(t => t.clientId == ConfigurationManager.BuildConfiguration.ClientId);
             if (track == null)
             {
                 moviePlayer.Control.SetVolume(0);

@@ -11,6 +11,7 @@ using UniRx;
 
 namespace TaldeVik.VideoMosaic
 {
+    using MediaPlayer = RenderHeads.Media.AVProVideo.MediaPlayer;
     public class MosaicSetupManager : MonoBehaviour
     {
         [SerializeField]

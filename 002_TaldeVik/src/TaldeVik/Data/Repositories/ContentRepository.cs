@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Data.Repositories;
 using TaldeVik.Core;
+using TaldeVik.Core.Extension;
 using TaldeVik.Data.Adapters;
 using TaldeVik.Security;
 using Newtonsoft.Json;
@@ -52,12 +53,12 @@ namespace TaldeVik.Data.Repositories
 		public IObservable<IList<Content>> FindCollection(PaginationSpec<Content> pageSpec)
 		{
 			int startIndex = pageSpec.PageIndex * pageSpec.PageCount;
-			return ApplicationSettings.SelectMany(settings => GetThreeSixty(settings)).Select(_ => threeSixtyContent.GetRange(startIndex, pageSpec.PageCount));
+			return GetThreeSixty().Select(_ => threeSixtyContent.GetRangeWithCeil(startIndex, pageSpec.PageCount));
 		}
 
 		public int CollectionPageNumber(PaginationSpec<Content> pageSpec)
 		{
-			return threeSixtyContent.Count / pageSpec.PageCount;
+			return (threeSixtyContent.Count + pageSpec.PageCount - 1) / pageSpec.PageCount;
 		}
 		
         public IObservable<IList<Content>> FindSpotlight()

@@ -13,5 +13,8 @@ namespace Services.VrInput
 
 		// No physics raycast here: the point 100 units along the ray (the crosshair's default depth).
 		public Vector3 RayHitWorldPosition { get { return transform.position + transform.forward.normalized * 100f; } }
+
+		// No UI raycast here either: the pointer rests on no object.
+		public GameObject CurrentPointee { get { return null; } }
 	}
 }

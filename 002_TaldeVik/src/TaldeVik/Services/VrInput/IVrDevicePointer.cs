@@ -9,5 +9,6 @@ namespace TaldeVik.Services.VrInput
 	{
 		Transform PointerTransform { get; }
 		Vector3 RayHitWorldPosition { get; }
+		GameObject CurrentPointee { get; }
 	}
 }

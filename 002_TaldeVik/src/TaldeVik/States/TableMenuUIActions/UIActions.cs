@@ -1,6 +1,5 @@
 using TaldeVik.Analytics;
 using TaldeVik.Environment;
-using TaldeVik.HelperClasses;
 using Redux;
 using UnityEngine;
 

@@ -63,7 +63,7 @@ namespace TaldeVik.Tabs.Angles
                 return;
 
             environmentProvider.LoadContentVideo(id);
-            store.Dispatch(new TableMenuUIActions.SetIsTableActive(false), tableMenuUIState);
+            store.Dispatch(new States.TableMenuUIActions.SetIsTableActive(false), tableMenuUIState);
         }
 
         void OnDataUpdated(AnglesSet data)
