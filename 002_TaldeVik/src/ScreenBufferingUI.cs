@@ -1,4 +1,5 @@
 using TaldeVik.States;
+using AudioMixerActions = TaldeVik.States.AudioMixerActions;
 using RenderHeads.Media.AVProVideo;
 using UniRx;
 using UnityEngine;

@@ -39,7 +39,9 @@ namespace RenderHeads.Media.AVProVideo
             FirstFrameReady,
             FinishedPlaying,
             Closing,
-            Error
+            Error,
+            StartedBuffering,
+            FinishedBuffering
         }
     }
 
