@@ -20,7 +20,7 @@ namespace TaldeVik.Host
 {
     using MediaPlayer = RenderHeads.Media.AVProVideo.MediaPlayer;
 
-    public static class SceneTable
+    public static partial class SceneTable
     {
         /// <summary>The scene the build opens first.</summary>
         public const string FirstScene = "Start";
@@ -153,13 +153,20 @@ namespace TaldeVik.Host
 
         static void TaldevikScene()
         {
-            SceneContext();
+            var context = SceneContext();
+            context.ScriptableObjectInstallers = new ScriptableObjectInstaller[] { ScriptableObject.CreateInstance<RSNInstaller>() };
+            var installers = new System.Collections.Generic.List<MonoInstaller>();
+            EnvironmentObjects(installers);
+            HomeObjects(installers);
+            TableMenuObjects(installers);
+            context.Installers = installers;
         }
 
+        /// <summary>A new object with the component, under the parent (or at the scene's root).</summary>
         static T Child<T>(GameObject parent, string name) where T : Component
         {
             var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
+            if (parent != null) go.transform.SetParent(parent.transform, false);
             return go.AddComponent<T>();
         }
 

@@ -135,9 +135,10 @@ namespace UniRx
             return Rx.Skip(source, count);
         }
 
+        /// <summary>The first value; a source that ends with none ends in an error (InvalidOperationException), as in UniRx.</summary>
         public static IObservable<T> First<T>(this IObservable<T> source)
         {
-            return Rx.Take(source, 1);
+            return Rx.FirstAsync(source);
         }
 
         public static IObservable<T> DistinctUntilChanged<T>(this IObservable<T> source)

@@ -1,5 +1,6 @@
 // Stand-in for UniRx's schedulers: MainThread runs queued and timed work on EngineLoop's frames
-// against game time (MainThreadIgnoreTimeScale against unscaled time), so tests step time.
+// against game time (MainThreadIgnoreTimeScale against unscaled time), so tests step time;
+// ThreadPool runs work due now on the thread pool and timed work by the engine's unscaled clock.
 // The app sees only UniRx's IScheduler; the stand-ins hand System.Reactive's on (AsRx).
 using System;
 using System.Collections.Generic;
@@ -52,7 +53,10 @@ namespace UniRx
         {
             this.unscaled = unscaled;
             EngineLoop.AfterUpdate += Tick;
-            EngineLoop.ResetHooks += () => items.Clear();
+            EngineLoop.ResetHooks += () =>
+            {
+                lock (items) items.Clear();
+            };
         }
 
         double Clock
@@ -67,9 +71,13 @@ namespace UniRx
 
         Item Add(double due, System.Action run)
         {
-            var item = new Item { Due = due, Seq = seq++, Run = run };
-            items.Add(item);
-            return item;
+            // Work is queued from other threads too (ObserveOnMainThread after thread-pool work).
+            lock (items)
+            {
+                var item = new Item { Due = due, Seq = seq++, Run = run };
+                items.Add(item);
+                return item;
+            }
         }
 
         public IDisposable Schedule<TState>(TState state, Func<RxIScheduler, TState, IDisposable> action)
@@ -116,13 +124,53 @@ namespace UniRx
         internal void Tick()
         {
             var now = Clock + 1e-5;
-            var limit = seq;
-            var ready = items.Where(i => i.Due <= now && i.Seq < limit).OrderBy(i => i.Due).ThenBy(i => i.Seq).ToList();
+            List<Item> ready;
+            lock (items)
+            {
+                var limit = seq;
+                ready = items.Where(i => i.Due <= now && i.Seq < limit).OrderBy(i => i.Due).ThenBy(i => i.Seq).ToList();
+                foreach (var item in ready) items.Remove(item);
+            }
             foreach (var item in ready)
             {
-                items.Remove(item);
                 if (!item.Cancelled) item.Run();
             }
+        }
+    }
+
+    /// <summary>
+    /// UniRx's ThreadPool scheduler: work due now runs on the thread pool; timed work (Timer, Interval)
+    /// falls due by the engine's one clock (unscaled time, which is realtimeSinceStartup here) and runs
+    /// on the frame loop, so tests step it with the frames.
+    /// </summary>
+    internal sealed class ThreadPoolOnEngineClock : IScheduler, RxIScheduler
+    {
+        readonly FrameScheduler clock;
+
+        internal ThreadPoolOnEngineClock(FrameScheduler clock)
+        {
+            this.clock = clock;
+        }
+
+        public DateTimeOffset Now
+        {
+            get { return clock.Now; }
+        }
+
+        public IDisposable Schedule<TState>(TState state, Func<RxIScheduler, TState, IDisposable> action)
+        {
+            return System.Reactive.Concurrency.ThreadPoolScheduler.Instance.Schedule(state, (_, s) => action(this, s));
+        }
+
+        public IDisposable Schedule<TState>(TState state, TimeSpan dueTime, Func<RxIScheduler, TState, IDisposable> action)
+        {
+            if (dueTime <= TimeSpan.Zero) return Schedule(state, action);
+            return clock.Schedule(state, dueTime, (_, s) => action(this, s));
+        }
+
+        public IDisposable Schedule<TState>(TState state, DateTimeOffset dueTime, Func<RxIScheduler, TState, IDisposable> action)
+        {
+            return Schedule(state, dueTime - Now, action);
         }
     }
 
@@ -132,7 +180,7 @@ namespace UniRx
         static readonly FrameScheduler mainThreadIgnoreTimeScale = new FrameScheduler(true);
         static readonly IScheduler immediate = new RxSchedulerRef(ImmediateScheduler.Instance);
         static readonly IScheduler currentThread = new RxSchedulerRef(CurrentThreadScheduler.Instance);
-        static readonly IScheduler threadPool = new RxSchedulerRef(System.Reactive.Concurrency.ThreadPoolScheduler.Instance);
+        static readonly IScheduler threadPool = new ThreadPoolOnEngineClock(mainThreadIgnoreTimeScale);
 
         public static IScheduler MainThread
         {

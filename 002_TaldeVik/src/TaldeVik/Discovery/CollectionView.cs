@@ -20,7 +20,7 @@ namespace TaldeVik.Discovery
         {
             root.gameObject.SetActive(true);
             noContentMessage.gameObject.SetActive(false);
-            emptyPage = pagePool.Spawn();
+            if (!emptyPage) emptyPage = pagePool.Spawn();
             emptyPage.transform.SetParent(root, false);
             emptyPage.AddElements(new List<Content>(), 8);
             collectionPageProvider.Enable();

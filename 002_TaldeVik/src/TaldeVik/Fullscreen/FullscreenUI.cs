@@ -125,7 +125,7 @@ namespace TaldeVik.Fullscreen
                 .Subscribe(video =>
                 {
                     channelText.text = video.GetCallsign();
-                    programmingText.text = video.text_assets.FirstOrDefault(x => x.key == "cdi-title-a")?.text;
+                    programmingText.text = video.text_assets?.FirstOrDefault(x => x.key == "cdi-title-a")?.text;
                 });
         }
     }

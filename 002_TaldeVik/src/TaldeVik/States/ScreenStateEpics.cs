@@ -17,7 +17,7 @@ namespace TaldeVik.States
                         IsTransitioning = true
                     }),
                     Observable.Return(new SetFullScreen {IsFullscreen = action.IsFullscreen}),
-                        Observable.Timer(action.TransitionTime).TakeUntil(actions.Where(ac => ac is SetIsFullscreenWithTimer)).First().Select(_ =>
+                        Observable.Timer(action.TransitionTime).TakeUntil(actions.Where(ac => ac is SetIsFullscreenWithTimer)).Take(1).Select(_ =>
                     {
                         return new SetIsTransitioning
                         {
