@@ -155,10 +155,14 @@ namespace TaldeVik.Host
         {
             var context = SceneContext();
             context.ScriptableObjectInstallers = new ScriptableObjectInstaller[] { ScriptableObject.CreateInstance<RSNInstaller>() };
+            context.ScriptableObjectInstallers = new System.Collections.Generic.List<ScriptableObjectInstaller>(context.ScriptableObjectInstallers) { HighlightCenterInstallerAsset() };
             var installers = new System.Collections.Generic.List<MonoInstaller>();
             EnvironmentObjects(installers);
             HomeObjects(installers);
             TableMenuObjects(installers);
+            ScrollObjects(installers);
+            TabsObjects(installers);
+            HighlightCenterObjects(installers);
             context.Installers = installers;
         }
 

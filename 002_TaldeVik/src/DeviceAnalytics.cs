@@ -78,7 +78,7 @@ public class DeviceAnalytics : MonoBehaviour {
 
 	public void LogEvent_PlatformChanged()
 	{
-		LogEvent( "PlatformChanged", PlatformAttribute, PlatformManager.instance.GetCurrentPlatformName() );
+		LogEvent( "PlatformChanged", PlatformAttribute, PlatformManager.GetCurrentPlatformName() );
 	}
 	
 	// User auth events
@@ -425,7 +425,7 @@ public class DeviceAnalytics : MonoBehaviour {
 	{
 		// Reads PlatformManager.instance every time, so it must exist whenever any event is
 		// logged.
-		customEvent.AddAttribute( PlatformAttribute, PlatformManager.instance.GetCurrentPlatformName() );
+		customEvent.AddAttribute( PlatformAttribute, PlatformManager.GetCurrentPlatformName() );
 	}
 	
 	private void PrintEventLog( string eventName )

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using UniRx;
 using Zenject;
 using TMPro;
-using TaldeVik.States.AppStateAction;
 using TaldeVik.Core;
 using TaldeVik.Environment;
 using TaldeVik.States;

@@ -1,5 +1,8 @@
+using System.Linq;
+using TaldeVik.Data;
 using TaldeVik.Data.Repositories;
 using TaldeVik.Environment;
+using UniRx;
 using UnityEngine;
 using Zenject;
 
@@ -16,7 +19,22 @@ public class HighlightCenterInitializer : MonoBehaviour
 
     private void Start()
     {
-        
+        // The current game's content names the highlight center's feeds: its categories and its clips.
+        applicationState.CurrentGame
+            .Where(current => current != null && current.game != null)
+            .First()
+            .Do(current => game = current.game)
+            .SelectMany(current => contentRepository.Find(new ContentIdSpec(current.game.id)))
+            .Where(content => content != null && content.urls != null)
+            .TakeUntilDestroy(this)
+            .Subscribe(content =>
+            {
+                var categoryURL = content.urls.FirstOrDefault(url => url.rel == Content.HighlightsCenterCategories)?.href;
+                var videoURL = content.urls.FirstOrDefault(url => url.rel == Content.HighlightsCenterClips)?.href;
+                if (string.IsNullOrEmpty(categoryURL) || string.IsNullOrEmpty(videoURL)) return;
+                imageAssetRepository.Add(content.image_assets);
+                highlightCenter = highlightCenterFactory.Create(categoryURL, videoURL, transform);
+            });
     }
 
     private void OnDestroy()

@@ -1,5 +1,4 @@
 using TaldeVik;
-using TaldeVik.ObservationTool;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -16,5 +16,8 @@ public enum MagicWindowActions {
     Toggle = 1 << 3,
 
     // Hold to Show
-    Hold = 1 << 4
+    Hold = 1 << 4,
+
+    // Every mode at once: HoverDetector lets an All action through whatever its mask
+    All = ~0
 }

@@ -1,10 +1,8 @@
 using System;
 using System.Globalization;
-using TaldeVik.Types;
 using TaldeVik.UI;
 using TaldeVik.States;
 using TMPro;
-using Toast;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

@@ -1,9 +1,14 @@
 using System;
 using System.Collections;
 using SolveTor;
+using TaldeVik;
+using TaldeVik.Data.Repositories;
+using TaldeVik.Environment;
 using TaldeVik.ValviviaPlayerIndex;
+using UniRx;
 using UnityEngine;
 using UnityEngine.Networking;
+using Zenject;
 
 /// <summary>
 /// Downloads player ratings from the URL in the soccer game record and passes the parsed match to
@@ -26,9 +31,17 @@ public class ValviviaPlayerIndexTab : TabBase
 
     private ValviviaData _valviviaData = new ValviviaData();
 
+    [Inject] private EnvironmentProvider environmentProvider;
+    [Inject] private IGameDataRepository gameDataRepository;
+    private IDisposable gameDataSubscription;
+
     private void Start()
     {
-        GameDataManager.instance.Subscribe(dataAddress, HandleDatabaseLoaded);
+        gameDataSubscription = environmentProvider.CurrentContent
+            .Where(content => content != null)
+            .SelectMany(content => gameDataRepository.Find(new GameDataIdSpec(content.id)))
+            .Where(gameData => gameData != null)
+            .Subscribe(HandleDatabaseLoaded);
 
         if (_view == null)
         {
@@ -37,10 +50,10 @@ public class ValviviaPlayerIndexTab : TabBase
         }
     }
 
-    private void HandleDatabaseLoaded(Database database)
+    private void HandleDatabaseLoaded(BaseGameData database)
     {
-        SoccerGameDatabase soccerDatabase = (SoccerGameDatabase) database;
-        valviviaPlayerIndexURL = soccerDatabase.game.valviviaPlayerIndexURL;
+        SoccerGameData soccerDatabase = (SoccerGameData) database;
+        valviviaPlayerIndexURL = soccerDatabase.audiPlayerIndexURL;
 
         // Each database load starts another download.
         StartPersistentCoroutine(DownloadAndParseData());
@@ -120,7 +133,7 @@ public class ValviviaPlayerIndexTab : TabBase
 
     private void OnDestroy()
     {
-        GameDataManager.instance.Unsubscribe(dataAddress, HandleDatabaseLoaded);
+        gameDataSubscription?.Dispose();
         // Also stops the download and parse coroutines so none finishes after the tab is gone.
         StopAllCoroutines();
     }

@@ -17,6 +17,7 @@ namespace RenderHeads.Media.AVProVideo
     public interface IMediaControl
     {
         void Pause();
+        bool IsPaused();
         void SeekFast(float timeMs);
         float GetCurrentTimeMs();
         void SetVolume(float volume);
@@ -147,6 +148,16 @@ namespace RenderHeads.Media.AVProVideo
             playback.Pause();
         }
 
+        public void Play()
+        {
+            if (VideoPath != null) playback.Play();
+        }
+
+        public void Pause()
+        {
+            playback.Pause();
+        }
+
         void Update()
         {
             while (pendingEvents.Count > 0) Events.Invoke(this, pendingEvents.Dequeue(), ErrorCode.None);
@@ -171,6 +182,7 @@ namespace RenderHeads.Media.AVProVideo
             public bool IsPlaying() { return playing; }
             public void Play() { playing = true; }
             public void Pause() { playing = false; }
+            public bool IsPaused() { return !playing; }
             public void SeekFast(float ms) { timeMs = Mathf.Max(0f, ms); }
             public float GetCurrentTimeMs() { return timeMs; }
             public float GetDurationMs() { return 0f; }

@@ -1,5 +1,5 @@
 // Stand-in for DOTween (DG.Tweening): tweens of a float or a colour's alpha that run on the frame
-// loop's game time, linearly, and call OnComplete when they reach their end value; sequences of
+// loop's game time, linearly unless eased (Ease.cs), and call OnComplete when they reach their end value; sequences of
 // them (Sequence.cs).
 using System;
 using System.Collections.Generic;
@@ -16,6 +16,7 @@ namespace DG.Tweening
         float elapsed;
         internal float duration;
         internal TweenCallback onComplete;
+        internal Ease ease = Ease.Linear;
 
         internal bool killed;
 
@@ -39,7 +40,7 @@ namespace DG.Tweening
         {
             elapsed += deltaTime;
             var fraction = duration <= 0f ? 1f : Mathf.Clamp01(elapsed / duration);
-            Apply(fraction);
+            Apply(EaseCurve.Evaluate(ease, fraction));
             if (fraction < 1f) return;
             IsComplete = true;
             if (onComplete != null) onComplete();
@@ -61,11 +62,26 @@ namespace DG.Tweening
         }
     }
 
+    /// <summary>Which of the engine's updates moves a tween.</summary>
+    public enum UpdateType
+    {
+        Normal,
+        Late,
+        Fixed,
+        Manual
+    }
+
     public static class TweenSettingsExtensions
     {
         public static T OnComplete<T>(this T tween, TweenCallback action) where T : Tween
         {
             tween.onComplete = action;
+            return tween;
+        }
+
+        /// <summary>Every tween here moves on the frame loop's update, whatever the time scale.</summary>
+        public static T SetUpdate<T>(this T tween, UpdateType updateType, bool isIndependentUpdate) where T : Tween
+        {
             return tween;
         }
     }

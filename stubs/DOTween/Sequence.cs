@@ -94,6 +94,13 @@ namespace DG.Tweening
             return DOTween.Start(new Tweener(f => target.rotation = Quaternion.Slerp(start, end, f)), duration);
         }
 
+        /// <summary>Shakes the scale about its start value and ends on it (the shake itself is plain).</summary>
+        public static Tweener DOShakeScale(this Transform target, float duration, float strength = 1f, int vibrato = 10, float randomness = 90f, bool fadeOut = true)
+        {
+            var start = target.localScale;
+            return DOTween.Start(new Tweener(f => target.localScale = start), duration);
+        }
+
         public static Tweener DOFieldOfView(this Camera target, float endValue, float duration)
         {
             var start = target.fieldOfView;

@@ -46,18 +46,30 @@ public class RoomOptions
 
 public class PhotonPlayer
 {
-    readonly Hashtable customProperties = new Hashtable();
+    readonly Hashtable properties = new Hashtable();
 
     public string UserId { get; set; }
 
     /// <summary>True for the player of this client.</summary>
     public bool IsLocal { get { return PhotonNetwork.IsLocalPlayer(this); } }
 
-    public Hashtable CustomProperties { get { return customProperties; } }
+    public Hashtable CustomProperties { get { return properties; } }
+
+    public Hashtable customProperties { get { return properties; } }
 
     public PhotonPlayer(string userId)
     {
         UserId = userId;
+    }
+
+    /// <summary>A player record made by the app itself (an offline stand-in player), with its actor number and properties.</summary>
+    public PhotonPlayer(bool isLocal, int actorID, Hashtable properties)
+    {
+        UserId = actorID.ToString();
+        if (properties != null)
+        {
+            foreach (var pair in properties) this.properties[pair.Key] = pair.Value;
+        }
     }
 
     public override string ToString()
@@ -109,6 +121,8 @@ public static class PhotonNetwork
 
     public static bool autoJoinLobby = true;
     public static bool connected { get; private set; }
+    public static bool connecting { get; private set; }
+    public static PhotonPlayer player { get { return localPlayer; } }
     public static bool connectedAndReady { get { return connected; } }
     public static bool insideLobby { get; private set; }
     public static Room room { get; private set; }
@@ -133,8 +147,10 @@ public static class PhotonNetwork
     public static bool ConnectUsingSettings(string gameVersion)
     {
         if (connected) return false;
+        connecting = true;
         Later(() =>
         {
+            connecting = false;
             connected = true;
             Send("OnConnectedToMaster");
             if (autoJoinLobby) JoinLobby();
@@ -183,6 +199,28 @@ public static class PhotonNetwork
         return true;
     }
 
+    public static void Disconnect()
+    {
+        Later(() =>
+        {
+            room = null;
+            insideLobby = false;
+            connected = false;
+            Send("OnDisconnectedFromPhoton");
+        });
+    }
+
+    /// <summary>Loads the scene on this machine (no other client follows).</summary>
+    public static void LoadLevel(string levelName)
+    {
+        UnityEngine.SceneManagement.SceneManager.LoadScene(levelName);
+    }
+
+    public static void Destroy(GameObject targetGo)
+    {
+        UnityEngine.Object.Destroy(targetGo);
+    }
+
     static void JoinLobby()
     {
         insideLobby = true;
@@ -203,6 +241,7 @@ public static class PhotonNetwork
             {
                 pending.Clear();
                 connected = false;
+                connecting = false;
                 insideLobby = false;
                 room = null;
                 autoJoinLobby = true;

@@ -32,7 +32,7 @@ public class PhotonVoiceSettings
     public POpusCodec.Enums.SamplingRate SamplingRate = POpusCodec.Enums.SamplingRate.Sampling24000;
 }
 
-public class PhotonView : MonoBehaviour
+public partial class PhotonView : MonoBehaviour
 {
     /// <summary>Every view belongs to this machine's player here.</summary>
     public bool isMine { get { return true; } }

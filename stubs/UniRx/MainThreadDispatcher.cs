@@ -51,6 +51,12 @@ namespace UniRx
             if (host != null) host.StopCoroutine(coroutine);
         }
 
+        /// <summary>Steps the routine once each frame (a micro coroutine yields only null) on the host.</summary>
+        public static void StartUpdateMicroCoroutine(IEnumerator routine)
+        {
+            Host.StartCoroutine(routine);
+        }
+
         internal static IObservable<bool> OnApplicationPauseAsObservable()
         {
             return Rx.Defer(() =>

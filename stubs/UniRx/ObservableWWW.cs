@@ -1,6 +1,7 @@
 // Stand-in for UniRx's ObservableWWW and WWWErrorException: each request is a UnityEngine.WWW made
-// when the observable is subscribed and followed by a coroutine on the MainThreadDispatcher;
-// a WWW that ends with an error becomes WWWErrorException.
+// when the observable is subscribed and followed by a coroutine on the MainThreadDispatcher, which
+// hands the answer on from the next frame on, as in the engine; a WWW that ends with an error becomes
+// WWWErrorException.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -48,6 +49,8 @@ namespace UniRx
         {
             using (www)
             {
+                // The engine's transfer is never seen done in the frame it starts: the answer comes on a later frame.
+                yield return null;
                 while (!www.isDone)
                 {
                     if (progress != null) progress.Report(www.progress);

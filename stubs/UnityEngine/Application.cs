@@ -80,6 +80,12 @@ namespace UnityEngine
 
         public static bool QuitRequested { get; private set; }
 
+        /// <summary>The older form of SceneManager.LoadScene.</summary>
+        public static void LoadLevel(string name)
+        {
+            SceneManagement.SceneManager.LoadScene(name);
+        }
+
         public static void OpenURL(string url)
         {
             OpenedUrls.Add(url);

@@ -35,6 +35,8 @@ namespace UnityEngine
             set { m_Volume = Mathf.Clamp01(value); }
         }
 
+        public bool playOnAwake { get; set; }
+
         public bool loop
         {
             get { return m_Loop; }

@@ -23,6 +23,7 @@ namespace UnityEngine
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+        public static float SmoothStep(float from, float to, float t) { t = Clamp01(t); t = -2f * t * t * t + 3f * t * t; return to * t + from * (1f - t); }
         public static float Exp(float p) { return (float)Math.Exp(p); }
         public static float Log(float f) { return (float)Math.Log(f); }
         public static float Log10(float f) { return (float)Math.Log10(f); }
@@ -308,14 +309,23 @@ namespace UnityEngine
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
         public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
         public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-        public Vector2 min { get { return new Vector2(x, y); } }
-        public Vector2 max { get { return new Vector2(xMax, yMax); } }
+        public Vector2 min
+        {
+            get { return new Vector2(x, y); }
+            set { width = xMax - value.x; height = yMax - value.y; x = value.x; y = value.y; }
+        }
+        public Vector2 max
+        {
+            get { return new Vector2(xMax, yMax); }
+            set { width = value.x - x; height = value.y - y; }
+        }
         public Vector2 position { get { return new Vector2(x, y); } }
         public Vector2 size { get { return new Vector2(width, height); } }
         public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
         public float xMax { get { return x + width; } }
         public float yMax { get { return y + height; } }
         public bool Contains(Vector2 p) { return p.x >= x && p.x < xMax && p.y >= y && p.y < yMax; }
+        public bool Overlaps(Rect other) { return other.xMax > x && other.x < xMax && other.yMax > y && other.y < yMax; }
     }
 
     public struct Ray

@@ -258,6 +258,11 @@ namespace UnityEngine
                 }
                 return m_Material;
             }
+            set
+            {
+                m_Material = value;
+                instanced = true;
+            }
         }
     }
 
@@ -295,6 +300,9 @@ namespace UnityEngine
         [SerializeField] float m_FieldOfView = 60f;
 
         public RenderTexture targetTexture { get; set; }
+
+        /// <summary>The far clipping plane's distance (kept; nothing is drawn).</summary>
+        public float farClipPlane { get; set; } = 1000f;
 
         /// <summary>The vertical field of view, in degrees.</summary>
         public float fieldOfView
@@ -385,12 +393,39 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>The state an Animator is in, known by its name's id.</summary>
+    public struct AnimatorStateInfo
+    {
+        readonly int hash;
+
+        public AnimatorStateInfo(int hash)
+        {
+            this.hash = hash;
+        }
+
+        public int fullPathHash { get { return hash; } }
+
+        public bool IsName(string name)
+        {
+            return hash == Animator.StringToHash(name);
+        }
+    }
+
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
+        int currentStateHash;
+
+        /// <summary>Enters the state at once (there is no animation to run): GetCurrentAnimatorStateInfo reports it.</summary>
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
+            currentStateHash = stateNameHash;
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo(currentStateHash);
         }
 
         public void SetFloat(string name, float value)
@@ -427,6 +462,22 @@ namespace UnityEngine
         /// <summary>Steps the animation by deltaTime seconds: nothing to step here.</summary>
         public void Update(float deltaTime)
         {
+        }
+
+        /// <summary>The controller's parameters: a blank controller has none.</summary>
+        public AnimatorControllerParameter[] parameters
+        {
+            get { return new AnimatorControllerParameter[0]; }
+        }
+    }
+
+    public class AnimatorControllerParameter
+    {
+        public string name;
+
+        public int nameHash
+        {
+            get { return Animator.StringToHash(name); }
         }
     }
 

@@ -104,6 +104,35 @@ namespace UnityEngine
             parentField.children.Add(this);
         }
 
+        public int childCount
+        {
+            get { return children.Count; }
+        }
+
+        /// <summary>Moves this transform to the start of its parent's children.</summary>
+        public void SetAsFirstSibling()
+        {
+            SetSiblingIndex(0);
+        }
+
+        public int GetSiblingIndex()
+        {
+            return parentField == null ? 0 : parentField.children.IndexOf(this);
+        }
+
+        public void SetSiblingIndex(int index)
+        {
+            if (parentField == null) return;
+            parentField.children.Remove(this);
+            parentField.children.Insert(Mathf.Clamp(index, 0, parentField.children.Count), this);
+        }
+
+        /// <summary>Moves the transform by the translation, in its own axes.</summary>
+        public void Translate(Vector3 translation)
+        {
+            position += rotation * translation;
+        }
+
         public Transform Find(string path)
         {
             var parts = path.Split('/');

@@ -46,6 +46,7 @@ namespace Zenject
         {
             Container = new DiContainer(ParentContainer()) { OwnerContext = this, DefaultParent = DefaultParentTransform };
             Container.Bind<Context>().FromInstance(this);
+            Container.Installing = true;
             foreach (var installer in _scriptableObjectInstallers)
             {
                 ModestTree.Assert.IsNotNull(installer, "Found null installer in '{0}'", GetType());
@@ -58,6 +59,7 @@ namespace Zenject
                 Container.Inject(installer);
                 if (installer.IsEnabled) installer.InstallBindings();
             }
+            Container.Installing = false;
             foreach (var root in InjectableRoots().ToList()) Container.InjectGameObject(root);
             Container.ResolveRoots();
         }

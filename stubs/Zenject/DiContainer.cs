@@ -100,6 +100,10 @@ namespace Zenject
 
         internal Context OwnerContext;
 
+        /// <summary>Set while the context runs its installers: the instances bound so far are injected
+        /// once every installer has run (as Zenject does), not by a resolve in between.</summary>
+        internal bool Installing;
+
         /// <summary>The transform under which prefabs made by this container are placed.</summary>
         public Transform DefaultParent { get; set; }
 
@@ -174,7 +178,8 @@ namespace Zenject
 
         internal void QueueForInject(object instance)
         {
-            if (instance != null && !injected.Contains(instance)) injectQueue.Add(instance);
+            // The container's own context (bound as Context) was injected by the parent container.
+            if (instance != null && !ReferenceEquals(instance, OwnerContext) && !injected.Contains(instance)) injectQueue.Add(instance);
         }
 
         /// <summary>Injects the instances bound so far that have not been injected yet.</summary>
@@ -266,7 +271,7 @@ namespace Zenject
 
         object ResolveContext(InjectContext ctx)
         {
-            FlushInjectQueue();
+            if (!Installing) FlushInjectQueue();
             var matches = Matches(ctx, ctx.SourceType != InjectSources.Local).ToList();
             if (matches.Count == 0)
             {
@@ -292,7 +297,7 @@ namespace Zenject
 
         IList ResolveAllContext(InjectContext ctx)
         {
-            FlushInjectQueue();
+            if (!Installing) FlushInjectQueue();
             var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(ctx.MemberType));
             foreach (var m in AllMatches(ctx).ToList()) list.Add(m.Key.GetInstance(m.Value, ctx));
             return list;
@@ -545,8 +550,11 @@ namespace Zenject
             {
                 if (ReferenceEquals(mb, alreadyInjected)) continue;
                 if (mb == OwnerContext || (mb is Context && !(mb is GameObjectContext))) continue;
-                var boundary = mb.GetComponentInParent<GameObjectContext>();
-                if (!(mb is GameObjectContext) && boundary != null && boundary != OwnerContext) continue;
+                // An object belongs to the nearest GameObjectContext above it (a context, to the one above
+                // itself), which injects it, as in Zenject; nested contexts are injected by their parent context.
+                var above = mb is GameObjectContext ? mb.transform.parent : mb.transform;
+                var boundary = above != null ? above.GetComponentInParent<GameObjectContext>() : null;
+                if (boundary != null && boundary != OwnerContext) continue;
                 Inject(mb);
             }
         }
@@ -628,8 +636,18 @@ namespace Zenject
             bool wasActive;
             var copy = CloneInactive(prefab, parentTransform, out wasActive);
             var target = copy.GetComponentInChildren<T>(true);
-            Inject(target, extraArgs);
-            InjectGameObject(copy, target);
+            var component = target as Component;
+            var boundary = component != null ? component.GetComponentInParent<GameObjectContext>() : null;
+            if (boundary != null && boundary != OwnerContext)
+            {
+                // A component under a GameObjectContext of the prefab is injected by that context, as in Zenject.
+                InjectGameObject(copy);
+            }
+            else
+            {
+                Inject(target, extraArgs);
+                InjectGameObject(copy, target);
+            }
             copy.SetActive(wasActive);
             return target;
         }

@@ -1,6 +1,6 @@
 // Stand-ins for Zenject's Factory<…> bases and BindFactory: Create makes a new object the way the
-// factory's binding says (new, a method, a copy of a prefab), injected by the container that holds
-// the binding, handing the parameters on as extra arguments.
+// factory's binding says (new, a method, a copy of a prefab, a new sub-container), injected by the
+// container that holds the binding, handing the parameters on as extra arguments.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -35,6 +35,22 @@ namespace Zenject
         public virtual TValue Create(TParam1 param)
         {
             return (TValue)Make(typeof(TValue), new object[] { TypedArg.Of(param) });
+        }
+    }
+
+    public abstract class Factory<TParam1, TParam2, TValue> : FactoryBase
+    {
+        public virtual TValue Create(TParam1 param1, TParam2 param2)
+        {
+            return (TValue)Make(typeof(TValue), new object[] { TypedArg.Of(param1), TypedArg.Of(param2) });
+        }
+    }
+
+    public abstract class Factory<TParam1, TParam2, TParam3, TValue> : FactoryBase
+    {
+        public virtual TValue Create(TParam1 param1, TParam2 param2, TParam3 param3)
+        {
+            return (TValue)Make(typeof(TValue), new object[] { TypedArg.Of(param1), TypedArg.Of(param2), TypedArg.Of(param3) });
         }
     }
 
@@ -93,6 +109,40 @@ namespace Zenject
         }
     }
 
+    /// <summary>The binder of a three-parameter factory, which may also make each object in a
+    /// sub-container of its own.</summary>
+    public class FactoryFromBinder<TParam1, TParam2, TParam3, TValue> : FactoryFromBinder<TValue>
+    {
+        public FactorySubContainerBinder<TParam1, TParam2, TParam3, TValue> FromSubContainerResolve()
+        {
+            return new FactorySubContainerBinder<TParam1, TParam2, TParam3, TValue>(this);
+        }
+    }
+
+    public class FactorySubContainerBinder<TParam1, TParam2, TParam3, TValue>
+    {
+        readonly FactoryFromBinder<TValue> binder;
+
+        internal FactorySubContainerBinder(FactoryFromBinder<TValue> binder)
+        {
+            this.binder = binder;
+        }
+
+        /// <summary>Each Create makes a new child container of the factory's, installs it with the
+        /// method and the parameters, creates its NonLazy bindings and resolves the object from it.</summary>
+        public void ByMethod(Action<DiContainer, TParam1, TParam2, TParam3> installMethod)
+        {
+            binder.Provider = (c, args) =>
+            {
+                var values = args.Select(a => a is TypedArg ? ((TypedArg)a).Value : a).ToArray();
+                var subContainer = new DiContainer(c);
+                installMethod(subContainer, (TParam1)values[0], (TParam2)values[1], (TParam3)values[2]);
+                subContainer.ResolveRoots();
+                return subContainer.Resolve<TValue>();
+            };
+        }
+    }
+
     public partial class DiContainer
     {
         public FactoryFromBinder<TValue> BindFactory<TValue, TFactory>() where TFactory : Factory<TValue>
@@ -105,10 +155,24 @@ namespace Zenject
             return BindFactoryType<TValue>(typeof(TFactory));
         }
 
+        public FactoryFromBinder<TValue> BindFactory<TParam1, TParam2, TValue, TFactory>() where TFactory : Factory<TParam1, TParam2, TValue>
+        {
+            return BindFactoryType<TValue>(typeof(TFactory));
+        }
+
+        public FactoryFromBinder<TParam1, TParam2, TParam3, TValue> BindFactory<TParam1, TParam2, TParam3, TValue, TFactory>() where TFactory : Factory<TParam1, TParam2, TParam3, TValue>
+        {
+            return (FactoryFromBinder<TParam1, TParam2, TParam3, TValue>)BindFactoryType(typeof(TFactory), new FactoryFromBinder<TParam1, TParam2, TParam3, TValue>());
+        }
+
         /// <summary>Binds the factory once (cached) with the way of making its objects.</summary>
         FactoryFromBinder<TValue> BindFactoryType<TValue>(Type factoryType)
         {
-            var binder = new FactoryFromBinder<TValue>();
+            return BindFactoryType(factoryType, new FactoryFromBinder<TValue>());
+        }
+
+        FactoryFromBinder<TValue> BindFactoryType<TValue>(Type factoryType, FactoryFromBinder<TValue> binder)
+        {
             var binding = AddBinding(new[] { factoryType }, factoryType);
             binding.Scope = BindScope.Cached;
             binding.Create = ctx =>

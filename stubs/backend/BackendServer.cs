@@ -2,7 +2,8 @@
 // file server over a data folder, on System.Net.HttpListener. A GET maps the URL path to a file
 // (path, path.json or path/index.json), replaces "{server}" in text files with this server's base
 // URL, and when the query has page or page_size, slices a page document's "results" list into
-// {count, next, previous, results}. POST, PUT and PATCH keep the body in memory for that path,
+// {count, next, previous, results}; a filter in the query (key=value) answers from path/key/value
+// when the data holds that document. POST, PUT and PATCH keep the body in memory for that path,
 // where later GETs find it (a form body is kept as a JSON object); DELETE hides the path.
 using System;
 using System.Collections.Generic;
@@ -125,7 +126,7 @@ namespace TaldeVik.Backend
 
         void Get(HttpListenerRequest request, HttpListenerResponse response, string key)
         {
-            var document = Find(key);
+            var document = Filtered(key, request.Url) ?? Find(key);
             var body = document == null ? null : document.Body;
             if (document != null && IsText(document.ContentType))
             {
@@ -143,6 +144,24 @@ namespace TaldeVik.Backend
                 response.AddHeader("ETag", "\"" + BitConverter.ToString(md5.ComputeHash(body)).Replace("-", "").ToLowerInvariant() + "\"");
             }
             Reply(response, 200, document.ContentType, body);
+        }
+
+        /// <summary>
+        /// A query filter's own document: for a pair of the query other than page and page_size, the one
+        /// found at path/key/value (e.g. clips?category=goals at clips/category/goals); null when there is none.
+        /// </summary>
+        Document Filtered(string key, Uri url)
+        {
+            return Query(url)
+                .Where(p => p.Key != "page" && p.Key != "page_size")
+                .Where(p => IsPlainSegment(p.Key) && IsPlainSegment(p.Value))
+                .Select(p => Find((key.Length == 0 ? "" : key + "/") + p.Key + "/" + p.Value))
+                .FirstOrDefault(document => document != null);
+        }
+
+        static bool IsPlainSegment(string segment)
+        {
+            return segment.Length > 0 && segment != "." && segment != ".." && segment.IndexOfAny(new[] { '/', '\\' }) < 0;
         }
 
         /// <summary>The kept document for the path, else the file it names under the data folder.</summary>

@@ -1,6 +1,8 @@
 /*
- * GameObject helpers: SetActiveSafely skips a missing object and an unchanged state.
+ * GameObject helpers: SetActiveSafely skips a missing object and an unchanged state; SetTexture
+ * puts a downloaded texture on a customization item's material.
  */
+using AssetBundleDynamicCustomization;
 using UnityEngine;
 
 namespace TaldeVik
@@ -12,6 +14,14 @@ namespace TaldeVik
             if (gameObject != null && gameObject.activeSelf != isActive)
             {
                 gameObject.SetActive(isActive);
+            }
+        }
+
+        public static void SetTexture(CustomizationItem customizationItem, Texture texture)
+        {
+            if (customizationItem != null && customizationItem.Mat != null)
+            {
+                customizationItem.Mat.mainTexture = texture;
             }
         }
     }

@@ -36,6 +36,7 @@ namespace UnityEngine.EventSystems
         }
 
         public Vector2 position { get; set; }
+        public Vector2 scrollDelta { get; set; }
     }
 
     public interface IEventSystemHandler
@@ -65,5 +66,10 @@ namespace UnityEngine.EventSystems
     public interface IPointerUpHandler : IEventSystemHandler
     {
         void OnPointerUp(PointerEventData eventData);
+    }
+
+    public interface IScrollHandler : IEventSystemHandler
+    {
+        void OnScroll(PointerEventData eventData);
     }
 }

@@ -11,6 +11,9 @@ namespace UnityEngine.UI
     {
         [SerializeField] Color m_Color = Color.white;
 
+        /// <summary>Whether the graphic takes pointer hits (kept; nothing casts rays here).</summary>
+        public bool raycastTarget { get; set; } = true;
+
         public virtual Color color
         {
             get { return m_Color; }
@@ -21,6 +24,14 @@ namespace UnityEngine.UI
         {
             get { return transform as RectTransform; }
         }
+
+        [SerializeField] Material m_Material;
+
+        public virtual Material material
+        {
+            get { return m_Material; }
+            set { m_Material = value; }
+        }
     }
 
     public abstract class MaskableGraphic : Graphic
@@ -30,6 +41,20 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] string m_Text = "";
+        [SerializeField] Font m_Font;
+        [SerializeField] int m_FontSize = 14;
+
+        public Font font
+        {
+            get { return m_Font; }
+            set { m_Font = value; }
+        }
+
+        public int fontSize
+        {
+            get { return m_FontSize; }
+            set { m_FontSize = value; }
+        }
 
         public virtual string text
         {

@@ -99,7 +99,7 @@ namespace TaldeVik.Tests.MainScene
         [Fact]
         public void TheSpotlightShowsTheBackendsContentsAndTheCollectionPagesThroughThe360Replays()
         {
-            Assert.True(Until(() => Titles<SpotlightView>().OrderBy(t => t).SequenceEqual(new[] { "East Rovers/West Athletic", "Hockey Night/", "North United/South City" })));
+            Assert.True(Until(() => Titles<SpotlightView>().OrderBy(t => t).SequenceEqual(new[] { "Aurelia/Borealis", "East Rovers/West Athletic", "Hockey Night/", "North United/South City", "Spring Open/Centre Court" })));
 
             Tab(1).TabToggle.isOn = true;
             Assert.True(Until(() => Titles<CollectionView>().SequenceEqual(Enumerable.Range(1, 8).Select(i => "360/360 replay " + i))));
@@ -180,7 +180,7 @@ namespace TaldeVik.Tests.MainScene
             // The source asks again on its timer's next tick, 10 to 20 seconds on.
             EngineLoop.Run(20);
             Assert.True(Until(() => Titles<SpotlightView>().Contains("Late Game/")));
-            Assert.Equal(new[] { "East Rovers/West Athletic", "Final replay/", "Late Game/" }, Titles<SpotlightView>().OrderBy(t => t));
+            Assert.Equal(new[] { "Aurelia/Borealis", "East Rovers/West Athletic", "Final replay/", "Late Game/", "Spring Open/Centre Court" }, Titles<SpotlightView>().OrderBy(t => t));
             Assert.Equal("Late Game", Find("late-ch").text_assets.First(a => a.key == "cdi-title-a").text);
             Assert.Null(Find("rsn-ch1"));
         }

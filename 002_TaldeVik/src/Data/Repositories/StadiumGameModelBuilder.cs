@@ -39,7 +39,7 @@ namespace Data.Repositories
                     string gameUrl = content.urls.FirstOrDefault(urlAsset => urlAsset.rel == Content.GameUrl)?.href;
                     string povsUrl = content.urls.FirstOrDefault(urlAsset => urlAsset.rel == Content.PovsUrl)?.href;
 
-                    var getGameStatus = Api.GetGame(gameUrl);
+                    var getGameStatus = Api.GetGame(gameUrl).Replay(1).RefCount();
                     var getPovsMetadata = Api.GetPovs(povsUrl);
 
                     getGameStatus.Subscribe(game =>

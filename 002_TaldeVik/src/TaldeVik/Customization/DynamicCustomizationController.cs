@@ -1,5 +1,6 @@
 namespace TaldeVik.Customization
 {
+    using System;
     using System.Collections;
     using System.Linq;
     using AssetBundleDynamicCustomization;

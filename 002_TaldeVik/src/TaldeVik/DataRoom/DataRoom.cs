@@ -25,6 +25,7 @@ namespace TaldeVik.DataRoom
 				.Where(game => game != null)
 				.TakeUntilDestroy(this)
 				.Select(game => game.urls.FirstOrDefault(urlAsset => urlAsset.rel == "data-room-url")?.href)
+				.Where(url => !string.IsNullOrEmpty(url))
 				.SelectMany(url => FetchUtils<ElementData>.Fetch(url))
 				.CatchIgnore((System.Exception ex) =>
 				{

@@ -2,7 +2,6 @@
  * Binds the generic paginated data source to clip data, adding nothing of its own.
  */
 using TaldeVik.Core;
-using UI.HighlightCenter;
 using UnityEngine;
 using Zenject;
 

@@ -8,9 +8,9 @@ using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.Networking;
 using Zenject;
+using TaldeVik.Core;
 using TaldeVik.HighlightCenter.State;
 using LorraRex;
-using TaldeVik.HighlightCenter.Playback;
 
 namespace TaldeVik.HighlightCenter {
     public class ShowNextQueuedVideoSignal : Signal<ShowNextQueuedVideoSignal, Clip, float> { }

@@ -7,9 +7,6 @@ using UnityEngine.UI;
 using TMPro;
 using UniRx;
 using TaldeVik.Core;
-using EmbeddedApplication.HcApplicationControllers.HcVideoCenterController.Content;
-using EmbeddedApplication.Playback;
-using TaldeVik.HighlightCenter.Playback;
 using Zenject;
 
 namespace TaldeVik.HighlightCenter {

@@ -26,7 +26,7 @@ namespace TaldeVik.HighlightCenter {
 
             this.gameObject.SetActive(isActive);
             Debug.Log(message);
-            this.gameObject.GetComponentInChildren<TextMeshProUGUI>().text = message;
+            this.gameObject.GetComponentInChildren<TextMeshProUGUI>(true).text = message;
         }
     }
 }

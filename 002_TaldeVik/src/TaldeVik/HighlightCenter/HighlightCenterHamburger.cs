@@ -26,7 +26,7 @@ namespace TaldeVik.HighlightCenter
         [Inject]
         private OpenCategoryListSignal openCategoryListSignal = default;
         [Inject]
-        private HighlightCenter.State.HighlightCenterState highlightCenterState = default;
+        private State.HighlightCenterState highlightCenterState = default;
 
         private System.IDisposable disposable = null;
 

@@ -80,7 +80,7 @@ namespace TaldeVik.HighlightCenter
                 .Where(range => range.max >= highlightCenterState.GetCurrentClipList().Value.Count - LoadNextPageElementBuffer) // start loading when only a few elements remain
                 .Where(range => !isWaitingForRefresh) // Prevent loading duplicate pages while scrolling before the list refreshes
                 .SelectMany(_ => { highlightCenterState.SetLoading(true); return clipDataSource.LoadNextPage(); }) // Fetch next page
-                .Subscribe(_ => { highlightCenterState.SetLoading(false); isWaitingForRefresh = true; }).AddTo(currentScrollDisposable);
+                .Subscribe(page => { highlightCenterState.SetLoading(false); isWaitingForRefresh = true; if (page != null) highlightCenterState.AddClips(highlightCenterState.CurrentCategory.Value.id, page.results); }).AddTo(currentScrollDisposable);
             
             highlightCenterState.CurrentClip.Where(clip => clip != null) // Only process non-null values
                 .Select(clip => highlightCenterState.GetCurrentClipList().Value.FindIndex(item => clip == item)) // convert the clip object to an index location

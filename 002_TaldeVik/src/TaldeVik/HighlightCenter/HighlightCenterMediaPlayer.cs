@@ -19,6 +19,7 @@ using Zenject;
 
 namespace TaldeVik.HighlightCenter
 {
+    using MediaPlayer = RenderHeads.Media.AVProVideo.MediaPlayer;
     public class HighlightCenterMediaPlayer : MonoBehaviour
     {
         [Inject] private MediaPlayer mediaPlayer;

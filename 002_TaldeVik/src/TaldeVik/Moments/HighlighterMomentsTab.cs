@@ -5,6 +5,7 @@ using Zenject;
 
 namespace TaldeVik.Moments
 {
+    using MediaPlayer = RenderHeads.Media.AVProVideo.MediaPlayer;
     public class HighlighterMomentsTab : Coroutiner
     {
         [SerializeField]

@@ -2,7 +2,6 @@ using UnityEngine;
 using TaldeVik.Customization;
 using UnityEngine.UI;
 using TaldeVik.Core;
-using TaldeVik.Environment.States;
 using Zenject;
 
 namespace TaldeVik.Moments
@@ -28,9 +27,9 @@ namespace TaldeVik.Moments
             GameObjectUtils.SetActiveSafely(gameTimeContainer, !item.moment.is_fake);
             GameObjectUtils.SetActiveSafely(gazePlayButton.gameObject, !item.moment.is_fake);
             GameObjectUtils.SetActiveSafely(outline, item.moment.is_important);
-            TextUtils.SetText(title, item.moment.title, false);
-            TextUtils.SetText(description, item.moment.description, false);
-            TextUtils.SetText(gametimeText, item.moment.game_time, false);
+            TextUtils.SetText(title, item.moment.title);
+            TextUtils.SetText(description, item.moment.description);
+            TextUtils.SetText(gametimeText, item.moment.game_time);
 
             if (!string.IsNullOrEmpty(item.moment.thumbnail) )
             {

@@ -6,7 +6,6 @@ using Zenject;
 using TaldeVik;
 using TaldeVik.Utils;
 using TaldeVik.UI;
-using TaldeVik.Tabs.Predictions;
 using System;
 using SolveTor.WelnoNexTennisDataAPI;
 

@@ -1,6 +1,5 @@
 using TaldeVik;
 using TaldeVik.Customization;
-using TaldeVik.IntegrationSdk.TypeScript;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;

@@ -45,12 +45,12 @@ namespace TaldeVik.UI
 
         public bool IsAtEnd(Vector2 scroll)
         {
-            return scroll.x <= (1 - Mathf.Epsilon);
+            return scroll.x >= (1 - Mathf.Epsilon);
         }
 
         public bool IsAtStart(Vector2 scroll)
         {
-            return scroll.x >= Mathf.Epsilon;
+            return scroll.x <= Mathf.Epsilon;
         }
 
         public float ScrollDirectionMultiplier => 1;

@@ -56,8 +56,8 @@ namespace TaldeVik.UI
 			homeTeamName.text = item.Home.Team.abbreviation;
             awayTeamName.text = item.Away.Team.abbreviation;
 
-            homeColor = item.Home.Team.useSecondaryColor ? item.Home.Team.primaryColor.ParseColor() : item.Home.Team.secondaryColor.ParseColor();
-            awayColor = item.Away.Team.useSecondaryColor ? item.Away.Team.primaryColor.ParseColor() : item.Away.Team.secondaryColor.ParseColor();
+            homeColor = item.Home.Team.useSecondaryColor ? item.Home.Team.secondaryColor.ParseColor() : item.Home.Team.primaryColor.ParseColor();
+            awayColor = item.Away.Team.useSecondaryColor ? item.Away.Team.secondaryColor.ParseColor() : item.Away.Team.primaryColor.ParseColor();
             
 			RefreshTeamStats(item);
         }

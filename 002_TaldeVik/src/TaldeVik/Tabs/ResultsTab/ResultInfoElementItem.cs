@@ -35,7 +35,7 @@ namespace TaldeVik.Tabs.ResultsTab
         {
             rank.SetText(string.Empty);
             countryName.SetText(string.Empty);
-            athelete.SetText(string.Empty);
+            athelete.text = string.Empty;
             time.SetText(string.Empty);
         }
         public void Receive(ResultsInfoTab infoEvent)

@@ -44,7 +44,7 @@ namespace TaldeVik.Tabs.ResultsTab
             public string result_category;
             public bool has_teams;
         }
-        [SerializeField]
+        [System.Serializable]
         public class ResultsTabHolder
         {
             public ResultsTab tabLeft;
@@ -126,8 +126,8 @@ namespace TaldeVik.Tabs.ResultsTab
                 .TakeUntilDestroy(this)
                 .Subscribe(loading =>
                 {
-                    loadingUI.SetBool(LOADING_ANIM_BOOl, !loading);
-                    animatorContainer.SetActive(!loading);
+                    loadingUI.SetBool(LOADING_ANIM_BOOl, loading);
+                    animatorContainer.SetActive(loading);
                 });
             #endregion
         }

@@ -43,6 +43,7 @@ namespace TaldeVik.Tabs.Stats
         {
             applicationState.CurrentGame
                 .Where(game => game != null)
+                .First()
                 .TakeUntilDestroy(this)
                 .Subscribe(HandleDatabaseLoaded);        
         }
@@ -60,6 +61,7 @@ namespace TaldeVik.Tabs.Stats
                 .Where(currentGame => currentGame != null)
                 .TakeUntilDestroy(this)
                 .SelectMany(gameData => contentRepository.Find(new ContentIdSpec(gameData.game.id)))
+                .Where(data => data != null)
                 .Subscribe(data => imageAssetRepository.Add(data.image_assets));
             
             if (!string.IsNullOrEmpty(game.game.statsUrl))

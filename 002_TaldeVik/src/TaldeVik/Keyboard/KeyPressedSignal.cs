@@ -1,0 +1,6 @@
+/*
+ * Declares a Zenject signal announcing a key press, carrying the text the key types.
+ */
+namespace TaldeVik.Keyboard {
+	public class KeyPressedSignal : Zenject.Signal<KeyPressedSignal, string> {}
+}

@@ -1,0 +1,12 @@
+/*
+ * A pooled row of the tennis draw list: the final's cell of a singles draw (RGDrawSinglesFinal), given the match URLs it fetches.
+ */
+using SolveTor.WelnoNexTennisDataAPI;
+using TaldeVik.UI;
+
+namespace Taldevik.Series
+{
+    public interface IRGDrawSinlgesFinal : IDataScrollElement<RGDrawMatchUrl>
+    {
+    }
+}
