@@ -362,7 +362,7 @@ namespace TaldeVik.Host
             return new ScrollButton { rootObject = detector.gameObject, hoverDetector = detector };
         }
 
-        /// <summary>The list of moments inside the highlights tab's view: one MomentView per row.</summary>
+        /// <summary>The list of moments inside the highlights tab's view: one MomentView per row, whose play button plays its moment.</summary>
         static void AddMomentsList(GameObject momentsTab)
         {
             var viewRoot = momentsTab.transform.Find("View").gameObject;
@@ -398,7 +398,9 @@ namespace TaldeVik.Host
             Set(moment, "gametimeText", Child<Text>(gameTime, "Text"));
             Set(moment, "thumbnail", UrlImage(moment.gameObject, "Thumbnail"));
             Set(moment, "outline", TabPanel(moment.gameObject, "Outline", false));
-            Set(moment, "gazePlayButton", Child<Button>(moment.gameObject, "Play"));
+            var play = Child<Button>(moment.gameObject, "Play");
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(play.onClick, moment.PlayActionMoment);
+            Set(moment, "gazePlayButton", play);
             Set(moment, "_pushNotificationUI", TabPanel(moment.gameObject, "Notify", false));
             return layout;
         }

@@ -28,29 +28,6 @@ namespace TaldeVik.Tests.MainScene
             get { return Scene.Resolve<MediaPlayer>(); }
         }
 
-        /// <summary>Opens a content of the backend (a spotlight game, a TV channel or a 360 replay) as the home does
-        /// once the default environment is up: its model is built, if it has a builder, then the provider loads it.</summary>
-        protected static void Open(string contentId)
-        {
-            // The default environment (the lounge on the 180 screen) is up first, with the content panel shown.
-            Assert.True(Until(() => Scene.Resolve<CDIViewState>().IsActive.Value));
-            var repository = Scene.Resolve<IContentRepository>();
-            bool spotlight = false, collection = false;
-            repository.FindSpotlight().Subscribe(_ => spotlight = true);
-            repository.FindCollection(PaginationSpec<Content>.Creat(8)).Subscribe(_ => collection = true);
-            Assert.True(Until(() => spotlight && collection));
-            Content content = null;
-            Assert.True(Until(() =>
-            {
-                repository.Find(new ContentIdSpec(contentId)).Subscribe(c => content = c);
-                return content != null;
-            }));
-            var built = content.ModelBuilder == null;
-            if (!built) content.ModelBuilder.Build(content.id).Subscribe(_ => built = true);
-            Assert.True(Until(() => built));
-            Environment.LoadContent(contentId);
-        }
-
         protected static bool Playing(string videoId)
         {
             return Player.VideoPath != null && Player.VideoPath.EndsWith("?v=" + videoId);

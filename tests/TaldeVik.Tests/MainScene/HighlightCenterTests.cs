@@ -43,19 +43,6 @@ namespace TaldeVik.Tests.MainScene
             }
         }
 
-        /// <summary>Opens a content of the backend's list as the home does, once its model is built.</summary>
-        static void Open(string contentId)
-        {
-            var contents = Scene.Resolve<IContentRepository>();
-            var built = false;
-            contents.FindSpotlight()
-                    .SelectMany(_ => contents.Find(new ContentIdSpec(contentId)))
-                    .SelectMany(content => content.ModelBuilder.Build(content.id))
-                    .Subscribe(_ => built = true);
-            Assert.True(Until(() => built));
-            Scene.Resolve<EnvironmentProvider>().LoadContent(contentId);
-        }
-
         static T[] Rows<T>() where T : Component
         {
             var list = Object.FindObjectOfType<HighlightCenterList>();

@@ -3,6 +3,11 @@ using System.Linq;
 using System.Reflection;
 using TaldeVik.Backend;
 using TaldeVik.Configuration;
+using TaldeVik.Data;
+using TaldeVik.Data.Repositories;
+using TaldeVik.Environment;
+using UniRx;
+using Xunit;
 using TaldeVik.Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -44,6 +49,29 @@ namespace TaldeVik.Tests.MainScene
         protected static DiContainer Scene
         {
             get { return Object.FindObjectsOfType<SceneContext>().First().Container; }
+        }
+
+        /// <summary>Opens a content of the backend (a spotlight game, a TV channel or a 360 replay) as the home does
+        /// once the default environment is up: its model is built, if it has a builder, then the provider loads it.</summary>
+        protected static void Open(string contentId)
+        {
+            // The default environment (the lounge on the 180 screen) is up first, with the content panel shown.
+            Assert.True(Until(() => Scene.Resolve<CDIViewState>().IsActive.Value));
+            var repository = Scene.Resolve<IContentRepository>();
+            bool spotlight = false, collection = false;
+            repository.FindSpotlight().Subscribe(_ => spotlight = true);
+            repository.FindCollection(PaginationSpec<Content>.Creat(8)).Subscribe(_ => collection = true);
+            Assert.True(Until(() => spotlight && collection));
+            Content content = null;
+            Assert.True(Until(() =>
+            {
+                repository.Find(new ContentIdSpec(contentId)).Subscribe(c => content = c);
+                return content != null;
+            }));
+            var built = content.ModelBuilder == null;
+            if (!built) content.ModelBuilder.Build(content.id).Subscribe(_ => built = true);
+            Assert.True(Until(() => built));
+            Scene.Resolve<EnvironmentProvider>().LoadContent(contentId);
         }
 
         /// <summary>Steps frames until the condition holds, for at most ten seconds (HTTP answers come in on later frames).</summary>

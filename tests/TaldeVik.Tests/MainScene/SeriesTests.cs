@@ -22,18 +22,6 @@ namespace TaldeVik.Tests.MainScene
             get { return Object.FindObjectOfType<SeriesTennisTab>(); }
         }
 
-        static void Open(string contentId)
-        {
-            var contents = Scene.Resolve<IContentRepository>();
-            var built = false;
-            contents.FindSpotlight()
-                    .SelectMany(_ => contents.Find(new ContentIdSpec(contentId)))
-                    .SelectMany(content => content.ModelBuilder.Build(content.id))
-                    .Subscribe(_ => built = true);
-            Assert.True(Until(() => built));
-            Scene.Resolve<EnvironmentProvider>().LoadContent(contentId);
-        }
-
         static T[] Cells<T>() where T : Component
         {
             return Tab == null ? new T[0] : Tab.transform.Find("Draw").GetComponent<ScrollRect>().content.GetComponentsInChildren<T>(true);

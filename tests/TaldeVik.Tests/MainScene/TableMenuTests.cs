@@ -42,19 +42,6 @@ namespace TaldeVik.Tests.MainScene
             get { return new PointerEventData(EventSystem.current); }
         }
 
-        /// <summary>Opens a content of the backend's list as the home does: its model (game data, POVs) is built, then it becomes the current content.</summary>
-        static void Open(string contentId)
-        {
-            var contents = Scene.Resolve<IContentRepository>();
-            var built = false;
-            contents.FindSpotlight()
-                    .SelectMany(_ => contents.Find(new ContentIdSpec(contentId)))
-                    .SelectMany(content => content.ModelBuilder.Build(content.id))
-                    .Subscribe(_ => built = true);
-            Assert.True(Until(() => built));
-            Environment.LoadContent(contentId);
-        }
-
         static string[] Labels()
         {
             return Buttons.Select(b => b.text.text).ToArray();

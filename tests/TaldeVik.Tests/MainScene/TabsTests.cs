@@ -26,19 +26,6 @@ namespace TaldeVik.Tests.MainScene
             get { return Scene.Resolve<EnvironmentProvider>(); }
         }
 
-        /// <summary>Opens a content of the backend's list as the home does: its model is built, then it becomes the current content.</summary>
-        protected static void Open(string contentId)
-        {
-            var contents = Scene.Resolve<IContentRepository>();
-            var built = false;
-            contents.FindSpotlight()
-                    .SelectMany(_ => contents.Find(new ContentIdSpec(contentId)))
-                    .SelectMany(content => content.ModelBuilder.Build(content.id))
-                    .Subscribe(_ => built = true);
-            Assert.True(Until(() => built));
-            Environment.LoadContent(contentId);
-        }
-
         /// <summary>The active components of a kind under the tab, in the order of the hierarchy.</summary>
         protected static T[] Shown<T>(Component tab) where T : Component
         {
@@ -196,8 +183,7 @@ namespace TaldeVik.Tests.MainScene
             Assert.True(Field<GameObject>(moments()[0], "outline").activeSelf);
             Assert.Equal("of-cam1", Environment.CurrentContentVideo.Value.VideoId);
 
-            // The row's play button calls PlayActionMoment.
-            moments()[1].PlayActionMoment();
+            Field<Button>(moments()[1], "gazePlayButton").onClick.Invoke();
 
             Assert.Equal("of-goal2", Environment.CurrentContentVideo.Value.VideoId);
             Assert.Equal("Equaliser", VideoManager.Instance.playingMoment.Value.moment.title);
