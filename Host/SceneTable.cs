@@ -40,6 +40,7 @@ namespace TaldeVik.Host
             EngineLoop.Assets["Prefabs/LivatarHalo"] = LivatarHaloPrefab();
             EngineLoop.Assets["Prefabs/UniWebView"] = UniWebViewPrefab();
             EngineLoop.Assets["Prefabs/VrWebView"] = VrWebViewPrefab();
+            VrWebViewParts((GameObject)EngineLoop.Assets["Prefabs/VrWebView"]);
             EngineLoop.Scenes[FirstScene] = StartScene;
             EngineLoop.Scenes["CardboardModeSelect"] = CardboardModeSelectScene;
             EngineLoop.Scenes["SplashScreen"] = SplashScreen;
@@ -163,6 +164,7 @@ namespace TaldeVik.Host
             ScrollObjects(installers);
             TabsObjects(installers);
             HighlightCenterObjects(installers);
+            SignInObjects();
             context.Installers = installers;
         }
 

@@ -29,7 +29,10 @@ public class ContentLoaderAuthenticationProxy : IContentLoader
                 Force a cable auth. Listen on observable for when user is cable authed and then JIT load the content. 
                 Essentially this proxy for discovery.LoadGame enables authentication (to get PA key) AND just-in-time game loading in this case.
              */
-            return authorizationService.IsAuthorized.First(isAuthorized => isAuthorized)
+            // Subscribed here, not by the caller: a new TV programming (a timer's, or the one fetched below)
+            // re-renders the home, whose tile disposes its subscription, and the load would be dropped.
+            var signedInAndLoaded = new AsyncSubject<Unit>();
+            authorizationService.IsAuthorized.First(isAuthorized => isAuthorized)
                 .Do(_ =>
                 {
                     NotificationsManager.CloseAllViewsOfType(NotificationViewType.CableAuthLogin);
@@ -51,6 +54,8 @@ public class ContentLoaderAuthenticationProxy : IContentLoader
                 }
                 )
                 .Select(_ => UniRx.Unit.Default)
+                .Subscribe(signedInAndLoaded);
+            return signedInAndLoaded
                 .DoOnSubscribe(() =>
                 {
                     authorizationService.AuthenticationService.Authenticate();

@@ -10,6 +10,8 @@ public interface IWebView
   void OpenUrl(string url, bool clearCookies = false);
   void AddScheme(string scheme);
   void Close();
+  void ClearCookies();
   IObservable<Uri> OnMessageReceieved();
+  IObservable<Uri> OnPageFinished();
   IReadOnlyReactiveProperty<bool> IsActive { get; }
 }

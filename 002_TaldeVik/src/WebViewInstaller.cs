@@ -1,8 +1,10 @@
 /*
  * Registers WebViewProvider as a singleton and binds WebViewFactory to choose a prefab by
  * platform. Each prefab is instantiated through the container, so injected fields such as the
- * keyboard signal are filled.
+ * keyboard signal are filled. A plain IWebView (for services that keep a web view of their own)
+ * is a new one from the same factory.
  */
+using TaldeVik.Keyboard;
 using UnityEngine;
 using Zenject;
 
@@ -15,6 +17,12 @@ public class WebViewInstaller : ScriptableObjectInstaller
 	public override void InstallBindings()
 	{
 		Container.BindInterfacesAndSelfTo<WebViewProvider>().AsSingle();
+		Container.Bind<IWebView>().FromMethod(ctx => ctx.Container.Resolve<WebViewFactory>().Create());
+
+		Container.DeclareSignal<KeyPressedSignal>();
+		Container.DeclareSignal<EnterKeyPressedSignal>();
+		Container.DeclareSignal<BackspacePressedSignal>();
+		Container.DeclareSignal<KeyboardDismissedSignal>();
 
 		Container.BindFactory<IWebView, WebViewFactory>().FromMethod((container) =>
 		{

@@ -138,7 +138,7 @@ namespace UniRx
         /// <summary>The first value; a source that ends with none ends in an error (InvalidOperationException), as in UniRx.</summary>
         public static IObservable<T> First<T>(this IObservable<T> source)
         {
-            return Rx.FirstAsync(source);
+            return FirstOf(source, _ => true);
         }
 
         public static IObservable<T> DistinctUntilChanged<T>(this IObservable<T> source)

@@ -33,6 +33,11 @@ namespace UniRx
             return Request(() => new WWW(url, postData, headers ?? new Dictionary<string, string>()), progress);
         }
 
+        public static IObservable<string> Post(string url, WWWForm content, IProgress<float> progress = null)
+        {
+            return Post(url, content, null, progress);
+        }
+
         public static IObservable<string> Post(string url, WWWForm content, Dictionary<string, string> headers, IProgress<float> progress = null)
         {
             var all = new Dictionary<string, string>(headers ?? new Dictionary<string, string>());

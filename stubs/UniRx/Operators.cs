@@ -33,7 +33,7 @@ namespace UniRx
 
         public static IObservable<T> First<T>(this IObservable<T> source, Func<T, bool> predicate)
         {
-            return Rx.FirstAsync(source, predicate);
+            return FirstOf(source, predicate);
         }
 
         public static IObservable<T> FirstOrDefault<T>(this IObservable<T> source, Func<T, bool> predicate)

@@ -1,7 +1,9 @@
-// Stand-in for UniWebView (a native browser laid over the screen): no browser exists here, so no page
-// is drawn and none finishes loading. The view keeps the URL it is asked to load, its frame and the
-// URL schemes added; a load of a URL in an added scheme comes back as a message, as a redirect to it
-// does. Show and Hide call their completion after the transition time; no cookie is ever set.
+// Stand-in for UniWebView (a native browser laid over the screen): nothing is drawn. Each view is a
+// browsing session (WebBrowser.WebPageSession): Load fetches an http(s) page over HTTP and reports
+// OnPageFinished(status, url) on the frame loop; a URL in an added scheme (asked for, or reached by
+// a link, form or redirect) comes back as OnMessageReceived instead of a load. Navigate and Submit
+// stand for the user's click on a link and on the form's button. Cookies are kept in one jar (read
+// by GetCookie). Show and Hide call their completion after the transition time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -54,21 +56,35 @@ public class UniWebView : MonoBehaviour
     public event OrientationChangedDelegate OnOreintationChanged;
     public event ShouldCloseDelegate OnShouldClose;
 
-    readonly List<string> schemes = new List<string>();
+    [NonSerialized] WebBrowser.WebPageSession session;
 
-    /// <summary>The URL last asked for.</summary>
-    public string Url { get; private set; }
+    WebBrowser.WebPageSession Session
+    {
+        get
+        {
+            return session ?? (session = new WebBrowser.WebPageSession(
+                url => { var handler = OnMessageReceived; if (handler != null) handler(this, new UniWebViewMessage(url)); },
+                (status, url) => { var handler = OnPageFinished; if (handler != null) handler(this, status, url); }));
+        }
+    }
+
+    /// <summary>The URL last asked for (or reached by a link, form or redirect); the page's links and form fields.</summary>
+    public string Url { get { return Session.Url; } }
+    public List<string> Links { get { return Session.Links; } }
+    public Dictionary<string, string> Fields { get { return Session.Fields; } }
+    public bool IsLoading { get { return Session.IsLoading; } }
     public Rect Frame { get; private set; }
     public bool Visible { get; private set; }
     public bool ZoomEnabled { get; private set; }
 
     public static void ClearCookies()
     {
+        WebBrowser.WebPageSession.ClearCookies();
     }
 
     public static string GetCookie(string url, string key)
     {
-        return "";
+        return WebBrowser.WebPageSession.GetCookie(url, key);
     }
 
     public void SetFrame(Rect frame)
@@ -83,15 +99,34 @@ public class UniWebView : MonoBehaviour
 
     public void AddUrlScheme(string scheme)
     {
-        if (!schemes.Contains(scheme)) schemes.Add(scheme);
+        Session.AddScheme(scheme);
     }
 
     public void Load(string url, bool skipEncoding = false)
     {
-        Url = url;
-        var colon = url == null ? -1 : url.IndexOf(':');
-        var handler = OnMessageReceived;
-        if (colon > 0 && schemes.Contains(url.Substring(0, colon)) && handler != null) handler(this, new UniWebViewMessage(url));
+        Session.Load(url);
+    }
+
+    /// <summary>The user's click on a link of the page (or a redirect the page makes).</summary>
+    public void Navigate(string url)
+    {
+        Session.Navigate(url);
+    }
+
+    /// <summary>The user types into a field of the page's form and submits it.</summary>
+    public void SetField(string name, string value)
+    {
+        Session.Fields[name] = value;
+    }
+
+    public void Submit()
+    {
+        Session.Submit();
+    }
+
+    void OnDestroy()
+    {
+        Session.Stop();
     }
 
     public bool Show(bool fade = false, UniWebViewTransitionEdge edge = UniWebViewTransitionEdge.None, float duration = 0.4f, Action completionHandler = null)

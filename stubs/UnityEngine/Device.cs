@@ -13,6 +13,7 @@ namespace UnityEngine
         public static int height { get; set; } = 1080;
         public static float dpi { get; set; } = 400f;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 
         static Screen()
         {
@@ -22,6 +23,7 @@ namespace UnityEngine
                 height = 1080;
                 dpi = 400f;
                 sleepTimeout = SleepTimeout.SystemSetting;
+                orientation = ScreenOrientation.LandscapeLeft;
             };
         }
     }

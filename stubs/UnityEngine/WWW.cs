@@ -61,7 +61,7 @@ namespace UnityEngine
                     result.statusLine = "HTTP/1.1 200 OK";
                     return result;
                 }
-                var request = (HttpWebRequest)WebRequest.Create(url);
+                var request = (HttpWebRequest)WebRequest.Create(NetworkHosts.Resolve(url));
                 request.Method = method;
                 request.Timeout = request.ReadWriteTimeout = TimeoutMs;
                 if (headers != null)
@@ -221,6 +221,12 @@ namespace UnityEngine
 
         public void Dispose()
         {
+        }
+
+        /// <summary>Decodes a form-URL-encoded s ('+' and %xx).</summary>
+        public static string UnEscapeURL(string s)
+        {
+            return s == null ? null : WebUtility.UrlDecode(s);
         }
 
         /// <summary>Form-URL-encodes s, lower-case hex as Unity writes it.</summary>

@@ -59,6 +59,7 @@ namespace Zenject
                 Container.Inject(installer);
                 if (installer.IsEnabled) installer.InstallBindings();
             }
+            ZenjectBinding.InstallAll(this, InjectableRoots().ToList());
             Container.Installing = false;
             foreach (var root in InjectableRoots().ToList()) Container.InjectGameObject(root);
             Container.ResolveRoots();

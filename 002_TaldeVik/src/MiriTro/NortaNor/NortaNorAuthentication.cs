@@ -79,7 +79,7 @@ namespace MiriTro.NortaNor
             ValidateToken.Request(this.config, deeplink.access_token)
                 .CatchIgnore((WWWErrorException ex) =>
                 {
-                    if (ex.StatusCode == 401)
+                    if ((int)ex.StatusCode == 401)
                     {
                         Debug.LogError($"{DebugTag}Deeplink has invalid access_token");
                     }

@@ -1,5 +1,5 @@
 using System;
-using TaldeVik.Configuration.ConfigurationManager;
+using static TaldeVik.Configuration.ConfigurationManager;
 using UniRx;
 using UnityEngine;
 using Zenject;
@@ -49,7 +49,7 @@ namespace TaldeVik.Security
                 if (ex is WWWErrorException)
                 {
                     var wwwError = ex as WWWErrorException;
-                    if (wwwError.StatusCode == 401 || wwwError.StatusCode == 403)
+                    if ((int)wwwError.StatusCode == 401 || (int)wwwError.StatusCode == 403)
                     {
                         Debug.LogWarning("[Authentication] Auth To be Reset in the Web request");
                     }

@@ -15,7 +15,7 @@ namespace TaldeVik.Security
             Container.BindInterfacesAndSelfTo<FoxAuthenticationService>().AsSingle().WithArguments(ApplicationState.DeviceID);
             Container.BindInterfacesAndSelfTo<FoxAuthorizationService>().AsSingle();
             Container.Bind<IAkamaiAuthorizationService>().To<StubAuthorizationService>().AsSingle();
-            Container.BindInterfacesAndSelfTo<AutomaticAuthViewController>().AsCached();
+            Container.BindInterfacesAndSelfTo<CDIAuthViewController>().AsCached();
             Container.BindInterfacesAndSelfTo<AuthenticationAnalytics>().AsSingle();
         }
     }

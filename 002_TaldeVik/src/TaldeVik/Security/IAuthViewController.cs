@@ -1,6 +1,6 @@
 /*
  * Leads the user through sign-in for a protected stream (StartAuth with that stream's
- * authorization service); AutomaticAuthViewController implements it.
+ * authorization service); AutomaticAuthViewController, AuthViewController and CDIAuthViewController implement it.
  */
 using System;
 

@@ -1,0 +1,6 @@
+/*
+ * Declares a Zenject signal announcing that the keyboard's enter key was pressed.
+ */
+namespace TaldeVik.Keyboard {
+	public class EnterKeyPressedSignal : Zenject.Signal<EnterKeyPressedSignal> {}
+}
