@@ -44,6 +44,8 @@ namespace TaldeVik.Host
             EngineLoop.Scenes["CardboardModeSelect"] = CardboardModeSelectScene;
             EngineLoop.Scenes["SplashScreen"] = SplashScreen;
             EngineLoop.Scenes["Taldevik"] = TaldevikScene;
+            EngineLoop.Scenes["MainMenu"] = MainMenuScene;
+            RegisterOldVersionScenes();
         }
 
         public static ProjectContext BuildProjectContext()

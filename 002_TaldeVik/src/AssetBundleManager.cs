@@ -242,7 +242,7 @@ public static class AssetBundleManager
         }
     }
 
-    static void UnloadAll(bool allObjects = false)
+    public static void UnloadAll(bool allObjects = false)
     {
         foreach (var keyValuePair in dictAssetBundleRefs)
         {

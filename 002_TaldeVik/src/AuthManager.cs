@@ -133,7 +133,7 @@ public class AuthManager : MonoBehaviour
         }
 
         string platformString = "cardboard";
-        if (PlatformManager.instance.IsOVR())
+        if (PlatformManager.IsOVR())
             platformString = "ovr";
 
         redirect_uri = string.Format("taldevik-{0}-{1}://com.taldevik.connected", clientId, platformString);
@@ -142,7 +142,7 @@ public class AuthManager : MonoBehaviour
     private void Update()
     {
         // Checking health and safety menu is open, if it is and the browser has not been opened then open up browser
-        if (PlatformManager.instance.IsOVR() && AuthInitialised() && !IsAuthorized() && !browserLaunched && !OVRPlugin.userPresent && browserLaunchNeeded)
+        if (PlatformManager.IsOVR() && AuthInitialised() && !IsAuthorized() && !browserLaunched && !OVRPlugin.userPresent && browserLaunchNeeded)
         {
             browserLaunched = true;
             OpenURL();
@@ -312,7 +312,7 @@ public class AuthManager : MonoBehaviour
 
         Action confirmCallback = delegate
         {
-            if(!PlatformManager.instance.IsMagicWindow())
+            if(!PlatformManager.IsMagicWindow())
             {
                 AuthenticationDialog.Instance.ShowTakeOffHeadsetMessage();
             }
@@ -438,7 +438,7 @@ public class AuthManager : MonoBehaviour
 
         // The completion event is raised only on Cardboard; on other platforms listeners are never
         // notified.
-        if (OnAuthComplete != null && PlatformManager.instance.IsCardboard())  // ==============================  HOT FIX
+        if (OnAuthComplete != null && PlatformManager.IsCardboard())  // ==============================  HOT FIX
         {
             OnAuthComplete(authStatus);
         }

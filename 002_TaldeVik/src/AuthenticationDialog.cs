@@ -153,7 +153,7 @@ public class AuthenticationDialog : MonoBehaviour
             case MessageTypes.Tutorial:
                 // Magic-window mode shows the phone picture, otherwise the TV picture; exactly one
                 // of the two is active.
-                bool magicWindow = PlatformManager.instance.IsMagicWindow();
+                bool magicWindow = PlatformManager.IsMagicWindow();
 
                 dialogElements.keyIcon.SetActive(true);
                 dialogElements.noButton.gameObject.SetActive(true);
@@ -183,12 +183,12 @@ public class AuthenticationDialog : MonoBehaviour
         dialogElements.yesButton.gameObject.SetActive(false);
 
         // enable device images
-        if (PlatformManager.instance.IsOVR())
+        if (PlatformManager.IsOVR())
         {
             dialogElements.gearOutImage.gameObject.SetActive(true);
             dialogElements.tvImage.gameObject.SetActive(false);
         }
-        else if (PlatformManager.instance.IsCardboard())
+        else if (PlatformManager.IsCardboard())
         {
             dialogElements.phoneImage.gameObject.SetActive(false);
             dialogElements.cardboardOutImage.gameObject.SetActive(true);

@@ -1,4 +1,3 @@
-using TaldeVik.ObservationTool;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -25,6 +25,12 @@ public class CoroutineQueue
         owner = gameObject.AddComponent<Runner>();
     }
 
+    /// <summary>A queue whose coroutines run on the given behaviour (they stop with it).</summary>
+    public CoroutineQueue(MonoBehaviour owner)
+    {
+        this.owner = owner;
+    }
+
     public void EnqueueAction(IEnumerator action)
     {
         actions.Enqueue(action);

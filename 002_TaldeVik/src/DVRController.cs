@@ -28,7 +28,7 @@ public class DVRController : MonoBehaviour
 
 	private void Start()
 	{
-		if(PlatformManager.instance.IsCardboard())
+		if(PlatformManager.IsCardboard())
 		{
 			// The flat-screen menu is only created on Cardboard, so ScreenMenu stays null on other
 			// platforms and every use has to allow for that.
@@ -109,7 +109,7 @@ public class DVRController : MonoBehaviour
 
 	private IDVRMenu GetCurrentMenu()
 	{
-        if (PlatformManager.instance.IsCardboard())
+        if (PlatformManager.IsCardboard())
         {
             // In headset mode the table menu is used, otherwise the flat screen menu.
             return GvrViewer.Instance.VRModeEnabled ? TableMenu : (IDVRMenu)ScreenMenu;

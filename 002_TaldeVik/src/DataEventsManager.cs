@@ -399,7 +399,7 @@ public class DataEventsManager : Coroutiner
 
     private IEnumerator WaitForEventDeserialization(string json_string)
     {
-        SolveTor.DeserializeJob<List<GameEvent>> job = new SolveTor.DeserializeJob<List<GameEvent>>(json_string);
+        TaldeVik.DeserializeJob<List<GameEvent>> job = new TaldeVik.DeserializeJob<List<GameEvent>>(json_string);
 
         IEnumerator waitFor = job.WaitFor();
         while (waitFor.MoveNext())

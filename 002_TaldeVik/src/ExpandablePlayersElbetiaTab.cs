@@ -1,3 +1,4 @@
+using TaldeVik.Core;
 using SolveTor;
 using LorraRex;
 using UnityEngine;
@@ -83,11 +84,11 @@ public class ExpandablePlayersElbetiaTab : TabBase {
         display.nameText.text = driverData.firstName + " " + driverData.lastName;
         display.positionText.text = driverData.team;
         // Labels use a yellow colour tag before each raw value.
-        display.numberText.text = "<color=#f0c419>" + LocManager.instance.LocalizeString("76E01RMIOU") + ":</color> " + driverData.number;
-        display.ageText.text = "<color=#f0c419>" + LocManager.instance.LocalizeString("6UPLV5M65J") + ":</color> " + driverData.age;
-        display.makeText.text = "<color=#f0c419>" + LocManager.instance.LocalizeString("DDPV6MRSR9") + ":</color> " + driverData.make;
-        display.hometownText.text = "<color=#f0c419>" + LocManager.instance.LocalizeString("KTEAI49K3K") + ":</color> " + driverData.hometown;
-        display.sponsorText.text = "<color=#f0c419>" + LocManager.instance.LocalizeString("CFHDXUPBGD") + ":</color> " + driverData.sponsor;
+        display.numberText.text = "<color=#f0c419>" + LocManager.LocalizeString("76E01RMIOU") + ":</color> " + driverData.number;
+        display.ageText.text = "<color=#f0c419>" + LocManager.LocalizeString("6UPLV5M65J") + ":</color> " + driverData.age;
+        display.makeText.text = "<color=#f0c419>" + LocManager.LocalizeString("DDPV6MRSR9") + ":</color> " + driverData.make;
+        display.hometownText.text = "<color=#f0c419>" + LocManager.LocalizeString("KTEAI49K3K") + ":</color> " + driverData.hometown;
+        display.sponsorText.text = "<color=#f0c419>" + LocManager.LocalizeString("CFHDXUPBGD") + ":</color> " + driverData.sponsor;
         display.portrait.SetImage(driverData.photoURL);
     }
 }

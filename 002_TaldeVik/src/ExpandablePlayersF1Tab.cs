@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SolveTor;
-using Photon.TaldeVik;
+using TaldeVik.Core;
 using LorraRex;
 
 /// <summary>
@@ -86,10 +86,10 @@ public class ExpandablePlayersF1Tab : TabBase {
         display.flag.SetImage(driverData.flagURL);
         display.nameText.text = driverData.firstName + " " + driverData.lastName;
         display.teamText.text = driverData.team;
-        display.podiumsText.text = "<color=#969696>" + LocManager.instance.LocalizeString("T3YQWLNV12") + ":</color> " + driverData.podiums;
-        display.pointsText.text = "<color=#969696>" + LocManager.instance.LocalizeString("SUO4D38E5C") + ":</color> " + driverData.points;
-        display.highestFinishText.text = "<color=#969696>" + LocManager.instance.LocalizeString("7PSYN0W5KG") + ":</color> " + driverData.highestFinish;
-        display.highestGridText.text = "<color=#969696>" + LocManager.instance.LocalizeString("7C09WSLQSE") + ":</color> " + driverData.highestGrid;
-        display.countryText.text = "<color=#969696>" + LocManager.instance.LocalizeString("SOX7RC3SYW") + ":</color> " + driverData.country;
+        display.podiumsText.text = "<color=#969696>" + LocManager.LocalizeString("T3YQWLNV12") + ":</color> " + driverData.podiums;
+        display.pointsText.text = "<color=#969696>" + LocManager.LocalizeString("SUO4D38E5C") + ":</color> " + driverData.points;
+        display.highestFinishText.text = "<color=#969696>" + LocManager.LocalizeString("7PSYN0W5KG") + ":</color> " + driverData.highestFinish;
+        display.highestGridText.text = "<color=#969696>" + LocManager.LocalizeString("7C09WSLQSE") + ":</color> " + driverData.highestGrid;
+        display.countryText.text = "<color=#969696>" + LocManager.LocalizeString("SOX7RC3SYW") + ":</color> " + driverData.country;
     }
 }

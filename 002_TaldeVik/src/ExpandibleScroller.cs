@@ -4,6 +4,7 @@ using UniRx;
 using UniRx.Triggers;
 using Zenject;
 using TaldeVik.UI;
+using TaldeVik.Core;
 
 
 public class ExpandibleScroller : MonoBehaviour
@@ -28,6 +29,23 @@ public class ExpandibleScroller : MonoBehaviour
 
 
     const float SCROLL_SPEED = 3f;
+
+    public URLImage HighlighterImage;
+
+    public GameObject[] CreatedGameObjects { get; private set; }
+
+    public GameObject[] Init(int elementCount, System.Action<int> onElementClicked)
+    {
+        CreatedGameObjects = Init(elementCount);
+        for (int i = 0; i < CreatedGameObjects.Length; i++)
+        {
+            int index = i;
+            Button button = CreatedGameObjects[i].GetComponentInChildren<Button>();
+            if (button != null)
+                button.onClick.AddListener(() => onElementClicked(index));
+        }
+        return CreatedGameObjects;
+    }
 
     public GameObject[] Init(int elementCount)
     {

@@ -1,3 +1,4 @@
+using TaldeVik.Core;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -81,7 +82,7 @@ public class FootballPlayersTab : TabBase
     [System.Serializable]
     public class PlayerInfoDisplay
     {
-        public MultiURLImage portrait;
+        public URLImage portrait;
         public URLImage background;
         public Text firstNameText;
         public Text lastNameText;

@@ -7,6 +7,7 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using SolveTor;
+using TaldeVik.Security;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 

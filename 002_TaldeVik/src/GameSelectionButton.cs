@@ -1,3 +1,4 @@
+using TaldeVik.Core;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using SolveTor;
 using UnityEngine;
+using TaldeVik.Core;
 using UnityEngine.UI;
 
 /// <summary>
@@ -70,8 +71,8 @@ public class GameSelectionUI : Coroutiner
 	void Awake()
 	{
 		allGamesActive = DebugCommandManager.Instance.debugCommands.allGamesActive;
-		replaysUnavailableString = LorraRex.LocManager.instance.LocalizeString("ULV6HDLPUB");
-		replaysAvailableString = LorraRex.LocManager.instance.LocalizeString("6452O71KQR");
+		replaysUnavailableString = LorraRex.LocManager.LocalizeString("ULV6HDLPUB");
+		replaysAvailableString = LorraRex.LocManager.LocalizeString("6452O71KQR");
 	}
 
 	private void Start ()

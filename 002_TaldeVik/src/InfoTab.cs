@@ -1,3 +1,4 @@
+using TaldeVik.Core;
 using SolveTor;
 using UnityEngine;
 using UnityEngine.UI;
@@ -87,8 +88,8 @@ public class InfoTab : TabBase
         {
             SoccerGameDatabase soccerDatabase = (SoccerGameDatabase) database;
             // Team ids are keys into the teams collection; an unknown id makes the lookup fail.
-            homeTeam = soccerDatabase.game.teams[soccerDatabase.game.homeTeamId];
-            awayTeam = soccerDatabase.game.teams[soccerDatabase.game.awayTeamId];
+            homeTeam = soccerDatabase.game.teams[soccerDatabase.game.homeTeamID];
+            awayTeam = soccerDatabase.game.teams[soccerDatabase.game.awayTeamID];
 
             leagueName = soccerDatabase.game.leagueName;
             venueName = soccerDatabase.game.venueName;

@@ -244,9 +244,7 @@ public class MainMenuManager : Coroutiner {
     /// </summary>
     public void Activate(MenuObject.MenuName name, Action callback = null, bool tryToReactivate = false) {
         for (int i = 0; i < menuObjects.Length; ++i) {
-            // && binds tighter than ||, so with tryToReactivate true the event fires and a
-            // coroutine starts once per array entry, not only for the matching name.
-            if (menuObjects[i].name == name && !menuObjects[i].root.activeInHierarchy || tryToReactivate) {
+            if (menuObjects[i].name == name && (!menuObjects[i].root.activeInHierarchy || tryToReactivate)) {
                 if (MainMenuActivated != null) {
                     MainMenuActivated(name);
                 }
@@ -292,7 +290,7 @@ public class MainMenuManager : Coroutiner {
     /// </summary>
     public void ShowMenu(MenuObject.MenuName name, bool tryToReactivate = false) {
         for (int i = 0; i < menuObjects.Length; ++i) {
-            if (menuObjects[i].name == name && !menuObjects[i].root.activeInHierarchy || tryToReactivate) {
+            if (menuObjects[i].name == name && (!menuObjects[i].root.activeInHierarchy || tryToReactivate)) {
                 StartCoroutine(ShowMenuCoroutine(name));
             }
         }

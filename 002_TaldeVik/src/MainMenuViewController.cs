@@ -386,7 +386,7 @@ public class MainMenuViewController : Coroutiner
             SolveTor.AssetBundleMetadata temp = new SolveTor.AssetBundleMetadata();
             temp.asset_bundle = asset_bundle;
 
-            IEnumerator downloadAssetBundle = AssetBundleManager.DownloadAssetBundle(temp);
+            IEnumerator downloadAssetBundle = AssetBundleManager.DownloadAssetBundleCoroutine(temp);
             dataSource.isDownloading = true;
             // Steps the bundle enumerator by hand, one MoveNext per frame, so progress can be
             // sampled between steps; another caller setting isDownloading false ends the loop
@@ -395,7 +395,7 @@ public class MainMenuViewController : Coroutiner
             {
                 // Finished bundles plus the current bundle's fraction: with 3 bundles and the
                 // second at 0.5, progress is 1.5 and the target fraction is 1.5 / 3 = 0.5.
-                currentDownloadProgress = AssetBundleManager.getProgress() + index;
+                currentDownloadProgress = AssetBundleManager.GetProgress(asset_bundle) + index;
                 if (currentDownloadProgress < game.asset_bundles.Length)
                 {
                     // Eases toward the target instead of jumping; at lerpSpeed 0.1, loading 0.4

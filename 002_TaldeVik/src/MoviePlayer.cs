@@ -8,6 +8,7 @@ using TaldeVik;
 using TaldeVik.MediaPlayer;
 
 using SolveTor;
+using TaldeVik.Security;
 
 /// <summary>
 /// Front end that picks the player, gets tokens, syncs start time over the network, loops, and
@@ -233,7 +234,7 @@ public class MoviePlayer : Coroutiner
             }
 
             mediaPlayer.Play();
-            string videoId = videoParamsList[currentVideoIndex].ID;
+            string videoId = videoParamsList[currentVideoIndex].id;
             if (string.IsNullOrEmpty(videoId)) 
                 videoId = string.Empty;            
             DeviceAnalytics.Instance.LogEvent_VODPlayed(videoId);
@@ -345,7 +346,7 @@ public class MoviePlayer : Coroutiner
 
             if (mediaPlayer.IsPlaying() == true)
             {
-                string video_id = videoParamsList[currentVideoIndex].ID;
+                string video_id = videoParamsList[currentVideoIndex].id;
                 if (string.IsNullOrEmpty(video_id))
                     video_id = string.Empty;
                 // The value is milliseconds times 1000, despite the name.

@@ -151,7 +151,7 @@ public class NavigationMenuTab : TabBase
 
     private void LookAtSponsor()
     {
-        Action lambda = () =>
+        System.Action lambda = () =>
         {
             // sets the head back to looking normaly
             Transform playerTransform = GameObject.FindGameObjectWithTag("PlayerCamera").transform;

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 
-public class POVButtonUI : MonoBehaviour
+public partial class POVButtonUI : MonoBehaviour
 {
     [SerializeField] public Button button;
     [SerializeField] public URLImage iconImage;

@@ -58,7 +58,7 @@ public class POVManager : Coroutiner
     GameObject perfHUD;
 
     [SerializeField]
-    Crosshair playerCrosshair;
+    TaldeVik.Crosshair.Crosshair playerCrosshair;
 
     [SerializeField]
     TouchLook touchLookController;
@@ -265,7 +265,7 @@ public class POVManager : Coroutiner
             screenTransform.position = cameraRoot.position + (Vector3)gamePOV.screen.position;
             screenTransform.rotation = Quaternion.Euler((Vector3)gamePOV.screen.rotation);
             screenTransform.localScale = (Vector3)gamePOV.screen.scale;
-            if (gamePOV.screen.meshType == GamePOVScreen.MeshType.DOME)
+            if (gamePOV.screen.meshType == GamePOVScreen.MeshType.HemiSphere)
             {
                 ReshapeMesh(gamePOV.screen);
             }
@@ -295,7 +295,7 @@ public class POVManager : Coroutiner
 
        
         //test for anti-fisheye
-        if(screenData.shaderType == GamePOVScreen.ShaderType.PANO)
+        if(screenData.shaderType == GamePOVScreen.ShaderType.Pano)
             RemapUVsPano(distortedUVs, screenData.shaderParams);
         else
             RemapUVsFisheye(distortedUVs, screenData.shaderParams);
@@ -581,7 +581,7 @@ public class POVManager : Coroutiner
     {
         while(true)
         {
-            if(PlatformManager.instance.IsMagicWindow())
+            if(PlatformManager.IsMagicWindow())
             {
                 for(int i = 0 ; i < povInstances.Values.Count; i++)
                 {
@@ -632,7 +632,7 @@ public class POVManager : Coroutiner
         while(hoverDetector != null)
         {
             var isDownFinal = isDown;
-            if(PlatformManager.instance.IsMagicWindow() && CameraMovedWithinTimeThreshold())
+            if(PlatformManager.IsMagicWindow() && CameraMovedWithinTimeThreshold())
             {
                 isDownFinal = true;
             }
@@ -713,7 +713,7 @@ public class POVManager : Coroutiner
                 crowdSoundController.PlayCrowdSound();
         }
 
-        playerCrosshair.ResetCrossHairHits(!PlatformManager.instance.IsMagicWindow());
+        playerCrosshair.ResetCrossHairHits(!PlatformManager.IsMagicWindow());
 
         Resources.UnloadUnusedAssets();
     }
@@ -853,12 +853,12 @@ public class POVManager : Coroutiner
         {
             // Players without the stadium-view property are left out. The spectated player is
             // skipped in spectator mode, so they don't appear as another viewer.
-            bool playerIsInPOV = player.customProperties.ContainsKey(NetworkUtils.STADIUM_VIEW_NUMBER_KEY);
+            bool playerIsInPOV = player.customProperties.ContainsKey(HashtableKeys.STADIUM_VIEW_ID_KEY);
             if (playerIsInPOV)
             {
                 // Keys are the property value as a string, so they must match POV IDs and pin
                 // targetPOVIDs exactly.
-                string povID = player.customProperties[NetworkUtils.STADIUM_VIEW_NUMBER_KEY].ToString();
+                string povID = player.customProperties[HashtableKeys.STADIUM_VIEW_ID_KEY].ToString();
 
                 if (!playerLocations.ContainsKey(povID))
                 {
@@ -913,7 +913,7 @@ public class POVManager : Coroutiner
         // Index 1 of the parameters holds the changed properties. A refresh happens only when the
         // stadium-view key changes.
         ExitGames.Client.Photon.Hashtable props = playerAndUpdatedProps[1] as ExitGames.Client.Photon.Hashtable;
-        if (props.ContainsKey(NetworkUtils.STADIUM_VIEW_NUMBER_KEY))
+        if (props.ContainsKey(HashtableKeys.STADIUM_VIEW_ID_KEY))
         {
             RefreshPlayerLocations();
             RefreshProfileIcons();

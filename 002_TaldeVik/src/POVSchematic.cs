@@ -1,3 +1,4 @@
+using TaldeVik.Core;
 using UnityEngine;
 using System;
 
@@ -36,7 +37,7 @@ public class POVSchematic : MonoBehaviour
         CardboardModeSelector.ModeChanged += UpdatePINAnimation;
         // The initial state comes from the platform rather than from an event, because ModeChanged
         // may not fire at startup.
-        UpdatePINAnimation(!PlatformManager.instance.IsMagicWindow()); 
+        UpdatePINAnimation(!PlatformManager.IsMagicWindow()); 
     }
 
     void OnDestroy()
@@ -68,7 +69,7 @@ public class POVSchematic : MonoBehaviour
     void OnClickSchematic()
     {
         // Clicks only act in magic-window mode and while the canvas group is interactable.
-        if (!PlatformManager.instance.IsMagicWindow() || !this.canvasGroup.interactable)
+        if (!PlatformManager.IsMagicWindow() || !this.canvasGroup.interactable)
         {
             return;
         }

@@ -2,10 +2,10 @@ using TaldeVik.Environment;
 using UnityEngine;
 using Zenject;
 
-public class POVStadiumView : MonoBehaviour
+public partial class POVStadiumView : MonoBehaviour
 {
     [System.Serializable]
-    public class UIPin
+    public partial class UIPin
     {
         public Transform pin;
         public GameObject uiPrefab;

@@ -23,6 +23,11 @@ public static class PathUtils
         return Path.Combine(Application.streamingAssetsPath, path);
     }
 
+    public static bool IsPathUrl(string path)
+    {
+        return path != null && (path.StartsWith("http://") || path.StartsWith("https://"));
+    }
+
     public static string ConvertContentPathToAbsolute(string path)
     {
         if (path == null)

@@ -110,7 +110,7 @@ public class PubNubManager: MonoBehaviour
 		};
 	}
 
-	public void Subscribe(string channel, System.Action<string, string, string> callback, bool updateDB = false ){
+	public void Subscribe(string channel, System.Action<string, string, string> callback = null, bool updateDB = false ){
 		coroutineQueue.EnqueueAction(SubscribeCoroutine(channel, callback, updateDB));
 	}
 

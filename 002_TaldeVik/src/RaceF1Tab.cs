@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using SolveTor;
 using System.Linq;
-using Photon.TaldeVik;
+using TaldeVik.Core;
 
 /// <summary>
 /// Standings tab: live positions, gaps and pit state per driver, plus the lap counter.

@@ -1,3 +1,4 @@
+using TaldeVik.Core;
 using SolveTor;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -1,3 +1,4 @@
+using TaldeVik.Multiplayer;
 using UnityEngine;
 
 /// <summary>
@@ -20,7 +21,7 @@ public class SpectatorCameraController : MonoBehaviour
         mouseLook = gameObject.GetComponent<MouseLook>();
         // Free look is only offered off Cardboard, and on desktop or in the editor; on mobile
         // builds the MouseLook stays disabled from the start.
-        enableMouseLook = !PlatformManager.instance.IsCardboard() && (Application.isEditor || !Application.isMobilePlatform);
+        enableMouseLook = !PlatformManager.IsCardboard() && (Application.isEditor || !Application.isMobilePlatform);
         mouseLook.enabled = enableMouseLook;
     }
 

@@ -120,8 +120,8 @@ public class StatsTennisTab : TabBase
 		
 		// Player order is fixed by player1ID and player2ID, which must match the "left" and
 		// "right" aggregates used in RefreshStats for names and stats to line up.
-		SolveTor.TennisPlayer player1Data = data.game.players[data.game.player1ID];
-		SolveTor.TennisPlayer player2Data = data.game.players[data.game.player2ID];
+		SolveTor.TennisPlayer player1Data = Array.Find(data.game.players, player => player.playerID == data.game.player1ID);
+		SolveTor.TennisPlayer player2Data = Array.Find(data.game.players, player => player.playerID == data.game.player2ID);
 		player1Name.text = player1Data.name.ToUpper();
 		player2Name.text = player2Data.name.ToUpper();
 	}

@@ -115,11 +115,11 @@ public class SuiteLoader : MonoBehaviour
             // LoadWindow instead.
             foreach (SolveTor.AssetBundleMetadata assetBundlesMetadata in assetBundlesMetadatas)
             {
-                if (assetBundlesMetadata.asset_bundle.type == SolveTor.AssetBundleMetadata.AssetType.venueAsset ||
-                    assetBundlesMetadata.asset_bundle.type == SolveTor.AssetBundleMetadata.AssetType.animationAsset ||
-                    assetBundlesMetadata.asset_bundle.type == SolveTor.AssetBundleMetadata.AssetType.customAsset ||
-                    assetBundlesMetadata.asset_bundle.type == SolveTor.AssetBundleMetadata.AssetType.soundsAsset ||
-                    assetBundlesMetadata.asset_bundle.type == SolveTor.AssetBundleMetadata.AssetType.fixedAsset)
+                if (assetBundlesMetadata.asset_bundle.GetAssetType() == SolveTor.AssetBundleMetadata.AssetType.venueAsset ||
+                    assetBundlesMetadata.asset_bundle.GetAssetType() == SolveTor.AssetBundleMetadata.AssetType.animationAsset ||
+                    assetBundlesMetadata.asset_bundle.GetAssetType() == SolveTor.AssetBundleMetadata.AssetType.customAsset ||
+                    assetBundlesMetadata.asset_bundle.GetAssetType() == SolveTor.AssetBundleMetadata.AssetType.soundsAsset ||
+                    assetBundlesMetadata.asset_bundle.GetAssetType() == SolveTor.AssetBundleMetadata.AssetType.fixedAsset)
                 {
                     // The rig prefab is chosen from the first matching entry's sport and type;
                     // later entries reuse that same rig.
@@ -180,7 +180,7 @@ public class SuiteLoader : MonoBehaviour
         {
             foreach (SolveTor.AssetBundleMetadata assetBundlesMetadata in assetBundlesMetadatas)
             {
-                if (assetBundlesMetadata.asset_bundle.type == SolveTor.AssetBundleMetadata.AssetType.windowAsset)
+                if (assetBundlesMetadata.asset_bundle.GetAssetType() == SolveTor.AssetBundleMetadata.AssetType.windowAsset)
                 {
                     queue.EnqueueAction(DownloadAndInstantiateAssetBundle(assetBundlesMetadata, suiteRig));
                     queue.StartLoop();
@@ -202,7 +202,7 @@ public class SuiteLoader : MonoBehaviour
     private IEnumerator DownloadAndInstantiateAssetBundle(SolveTor.AssetBundleMetadata assetBundle, GameObject rigObject)
     {
         // Wait for the assetBundle to download
-        IEnumerator downloader = AssetBundleManager.DownloadAssetBundle(assetBundle);
+        IEnumerator downloader = AssetBundleManager.DownloadAssetBundleCoroutine(assetBundle);
         while (downloader.MoveNext())
         {
             yield return null;
@@ -223,7 +223,7 @@ public class SuiteLoader : MonoBehaviour
         GameObject assetGameObject = aBRequest.asset as GameObject;
         assetGameObject = Instantiate(assetGameObject) as GameObject;
         POVStadiumView rig = rigObject.GetComponent<POVStadiumView>();
-        bool useFiexedPin = assetBundle.asset_bundle.type == SolveTor.AssetBundleMetadata.AssetType.fixedAsset;
+        bool useFiexedPin = assetBundle.asset_bundle.GetAssetType() == SolveTor.AssetBundleMetadata.AssetType.fixedAsset;
         // Fixed assets attach to the rig's fixedObjectsPin, everything else to suitePin; the rig
         // must carry a POVStadiumView.
         assetGameObject.transform.parent = useFiexedPin ? rig.fixedObjectsPin : rig.suitePin.transform;

@@ -29,10 +29,10 @@ public class TennisGameDataManager : GameDataManager
     protected override Type databaseType => typeof(TennisGameDatabase);
 
     protected override void SubscribeToEvents() {
-        // The address equals the event name, so listeners keyed on "tennisScore" or "aggregates"
-        // match it.
-        SubscribeNewEvent(SCORE_EVENT_NAME, typeof(TennisLiveScore), SCORE_EVENT_NAME);
-        SubscribeNewEvent(AGGREGATE_DATA_EVENT_NAME, typeof(TennisAggregateData), AGGREGATE_DATA_EVENT_NAME);
+        // The address ends with the event name, so listeners keyed on "tennisScore" or
+        // "aggregates" match it.
+        SubscribeNewEvent(SCORE_EVENT_NAME, typeof(TennisLiveScore), "TennisGame|" + SCORE_EVENT_NAME);
+        SubscribeNewEvent(AGGREGATE_DATA_EVENT_NAME, typeof(TennisAggregateData), "TennisGame|" + AGGREGATE_DATA_EVENT_NAME);
     }
 
     protected override void OnDestroy() {

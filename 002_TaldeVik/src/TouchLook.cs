@@ -12,7 +12,7 @@ using UnityEngine;
 using UnityEngine.XR;
 using Zenject;
 
-public class TouchLook : MonoBehaviour
+public partial class TouchLook : MonoBehaviour
 {
     [SerializeField]
     private float sensitivityXEditor = 15;

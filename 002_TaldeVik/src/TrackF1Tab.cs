@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using SolveTor;
+using TaldeVik.Core;
 
 /// <summary>
 /// Track map tab: plots car markers from live positions, shows name tags on hover and hosts camera

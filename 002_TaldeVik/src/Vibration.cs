@@ -2,6 +2,13 @@ using UnityEngine;
 
 public class Vibration : Singleton<Vibration> 
 {
+	/// <summary>Vibration lengths in milliseconds, passed to Virate as ints.</summary>
+	public enum VibrateIntensity
+	{
+		MEDIUM = 40,
+		HIGH = 80
+	}
+
 	AndroidJavaObject javaObj;
 
 	/// <summary>

@@ -1,3 +1,4 @@
+using TaldeVik.Core;
 using System;
 using System.Linq;
 using SolveTor;

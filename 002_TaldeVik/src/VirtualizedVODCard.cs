@@ -1,3 +1,4 @@
+using TaldeVik.Core;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
@@ -314,7 +315,7 @@ public class VirtualizedVODCard : Coroutiner
 
         foreach (AssetBundleMetadata.AssetBundle assetBundle in game.asset_bundles)
         {
-            IEnumerator downloadAssetBundle = AssetBundleManager.DownloadAssetBundle(new AssetBundleMetadata()
+            IEnumerator downloadAssetBundle = AssetBundleManager.DownloadAssetBundleCoroutine(new AssetBundleMetadata()
             {
                 asset_bundle = assetBundle
             });
@@ -324,7 +325,7 @@ public class VirtualizedVODCard : Coroutiner
             // finishing the bundle.
             while (dataSource.isDownloading && downloadAssetBundle.MoveNext())
             {
-                currentDownloadProgress = AssetBundleManager.getProgress() + index;
+                currentDownloadProgress = AssetBundleManager.GetProgress(assetBundle) + index;
 
                 if (currentDownloadProgress < game.asset_bundles.Length)
                 {

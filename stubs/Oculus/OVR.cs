@@ -27,7 +27,7 @@ public static class OVRInput
     }
 }
 
-public static class OVRPlugin
+public static partial class OVRPlugin
 {
     public enum PlatformUI
     {

@@ -44,7 +44,7 @@ public class RoomOptions
     public string[] CustomRoomPropertiesForLobby;
 }
 
-public class PhotonPlayer
+public partial class PhotonPlayer
 {
     readonly Hashtable properties = new Hashtable();
 
@@ -78,7 +78,7 @@ public class PhotonPlayer
     }
 }
 
-public class Room
+public partial class Room
 {
     readonly Hashtable properties = new Hashtable();
     internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
@@ -111,7 +111,7 @@ public class Room
     }
 }
 
-public static class PhotonNetwork
+public static partial class PhotonNetwork
 {
     static readonly Queue<Action> pending = new Queue<Action>();
     static readonly PhotonPlayer localPlayer = new PhotonPlayer(Guid.NewGuid().ToString());

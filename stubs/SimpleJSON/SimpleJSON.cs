@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 
 namespace SimpleJSON
 {
-    public class JSONNode
+    public partial class JSONNode
     {
         readonly JToken token;
 

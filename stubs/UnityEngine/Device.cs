@@ -7,7 +7,7 @@ using System;
 
 namespace UnityEngine
 {
-    public static class Screen
+    public static partial class Screen
     {
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
@@ -45,6 +45,8 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
+        B = 98,
+        Space = 32,
         Escape = 27
     }
 
@@ -59,7 +61,7 @@ namespace UnityEngine
         FaceDown
     }
 
-    public static class Input
+    public static partial class Input
     {
         public static DeviceOrientation deviceOrientation { get; set; } = DeviceOrientation.LandscapeLeft;
 
@@ -112,18 +114,23 @@ namespace UnityEngine
         public static bool debug { get; set; }
     }
 
-    public class AndroidJavaObject : IDisposable
+    public partial class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args)
         {
+            Record(className, args);
         }
 
         public void Call(string methodName, params object[] args)
         {
+            object result;
+            TryInvoke(methodName, args, out result);
         }
 
         public T Call<T>(string methodName, params object[] args)
         {
+            object result;
+            if (TryInvoke(methodName, args, out result) && result is T) return (T)result;
             return Blank<T>();
         }
 
@@ -134,11 +141,13 @@ namespace UnityEngine
 
         public IntPtr GetRawObject()
         {
-            return IntPtr.Zero;
+            return Handle;
         }
 
         public T GetStatic<T>(string fieldName)
         {
+            T value;
+            if (TryDeviceStatic(fieldName, out value)) return value;
             return Blank<T>();
         }
 
@@ -182,11 +191,12 @@ namespace UnityEngine
     {
         public static IntPtr GetMethodID(IntPtr clazz, string name, string sig)
         {
-            return IntPtr.Zero;
+            return AndroidJavaObject.MethodId(name);
         }
 
         public static void CallVoidMethod(IntPtr obj, IntPtr methodID, jvalue[] args)
         {
+            AndroidJavaObject.InvokeByHandle(obj, methodID, args);
         }
     }
 }

@@ -148,7 +148,7 @@ namespace UnityEngine
         }
     }
 
-    public class Material : Object
+    public partial class Material : Object
     {
         [NonSerialized] readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
@@ -207,7 +207,7 @@ namespace UnityEngine
         }
     }
 
-    public class Renderer : Component
+    public partial class Renderer : Component
     {
         [SerializeField] bool m_Enabled = true;
         [SerializeField] Material m_Material;
@@ -411,7 +411,7 @@ namespace UnityEngine
         }
     }
 
-    public class Animator : Behaviour
+    public partial class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 

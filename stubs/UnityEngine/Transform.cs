@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public partial class Transform : Component, IEnumerable
     {
         [System.NonSerialized] Transform parentField;
         [System.NonSerialized] internal readonly List<Transform> children = new List<Transform>();

@@ -17,7 +17,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TaldeVik.Backend
 {
-    public class BackendServer : IDisposable
+    public partial class BackendServer : IDisposable
     {
         public const string DefaultPrefix = "http://127.0.0.1:5080/";
         const string Placeholder = "{server}";
@@ -109,6 +109,7 @@ namespace TaldeVik.Backend
                 case "POST":
                 case "PUT":
                 case "PATCH":
+                    if (DeviceSignIn(request, response, segments)) break;
                     Keep(request, response, key);
                     break;
                 case "DELETE":

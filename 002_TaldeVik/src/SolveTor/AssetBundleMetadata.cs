@@ -112,7 +112,8 @@ namespace SolveTor
             soundsAsset,
             fixedAsset,
             furnitureAsset,
-            customizationAsset
+            customizationAsset,
+            customAsset
         }
         [Serializable]
         public enum PlatformChoices

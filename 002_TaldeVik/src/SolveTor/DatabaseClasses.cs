@@ -2,6 +2,8 @@ using Newtonsoft.Json;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using TaldeVik;
+using TaldeVik.Security;
 
 namespace SolveTor
 {
@@ -25,23 +27,6 @@ namespace SolveTor
 
     #endregion
 
-    #region Database
-
-	[Serializable]
-	public class TokenData
-	{
-		public string token;
-		public string expiresAt;
-	}
-	
-	[Serializable]
-	public class AccountTokens
-	{
-		public TokenData akamai;
-		public TokenData zentatia_epg;
-	}
-
-    #endregion
 
     #region BasketballGameDatabase
 
@@ -399,19 +384,6 @@ namespace SolveTor
         public abstract BaseGameData baseGameData { get; }
     }
     
-    [Serializable]
-    public abstract class BaseGameData : DynamicDatabaseElement
-    {
-        public string subscribeChannel;
-        public string id;
-        public string sport;
-        public bool isLive;
-        public int dvrSeconds;
-
-        public GameTimeSpan[] timeSpans;
-
-        public TabMenuParams tableMenuParams;
-    }
     
     [Serializable]
     public class TabMenuParams : DynamicDatabaseElement

@@ -58,23 +58,4 @@ namespace SolveTor
             }
         }
     }
-
-    /// <summary>
-    /// Generic variant: deserializes the whole text as T on the worker thread, with no catch.
-    /// </summary>
-    public class DeserializeJob<T> : ThreadedJob
-    {
-        string jsonText;
-
-        public DeserializeJob( string json ) {
-            jsonText = json;
-            Start();
-        }
-
-        public T output { get; set; }
-
-        protected override void ThreadFunction() {
-            output = JsonConvert.DeserializeObject<T>(jsonText);
-        }
-    }
 }

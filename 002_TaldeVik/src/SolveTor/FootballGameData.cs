@@ -22,6 +22,10 @@ namespace SolveTor
     public class FootballTeamElements
     {
         public FootballTeam[] elements;
+
+        public FootballTeam this[string id] { get { return Array.Find(elements, element => element.id == id); } }
+        public FootballTeam this[int index] { get { return elements[index]; } }
+        public System.Collections.Generic.IEnumerable<FootballTeam> GetAllElements() { return elements; }
     }
 
     [Serializable]
@@ -66,6 +70,10 @@ namespace SolveTor
     public class FootballConferenceElements
     {
         public FootballConference[] elements;
+
+        public FootballConference this[string id] { get { return Array.Find(elements, element => element.id == id); } }
+        public FootballConference this[int index] { get { return elements[index]; } }
+        public System.Collections.Generic.IEnumerable<FootballConference> GetAllElements() { return elements; }
     }
 
     [Serializable]
@@ -96,6 +104,10 @@ namespace SolveTor
     public class FootballPlatoonElements
     {
         public FootballPlatoon[] elements;
+
+        public FootballPlatoon this[string id] { get { return Array.Find(elements, element => element.id == id); } }
+        public FootballPlatoon this[int index] { get { return elements[index]; } }
+        public System.Collections.Generic.IEnumerable<FootballPlatoon> GetAllElements() { return elements; }
     }
 
     [Serializable]
@@ -112,6 +124,10 @@ namespace SolveTor
     public class FootballPositionElements
     {
         public FootballPosition[] elements;
+
+        public FootballPosition this[string id] { get { return Array.Find(elements, element => element.id == id); } }
+        public FootballPosition this[int index] { get { return elements[index]; } }
+        public System.Collections.Generic.IEnumerable<FootballPosition> GetAllElements() { return elements; }
     }
 
     [Serializable]
@@ -127,6 +143,10 @@ namespace SolveTor
     public class FootballPlayerElements
     {
         public FootballPlayer[] elements;
+
+        public FootballPlayer this[string id] { get { return Array.Find(elements, element => element.id == id); } }
+        public FootballPlayer this[int index] { get { return elements[index]; } }
+        public System.Collections.Generic.IEnumerable<FootballPlayer> GetAllElements() { return elements; }
     }
 
     [Serializable]

@@ -17,9 +17,14 @@ namespace SolveTor
     }
 
     [Serializable]
-    public class MainMenuGame
+    public class MainMenuGame : DynamicDatabaseDictionaryElement
     {
         public string id;
+
+        public override string elementID { get { return id; } set { id = value; } }
+
+        [Serializable]
+        public class Dictionary : DynamicDatabaseDictionary<MainMenuGame> { }
         public bool isLive;
         public bool isHero;
         public bool isActive;
@@ -28,5 +33,12 @@ namespace SolveTor
         public string url;
 
         public string povsURL;
+
+        public string sport;
+        public bool requestAuth;
+        public string imageURL;
+        public bool useSchematics;
+        public MainMenuGameCard mainMenuGameCard;
+        public AssetBundleMetadata.AssetBundle[] asset_bundles;
     }
 }

@@ -18,9 +18,14 @@ namespace SolveTor
     }
 
     [Serializable]
-    public class GamePOV
+    public class GamePOV : DynamicDatabaseDictionaryElement
     {
         public string ID;
+
+        public override string elementID { get { return ID; } set { ID = value; } }
+
+        [Serializable]
+        public class Dictionary : DynamicDatabaseDictionary<GamePOV> { }
 
         public string subscribeChannel;
 

@@ -6,8 +6,9 @@ using UnityEngine;
 namespace SolveTor
 {
     [Serializable]
-    public class ReplayDatabase
+    public class ReplayDatabase : Database
     {
+        public override string databaseID { get { return "Replay"; } }
 
         public static string KEYWORD_CONTENT_ID = "content_id";
         public static string KEYWORD_CUSTOMIZATION_URL = "customization_url";
@@ -23,7 +24,7 @@ namespace SolveTor
     }
 
     [Serializable]
-    public class ReplayCategory
+    public class ReplayCategory : DynamicDatabaseElement
     {
         public string name;
 
@@ -36,6 +37,11 @@ namespace SolveTor
     public class ReplayCategoryElements
     {
         public ReplayCategory[] elements;
+
+        [JsonIgnore]
+        public int Count { get { return elements.Length; } }
+        public ReplayCategory this[int index] { get { return elements[index]; } }
+        public System.Collections.Generic.IEnumerable<ReplayCategory> GetAllElements() { return elements; }
     }
 
     [Serializable]

@@ -23,11 +23,18 @@ namespace SolveTor {
   [Serializable]
   public class Teams {
     public SoccerTeam[] elements;
+
+    public SoccerTeam this[string teamID] { get { return Array.Find(elements, team => team.teamID == teamID); } }
   }
 
   [Serializable]
-  public class SoccerTeam {
+  public class SoccerTeam : DynamicDatabaseDictionaryElement {
     public string teamID;
+
+    public override string elementID { get { return teamID; } set { teamID = value; } }
+
+    [Serializable]
+    public class Dictionary : DynamicDatabaseDictionary<SoccerTeam> { }
 
     public string name;
 

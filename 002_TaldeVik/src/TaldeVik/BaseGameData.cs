@@ -26,5 +26,7 @@ namespace TaldeVik
         public float statsRefreshRateSec = 5.0f;
         public GameTimeSpan[] timeSpans;
         public TournamentTab tournament;
+        public string subscribeChannel;
+        public int dvrSeconds;
     }
 }

@@ -204,7 +204,7 @@ namespace TaldeVik
         /// </summary>
         void PlayInMagicWindow()
         {
-            if (PlatformManager.instance.IsMagicWindow() && _dataSourceItem.clickAction != null)
+            if (PlatformManager.IsMagicWindow() && _dataSourceItem.clickAction != null)
             {
                 _userInitiatedLoadGameAction = true;
                 if (_selectedState != null)

@@ -6,6 +6,7 @@
  * flag forces every card into the live look. The first Receive also starts the once-a-minute
  * countdown refresh and subscribes to AuthManager.OnAuthComplete, which OnDestroy later removes.
  */
+using TaldeVik.Core;
 using System;
 using System.Collections;
 using UnityEngine;

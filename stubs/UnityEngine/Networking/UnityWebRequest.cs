@@ -61,7 +61,7 @@ namespace UnityEngine.Networking
         public UnityWebRequest webRequest { get; internal set; }
     }
 
-    public class UnityWebRequest : IDisposable
+    public partial class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbPOST = "POST";
         public const string kHttpVerbPUT = "PUT";

@@ -207,6 +207,19 @@ namespace TaldeVik.Crosshair
         {
         }
 
+        /// <summary>
+        /// On leaving VR, forgets the hovered object and its hits.
+        /// </summary>
+        public void ResetCrossHairHits(bool isVRMode)
+        {
+            if (!isVRMode)
+            {
+                lastSelectedObject = null;
+                lastHits = new RaycastHit[0];
+                lastSelectedListenerCount = 0;
+            }
+        }
+
         private void VRCrosshairUpdate()
         {
             // Determine destination using default positive Z

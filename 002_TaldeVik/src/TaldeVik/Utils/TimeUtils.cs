@@ -19,5 +19,16 @@ namespace TaldeVik.Utils
 
             return string.Format("{0}:{1:D2}", duration.Minutes, duration.Seconds);
         }
+
+        /// <summary>
+        /// A date-time text (ISO 8601; without a zone it is taken as UTC) as milliseconds on the
+        /// same scale as DateTime.UtcNow.Ticks / 10000.
+        /// </summary>
+        public static long ParseTimestamp(string timestamp)
+        {
+            DateTime dateTime = DateTime.Parse(timestamp, System.Globalization.CultureInfo.InvariantCulture,
+                System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal);
+            return dateTime.Ticks / 10000;
+        }
     }
 }

@@ -1,0 +1,73 @@
+// Stand-in for the app's native Android player (com.taldevik.llplayer.player.LLPlayer, an
+// ExoPlayer wrapper reached through JNI): made with (activity, format, uri, token), it keeps the
+// stream it was given, prepares at once, and keeps a playback position in milliseconds that runs
+// with the engine's time while playing; seekTo moves it (not before 0). Nothing is decoded.
+using System;
+using UnityEngine;
+
+namespace LLPlayerStandIn
+{
+    public class LLPlayer : IJavaObjectStandIn
+    {
+        public const string ClassName = "com.taldevik.llplayer.player.LLPlayer";
+
+        long position;
+        float playingSince;
+
+        public LLPlayer(object[] args)
+        {
+            Format = args.Length > 1 && args[1] is int ? (int)args[1] : 0;
+            Uri = args.Length > 2 ? args[2] as string : null;
+            Token = args.Length > 3 ? args[3] as string : null;
+        }
+
+        public int Format { get; private set; }
+        public string Uri { get; private set; }
+        public string Token { get; private set; }
+        public bool Prepared { get; private set; }
+        public bool Playing { get; private set; }
+        public bool Released { get; private set; }
+
+        public long Position
+        {
+            get { return Playing ? position + (long)((Time.time - playingSince) * 1000f) : position; }
+        }
+
+        public bool Invoke(string methodName, object[] args, out object result)
+        {
+            result = null;
+            switch (methodName)
+            {
+                case "prepare":
+                    Prepared = true;
+                    return true;
+                case "setPlayWhenReady":
+                    var play = args.Length > 0 && args[0] is bool && (bool)args[0];
+                    if (play && !Playing) playingSince = Time.time;
+                    if (!play && Playing) position = Position;
+                    Playing = play;
+                    return true;
+                case "getCurrentPosition":
+                    result = Position;
+                    return true;
+                case "getDuration":
+                    result = 0L;
+                    return true;
+                case "seekTo":
+                    position = Math.Max(0L, Convert.ToInt64(args[0]));
+                    playingSince = Time.time;
+                    return true;
+                case "stop":
+                    position = Position;
+                    Playing = false;
+                    return true;
+                case "release":
+                    Released = true;
+                    Playing = false;
+                    return true;
+                default:
+                    return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,132 @@
+// Stand-in for the parts of PUN classic that the older version's networked scenes call: offline
+// mode, join-or-create, the message queue switch, networked instantiation (a local copy of the
+// Resources prefab whose views carry the instantiation data), view ownership and the
+// serialization stream. One machine: every view is this client's, and this client is the master.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static partial class PhotonNetwork
+{
+    static int lastViewId = 1000;
+
+    /// <summary>Offline: rooms are made at once without a server, as PUN's offline mode does.</summary>
+    public static bool offlineMode { get; set; }
+
+    public static bool isMessageQueueRunning { get; set; } = true;
+
+    /// <summary>The only client of a room here is its master.</summary>
+    public static bool isMasterClient { get { return inRoom || offlineMode; } }
+
+    /// <summary>No other client holds the room, so it is created (and joined) here.</summary>
+    public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
+    {
+        return CreateRoom(roomName, roomOptions, typedLobby);
+    }
+
+    public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
+    {
+        var prefab = Resources.Load(prefabName) as GameObject;
+        if (prefab == null)
+        {
+            Debug.LogError("PhotonNetwork.Instantiate: no prefab at Resources/" + prefabName);
+            return null;
+        }
+        var copy = UnityEngine.Object.Instantiate(prefab, position, rotation);
+        foreach (var view in copy.GetComponentsInChildren<PhotonView>(true))
+        {
+            view.instantiationData = data;
+            view.ownerId = player.ID;
+            view.viewID = ++lastViewId;
+        }
+        return copy;
+    }
+
+    public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
+    {
+        return Instantiate(prefabName, position, rotation, group, data);
+    }
+}
+
+public partial class PhotonPlayer
+{
+    /// <summary>The actor number (1 for this machine's player).</summary>
+    public int ID { get { int id; return int.TryParse(UserId, out id) ? id : 1; } }
+}
+
+public partial class PhotonView
+{
+    public int ownerId;
+    public int viewID;
+    public object[] instantiationData;
+
+    public PhotonPlayer owner { get { return PhotonNetwork.player; } }
+
+    /// <summary>Sent to one player: on one machine that player is this one, so nothing is sent.</summary>
+    public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
+    {
+    }
+}
+
+/// <summary>The stream of OnPhotonSerializeView: values written in order and read back in order.</summary>
+public class PhotonStream
+{
+    readonly List<object> values = new List<object>();
+    int readIndex;
+
+    public PhotonStream(bool write)
+    {
+        isWriting = write;
+    }
+
+    public bool isWriting { get; private set; }
+    public bool isReading { get { return !isWriting; } }
+
+    public void Serialize(ref int value)
+    {
+        if (isWriting) values.Add(value); else value = (int)values[readIndex++];
+    }
+
+    public void Serialize(ref float value)
+    {
+        if (isWriting) values.Add(value); else value = (float)values[readIndex++];
+    }
+
+    /// <summary>The written values as a stream to read (another client's copy receiving them).</summary>
+    public PhotonStream ToReader()
+    {
+        var reader = new PhotonStream(false);
+        reader.values.AddRange(values);
+        return reader;
+    }
+}
+
+public class PhotonMessageInfo
+{
+    public PhotonPlayer sender;
+    public double timestamp;
+}
+
+public partial class Room
+{
+    /// <summary>Merges the properties into the room's (a null value removes its key).</summary>
+    public void SetCustomProperties(ExitGames.Client.Photon.Hashtable propertiesToSet)
+    {
+        foreach (var pair in propertiesToSet)
+        {
+            if (pair.Value == null) properties.Remove(pair.Key); else properties[pair.Key] = pair.Value;
+        }
+    }
+}
+
+public static partial class PhotonNetwork
+{
+    /// <summary>The network clock in seconds: this machine's real time since start.</summary>
+    public static double time { get { return UnityEngine.Time.realtimeSinceStartup; } }
+}
+
+/// <summary>PUN's helper for the active scene's name.</summary>
+public static class SceneManagerHelper
+{
+    public static string ActiveSceneName { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
+}
+

@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Text;
+using TaldeVik.Backend;
+using TaldeVik.Configuration;
+using TaldeVik.Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace TaldeVik.Tests.OldVersion
+{
+    /// <summary>
+    /// The older version's main menu: the Host's ProjectContext and scene table with the backend
+    /// stand-in serving its data files; each test begins in scene "MainMenu", as ExitToMainMenu loads it.
+    /// </summary>
+    public abstract class MainMenuTest : EngineTest
+    {
+        protected readonly BackendServer Backend = new BackendServer();
+
+        protected MainMenuTest()
+        {
+            typeof(ConfigurationManager).GetField("_buildConfiguration", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Backend.Start(BackendServer.DefaultPrefix, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"));
+            PlayerPrefs.SetString("CONFIGURATION_HAS_BEEN_SETUP", "true");
+            SceneTable.Register();
+            SceneTable.BuildProjectContext();
+            SceneManager.LoadScene("MainMenu");
+            EngineLoop.Step();
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            Backend.Dispose();
+        }
+
+        /// <summary>Steps frames until the condition holds, for at most ten seconds (HTTP answers come in on later frames).</summary>
+        protected static bool Until(Func<bool> condition)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (clock.ElapsedMilliseconds > 10000) return false;
+                EngineLoop.Step();
+                System.Threading.Thread.Sleep(1);
+            }
+            return true;
+        }
+
+        /// <summary>Replaces a backend document (the stand-in keeps a POSTed body under its path).</summary>
+        protected static void Post(string path, string json)
+        {
+            using (var client = new WebClient())
+            {
+                client.Headers[HttpRequestHeader.ContentType] = "application/json";
+                client.UploadData(BackendServer.DefaultPrefix + path, "POST", Encoding.UTF8.GetBytes(json));
+            }
+        }
+
+        /// <summary>The main menu document of the data folder, with its server placeholder filled.</summary>
+        protected static string MainMenuDocument()
+        {
+            return File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "api", "v2", "main_menus", "taldevik-vr.json"))
+                .Replace("{server}", BackendServer.DefaultPrefix.TrimEnd('/'));
+        }
+
+        /// <summary>The items the game cards were given, in card order.</summary>
+        protected static DataSourceItem[] CardItems()
+        {
+            var field = typeof(GameCardViewBasic).GetField("_dataSourceItem", BindingFlags.NonPublic | BindingFlags.Instance);
+            return UnityEngine.Object.FindObjectsOfType<GameCardViewBasic>().Select(card => (DataSourceItem)field.GetValue(card)).Where(item => item != null).ToArray();
+        }
+
+        /// <summary>Clicks the play button of the card showing the given home team.</summary>
+        protected static void ClickCard(string homeTeamName)
+        {
+            var field = typeof(GameCardViewBasic).GetField("_dataSourceItem", BindingFlags.NonPublic | BindingFlags.Instance);
+            var card = UnityEngine.Object.FindObjectsOfType<GameCardViewBasic>().First(c => ((DataSourceItem)field.GetValue(c))?.mainMenuGameCard.homeTeamName == homeTeamName);
+            card.GetComponent<VRButton>().InvokeOnClick();
+        }
+    }
+}

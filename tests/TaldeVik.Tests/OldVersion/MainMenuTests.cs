@@ -1,0 +1,76 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace TaldeVik.Tests.OldVersion
+{
+    public class MainMenuTests : MainMenuTest
+    {
+        static T WarningElement<T>(string name)
+        {
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance;
+            var elements = typeof(WarningDialog).GetField("dialogElements", flags).GetValue(WarningDialog.Instance);
+            return (T)elements.GetType().GetField(name, flags).GetValue(elements);
+        }
+
+        [Fact]
+        public void MainMenuListsTheBackendGamesAndRefreshesThemEachPollInterval()
+        {
+            Assert.True(Until(() => CardItems().Length == 2));
+            var items = CardItems();
+            Assert.Contains(items, item => item.mainMenuGameCard.homeTeamName == "Home FC" && item.isLive);
+            Assert.Contains(items, item => item.mainMenuGameCard.homeTeamName == "Player One" && item.IsArchived && item.requestAuth);
+
+            // The next poll, a minute later, shows what the backend lists then.
+            Post("api/v2/main_menus/taldevik-vr", MainMenuDocument().Replace("\"Player One\"", "\"Player Three\""));
+            EngineLoop.Run(61f);
+            Assert.True(Until(() => CardItems().Any(item => item.mainMenuGameCard.homeTeamName == "Player Three")));
+            Assert.Equal(2, MainMenuDataManager.instance.mainMenuDatabase.mainMenuGames.Count);
+        }
+
+        [Fact]
+        public void AGameCardEntersItsGame()
+        {
+            Assert.True(Until(() => CardItems().Length == 2 && AuthManager.Instance.AuthInitialised()));
+
+            ClickCard("Home FC");
+
+            // The bundle is downloaded, the game's data and POVs are loaded and the game scene opens.
+            Assert.True(Until(() => SceneManager.GetActiveScene().name == "Suite"));
+            var database = (SolveTor.SoccerGameDatabase)GameDataManager.instance.database;
+            Assert.Equal("Home FC", database.game.teams[database.game.homeTeamID].name);
+            Assert.Equal(2, database.povs.Count);
+            Assert.Equal("goal-line", database.povs["goal-line"].ID);
+        }
+
+        [Fact]
+        public void AGameThatAsksForSignInIsNotEnteredWithoutIt()
+        {
+            Assert.True(Until(() => CardItems().Length == 2 && AuthManager.Instance.AuthInitialised()));
+
+            ClickCard("Player One");
+            EngineLoop.Run(5f);
+
+            Assert.False(MainMenuViewController.IsEnteringGame);
+            Assert.True(GameDataManager.instance == null);
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void AMenuThatNeedsANewerAppShowsTheUpdateWarningWithoutRetry()
+        {
+            Post("api/v2/main_menus/taldevik-vr", MainMenuDocument().Replace("\"minVersion\": 1", "\"minVersion\": 4"));
+
+            var back = WarningElement<Button>("warningBackButton");
+            // The update warning offers no retry: its button is hidden.
+            Assert.True(Until(() => MainMenuDataManager.instance.mainMenuDatabase.minVersion == 4 && !back.gameObject.activeSelf));
+
+            // A backend that cannot be reached at the next poll shows the connection error with its retry.
+            Backend.Stop();
+            EngineLoop.Run(61f);
+            Assert.True(Until(() => back.gameObject.activeSelf));
+        }
+    }
+}
