@@ -40,6 +40,7 @@ namespace TaldeVik.Host
             EngineLoop.Assets["Prefabs/LivatarHalo"] = LivatarHaloPrefab();
             EngineLoop.Assets["Prefabs/UniWebView"] = UniWebViewPrefab();
             EngineLoop.Assets["Prefabs/VrWebView"] = VrWebViewPrefab();
+            RegisterDebugToolAssets();
             EngineLoop.Scenes[FirstScene] = StartScene;
             EngineLoop.Scenes["CardboardModeSelect"] = CardboardModeSelectScene;
             EngineLoop.Scenes["SplashScreen"] = SplashScreen;
@@ -123,6 +124,8 @@ namespace TaldeVik.Host
             var setup = new GameObject("ProjectSetup");
             Set(setup.AddComponent<BackendConfigurationSetter>(), "displayCanvas", canvas);
             setup.AddComponent<ProjectInitializer>();
+            DebugToolsObjects();
+            StartServicesObjects();
         }
 
         static void CardboardModeSelectScene()
@@ -158,6 +161,8 @@ namespace TaldeVik.Host
             context.ScriptableObjectInstallers = new System.Collections.Generic.List<ScriptableObjectInstaller>(context.ScriptableObjectInstallers) { HighlightCenterInstallerAsset() };
             var installers = new System.Collections.Generic.List<MonoInstaller>();
             EnvironmentObjects(installers);
+            ToolsObjects(installers);
+            ServicesObjects(installers);
             HomeObjects(installers);
             TableMenuObjects(installers);
             ScrollObjects(installers);

@@ -1,5 +1,4 @@
 using TaldeVik.Analytics;
-using TaldeVik.Internal;
 using TaldeVik.UI;
 using Sirenix.OdinInspector;
 using UnityEngine;

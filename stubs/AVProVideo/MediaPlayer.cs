@@ -16,7 +16,9 @@ namespace RenderHeads.Media.AVProVideo
 
     public interface IMediaControl
     {
+        void Play();
         void Pause();
+        bool IsPlaying();
         bool IsPaused();
         void SeekFast(float timeMs);
         float GetCurrentTimeMs();
@@ -42,7 +44,9 @@ namespace RenderHeads.Media.AVProVideo
             Closing,
             Error,
             StartedBuffering,
-            FinishedBuffering
+            FinishedBuffering,
+            ReadyToPlay,
+            Stalled
         }
     }
 
@@ -96,6 +100,14 @@ namespace RenderHeads.Media.AVProVideo
         {
             get { return playback.audioTrackCount; }
             set { playback.audioTrackCount = value; }
+        }
+
+        /// <summary>Not AVPro's: the opened video's length in milliseconds (Info.GetDurationMs), set by the
+        /// Host or a test since no stream is read; 0 (unknown, as for a live stream) unless set.</summary>
+        public float DurationMs
+        {
+            get { return playback.durationMs; }
+            set { playback.durationMs = value; }
         }
 
         public IMediaControl Control { get { return playback; } }
@@ -185,7 +197,8 @@ namespace RenderHeads.Media.AVProVideo
             public bool IsPaused() { return !playing; }
             public void SeekFast(float ms) { timeMs = Mathf.Max(0f, ms); }
             public float GetCurrentTimeMs() { return timeMs; }
-            public float GetDurationMs() { return 0f; }
+            internal float durationMs;
+            public float GetDurationMs() { return durationMs; }
             public void SetVolume(float v) { volume = Mathf.Clamp01(v); }
             public float Volume { get { return volume; } }
             public void SetAudioTrack(int index) { audioTrack = index; }

@@ -11,6 +11,14 @@ public static class SRFTransformExtensions
         transform.SetParent(parent, false);
     }
 
+    /// <summary>Puts the transform at its parent's origin, unrotated and unscaled.</summary>
+    public static void ResetLocal(this UnityEngine.Transform transform)
+    {
+        transform.localPosition = UnityEngine.Vector3.zero;
+        transform.localRotation = UnityEngine.Quaternion.identity;
+        transform.localScale = UnityEngine.Vector3.one;
+    }
+
     /// <summary>Destroys every child object of the transform.</summary>
     public static void DestroyChildren(this UnityEngine.Transform transform)
     {

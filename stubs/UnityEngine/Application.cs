@@ -40,6 +40,7 @@ namespace UnityEngine
         }
 
         public static bool isEditor { get { return false; } }
+        public static bool isPlaying { get { return true; } }
 
         /// <summary>TALDEVIK_PERSISTENT if set, else a folder under the system temp dir; made if missing.</summary>
         public static string persistentDataPath

@@ -45,7 +45,10 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
-        Escape = 27
+        Escape = 27,
+        Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        R = 114
     }
 
     public enum DeviceOrientation
@@ -71,6 +74,8 @@ namespace UnityEngine
                 pressedAtFrame.Clear();
             };
         }
+
+        public static Gyroscope gyro { get; } = new Gyroscope();
 
         public static int touchCount { get { return 0; } }
         public static Vector3 mousePosition { get { return Vector3.zero; } }

@@ -6,5 +6,15 @@ namespace UnityEngine
         public static void IssuePluginEvent(int eventID)
         {
         }
+
+        // Immediate-mode drawing: nothing is drawn here.
+        public const int QUADS = 7;
+        public static void PushMatrix() { }
+        public static void PopMatrix() { }
+        public static void LoadOrtho() { }
+        public static void Color(UnityEngine.Color c) { }
+        public static void Begin(int mode) { }
+        public static void Vertex3(float x, float y, float z) { }
+        public static void End() { }
     }
 }

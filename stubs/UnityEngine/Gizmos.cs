@@ -5,6 +5,10 @@ namespace UnityEngine
     {
         public static Color color { get; set; } = Color.white;
 
+        public static void DrawSphere(Vector3 center, float radius)
+        {
+        }
+
         public static void DrawLine(Vector3 from, Vector3 to)
         {
         }

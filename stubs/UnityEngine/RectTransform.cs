@@ -9,6 +9,13 @@ namespace UnityEngine
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchoredPosition { get; set; }
 
+        /// <summary>The anchored position with the local z.</summary>
+        public Vector3 anchoredPosition3D
+        {
+            get { return new Vector3(anchoredPosition.x, anchoredPosition.y, localPosition.z); }
+            set { anchoredPosition = new Vector2(value.x, value.y); localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
+        }
+
         /// <summary>The lower left corner's offset from the lower left anchor; setting it moves that corner only.</summary>
         public Vector2 offsetMin
         {

@@ -123,6 +123,9 @@ namespace UnityEngine
         {
         }
 
+        /// <summary>The render texture that pixel reads come from (none renders here).</summary>
+        public static RenderTexture active { get; set; }
+
         public RenderTexture(int width, int height, int depth)
         {
             m_Width = width;
@@ -188,6 +191,12 @@ namespace UnityEngine
         public void SetColor(string name, Color value) { values[name] = value; }
         public void SetTexture(string name, Texture value) { values[name] = value; }
 
+        public Color color
+        {
+            get { return GetColor("_Color"); }
+            set { SetColor("_Color", value); }
+        }
+
         public Texture mainTexture
         {
             get { return Get<Texture>("_MainTex"); }
@@ -230,6 +239,12 @@ namespace UnityEngine
                 var size = Vector3.Scale(local.size, transform.lossyScale);
                 return new Bounds(transform.TransformPoint(local.center), new Vector3(Math.Abs(size.x), Math.Abs(size.y), Math.Abs(size.z)));
             }
+        }
+
+        public Material[] sharedMaterials
+        {
+            get { return new[] { sharedMaterial }; }
+            set { if (value.Length > 0) sharedMaterial = value[0]; }
         }
 
         public Material sharedMaterial
@@ -337,6 +352,9 @@ namespace UnityEngine
         }
 
         /// <summary>The first enabled camera tagged "MainCamera".</summary>
+        /// <summary>The camera rendering now: the main camera (only one renders here).</summary>
+        public static Camera current { get { return main; } }
+
         public static Camera main
         {
             get { return live.FirstOrDefault(c => c.CompareTag("MainCamera")); }

@@ -15,7 +15,7 @@ namespace Demo
         private void Awake()
         {
             Api.GetGame(url)
-               .Subscribe((game) => { store.Dispatch(new ApplicationActions.SetCurrentGame() { CurrentGame = game }); });
+               .Subscribe((game) => { store.Dispatch(new TaldeVik.ApplicationActions.SetCurrentGame() { CurrentGame = game }); });
         }
     }
 }

@@ -3,7 +3,6 @@ namespace FlyingWormConsole3
 	using System;
 	using System.Net.Sockets;
 	using UnityEngine;
-	using TaldeVik.Logging;
 
 #if UNITY_EDITOR
 	using UnityEditor;

@@ -31,6 +31,8 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
+        public Camera pressEventCamera { get; set; }
+
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
         }

@@ -68,6 +68,11 @@ namespace UnityEngine.UI
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
 
+        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+        public enum OriginHorizontal { Left, Right }
+        public FillMethod fillMethod { get; set; }
+        public int fillOrigin { get; set; }
+
         public Sprite sprite
         {
             get { return m_Sprite; }
@@ -119,6 +124,8 @@ namespace UnityEngine.UI
         {
             return m_Interactable;
         }
+
+        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
 
         public virtual void Select()
         {

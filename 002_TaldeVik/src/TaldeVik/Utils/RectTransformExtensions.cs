@@ -14,5 +14,10 @@ namespace TaldeVik.Utils
             rectTransform.anchoredPosition = rect.position;
             rectTransform.sizeDelta = rect.size;
         }
+
+        public static void SetRect(this RectTransform rectTransform, float x, float y, float width, float height)
+        {
+            rectTransform.SetRect(new Rect(x, y, width, height));
+        }
     }
 }

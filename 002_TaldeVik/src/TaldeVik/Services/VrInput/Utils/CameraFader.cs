@@ -8,5 +8,7 @@ namespace TaldeVik.Services.VrInput.Utils
 {
 	public class CameraFader : MonoBehaviour
 	{
+		/// <summary>How far the view is faded out: 0 clear, 1 fully faded.</summary>
+		public float FaderAlpha;
 	}
 }
