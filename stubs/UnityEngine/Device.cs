@@ -48,8 +48,10 @@ namespace UnityEngine
     {
         None = 0,
         B = 98,
+        Escape = 27,
         Space = 32,
-        Escape = 27
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        R = 114
     }
 
     public enum DeviceOrientation
@@ -75,6 +77,8 @@ namespace UnityEngine
                 pressedAtFrame.Clear();
             };
         }
+
+        public static Gyroscope gyro { get; } = new Gyroscope();
 
         public static int touchCount { get { return 0; } }
         public static Vector3 mousePosition { get { return Vector3.zero; } }

@@ -123,6 +123,9 @@ namespace UnityEngine
         {
         }
 
+        /// <summary>The render texture that pixel reads come from (none renders here).</summary>
+        public static RenderTexture active { get; set; }
+
         public RenderTexture(int width, int height, int depth)
         {
             m_Width = width;
@@ -232,6 +235,12 @@ namespace UnityEngine
             }
         }
 
+        public Material[] sharedMaterials
+        {
+            get { return new[] { sharedMaterial }; }
+            set { if (value.Length > 0) sharedMaterial = value[0]; }
+        }
+
         public Material sharedMaterial
         {
             get
@@ -337,6 +346,9 @@ namespace UnityEngine
         }
 
         /// <summary>The first enabled camera tagged "MainCamera".</summary>
+        /// <summary>The camera rendering now: the main camera (only one renders here).</summary>
+        public static Camera current { get { return main; } }
+
         public static Camera main
         {
             get { return live.FirstOrDefault(c => c.CompareTag("MainCamera")); }
