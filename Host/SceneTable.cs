@@ -40,6 +40,7 @@ namespace TaldeVik.Host
             EngineLoop.Assets["Prefabs/LivatarHalo"] = LivatarHaloPrefab();
             EngineLoop.Assets["Prefabs/UniWebView"] = UniWebViewPrefab();
             EngineLoop.Assets["Prefabs/VrWebView"] = VrWebViewPrefab();
+            MultiplayerAssets();
             EngineLoop.Scenes[FirstScene] = StartScene;
             EngineLoop.Scenes["CardboardModeSelect"] = CardboardModeSelectScene;
             EngineLoop.Scenes["SplashScreen"] = SplashScreen;
@@ -163,6 +164,8 @@ namespace TaldeVik.Host
             ScrollObjects(installers);
             TabsObjects(installers);
             HighlightCenterObjects(installers);
+            MultiplayerObjects(installers);
+            SocialObjects(installers);
             context.Installers = installers;
         }
 

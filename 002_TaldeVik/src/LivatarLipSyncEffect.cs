@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using TaldeVik.Multiplayer.Voice;
 
 public class LivatarLipSyncEffect : Coroutiner
 {

@@ -13,7 +13,7 @@ public class LocalVoiceMuteButton : MonoBehaviour, TaldeVik.Customization.IRecei
     public void Receive(VoiceStatus voiceStatus)
     {
         var isMutedFinal = VoiceManager.GetMutedMy();
-        bool hasPermission = (AudioPermissionChecker.GetAudioPermissionState() == AudioPermissionState.Granted);
+        bool hasPermission = (AudioPermissionChecker.GetAudioPermissionState() == AudioPermissionChecker.PermissionState.Authorized);
         if (isMutedFinal || !hasPermission)
         {
             SetToMutedState();

@@ -1,8 +1,10 @@
 // Stand-in for Photon PUN classic on one machine: not connected and in no room at start.
-// Connecting, creating, joining and leaving rooms work in memory: the result arrives on a later
-// frame as PUN's callback messages (OnConnectedToMaster, OnJoinedRoom, OnLeftRoom, the
-// On...Failed ones), sent to every active MonoBehaviour that has the method, as PUN does.
-// No other machine exists, so a room can only be created: joining by name or at random fails.
+// PhotonNetwork is the app's client of an in-memory PhotonServer (PhotonServer.cs) that other
+// clients of this process (PhotonClient, made by test code) reach too: connecting, creating,
+// joining and leaving rooms, player properties, RPCs and network-instantiated objects. Results
+// arrive on a later frame as PUN's callback messages (OnConnectedToMaster, OnJoinedRoom,
+// OnLeftRoom, OnPhotonPlayerConnected, OnPhotonPlayerPropertiesChanged, the On...Failed ones),
+// sent to every active MonoBehaviour that has the method, as PUN does.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,6 +52,14 @@ public class PhotonPlayer
 
     public string UserId { get; set; }
 
+    public string userId { get { return UserId; } }
+
+    /// <summary>The actor number in the current room (-1 outside a room).</summary>
+    public int ID { get; internal set; }
+
+    /// <summary>The client this player belongs to (null for a record made by the app).</summary>
+    internal PhotonClient Client { get; set; }
+
     /// <summary>True for the player of this client.</summary>
     public bool IsLocal { get { return PhotonNetwork.IsLocalPlayer(this); } }
 
@@ -60,16 +70,25 @@ public class PhotonPlayer
     public PhotonPlayer(string userId)
     {
         UserId = userId;
+        ID = -1;
     }
 
     /// <summary>A player record made by the app itself (an offline stand-in player), with its actor number and properties.</summary>
     public PhotonPlayer(bool isLocal, int actorID, Hashtable properties)
     {
         UserId = actorID.ToString();
+        ID = actorID;
         if (properties != null)
         {
             foreach (var pair in properties) this.properties[pair.Key] = pair.Value;
         }
+    }
+
+    /// <summary>Merges the properties (a null value removes a key); in a room every client hears of the change.</summary>
+    public void SetCustomProperties(Hashtable propertiesToSet)
+    {
+        if (propertiesToSet == null) return;
+        PhotonServer.Instance.SetPlayerProperties(this, propertiesToSet);
     }
 
     public override string ToString()
@@ -105,6 +124,9 @@ public class Room
     public Hashtable CustomProperties { get { return properties; } }
     public Hashtable customProperties { get { return properties; } }
 
+    /// <summary>The actor number of the master client: the player who has been in the room longest.</summary>
+    public int MasterClientId { get { return players.Count == 0 ? -1 : players[0].ID; } }
+
     public override string ToString()
     {
         return string.Format("Room: '{0}' {1}/{2} players.", Name, PlayerCount, maxPlayers);
@@ -113,101 +135,73 @@ public class Room
 
 public static class PhotonNetwork
 {
-    static readonly Queue<Action> pending = new Queue<Action>();
-    static readonly PhotonPlayer localPlayer = new PhotonPlayer(Guid.NewGuid().ToString());
-    static bool hooked;
+    static AppClient client = new AppClient();
+
+    static PhotonNetwork()
+    {
+        EngineLoop.ResetHooks += () => client = new AppClient();
+    }
 
     public static readonly ServerSettings PhotonServerSettings = new ServerSettings();
 
-    public static bool autoJoinLobby = true;
-    public static bool connected { get; private set; }
-    public static bool connecting { get; private set; }
-    public static PhotonPlayer player { get { return localPlayer; } }
-    public static bool connectedAndReady { get { return connected; } }
-    public static bool insideLobby { get; private set; }
-    public static Room room { get; private set; }
-    public static bool inRoom { get { return room != null; } }
+    /// <summary>The app's client of the in-memory server.</summary>
+    public static PhotonClient Client { get { return client; } }
+
+    public static bool autoJoinLobby { get { return client.AutoJoinLobby; } set { client.AutoJoinLobby = value; } }
+    public static bool connected { get { return client.Connected; } }
+    public static bool connecting { get { return client.Connecting; } }
+    public static PhotonPlayer player { get { return client.Player; } }
+    public static bool connectedAndReady { get { return client.Connected && !client.Connecting; } }
+    public static bool insideLobby { get { return client.InsideLobby; } }
+    public static Room room { get { return client.Room; } }
+    public static bool inRoom { get { return client.Room != null; } }
+    public static bool isMasterClient { get { return client.IsMasterClient; } }
 
     /// <summary>The players in the room, this client's among them; none outside a room.</summary>
-    public static PhotonPlayer[] playerList
-    {
-        get { return room == null ? new PhotonPlayer[0] : room.players.ToArray(); }
-    }
+    public static PhotonPlayer[] playerList { get { return client.PlayerList; } }
 
     internal static bool IsLocalPlayer(PhotonPlayer player)
     {
-        return player == localPlayer;
+        return player == client.Player;
     }
 
-    public static PhotonPlayer[] otherPlayers
-    {
-        get { return room == null ? new PhotonPlayer[0] : room.players.Where(p => p != localPlayer).ToArray(); }
-    }
+    public static PhotonPlayer[] otherPlayers { get { return client.OtherPlayers; } }
 
     public static bool ConnectUsingSettings(string gameVersion)
     {
-        if (connected) return false;
-        connecting = true;
-        Later(() =>
-        {
-            connecting = false;
-            connected = true;
-            Send("OnConnectedToMaster");
-            if (autoJoinLobby) JoinLobby();
-        });
-        return true;
+        return client.ConnectUsingSettings(gameVersion);
     }
 
     public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
-        if (!connected || inRoom) return false;
-        Later(() =>
-        {
-            room = new Room(roomName ?? Guid.NewGuid().ToString(), roomOptions ?? new RoomOptions());
-            room.players.Add(localPlayer);
-            insideLobby = false;
-            Send("OnCreatedRoom");
-            Send("OnJoinedRoom");
-        });
-        return true;
+        return client.CreateRoom(roomName, roomOptions);
     }
 
     public static bool JoinRoom(string roomName)
     {
-        if (!connected || inRoom) return false;
-        Later(() => Send("OnPhotonJoinRoomFailed", new object[] { Photon.ErrorCode.GameDoesNotExist, "Game does not exist" }));
-        return true;
+        return client.JoinRoom(roomName);
     }
 
     public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte maxPlayers, MatchmakingMode matchingType,
         TypedLobby typedLobby, string sqlLobbyFilter, string[] expectedUsers = null)
     {
-        if (!connected || inRoom) return false;
-        Later(() => Send("OnPhotonRandomJoinFailed", new object[] { Photon.ErrorCode.NoRandomMatchFound, "No match found" }));
-        return true;
+        return client.JoinRandomRoom(expectedCustomRoomProperties, maxPlayers);
     }
 
     public static bool LeaveRoom()
     {
-        if (!inRoom) return false;
-        Later(() =>
-        {
-            room = null;
-            Send("OnLeftRoom");
-            if (autoJoinLobby) JoinLobby();
-        });
-        return true;
+        return client.LeaveRoom();
     }
 
     public static void Disconnect()
     {
-        Later(() =>
-        {
-            room = null;
-            insideLobby = false;
-            connected = false;
-            Send("OnDisconnectedFromPhoton");
-        });
+        client.Disconnect();
+    }
+
+    /// <summary>Makes the prefab from Resources on this client, owned by this client's player; the others in the room make it too.</summary>
+    public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
+    {
+        return client.InstantiateLocal(prefabName, position, rotation);
     }
 
     /// <summary>Loads the scene on this machine (no other client follows).</summary>
@@ -221,50 +215,72 @@ public static class PhotonNetwork
         UnityEngine.Object.Destroy(targetGo);
     }
 
-    static void JoinLobby()
+    /// <summary>The app's client: callbacks go to every active MonoBehaviour; network objects are made in the scene.</summary>
+    sealed class AppClient : PhotonClient
     {
-        insideLobby = true;
-        Send("OnJoinedLobby");
-    }
+        readonly Dictionary<int, PhotonView> views = new Dictionary<int, PhotonView>();
 
-    static void Later(Action action)
-    {
-        if (!hooked)
+        internal override void Deliver(string method, object argument)
         {
-            hooked = true;
-            EngineLoop.AfterUpdate += () =>
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            var paramCount = argument == null ? 0 : 1;
+            foreach (var behaviour in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
             {
-                var count = pending.Count;
-                for (int i = 0; i < count; i++) pending.Dequeue()();
-            };
-            EngineLoop.ResetHooks += () =>
-            {
-                pending.Clear();
-                connected = false;
-                connecting = false;
-                insideLobby = false;
-                room = null;
-                autoJoinLobby = true;
-            };
-        }
-        pending.Enqueue(action);
-    }
-
-    /// <summary>Calls the named callback, with the argument if one is given, on every active MonoBehaviour.</summary>
-    static void Send(string method, object argument = null)
-    {
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        var paramCount = argument == null ? 0 : 1;
-        foreach (var behaviour in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
-        {
-            for (var type = behaviour.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
-            {
-                var m = type.GetMethods(flags | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == paramCount);
-                if (m == null) continue;
-                m.Invoke(behaviour, argument == null ? null : new[] { argument });
-                break;
+                for (var type = behaviour.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+                {
+                    var m = type.GetMethods(flags | BindingFlags.DeclaredOnly)
+                        .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == paramCount);
+                    if (m == null) continue;
+                    m.Invoke(behaviour, argument == null ? null : new[] { argument });
+                    break;
+                }
             }
+        }
+
+        internal GameObject InstantiateLocal(string prefabName, Vector3 position, Quaternion rotation)
+        {
+            if (Room == null) return null;
+            var record = PhotonServer.Instance.Instantiate(this, prefabName, position, rotation);
+            return Make(record);
+        }
+
+        internal override void MakeObject(NetworkObject record)
+        {
+            Make(record);
+        }
+
+        GameObject Make(NetworkObject record)
+        {
+            var prefab = Resources.Load<GameObject>(record.PrefabName);
+            if (prefab == null)
+            {
+                Debug.LogError("[PhotonNetwork] No prefab in Resources named " + record.PrefabName);
+                return null;
+            }
+            var instance = (GameObject)UnityEngine.Object.Instantiate(prefab, record.Position, record.Rotation);
+            var view = instance.GetComponent<PhotonView>();
+            if (view != null)
+            {
+                view.viewID = record.ViewId;
+                view.owner = record.Owner;
+                views[record.ViewId] = view;
+            }
+            return instance;
+        }
+
+        internal override void DestroyObject(NetworkObject record)
+        {
+            PhotonView view;
+            if (!views.TryGetValue(record.ViewId, out view)) return;
+            views.Remove(record.ViewId);
+            if (view != null) UnityEngine.Object.Destroy(view.gameObject);
+        }
+
+        internal override void ReceiveRpc(int viewId, string method, object[] parameters)
+        {
+            PhotonView view;
+            if (!views.TryGetValue(viewId, out view) || view == null) return;
+            view.Invoke(method, parameters);
         }
     }
 }

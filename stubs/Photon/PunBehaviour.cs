@@ -2,7 +2,7 @@
 // overridable callbacks PhotonNetwork calls by name.
 namespace Photon
 {
-    public class PunBehaviour : UnityEngine.MonoBehaviour
+    public class PunBehaviour : Photon.MonoBehaviour
     {
         public virtual void OnConnectedToMaster() { }
         public virtual void OnJoinedLobby() { }
@@ -26,5 +26,6 @@ namespace Photon
         public const int GameDoesNotExist = 32758;
         public const int NoRandomMatchFound = 32760;
         public const int GameFull = 32765;
+        public const int GameIdAlreadyExists = 32766;
     }
 }

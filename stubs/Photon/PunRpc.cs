@@ -1,11 +1,20 @@
 // Stand-ins for PUN classic's RPC surface: Photon.MonoBehaviour (a MonoBehaviour that finds its
-// PhotonView), the [PunRPC] marker, the RPC targets and PhotonView.RPC. Calls sent to other
-// clients go nowhere: on one machine there are no others.
+// PhotonView), the [PunRPC] marker and the RPC targets (PhotonView.cs sends the calls).
 namespace Photon
 {
     public class MonoBehaviour : UnityEngine.MonoBehaviour
     {
-        public PhotonView photonView { get { return GetComponent<PhotonView>(); } }
+        PhotonView photonViewCache;
+
+        /// <summary>The object's PhotonView, found once and kept, as PUN does.</summary>
+        public PhotonView photonView
+        {
+            get
+            {
+                if (ReferenceEquals(photonViewCache, null)) photonViewCache = GetComponent<PhotonView>();
+                return photonViewCache;
+            }
+        }
     }
 }
 
@@ -19,11 +28,4 @@ public enum PhotonTargets
     All,
     Others,
     MasterClient
-}
-
-public partial class PhotonView
-{
-    public void RPC(string methodName, PhotonTargets target, params object[] parameters)
-    {
-    }
 }

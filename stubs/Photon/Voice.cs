@@ -32,14 +32,8 @@ public class PhotonVoiceSettings
     public POpusCodec.Enums.SamplingRate SamplingRate = POpusCodec.Enums.SamplingRate.Sampling24000;
 }
 
-public partial class PhotonView : MonoBehaviour
-{
-    /// <summary>Every view belongs to this machine's player here.</summary>
-    public bool isMine { get { return true; } }
-}
-
 [RequireComponent(typeof(PhotonView))]
-public class PhotonVoiceRecorder : MonoBehaviour
+public partial class PhotonVoiceRecorder : MonoBehaviour
 {
     public bool DebugEchoMode { get; set; }
 

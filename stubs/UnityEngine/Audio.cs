@@ -55,6 +55,12 @@ namespace UnityEngine
         }
 
         /// <summary>Seconds into the clip: held while paused, running on game time while playing.</summary>
+        /// <summary>The play position in samples at the output rate.</summary>
+        public int timeSamples
+        {
+            get { return (int)(time * AudioSettings.outputSampleRate); }
+        }
+
         public float time
         {
             get { return isPlaying ? offset + (Time.time - started) : offset; }

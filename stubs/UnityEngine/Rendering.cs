@@ -531,6 +531,14 @@ namespace UnityEngine
             { "grey", Color.gray }, { "gray", Color.gray }, { "clear", Color.clear }
         };
 
+        /// <summary>"RRGGBB" in upper-case hex, without the '#'.</summary>
+        public static string ToHtmlStringRGB(Color color)
+        {
+            Color32 c = new Color32((byte)Mathf.RoundToInt(Mathf.Clamp01(color.r) * 255), (byte)Mathf.RoundToInt(Mathf.Clamp01(color.g) * 255),
+                (byte)Mathf.RoundToInt(Mathf.Clamp01(color.b) * 255), 255);
+            return string.Format("{0:X2}{1:X2}{2:X2}", c.r, c.g, c.b);
+        }
+
         /// <summary>Reads "#RGB", "#RGBA", "#RRGGBB", "#RRGGBBAA" or a colour name.</summary>
         public static bool TryParseHtmlString(string htmlString, out Color color)
         {

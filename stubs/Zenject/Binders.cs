@@ -85,11 +85,18 @@ namespace Zenject
                 GameObject go;
                 if (binding.Scope != BindScope.Single || !container.singlePrefabCopies.TryGetValue(prefab, out go) || go == null)
                 {
-                    go = container.InstantiatePrefab(prefab);
+                    go = binding.Parent != null ? container.InstantiatePrefab(prefab, binding.Parent) : container.InstantiatePrefab(prefab);
                     if (binding.Scope == BindScope.Single) container.singlePrefabCopies[prefab] = go;
                 }
                 return go.GetComponentsInChildren<Component>(true).FirstOrDefault(c => type.IsInstanceOfType(c));
             };
+            return this;
+        }
+
+        /// <summary>Puts the object made from a prefab under this parent.</summary>
+        public ConcreteIdBinderGeneric<TContract> UnderTransform(Transform parent)
+        {
+            binding.Parent = parent;
             return this;
         }
 

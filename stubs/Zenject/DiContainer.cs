@@ -33,6 +33,7 @@ namespace Zenject
         public object Cached;
         public Action<InjectContext, object> OnInstantiated;
         public bool Creating;
+        public Transform Parent;
     }
 
     /// <summary>An extra argument given with its declared type, so that a null one still fills a

@@ -17,7 +17,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TaldeVik.Backend
 {
-    public class BackendServer : IDisposable
+    public partial class BackendServer : IDisposable
     {
         public const string DefaultPrefix = "http://127.0.0.1:5080/";
         const string Placeholder = "{server}";
@@ -101,6 +101,10 @@ namespace TaldeVik.Backend
                 return;
             }
             var key = string.Join("/", segments);
+            if (ServeSocial(request, response, key))
+            {
+                return;
+            }
             switch (request.HttpMethod)
             {
                 case "GET":

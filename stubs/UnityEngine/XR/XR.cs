@@ -27,5 +27,26 @@ namespace UnityEngine.XR
         public static void Recenter()
         {
         }
+
+        /// <summary>No headset: every node rests at the origin, looking ahead.</summary>
+        public static Vector3 GetLocalPosition(XRNode node)
+        {
+            return Vector3.zero;
+        }
+
+        public static Quaternion GetLocalRotation(XRNode node)
+        {
+            return Quaternion.identity;
+        }
+    }
+
+    public enum XRNode
+    {
+        LeftEye,
+        RightEye,
+        CenterEye,
+        Head,
+        LeftHand,
+        RightHand
     }
 }

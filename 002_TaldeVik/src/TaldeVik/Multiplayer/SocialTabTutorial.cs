@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
-using TaldeVik.UI.Extensions;
+using UnityEngine.UI.Extensions;
 using UniRx;
 using TaldeVik.Analytics;
 using TaldeVik.Core;

@@ -36,7 +36,7 @@ namespace TaldeVik.Social
             if (userManager.TryGetUser(_userId, out taldeVikUser))
             {
                 // Current user, hide everything
-                if (userManager.LocalUser != null && userManager.LocalUser.SocialData != null && userManager.LocalUser.SocialData.userName == _userId)
+                if (userManager.LocalUser != null && userManager.LocalUser.SocialData != null && userManager.LocalUser.SocialData.socialID == _userId)
                 {
                     Clear();
                 }

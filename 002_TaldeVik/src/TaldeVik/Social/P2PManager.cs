@@ -60,7 +60,7 @@ namespace TaldeVik.Social
         public P2PManager(ApplicationState applicationState)
         {
             chatClient = new ChatClient(this); //Create photon chat client
-            this.applicationState = new ApplicationState();
+            this.applicationState = applicationState;
 
             // Wait for configuration to become available
             applicationState.Settings
@@ -213,6 +213,7 @@ namespace TaldeVik.Social
             // The payload is cast to string and parsed outside the try block, so only exceptions
             // thrown by subscribers are caught below.
             var customMessage = JsonConvert.DeserializeObject<P2PMessage>((string) message);
+            customMessage.fromUserId = sender;
             Debug.Log("[P2pManager] Received message form " + sender + ": " + customMessage.header);
             // A subscriber exception is logged here instead of propagating out into the chat
             // client's callback.

@@ -158,6 +158,7 @@ namespace TaldeVik.Social
             yield return GetFriendRequestFromBackend();
 
             userManager.Refresh();
+            RefreshP2PManagerFriendList();
             // Raise an event when friends list gets initialized
             EventManager.Raise(Events.FRIENDSLIST_INITIALIZED, this, null);
 
@@ -270,7 +271,7 @@ namespace TaldeVik.Social
             //If I sent this user a friend request then accept it
             if (_mySentFriendRequestsUserIds.Contains(e.fromUserId))
             {
-                friendRequestClient.AcceptFriendRequest(e);
+                friendRequestClient.AcceptFriendRequest(e).Subscribe();
             }
 
             if (userManager.TryGetUser(e.fromUserId, out TaldeVikUser user))

@@ -182,6 +182,7 @@ namespace TaldeVik.Multiplayer.Customization
         {
             int idsCount = ids.Length;
             int newIndex = (setIndex + idsCount) % idsCount;
+            this.currentIndex = newIndex;
 
             if (guiElements != null) {
                 for (int i = 0, max = guiElements.iconViews.Length; i < max; i++)
@@ -193,8 +194,6 @@ namespace TaldeVik.Multiplayer.Customization
                     StartPersistentCoroutine(ApplyImageCoroutine(imageIndex, display, newIndex));
                 }
             }
-
-            this.currentIndex = newIndex;
         }
 
         IEnumerator ApplyImageCoroutine(int index, RawImage display, int indexWhenStarted)

@@ -39,7 +39,7 @@ namespace TaldeVik.Social.Matchmaking
         {
             try
             {
-                joinRandomRoom.OnNext(new State() { InRoom = PhotonNetwork.inRoom, MatchmakingParams = matchmakingParams, RoomType = matchmakingParams.RoomType, PlayerCount = PhotonNetwork.room.PlayerCount });
+                joinRandomRoom.OnNext(new State() { InRoom = PhotonNetwork.inRoom, MatchmakingParams = matchmakingParams, RoomType = matchmakingParams.RoomType, PlayerCount = PhotonNetwork.room.PlayerCount, RoomId = PhotonNetwork.room.Name });
                 joinRandomRoom.OnCompleted();
             }
             finally

@@ -11,6 +11,8 @@ namespace TaldeVik.Social.Tests
     {
         public string userId;
 
+        public event Action<string, UserStatus> userOnlineStatusUpdated;
+
         [Inject]
         private P2PServer server;
 
