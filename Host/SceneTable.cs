@@ -42,6 +42,7 @@ namespace TaldeVik.Host
             EngineLoop.Assets["Prefabs/VrWebView"] = VrWebViewPrefab();
             VrWebViewParts((GameObject)EngineLoop.Assets["Prefabs/VrWebView"]);
             RegisterDebugToolAssets();
+            MultiplayerAssets();
             EngineLoop.Scenes[FirstScene] = StartScene;
             EngineLoop.Scenes["CardboardModeSelect"] = CardboardModeSelectScene;
             EngineLoop.Scenes["SplashScreen"] = SplashScreen;
@@ -172,6 +173,8 @@ namespace TaldeVik.Host
             TabsObjects(installers);
             HighlightCenterObjects(installers);
             SignInObjects();
+            MultiplayerObjects(installers);
+            SocialObjects(installers);
             context.Installers = installers;
         }
 

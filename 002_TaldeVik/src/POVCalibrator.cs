@@ -19,7 +19,7 @@ public class POVCalibrator : Coroutiner
 
     [SerializeField] private POVSelectionButton[] povButtons;
 
-    private Crosshair playerCrosshair;
+    private TaldeVik.Crosshair.Crosshair playerCrosshair;
 
     private void Awake()
     {
@@ -28,7 +28,7 @@ public class POVCalibrator : Coroutiner
 
     private void Start()
     {
-        playerCrosshair = FindObjectOfType<Crosshair>();
+        playerCrosshair = FindObjectOfType<TaldeVik.Crosshair.Crosshair>();
     }
 
     private void OnDestroy()
@@ -78,7 +78,7 @@ public class POVCalibrator : Coroutiner
             () => // First let's do the center position
             {
                 modifiedPin.position = Camera.main.transform.forward;
-                modifiedPin.distance = pinDistance;
+                modifiedPin.distance = (int)pinDistance;
             },
             
             // Then let's do the east position
@@ -86,7 +86,7 @@ public class POVCalibrator : Coroutiner
             {
                 modifiedPin.usePipes = true;
                 modifiedPin.pipeTargetPosition = Camera.main.transform.forward;
-                modifiedPin.distance = pinDistance;
+                modifiedPin.distance = (int)pinDistance;
             }};
 
         foreach (System.Action placement in placementActions)

@@ -82,7 +82,7 @@ public class ScreenCalibrator : Photon.MonoBehaviour
         {
             // Sends every view in the database, not only the current one, to all clients including
             // this one.
-            photonView.RPC("SendJSONData", PhotonTargets.All, JsonConvert.SerializeObject(GameDataManager.instance.database.povs));
+            photonView.RPC("SendJSONData", PhotonTargets.All, JsonConvert.SerializeObject(((GameDatabase)GameDataManager.instance.database).povs));
         });
     }
 

@@ -1,21 +1,16 @@
 // Stand-in for the parts of PUN classic that the older version's networked scenes call: offline
-// mode, join-or-create, the message queue switch, networked instantiation (a local copy of the
-// Resources prefab whose views carry the instantiation data), view ownership and the
-// serialization stream. One machine: every view is this client's, and this client is the master.
+// mode, join-or-create, the message queue switch, networked instantiation (whose views carry the
+// instantiation data), the one-player RPC and the
+// serialization stream.
 using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class PhotonNetwork
 {
-    static int lastViewId = 1000;
-
     /// <summary>Offline: rooms are made at once without a server, as PUN's offline mode does.</summary>
     public static bool offlineMode { get; set; }
 
     public static bool isMessageQueueRunning { get; set; } = true;
-
-    /// <summary>The only client of a room here is its master.</summary>
-    public static bool isMasterClient { get { return inRoom || offlineMode; } }
 
     /// <summary>No other client holds the room, so it is created (and joined) here.</summary>
     public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
@@ -25,18 +20,11 @@ public static partial class PhotonNetwork
 
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
     {
-        var prefab = Resources.Load(prefabName) as GameObject;
-        if (prefab == null)
-        {
-            Debug.LogError("PhotonNetwork.Instantiate: no prefab at Resources/" + prefabName);
-            return null;
-        }
-        var copy = UnityEngine.Object.Instantiate(prefab, position, rotation);
+        var copy = Instantiate(prefabName, position, rotation, group);
+        if (copy == null) return null;
         foreach (var view in copy.GetComponentsInChildren<PhotonView>(true))
         {
             view.instantiationData = data;
-            view.ownerId = player.ID;
-            view.viewID = ++lastViewId;
         }
         return copy;
     }
@@ -47,20 +35,8 @@ public static partial class PhotonNetwork
     }
 }
 
-public partial class PhotonPlayer
-{
-    /// <summary>The actor number (1 for this machine's player).</summary>
-    public int ID { get { int id; return int.TryParse(UserId, out id) ? id : 1; } }
-}
-
 public partial class PhotonView
 {
-    public int ownerId;
-    public int viewID;
-    public object[] instantiationData;
-
-    public PhotonPlayer owner { get { return PhotonNetwork.player; } }
-
     /// <summary>Sent to one player: on one machine that player is this one, so nothing is sent.</summary>
     public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
     {

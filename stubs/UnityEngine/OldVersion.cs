@@ -32,6 +32,9 @@ namespace UnityEngine
 
     public static partial class Input
     {
+        /// <summary>Whether Android's back key quits the app (there is no such key here).</summary>
+        public static bool backButtonLeavesApp { get; set; } = true;
+
         /// <summary>No touch screen here: touchCount is 0, so no index is valid.</summary>
         public static Touch GetTouch(int index)
         {

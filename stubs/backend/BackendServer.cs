@@ -101,6 +101,10 @@ namespace TaldeVik.Backend
                 return;
             }
             var key = string.Join("/", segments);
+            if (ServeSocial(request, response, key))
+            {
+                return;
+            }
             switch (request.HttpMethod)
             {
                 case "GET":
