@@ -26,6 +26,24 @@ public static class PhotonVoiceNetwork
     {
         connected = false;
     }
+
+    /// <summary>A voice of float frames, read from the reader as they are.</summary>
+    public static ExitGames.Client.Photon.Voice.LocalVoice CreateLocalVoice(ExitGames.Client.Photon.Voice.VoiceInfo voiceInfo,
+        ExitGames.Client.Photon.Voice.IBufferReader<float> reader)
+    {
+        var voice = new ExitGames.Client.Photon.Voice.LocalVoiceFramed<float>(voiceInfo);
+        voice.LocalUserServiceable = new ExitGames.Client.Photon.Voice.ConvertingPushAdapter<float, float>(reader, f => f);
+        return voice;
+    }
+
+    /// <summary>A voice of 16-bit frames: the reader's float samples scaled into the short range.</summary>
+    public static ExitGames.Client.Photon.Voice.LocalVoice CreateLocalVoiceShort(ExitGames.Client.Photon.Voice.VoiceInfo voiceInfo,
+        ExitGames.Client.Photon.Voice.IBufferReader<float> reader)
+    {
+        var voice = new ExitGames.Client.Photon.Voice.LocalVoiceFramed<short>(voiceInfo);
+        voice.LocalUserServiceable = new ExitGames.Client.Photon.Voice.ConvertingPushAdapter<float, short>(reader, f => (short)(f * short.MaxValue));
+        return voice;
+    }
 }
 
 public partial class PhotonVoiceRecorder

@@ -9,6 +9,10 @@
 //   api/v2/friend-requests/ (the user's pending ones), POST api/v2/users/{id}/friend-requests/,
 //   PATCH a request's url with {"status": "accepted"|"rejected"} (its receiver; accepting makes a
 //   friendship), DELETE a pending request's url (either side) or a friendship's url (either friend).
+// - Sharing in the headset: GET dialog/share is Facebook's share dialog (its host www.facebook.com is
+//   pointed at this server by the hosts table): the link shared and a "Post" link to its redirect_uri;
+//   GET share/interstitial.html?redirect_url=… (the app's page after it) sends the browser on to
+//   redirect_url (the app's own scheme, which closes the web view) with a redirect.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -45,6 +49,10 @@ namespace TaldeVik.Backend
 
         bool ServeSocial(HttpListenerRequest request, HttpListenerResponse response, string key)
         {
+            if (request.HttpMethod == "GET" && SharePage(request, response, key))
+            {
+                return true;
+            }
             var parts = key.Split('/');
             if (parts.Length < 3 || parts[0] != "api" || parts[1] != "v2")
             {
@@ -187,6 +195,26 @@ namespace TaldeVik.Backend
                 { "access_token", new JObject { { "token", session }, { "expires", DateTime.UtcNow.AddDays(60).ToString("o") } } },
                 { "user", PublicUser((int)user["id"]) }
             });
+        }
+
+        static bool SharePage(HttpListenerRequest request, HttpListenerResponse response, string key)
+        {
+            if (key == "dialog/share")
+            {
+                var html = "<!DOCTYPE html>\n<html><head><title>Share</title></head><body>\n<p>"
+                    + WebUtility.HtmlEncode(request.QueryString["href"] ?? "") + "</p>\n<a href=\""
+                    + WebUtility.HtmlEncode(request.QueryString["redirect_uri"] ?? "") + "\">Post</a>\n</body></html>\n";
+                Reply(response, 200, "text/html", Encoding.UTF8.GetBytes(html));
+                return true;
+            }
+            var next = request.QueryString["redirect_url"];
+            if (key == "share/interstitial.html" && !string.IsNullOrEmpty(next))
+            {
+                response.RedirectLocation = next;
+                Reply(response, 302, null, new byte[0]);
+                return true;
+            }
+            return false;
         }
 
         bool Authorized(HttpListenerRequest request, out int userId)

@@ -112,7 +112,8 @@ namespace TaldeVik.Tests.Social
             Assert.Equal(link, NPBinding.Sharing.LastShown.URL);
             Assert.Equal("Watch with me", NPBinding.Sharing.LastShown.Text);
 
-            // In the headset, Facebook's share page in the web view, closed by its redirect.
+            // In the headset, Facebook's share page in the web view (its host mapped to the backend stand-in);
+            // posting goes on to the app's interstitial page, whose redirect to the app's scheme closes the view.
             var web = Scene.Instantiate<OpenSharePageInWebViewStrategy>();
             web.Execute("Watch with me", link);
             var provider = Scene.Resolve<WebViewProvider>();
@@ -120,8 +121,10 @@ namespace TaldeVik.Tests.Social
             Assert.Contains("href=" + WWW.EscapeURL(link), page.Url);
             Assert.Contains("redirect_uri=" + WWW.EscapeURL(Backend.Prefix + "share/interstitial.html"), page.Url);
             Assert.True(provider.CurrentWebView.Value.IsActive.Value);
-            page.Load("taldevik-taldevik-vr-cardboard://share-complete");
-            Assert.False(provider.CurrentWebView.Value == null ? false : provider.CurrentWebView.Value.IsActive.Value);
+            Assert.True(Until(() => page.Links.Count == 1));
+            Assert.StartsWith(Backend.Prefix + "share/interstitial.html?redirect_url=", page.Links[0]);
+            page.Navigate(page.Links[0]);
+            Assert.True(Until(() => provider.CurrentWebView.Value == null || !provider.CurrentWebView.Value.IsActive.Value));
         }
     }
 }

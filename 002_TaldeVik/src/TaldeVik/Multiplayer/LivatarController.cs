@@ -17,7 +17,7 @@ namespace TaldeVik.Multiplayer
     {
         [SerializeField]
         GameObject hologramController;
-        PhotonVoiceSpeaker voiceSpeaker;
+        PhotonVoiceSpeaker voiceSpeaker { get { return FindObjectsOfType<PhotonVoiceSpeaker>().FirstOrDefault(s => s.GetComponent<PhotonView>().ownerId == photonView.ownerId); } }
 
         [Inject] ProfileManager profileManager;
         [Inject] SeatingProvider seatingProvider;
@@ -70,8 +70,6 @@ namespace TaldeVik.Multiplayer
                     UpdateVisual(seatIndex, povId);
                 }
             }
-
-            voiceSpeaker = photonView.GetComponentInChildren<PhotonVoiceSpeaker>();
         }
 
         public void AddLocalController(Transform newLocalController)

@@ -98,7 +98,7 @@ namespace TaldeVik.Social
         {
             // The early return needs this exact state and the same user id; in every other state a
             // new Connect call is made.
-            if (chatClient.UserId == userId && chatClient.State == ChatState.ConnectedToNameServer)
+            if (chatClient.UserId == userId && chatClient.State == ChatState.ConnectedToFrontEnd)
             {
                 Debug.Log("[P2PManager] Already connected as " + userId + ". Ignoring connection attempt.");
                 return Observable.ReturnUnit(); // Already connected as the user.
