@@ -6,7 +6,15 @@
  * makes "Prefabs/SRDebuggerVRView" (the hidden button that opens the options panel after three
  * quick clicks, in a debug build); SROptions' "Show FPS UI" loads "Prefabs/UI/FPSUI"; the gaze
  * buttons' radial fill loads "Prefabs/UI/Buttons/CircularGazeIndicator".
+ * The older game scene "Suite" holds the spectator camera (free look, SpectatorCameraController)
+ * and the head-rotation recorder on it (DebugRotationRecorder, with its PhotonView; recording and
+ * playback off, as the tool is switched on by hand; playback reads
+ * StreamingAssets/HeadRotations.RotationData), and, inactive, the objects that POVManager's
+ * calibration mode and performance switch turn on: "DebugCalibrators" (POVCalibrator with three
+ * pin buttons, ScreenCalibrator with a button per screen parameter, the x / y axis toggles and
+ * the export button) and "PerfHUD" (the 10 / 60 / 180-frame rates).
  */
+using System.Linq;
 using FlyingWormConsole3;
 using SRDebugger;
 using UnityEngine;
@@ -42,6 +50,57 @@ namespace TaldeVik.Host
             tools.AddComponent<UniumComponent>();
             tools.AddComponent<ConsoleProRemoteServer>();
             tools.AddComponent<DebugTimeScale>();
+        }
+
+        static void SuiteDebugToolsObjects()
+        {
+            var camera = new GameObject("SpectatorCamera");
+            camera.AddComponent<Camera>();
+            camera.AddComponent<MouseLook>();
+            camera.AddComponent<SpectatorCameraController>();
+
+            var recorder = new GameObject("DebugRotationRecorder");
+            recorder.AddComponent<PhotonView>();
+            var rotations = recorder.AddComponent<DebugRotationRecorder>();
+            Set(rotations, "fileName", "HeadRotations");
+            Set(rotations, "recordedObject", camera.transform);
+            Set(rotations, "rotatedTransform", camera.transform);
+
+            var calibrators = new GameObject("DebugCalibrators");
+            calibrators.SetActive(false);
+            var povCalibrator = calibrators.AddComponent<POVCalibrator>();
+            var povButtons = new POVCalibrator.POVSelectionButton[3];
+            for (int i = 0; i < povButtons.Length; i++)
+            {
+                var button = Child<VRButton>(calibrators, "PinButton" + i);
+                povButtons[i] = new POVCalibrator.POVSelectionButton { root = button.gameObject, button = button, text = Child<Text>(button.gameObject, "Text") };
+            }
+            Set(povCalibrator, "povButtons", povButtons);
+            calibrators.AddComponent<PhotonView>();
+            var screenCalibrator = calibrators.AddComponent<ScreenCalibrator>();
+            var parameters = (ScreenCalibrator.ScreenCalibrationParameter[])System.Enum.GetValues(typeof(ScreenCalibrator.ScreenCalibrationParameter));
+            var screenButtons = new ScreenCalibrator.ScreenCalibratorButton[parameters.Length - 1];
+            for (int i = 0; i < screenButtons.Length; i++)
+            {
+                var button = Child<VRButton>(calibrators, parameters[i + 1].ToString());
+                screenButtons[i] = new ScreenCalibrator.ScreenCalibratorButton { button = button, text = Child<Text>(button.gameObject, "Text"), calibrationParameter = parameters[i + 1] };
+            }
+            Set(screenCalibrator, "buttons", screenButtons);
+            Set(screenCalibrator, "axisToggles", new[] { ScreenCalibrator.AxisType.x, ScreenCalibrator.AxisType.y }.Select(axis =>
+            {
+                var toggle = Child<VRButton>(calibrators, "Axis" + axis);
+                return new ScreenCalibrator.AxisToggle { vrButton = toggle, checkbox = Child<Image>(toggle.gameObject, "Checkbox"), axisType = axis };
+            }).ToArray());
+            Set(screenCalibrator, "exportButton", Child<VRButton>(calibrators, "Export"));
+
+            var perf = new GameObject("PerfHUD");
+            perf.SetActive(false);
+            Set(perf.AddComponent<PerfHUD>(), "perfHUDUI", new PerfHUD.PerfHUDUI
+            {
+                tenFrameRateText = Child<Text>(perf, "TenFrames"),
+                sixtyFrameRateText = Child<Text>(perf, "SixtyFrames"),
+                oneEightyFrameRateText = Child<Text>(perf, "OneEightyFrames")
+            });
         }
     }
 }

@@ -71,6 +71,7 @@ namespace TaldeVik.Host
             Set(dvr, "liveButton", Child<VRButton>(dvr.gameObject, "Live"));
             Set(dvr, "rewindButton", Child<VRButton>(dvr.gameObject, "Rewind"));
             Set(dvr, "forwardButton", Child<VRButton>(dvr.gameObject, "Forward"));
+            SuiteDebugToolsObjects();
         }
 
         /// <summary>The sign-in dialog under the lobby's Authenticate menu object.</summary>

@@ -5,6 +5,8 @@
  * front of the viewer by AlignVideoControl), each driving the player through DefaultMediaControls
  * (play/pause, 15 s jumps, the timeline and the volume slider, with its mute icon). The 360 sphere's
  * back button sits in the VideoUI too; the screen trigger follows its pin (ScreenTriggerToPin).
+ * The table's placeholder image (TablePlaceholderImage) shows while no content or the default one
+ * is on.
  */
 using System.Collections.Generic;
 using System.Reflection;
@@ -45,6 +47,10 @@ namespace TaldeVik.Host
             var toPin = trigger.gameObject.AddComponent<ScreenTriggerToPin>();
             Set(toPin, "canvasTransform", canvas);
             Set(toPin, "screenTriggerResizeDelay", 0.1f);
+
+            var table = new GameObject("TablePlaceholder").AddComponent<TablePlaceholderImage>();
+            Set(table, "placeholderImage", Child<Image>(table.gameObject, "PlaceholderImage").gameObject);
+            Set(table, "Loader", Child<RectTransform>(table.gameObject, "Loader").gameObject);
         }
 
         /// <summary>Play/pause, back and forward buttons, a timeline and a volume slider.</summary>

@@ -515,11 +515,26 @@ namespace UnityEngine
             this.keys = keys ?? new Keyframe[0];
         }
 
-        /// <summary>The value at time, linear between keys and held beyond the first and last.</summary>
+        /// <summary>How the curve goes on after its last key: held (Default, Clamp), or repeated from the first key (Loop).</summary>
+        public WrapMode postWrapMode { get; set; }
+
+        /// <summary>Adds a key at time (none is added where one already is); returns its index in time order, or -1.</summary>
+        public int AddKey(float time, float value)
+        {
+            if (keys == null) keys = new Keyframe[0];
+            if (keys.Any(k => k.time == time)) return -1;
+            keys = keys.Concat(new[] { new Keyframe(time, value) }).OrderBy(k => k.time).ToArray();
+            return System.Array.FindIndex(keys, k => k.time == time);
+        }
+
+        /// <summary>The value at time, linear between keys and held beyond the first and last (past the last, repeated from the first when postWrapMode is Loop).</summary>
         public float Evaluate(float time)
         {
             if (keys == null || keys.Length == 0) return 0f;
             var sorted = keys.OrderBy(k => k.time).ToArray();
+            var first = sorted[0].time;
+            var length = sorted[sorted.Length - 1].time - first;
+            if (postWrapMode == WrapMode.Loop && length > 0f && time > first + length) time = first + Mathf.Repeat(time - first, length);
             if (time <= sorted[0].time) return sorted[0].value;
             for (int i = 1; i < sorted.Length; i++)
             {

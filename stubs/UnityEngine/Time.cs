@@ -11,6 +11,19 @@ namespace UnityEngine
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
 
+        /// <summary>Game time since the last scene loaded on its own (not additively) finished loading.</summary>
+        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
+
+        static float levelLoadTime;
+
+        static Time()
+        {
+            SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                if (mode == SceneManagement.LoadSceneMode.Single) levelLoadTime = time;
+            };
+        }
+
         internal static void Advance(float dt)
         {
             frameCount++;
@@ -25,6 +38,7 @@ namespace UnityEngine
             time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
             frameCount = 0;
             timeScale = 1f;
+            levelLoadTime = 0f;
         }
     }
 }

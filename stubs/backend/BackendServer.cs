@@ -82,6 +82,7 @@ namespace TaldeVik.Backend
             {
                 return;
             }
+            Count(context.Request);
             try
             {
                 Serve(context.Request, context.Response);

@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.WrapMode: how an animation curve carries on past its last key.
+namespace UnityEngine
+{
+    public enum WrapMode
+    {
+        Default = 0,
+        Once = 1,
+        Clamp = 1,
+        Loop = 2,
+        PingPong = 4,
+        ClampForever = 8
+    }
+}
