@@ -55,7 +55,7 @@ namespace TaldeVik.Host
             var sceneManager = network.AddComponent<NetworkedSceneManager>();
             Set(sceneManager, "lobbySceneName", "MainMenu");
             Set(sceneManager, "loadSceneName", "Suite");
-            Set(sceneManager, "singlePlayer", true);
+            Set(sceneManager, "singlePlayer", !configuration.Multiplayer);
             Set(sceneManager, "roomName", "");
             Set(sceneManager, "webRequestManager", webRequests);
             network.SetActive(true);

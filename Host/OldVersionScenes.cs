@@ -2,11 +2,11 @@
  * The older version's scenes, as their scene files hold them: "Login" (CardboardLogin, whose play
  * button opens the mode selection), "ModeSelect" (the older CardboardModeSelector: VR or magic
  * window, then the lobby "MainMenu"), and "Suite", the game scene NetworkedSceneManager loads for
- * a game entered from the lobby (the stadium MoviePlayer with its screen, the suite loader, the
- * networked-resource manager, the buffering manager and the DVR table menu). The sign-in dialog
+ * a game entered from the lobby (the suite loader, the networked-resource manager, the buffering
+ * manager and the suite manager; the POV player parts are added by Host/OldGameScene.cs). The sign-in dialog
  * (AuthenticationDialog) sits under the lobby's Authenticate menu: the lobby scene asks for it.
- * The POV manager, suites, DVR controller and replay menu of the suite join this scene once they
- * are in the build (they need SpectatorCameraController, which waits for LivatarController).
+ * The suite manager builds one suite per POV of the game (SuiteLoader: the rig, the POV's asset
+ * bundles, the networked menus on its UI pins, the exit button on its navigation pin).
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -61,16 +61,59 @@ namespace TaldeVik.Host
             new GameObject("NetworkedResourceManager").AddComponent<NetworkedResourceManager>();
             new GameObject("BufferingManager").AddComponent<BufferingManager>();
             new GameObject("SuiteLoader").AddComponent<SuiteLoader>();
-            var screen = new GameObject("StadiumScreen");
-            screen.AddComponent<MeshFilter>();
-            screen.AddComponent<MeshRenderer>();
-            var audio = screen.AddComponent<AudioSource>();
-            var player = screen.AddComponent<MoviePlayer>();
-            Set(player, "movieAudioSources", new[] { audio });
-            var dvr = new GameObject("DVRTableMenu").AddComponent<DVRTableMenu>();
-            Set(dvr, "liveButton", Child<VRButton>(dvr.gameObject, "Live"));
-            Set(dvr, "rewindButton", Child<VRButton>(dvr.gameObject, "Rewind"));
-            Set(dvr, "forwardButton", Child<VRButton>(dvr.gameObject, "Forward"));
+
+            SuiteAssets();
+            var suites = new GameObject("Suites");
+            var suiteManager = new GameObject("SuiteManager").AddComponent<SuiteManager>();
+            suiteManager.suiteParent = suites.transform;
+            suiteManager.navigationButtonPrefab = NavigationButtonPrefab();
+        }
+
+        /// <summary>
+        /// What the suites load: the rig of the POVs' "soccer" "suite" assets ("Suite_Rigs/soccer_suite": the pins
+        /// the bundles hang on, a UI pin holding the table menu, the exit navigation pin), the networked table
+        /// menu ("Suite_Menus/TableMenu", a scene object of the room) and the assets the suite bundles hold.
+        /// </summary>
+        static void SuiteAssets()
+        {
+            var rig = EngineLoop.NewAsset("soccer_suite");
+            var view = rig.AddComponent<POVStadiumView>();
+            view.suitePin = Child<Transform>(rig, "SuitePin");
+            view.fixedObjectsPin = Child<Transform>(rig, "FixedObjectsPin");
+            view.uiPins = new[] { new POVStadiumView.UIPin { pin = Child<Transform>(rig, "TablePin"), menuType = "Suite_Menus/TableMenu" } };
+            view.povPins = new[] { new POVStadiumView.POVPin { pin = Child<Transform>(rig, "ExitPin"), type = POVStadiumView.POVType.ExitSuite, arrowDir = POVStadiumView.ArrowDirection.Down } };
+            EngineLoop.Assets["Suite_Rigs/soccer_suite"] = rig;
+
+            var menu = EngineLoop.NewAsset("TableMenu");
+            menu.AddComponent<PhotonView>();
+            menu.AddComponent<NetworkedResource>().isSceneOwned = true;
+            EngineLoop.Assets["Suite_Menus/TableMenu"] = menu;
+
+            foreach (var name in new[] { "soccer-suite", "soccer-suite-window" })
+            {
+                var asset = EngineLoop.NewAsset(name);
+                asset.AddComponent<MeshRenderer>();
+                EngineLoop.Assets[name] = asset;
+            }
+        }
+
+        static GameObject NavigationButtonPrefab()
+        {
+            var prefab = EngineLoop.NewAsset("NavigationButton");
+            var button = prefab.AddComponent<NavigationButtonUI>();
+            button.button = prefab.AddComponent<Button>();
+            button.vrButton = prefab.AddComponent<VRButton>();
+            Set(button, "buttonText", Child<Text>(prefab, "Text"));
+            Set(button, "arrowRoot", Child<Transform>(prefab, "Arrow"));
+            Set(button, "buttonImage", Child<Image>(prefab, "Image"));
+            var field = typeof(NavigationButtonUI).GetField("povImages", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            var images = System.Array.CreateInstance(field.FieldType.GetElementType(), 1);
+            var exit = System.Activator.CreateInstance(field.FieldType.GetElementType());
+            Set(exit, "type", POVStadiumView.POVType.ExitSuite);
+            Set(exit, "text", "Exit");
+            images.SetValue(exit, 0);
+            field.SetValue(button, images);
+            return prefab;
         }
 
         /// <summary>The sign-in dialog under the lobby's Authenticate menu object.</summary>

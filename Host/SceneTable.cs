@@ -48,7 +48,10 @@ namespace TaldeVik.Host
             EngineLoop.Scenes["SplashScreen"] = SplashScreen;
             EngineLoop.Scenes["Taldevik"] = TaldevikScene;
             EngineLoop.Scenes["MainMenu"] = MainMenuScene;
+            EngineLoop.Scenes[Lounge360SceneName] = Lounge360Scene;
             RegisterOldVersionScenes();
+            RegisterOldGameScene();
+            EngineLoop.Scenes[SuiteScene] += SuiteReplayPart;
         }
 
         public static ProjectContext BuildProjectContext()

@@ -122,8 +122,20 @@ public class Virtualized360VidList : MonoBehaviour
 
 	bool isInitialized;
 
+	void Start()
+	{
+		// The lounge lists the 360 videos that Launch360Lounge loaded into the replay database.
+		ReplayDataManager.instance.Subscribe("replayCategories", HandleReplayDatabaseLoaded);
+	}
+
+	void HandleReplayDatabaseLoaded(SolveTor.Database database)
+	{
+		InitVirtualizedList((SolveTor.ReplayDatabase)database);
+	}
+
 	void OnDestroy()
 	{
+		ReplayDataManager.instance.Unsubscribe("replayCategories", HandleReplayDatabaseLoaded);
 		virtualizedList.OnScrollNext -= pageCounter.FlipPage(true);
 		virtualizedList.OnScrollPrev -= pageCounter.FlipPage(false);
 	}

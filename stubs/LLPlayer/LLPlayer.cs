@@ -1,7 +1,8 @@
 // Stand-in for the app's native Android player (com.taldevik.llplayer.player.LLPlayer, an
 // ExoPlayer wrapper reached through JNI): made with (activity, format, uri, token), it keeps the
 // stream it was given, prepares at once, and keeps a playback position in milliseconds that runs
-// with the engine's time while playing; seekTo moves it (not before 0). Nothing is decoded.
+// with the engine's time while playing; seekTo moves it (not before 0, nor past the stream's length
+// when test code gives one). Nothing is decoded.
 using System;
 using UnityEngine;
 
@@ -28,9 +29,19 @@ namespace LLPlayerStandIn
         public bool Playing { get; private set; }
         public bool Released { get; private set; }
 
+        /// <summary>Not the player's: the stream's length in milliseconds (0 while not known, as for a live
+        /// stream), set by test code; getDuration answers it, and the position stays within it.</summary>
+        public long Duration { get; set; }
+
         public long Position
         {
-            get { return Playing ? position + (long)((Time.time - playingSince) * 1000f) : position; }
+            get { return Within(Playing ? position + (long)((Time.time - playingSince) * 1000f) : position); }
+        }
+
+        long Within(long milliseconds)
+        {
+            milliseconds = Math.Max(0L, milliseconds);
+            return Duration > 0 ? Math.Min(milliseconds, Duration) : milliseconds;
         }
 
         public bool Invoke(string methodName, object[] args, out object result)
@@ -51,10 +62,10 @@ namespace LLPlayerStandIn
                     result = Position;
                     return true;
                 case "getDuration":
-                    result = 0L;
+                    result = Duration;
                     return true;
                 case "seekTo":
-                    position = Math.Max(0L, Convert.ToInt64(args[0]));
+                    position = Within(Convert.ToInt64(args[0]));
                     playingSince = Time.time;
                     return true;
                 case "stop":

@@ -3,6 +3,7 @@
 // instantiation data), the one-player RPC and the
 // serialization stream.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static partial class PhotonNetwork
@@ -12,16 +13,24 @@ public static partial class PhotonNetwork
 
     public static bool isMessageQueueRunning { get; set; } = true;
 
-    /// <summary>No other client holds the room, so it is created (and joined) here.</summary>
+    /// <summary>Joins the room of that name if the server holds it, else creates (and joins) it.</summary>
     public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
-        return CreateRoom(roomName, roomOptions, typedLobby);
+        if (!client.Connected || client.Room != null) return false;
+        PhotonServer.Later(() =>
+        {
+            if (PhotonServer.Instance.Rooms.Any(r => r.Name == roomName)) PhotonServer.Instance.Join(client, roomName);
+            else PhotonServer.Instance.Create(client, roomName, roomOptions);
+        });
+        return true;
     }
 
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
     {
         var copy = Instantiate(prefabName, position, rotation, group);
         if (copy == null) return null;
+        // The data travels with the object to the other clients' copies.
+        PhotonServer.Instance.ObjectsIn(room).Last(o => o.ViewId == copy.GetComponent<PhotonView>().viewID).Data = data;
         foreach (var view in copy.GetComponentsInChildren<PhotonView>(true))
         {
             view.instantiationData = data;

@@ -265,6 +265,10 @@ public static partial class PhotonNetwork
                 view.owner = record.Owner;
                 views[record.ViewId] = view;
             }
+            if (record.Data != null)
+            {
+                foreach (var copyView in instance.GetComponentsInChildren<PhotonView>(true)) copyView.instantiationData = record.Data;
+            }
             return instance;
         }
 

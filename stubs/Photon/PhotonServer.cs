@@ -228,6 +228,9 @@ public class NetworkObject
     public PhotonPlayer Owner { get; private set; }
     public Vector3 Position { get; private set; }
     public Quaternion Rotation { get; private set; }
+
+    /// <summary>The instantiation data its maker gave (null for none).</summary>
+    public object[] Data { get; set; }
 }
 
 /// <summary>

@@ -105,6 +105,10 @@ namespace TaldeVik.Backend
             {
                 return;
             }
+            if (AccountTokens(request, response, segments))
+            {
+                return;
+            }
             switch (request.HttpMethod)
             {
                 case "GET":

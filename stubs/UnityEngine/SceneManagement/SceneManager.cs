@@ -155,6 +155,9 @@ namespace UnityEngine.SceneManagement
                 EngineLoop.AwakeScene(handle);
                 var handler = sceneLoaded;
                 if (handler != null) handler(new Scene(handle), request.Value);
+                // The older message: OnLevelWasLoaded(build index) to every object, after the load.
+                var buildIndex = EngineLoop.Scenes.Keys.ToList().IndexOf(request.Key);
+                foreach (var b in Object.FindObjectsOfType<MonoBehaviour>()) EngineLoop.SendMessage(b, "OnLevelWasLoaded", buildIndex);
                 if (op != null) op.Complete();
             }
         }

@@ -108,7 +108,11 @@ namespace TaldeVik.MediaPlayer
 
         protected void SetSurface(AndroidJavaObject mediaPlayer, int width, int height)
         {
+#if !UNITY_EDITOR && UNITY_ANDROID
             System.IntPtr surface = OVR_Media_Surface(nativeTexturePtr, width, height);
+#else
+            System.IntPtr surface = System.IntPtr.Zero;
+#endif
             IntPtr methodID = AndroidJNI.GetMethodID(mediaPlayer.GetRawClass(), "setSurface", "(Landroid/view/Surface;)V");
             AndroidJNI.CallVoidMethod(mediaPlayer.GetRawObject(), methodID, new[] { new jvalue { l = surface } });
         }
