@@ -6,8 +6,8 @@
  * makes "Prefabs/SRDebuggerVRView" (the hidden button that opens the options panel after three
  * quick clicks, in a debug build); SROptions' "Show FPS UI" loads "Prefabs/UI/FPSUI"; the gaze
  * buttons' radial fill loads "Prefabs/UI/Buttons/CircularGazeIndicator".
- * The older game scene "Suite" holds the spectator camera (free look, SpectatorCameraController)
- * and the head-rotation recorder on it (DebugRotationRecorder, with its PhotonView; recording and
+ * The older game scene "Suite" (Host/OldGameScene.cs) holds, following its camera root (free look,
+ * SpectatorCameraController), the head-rotation recorder (DebugRotationRecorder, with its PhotonView; recording and
  * playback off, as the tool is switched on by hand; playback reads
  * StreamingAssets/HeadRotations.RotationData), and, inactive, the objects that POVManager's
  * calibration mode and performance switch turn on: "DebugCalibrators" (POVCalibrator with three
@@ -52,19 +52,14 @@ namespace TaldeVik.Host
             tools.AddComponent<DebugTimeScale>();
         }
 
-        static void SuiteDebugToolsObjects()
+        static void SuiteDebugToolsObjects(Transform camera, POVManager povManager)
         {
-            var camera = new GameObject("SpectatorCamera");
-            camera.AddComponent<Camera>();
-            camera.AddComponent<MouseLook>();
-            camera.AddComponent<SpectatorCameraController>();
-
             var recorder = new GameObject("DebugRotationRecorder");
             recorder.AddComponent<PhotonView>();
             var rotations = recorder.AddComponent<DebugRotationRecorder>();
             Set(rotations, "fileName", "HeadRotations");
-            Set(rotations, "recordedObject", camera.transform);
-            Set(rotations, "rotatedTransform", camera.transform);
+            Set(rotations, "recordedObject", camera);
+            Set(rotations, "rotatedTransform", camera);
 
             var calibrators = new GameObject("DebugCalibrators");
             calibrators.SetActive(false);
@@ -92,6 +87,7 @@ namespace TaldeVik.Host
                 return new ScreenCalibrator.AxisToggle { vrButton = toggle, checkbox = Child<Image>(toggle.gameObject, "Checkbox"), axisType = axis };
             }).ToArray());
             Set(screenCalibrator, "exportButton", Child<VRButton>(calibrators, "Export"));
+            Set(povManager, "debugCalibrators", calibrators);
 
             var perf = new GameObject("PerfHUD");
             perf.SetActive(false);
@@ -101,6 +97,7 @@ namespace TaldeVik.Host
                 sixtyFrameRateText = Child<Text>(perf, "SixtyFrames"),
                 oneEightyFrameRateText = Child<Text>(perf, "OneEightyFrames")
             });
+            Set(povManager, "perfHUD", perf);
         }
     }
 }

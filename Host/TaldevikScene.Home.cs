@@ -6,7 +6,7 @@
  * which the scene wires to the PagedScrollRectLL). A content opened from a tile goes through the
  * sign-in gate to the EnvironmentProvider, so the 360 replays play in the environment's screens:
  * the older lounge pieces (Video360Installer, Video360Launcher, Virtualized360VidList) belong to the
- * "Lounge360" scene that nothing in the build loads, and are not held here.
+ * older lobby's "Lounge360" scene (Host/Lounge360Scene.cs), and are not held here.
  */
 using System.Collections.Generic;
 using Demo;

@@ -24,7 +24,7 @@ namespace TaldeVik.Tests.Tools
                 SceneManager.LoadScene(SceneTable.SuiteScene);
                 EngineLoop.Step(0.25f);
                 var recorder = Object.FindObjectOfType<DebugRotationRecorder>();
-                var head = GameObject.Find("SpectatorCamera").transform;
+                var head = GameObject.Find("CameraRoot").transform;
                 SceneTable.Set(recorder, "isRecording", true);
                 var turns = new[] { Quaternion.Euler(0f, 10f, 0f), Quaternion.Euler(0f, 40f, 0f), Quaternion.Euler(20f, 90f, 0f) };
                 foreach (var turn in turns)
@@ -51,7 +51,7 @@ namespace TaldeVik.Tests.Tools
                 {
                     SceneManager.sceneLoaded -= playing;
                 }
-                var camera = GameObject.Find("SpectatorCamera");
+                var camera = GameObject.Find("CameraRoot");
                 Assert.False(camera.GetComponent<MouseLook>().enabled);
                 Assert.False(camera.GetComponent<SpectatorCameraController>().enabled);
 
