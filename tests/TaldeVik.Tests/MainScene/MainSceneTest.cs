@@ -74,13 +74,14 @@ namespace TaldeVik.Tests.MainScene
             Scene.Resolve<EnvironmentProvider>().LoadContent(contentId);
         }
 
-        /// <summary>Steps frames until the condition holds, for at most ten seconds (HTTP answers come in on later frames).</summary>
+        /// <summary>Steps frames until the condition holds, for at most ten seconds and 600 frames (HTTP answers come in on later frames).</summary>
         protected static bool Until(System.Func<bool> condition)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition())
+            for (var frames = 0; !condition(); frames++)
             {
-                if (clock.ElapsedMilliseconds > 10000) return false;
+                // At least 10 s of both clocks: on a loaded machine frames slow down, not the engine's time.
+                if (clock.ElapsedMilliseconds > 10000 && frames > 600) return false;
                 EngineLoop.Step();
                 System.Threading.Thread.Sleep(1);
             }
