@@ -78,6 +78,7 @@ namespace TaldeVik.Tests.OldVersion
             Assert.True(rows[0].activeState.activeSelf);
             var pins = Under("ReplayMenu", "UI/Clips/MiniStadium/Pins").transform;
             Assert.Equal(1, pins.childCount);
+            Assert.True(Until(() => Playing("http://127.0.0.1:5080/videos/blank.m3u8?v=goal-1-wide")), "plays");
 
             // The pin switches to its POV.
             pins.GetChild(0).GetComponent<VRButton>().InvokeOnClick();
