@@ -14,40 +14,13 @@ namespace TaldeVik.Tests.OldVersion
 {
     /// <summary>
     /// The older version's main menu: the Host's ProjectContext and scene table with the backend
-    /// stand-in serving its data files; each test begins in scene "MainMenu", as ExitToMainMenu loads it.
+    /// stand-in serving its data files; each test begins in scene "MainMenu", as ExitToMainMenu loads it,
+    /// with the old statics started afresh (OldVersionTest).
     /// </summary>
-    public abstract class MainMenuTest : EngineTest
+    public abstract class MainMenuTest : OldVersionTest
     {
-        protected readonly BackendServer Backend = new BackendServer();
-
-        protected MainMenuTest()
+        protected MainMenuTest() : base("MainMenu")
         {
-            typeof(ConfigurationManager).GetField("_buildConfiguration", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            Backend.Start(BackendServer.DefaultPrefix, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"));
-            PlayerPrefs.SetString("CONFIGURATION_HAS_BEEN_SETUP", "true");
-            SceneTable.Register();
-            SceneTable.BuildProjectContext();
-            SceneManager.LoadScene("MainMenu");
-            EngineLoop.Step();
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            Backend.Dispose();
-        }
-
-        /// <summary>Steps frames until the condition holds, for at most ten seconds (HTTP answers come in on later frames).</summary>
-        protected static bool Until(Func<bool> condition)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (clock.ElapsedMilliseconds > 10000) return false;
-                EngineLoop.Step();
-                System.Threading.Thread.Sleep(1);
-            }
-            return true;
         }
 
         /// <summary>Replaces a backend document (the stand-in keeps a POSTed body under its path).</summary>
@@ -72,14 +45,6 @@ namespace TaldeVik.Tests.OldVersion
         {
             var field = typeof(GameCardViewBasic).GetField("_dataSourceItem", BindingFlags.NonPublic | BindingFlags.Instance);
             return UnityEngine.Object.FindObjectsOfType<GameCardViewBasic>().Select(card => (DataSourceItem)field.GetValue(card)).Where(item => item != null).ToArray();
-        }
-
-        /// <summary>Clicks the play button of the card showing the given home team.</summary>
-        protected static void ClickCard(string homeTeamName)
-        {
-            var field = typeof(GameCardViewBasic).GetField("_dataSourceItem", BindingFlags.NonPublic | BindingFlags.Instance);
-            var card = UnityEngine.Object.FindObjectsOfType<GameCardViewBasic>().First(c => ((DataSourceItem)field.GetValue(c))?.mainMenuGameCard.homeTeamName == homeTeamName);
-            card.GetComponent<VRButton>().InvokeOnClick();
         }
     }
 }

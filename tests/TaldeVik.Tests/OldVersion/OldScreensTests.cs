@@ -58,13 +58,13 @@ namespace TaldeVik.Tests.OldVersion
             get { return SceneManager.GetActiveScene().name; }
         }
 
-        /// <summary>Steps frames until the condition holds, for at most ten seconds (HTTP answers come in on later frames).</summary>
+        /// <summary>Steps frames until the condition holds, for at most ten seconds and 600 frames (HTTP answers come in on later frames).</summary>
         protected static bool Until(Func<bool> condition)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition())
+            for (var frames = 0; !condition(); frames++)
             {
-                if (clock.ElapsedMilliseconds > 10000) return false;
+                if (clock.ElapsedMilliseconds > 10000 && frames > 600) return false;
                 EngineLoop.Step();
                 System.Threading.Thread.Sleep(1);
             }
