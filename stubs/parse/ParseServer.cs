@@ -5,12 +5,10 @@
 //   else 403 {"error": "unauthorized"};
 // - POST users signs a user up (username and password required, a taken username refused) and
 //   answers its objectId and a new session token; GET users/me answers the user of the session
-//   token sent (X-Parse-Session-Token), else error 209; a user is changed or deleted only with its
-//   own session token;
-// - POST classes/<Class> creates an object (objectId, createdAt); GET classes/<Class> queries the
-//   class ("where": a JSON object of the field values to match, an array field matching a value it
-//   holds; "limit"); GET, PUT and DELETE classes/<Class>/<objectId> read, update (the fields sent
-//   replace the stored ones; updatedAt) and delete one;
+//   token sent (X-Parse-Session-Token), else error 209;
+// - POST classes/<Class> creates an object (objectId, createdAt); GET classes/<Class> answers the
+//   class's objects; PUT classes/<Class>/<objectId> updates one (the fields sent replace the stored
+//   ones; updatedAt);
 // - installations[/<objectId>] is class _Installation, users[/<objectId>] class _User; a POST of an
 //   installation whose installationId is stored updates that installation, as Parse does.
 // Errors are Parse's {"code": n, "error": text}: 400, or 404 for an unknown object.
@@ -40,8 +38,6 @@ namespace TaldeVik.Parse.Server
         readonly Dictionary<string, List<JObject>> classes = new Dictionary<string, List<JObject>>();
         /// <summary>Session token → the user's objectId.</summary>
         readonly Dictionary<string, string> sessions = new Dictionary<string, string>();
-        /// <summary>User objectId → password (kept apart: no answer carries it).</summary>
-        readonly Dictionary<string, string> passwords = new Dictionary<string, string>();
         HttpListener listener;
         string basePath;
         int requests;
@@ -159,18 +155,10 @@ namespace TaldeVik.Parse.Server
                         Create(response, className, body);
                         break;
                     case "GET":
-                        Query(response, className, request.QueryString["where"], request.QueryString["limit"]);
-                        break;
-                    case "GET id":
-                        var found = Find(className, id);
-                        if (found == null) NotFound(response);
-                        else Reply(response, 200, found);
+                        Reply(response, 200, new JObject { { "results", new JArray(Class(className).Select(o => o.DeepClone())) } });
                         break;
                     case "PUT id":
-                        Update(response, className, id, body, session);
-                        break;
-                    case "DELETE id":
-                        Delete(response, className, id, session);
+                        Update(response, className, id, body);
                         break;
                     default:
                         Reply(response, 405, Error(119, request.HttpMethod + " is not allowed here"));
@@ -220,7 +208,6 @@ namespace TaldeVik.Parse.Server
                 }
                 var user = Stored(body, NewId(), now);
                 Class(UserClass).Add(user);
-                passwords[(string)user["objectId"]] = password;
                 var token = "r:" + Guid.NewGuid().ToString("N");
                 sessions[token] = (string)user["objectId"];
                 Reply(response, 201, new JObject { { "objectId", user["objectId"] }, { "createdAt", now }, { "sessionToken", token } });
@@ -239,80 +226,17 @@ namespace TaldeVik.Parse.Server
             Reply(response, 201, new JObject { { "objectId", created["objectId"] }, { "createdAt", now } });
         }
 
-        void Query(HttpListenerResponse response, string className, string where, string limit)
-        {
-            JObject criteria = null;
-            if (!string.IsNullOrEmpty(where))
-            {
-                try
-                {
-                    criteria = JObject.Parse(where);
-                }
-                catch (JsonException)
-                {
-                    Reply(response, 400, Error(102, "Invalid where: " + where));
-                    return;
-                }
-            }
-            int count;
-            var results = Class(className).Where(o => criteria == null || criteria.Properties().All(p => Matches(o[p.Name], p.Value)));
-            if (int.TryParse(limit, out count) && count >= 0) results = results.Take(count);
-            Reply(response, 200, new JObject { { "results", new JArray(results.Select(o => o.DeepClone())) } });
-        }
-
-        static bool Matches(JToken stored, JToken wanted)
-        {
-            if (stored == null) return wanted.Type == JTokenType.Null;
-            var array = stored as JArray;
-            if (array != null && !(wanted is JArray)) return array.Any(item => JToken.DeepEquals(item, wanted));
-            return JToken.DeepEquals(stored, wanted);
-        }
-
-        void Update(HttpListenerResponse response, string className, string id, JObject body, string session)
+        void Update(HttpListenerResponse response, string className, string id, JObject body)
         {
             var found = Find(className, id);
             if (found == null)
             {
                 NotFound(response);
-                return;
-            }
-            if (className == UserClass && !OwnSession(id, session))
-            {
-                Reply(response, 400, Error(206, "cannot modify user " + id));
                 return;
             }
             var now = Now();
             Merge(found, body, now);
-            if (className == UserClass && !string.IsNullOrEmpty((string)body["password"])) passwords[id] = (string)body["password"];
             Reply(response, 200, new JObject { { "updatedAt", now } });
-        }
-
-        void Delete(HttpListenerResponse response, string className, string id, string session)
-        {
-            var found = Find(className, id);
-            if (found == null)
-            {
-                NotFound(response);
-                return;
-            }
-            if (className == UserClass)
-            {
-                if (!OwnSession(id, session))
-                {
-                    Reply(response, 400, Error(206, "cannot modify user " + id));
-                    return;
-                }
-                passwords.Remove(id);
-                foreach (var token in sessions.Where(s => s.Value == id).Select(s => s.Key).ToList()) sessions.Remove(token);
-            }
-            Class(className).Remove(found);
-            Reply(response, 200, new JObject());
-        }
-
-        bool OwnSession(string userId, string session)
-        {
-            string owner;
-            return session != null && sessions.TryGetValue(session, out owner) && owner == userId;
         }
 
         List<JObject> Class(string className)
