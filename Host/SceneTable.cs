@@ -75,6 +75,8 @@ namespace TaldeVik.Host
             Set(cardboard, "mainCamera", camera.AddComponent<Camera>());
             Set(cardboard, "magicWindowTransform", magicWindow.transform);
             prefab.AddComponent<HeadPointer>();
+            Set(prefab.AddComponent<GyroCamera>(), "Camera", magicWindow.transform);
+            camera.AddComponent<FadeCameraEffect>();
             return prefab;
         }
 

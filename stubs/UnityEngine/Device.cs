@@ -75,6 +75,9 @@ namespace UnityEngine
             {
                 deviceOrientation = DeviceOrientation.LandscapeLeft;
                 pressedAtFrame.Clear();
+                axes.Clear();
+                buttonUpAtFrame.Clear();
+                gyro.rotationRateUnbiased = Vector3.zero;
             };
         }
 
@@ -101,8 +104,33 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetButtonUp(string buttonName) { return false; }
-        public static float GetAxis(string axisName) { return 0f; }
+        static readonly System.Collections.Generic.Dictionary<string, float> axes = new System.Collections.Generic.Dictionary<string, float>();
+        static readonly System.Collections.Generic.Dictionary<string, int> buttonUpAtFrame = new System.Collections.Generic.Dictionary<string, int>();
+
+        /// <summary>Not Unity's: the engine's side moves a virtual axis ("Mouse X"); it keeps the value until set again.</summary>
+        public static void SetAxis(string axisName, float value)
+        {
+            axes[axisName] = value;
+        }
+
+        /// <summary>Not Unity's: the engine's side releases a virtual button ("Tap"); GetButtonUp is true for
+        /// it during the next frame only.</summary>
+        public static void ReleaseButton(string buttonName)
+        {
+            buttonUpAtFrame[buttonName] = Time.frameCount + 1;
+        }
+
+        public static bool GetButtonUp(string buttonName)
+        {
+            int frame;
+            return buttonUpAtFrame.TryGetValue(buttonName, out frame) && frame == Time.frameCount;
+        }
+
+        public static float GetAxis(string axisName)
+        {
+            float value;
+            return axes.TryGetValue(axisName, out value) ? value : 0f;
+        }
     }
 
     public static class SystemInfo

@@ -11,7 +11,14 @@ namespace UnityEngine
         [System.NonSerialized] Transform parentField;
         [System.NonSerialized] internal readonly List<Transform> children = new List<Transform>();
         public Vector3 localPosition { get; set; }
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        Quaternion localRotationField = Quaternion.identity;
+
+        /// <summary>A zero quaternion (a Quaternion field never set) counts as no rotation, as the engine takes it.</summary>
+        public Quaternion localRotation
+        {
+            get { return localRotationField; }
+            set { localRotationField = Quaternion.Dot(value, value) == 0f ? Quaternion.identity : value; }
+        }
         public Vector3 localScale { get; set; } = Vector3.one;
 
         public Transform parent

@@ -82,13 +82,18 @@ namespace Zenject
             binding.Create = ctx =>
             {
                 // AsSingle bindings from one prefab share one copy of it, as in Zenject.
+                // The copy and its component are kept before the copy is injected, as in Zenject.
+                Func<GameObject, Component> find = copy => copy.GetComponentsInChildren<Component>(true).FirstOrDefault(c => type.IsInstanceOfType(c));
                 GameObject go;
                 if (binding.Scope != BindScope.Single || !container.singlePrefabCopies.TryGetValue(prefab, out go) || go == null)
                 {
-                    go = binding.Parent != null ? container.InstantiatePrefab(prefab, binding.Parent) : container.InstantiatePrefab(prefab);
-                    if (binding.Scope == BindScope.Single) container.singlePrefabCopies[prefab] = go;
+                    go = container.InstantiatePrefab(prefab, binding.Parent != null ? binding.Parent : container.DefaultParent, copy =>
+                    {
+                        if (binding.Scope == BindScope.Single) container.singlePrefabCopies[prefab] = copy;
+                        binding.Keep(find(copy));
+                    });
                 }
-                return go.GetComponentsInChildren<Component>(true).FirstOrDefault(c => type.IsInstanceOfType(c));
+                return find(go);
             };
             return this;
         }

@@ -34,6 +34,8 @@ namespace Zenject
         public Action<InjectContext, object> OnInstantiated;
         public bool Creating;
         public Transform Parent;
+        /// <summary>Set while Create runs: keeps the new object before it is injected.</summary>
+        public Action<object> Keep;
     }
 
     /// <summary>An extra argument given with its declared type, so that a null one still fills a
@@ -246,6 +248,7 @@ namespace Zenject
             {
                 if (b.Create != null)
                 {
+                    b.Keep = keep;
                     instance = b.Create(ctx);
                     keep(instance);
                 }
@@ -597,8 +600,15 @@ namespace Zenject
 
         public GameObject InstantiatePrefab(Object prefab, Transform parentTransform)
         {
+            return InstantiatePrefab(prefab, parentTransform, null);
+        }
+
+        /// <summary>Hands the copy on before its objects are injected, so that they may point back at it.</summary>
+        internal GameObject InstantiatePrefab(Object prefab, Transform parentTransform, Action<GameObject> beforeInject)
+        {
             bool wasActive;
             var copy = CloneInactive(prefab, parentTransform, out wasActive);
+            if (beforeInject != null) beforeInject(copy);
             InjectGameObject(copy);
             copy.SetActive(wasActive);
             return copy;

@@ -85,12 +85,20 @@ namespace TaldeVik.Tests.MainScene
             Open("rsn-ch1");
             Assert.True(Until(() => Playing("rsn-ch1") && Control<GyroLockingToggle>().gameObject.activeSelf));
 
+            // The rig's GyroCamera turns the magic-window view by the gyro's rate while unlocked.
+            var view = Scene.Resolve<IVrHeadset>().Camera.transform.parent;
+            Input.gyro.rotationRateUnbiased = new Vector3(0f, -1f, 0f);
             Click<GyroLockingToggle>();
             Assert.True(Screen.IsGryoLocked.Value);
             Assert.Equal("GyroLocked", Control<GyroLockingToggle>().GetComponent<Image>().sprite.name);
+            var yaw = view.eulerAngles.y;
+            EngineLoop.Run(0.2f);
+            Assert.Equal(yaw, view.eulerAngles.y);
             Click<GyroLockingToggle>();
             Assert.False(Screen.IsGryoLocked.Value);
             Assert.Equal("GyroFree", Control<GyroLockingToggle>().GetComponent<Image>().sprite.name);
+            EngineLoop.Run(0.2f);
+            Assert.True(Mathf.Abs(view.eulerAngles.y - yaw) > 5f);
 
             Click<FullScreenToggle>();
             Assert.True(Until(() => Screen.IsFullscreen.Value));

@@ -161,5 +161,63 @@ namespace TaldeVik.Tests.OldVersion
             Assert.True(Until(() => Players().Length == 1));
             Assert.Equal(Server + "videos/tennis-final/baseline.m3u8?renewed", Players()[0].Uri);
         }
+
+        [Fact]
+        public void InCalibrationModeAPinFollowsTheGazeUntilTappedAndTheScreenMovesWithTheChosenParameter()
+        {
+            // Calibration mode, switched on by hand (as DebugCommandManager's switches are).
+            Assert.True(Until(() => DebugCommandManager.Instance != null));
+            DebugCommandManager.Instance.debugCommands.calibrationMode = true;
+            SignIn();
+            Enter("Home FC");
+            Assert.True(Until(() => Players().Length == 1 && Players()[0].Playing));
+            var calibrators = GameObject.Find("DebugCalibrators").transform;
+            var pinButton = calibrators.Find("PinButton0");
+            Assert.Equal("goal-line", pinButton.Find("Text").GetComponent<Text>().text);
+            Assert.False(calibrators.Find("PinButton1").gameObject.activeSelf);
+
+            // The goal-line pin: a swipe right moves it 5 further each frame while it follows the gaze.
+            var pin = POVManager.Instance.currentPOV.pins[0];
+            var root = POVManager.Instance.CameraRoot;
+            pinButton.GetComponent<VRButton>().InvokeOnClick();
+            Input.SetAxis("Mouse X", 1f);
+            EngineLoop.Step();
+            EngineLoop.Step();
+            EngineLoop.Step();
+            Input.SetAxis("Mouse X", 0f);
+            EngineLoop.Step();
+            Assert.Equal(115, pin.distance);
+            var gaze = Camera.main.transform.forward;
+            Assert.Equal(0f, Vector3.Distance(root.position + gaze * 115, POVManager.Instance.PovInstances["goal-line"].transform.position), 2);
+
+            // A tap fixes the position; after 0.2 s the pipe's end follows the gaze until the next tap.
+            Input.ReleaseButton("Tap");
+            EngineLoop.Step();
+            EngineLoop.Step();
+            root.rotation = Quaternion.Euler(0f, 90f, 0f);
+            EngineLoop.Run(0.3f);
+            Assert.Equal(0f, Vector3.Distance(gaze, pin.position), 2);
+            Assert.True(pin.usePipes);
+            Assert.Equal(0f, Vector3.Distance(Camera.main.transform.forward, pin.pipeTargetPosition), 2);
+            Input.ReleaseButton("Tap");
+            EngineLoop.Run(1.5f);
+            Assert.False(UnityEngine.Object.FindObjectOfType<TaldeVik.Crosshair.Crosshair>().isDummy);
+
+            // The screen: "xy" moves it by the drag after a tenth of a second; the x toggle drops that axis.
+            Func<Vector3> screen = () => (Vector3)POVManager.Instance.currentPOV.screen.position;
+            calibrators.Find("xy").GetComponent<VRButton>().InvokeOnClick();
+            var start = screen();
+            Input.SetAxis("Mouse X", 1f);
+            Input.SetAxis("Mouse Y", 1f);
+            EngineLoop.Run(0.5f);
+            var moved = screen() - start;
+            Assert.True(moved.x > 10f);
+            Assert.Equal(moved.x, moved.y);
+            Assert.Equal(0f, Vector3.Distance(root.position + screen(), Field<Transform>(POVManager.Instance, "screenTransform").position), 2);
+            calibrators.Find("Axisx").GetComponent<VRButton>().InvokeOnClick();
+            EngineLoop.Run(0.5f);
+            Assert.Equal(start.x + moved.x, screen().x);
+            Assert.True(screen().y - start.y > moved.y + 10f);
+        }
     }
 }
