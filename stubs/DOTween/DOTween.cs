@@ -136,7 +136,17 @@ namespace DG.Tweening
         {
             foreach (var tween in running.ToArray())
             {
-                if (!tween.killed) tween.Step(Time.deltaTime);
+                if (tween.killed) continue;
+                // As DOTween's safe mode: a tween that fails (its target destroyed) is killed, with a warning.
+                try
+                {
+                    tween.Step(Time.deltaTime);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogWarning("DOTween safe mode: a tween was killed: " + e.Message);
+                    tween.killed = true;
+                }
             }
             running.RemoveAll(t => t.IsComplete || t.killed);
         }

@@ -40,6 +40,7 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
+            if (destroyed) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
             return gameObjectField.GetComponent<T>();
         }
 
@@ -236,6 +237,14 @@ namespace UnityEngine
         public static void print(object message)
         {
             Debug.Log(message);
+        }
+    }
+
+    /// <summary>Thrown, as by the engine, when a destroyed component is still used.</summary>
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message)
+        {
         }
     }
 }

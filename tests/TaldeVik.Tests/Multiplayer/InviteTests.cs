@@ -76,10 +76,11 @@ namespace TaldeVik.Tests.Multiplayer
         [Fact]
         public void AReceivedInvite_IsAcceptedIntoTheFriendsRoom_OrRejected()
         {
-            Open("stadium-1");
+            // The friend's game ships the social tab, which is on screen (it leaves a room when another content loads).
+            Open("olympic-final");
             ConnectBoth();
             var social = Project.Resolve<SocialManager>();
-            Other.CreateRoom("private-2", new RoomOptions { MaxPlayers = 4, IsVisible = false, CustomRoomProperties = new ContentMatchmaking(RoomType.Private, "stadium-1").Hashtable });
+            Other.CreateRoom("private-2", new RoomOptions { MaxPlayers = 4, IsVisible = false, CustomRoomProperties = new ContentMatchmaking(RoomType.Private, "olympic-final").Hashtable });
             Assert.True(Until(() => Other.Room != null));
             RoomInviteResponse answer = null;
             otherInvites.OnRoomInviteRejected().Subscribe(r => answer = r);
@@ -102,18 +103,20 @@ namespace TaldeVik.Tests.Multiplayer
             social.AcceptRoomInvite(friend.RoomInvitation);
             Assert.True(Until(() => Matchmaking.RoomState.Value.RoomId == "private-2"));
             Assert.Equal(RoomType.Private, Matchmaking.RoomState.Value.RoomType);
-            Assert.Equal(2, Other.Room.PlayerCount);
             Assert.True(Until(() => answer != null));
             Assert.Equal("Accept", answer.Response);
+            UnityEngine.EngineLoop.Run(2);
+            Assert.Equal("private-2", Matchmaking.RoomState.Value.RoomId);
+            Assert.Equal(2, Other.Room.PlayerCount);
         }
 
         [Fact]
         public void JoiningAFriend_AsksForTheirRoomAndGoesIn_AndAnswersAFriendsAsking()
         {
-            Open("stadium-1");
+            Open("olympic-final");
             ConnectBoth();
             var social = Project.Resolve<SocialManager>();
-            Other.CreateRoom("fans-2", new RoomOptions { MaxPlayers = 4, IsVisible = true, CustomRoomProperties = Fans("stadium-1").Hashtable });
+            Other.CreateRoom("fans-2", new RoomOptions { MaxPlayers = 4, IsVisible = true, CustomRoomProperties = Fans("olympic-final").Hashtable });
             Assert.True(Until(() => Other.Room != null));
             otherJoins.OnJoinRequestReceived().Subscribe(request =>
                 otherJoins.SendJoinResponse(request.senderId, new RoomJoinResponse { roomId = Other.Room.Name }));

@@ -118,7 +118,7 @@ namespace TaldeVik.Tests.Multiplayer
         }
 
         [Fact]
-        public void FromAPrivateRoom_JoinNewFansGoesToTheGamesFansRoom_AndLoadingAContentLeavesTheRoom()
+        public void FromAPrivateRoom_JoinNewFansGoesToTheGamesFansRoom_AndLoadingAnotherContentLeavesTheRoom()
         {
             OpenTab();
             ConnectOtherNamed("Lucky Keeper");
@@ -137,10 +137,9 @@ namespace TaldeVik.Tests.Multiplayer
             Assert.True(Until(() => NameShown(PlayerView(1)) == "Lucky Keeper"));
             Assert.Equal(2, Other.Room.PlayerCount);
 
-            // A content loaded (the same game again): the tab takes the app out of the room.
-            Scene.Resolve<TaldeVik.Environment.EnvironmentProvider>().LoadContent(Game);
-            Assert.True(Until(() => !Matchmaking.RoomState.Value.InRoom && Shown("SoloRoom")));
-            Assert.True(Until(() => Other.Room.PlayerCount == 1));
+            // Another content loaded: the tab takes the app out of the room.
+            Scene.Resolve<TaldeVik.Environment.EnvironmentProvider>().LoadContent("stadium-1");
+            Assert.True(Until(() => !PhotonNetwork.inRoom && Other.Room.PlayerCount == 1));
         }
     
         [Fact]

@@ -162,8 +162,10 @@ namespace TaldeVik.Multiplayer
             EventManager.AddListener<FacebookLoginResponseEventArgs>(Events.RECEIVED_LOGIN_RESPONSE_FROM_FB, HandleLoginResponseFromFacebook);
             EventManager.AddListener<EventArgs>(Events.USER_LOGGED_OUT_OF_FB, HandleLogoutFromFacebook);
 
+            // Another content leaves the room; the room's own content (which an accepted invite or a joined
+            // friend loads after joining) keeps it.
             environmentProvider.CurrentContent
-                .Where(content => content != null)
+                .Where(content => content != null && content.id != matchmakingClient.RoomState.Value.GetContentId())
                 .SelectMany(_ =>
                 matchmakingClient.LeaveRoom()
                     .TakeUntilDestroy(this)
