@@ -12,14 +12,12 @@ using Zenject;
 namespace TaldeVik.Tests.Multiplayer
 {
     /// <summary>
-    /// The main scene of a build with multiplayer and avatar customization on (the two flags of the
-    /// build configuration set by the test as soon as the app has read it, before the main scene),
-    /// with a second user: a client of the same in-memory Photon server, driven by the test.
+    /// The main scene of the shipped build (multiplayer and avatar customization on), with a second
+    /// user: a client of the same in-memory Photon server, driven by the test.
     /// </summary>
     public abstract class MultiplayerTest : MainSceneTest
     {
         static readonly FieldInfo configurationField = typeof(ConfigurationManager).GetField("_buildConfiguration", BindingFlags.NonPublic | BindingFlags.Static);
-        static System.Action flagsSetter;
         static System.Action downloadsRestarter;
 
         // Runs before the base constructor boots the app.
@@ -29,16 +27,6 @@ namespace TaldeVik.Tests.Multiplayer
 
         static bool Configure()
         {
-            EngineLoop.AfterUpdate -= flagsSetter;
-            flagsSetter = () =>
-            {
-                var configuration = (BuildConfiguration)configurationField.GetValue(null);
-                if (configuration == null) return;
-                configuration.Multiplayer = true;
-                configuration.CustomizationEnabled = true;
-                EngineLoop.AfterUpdate -= flagsSetter;
-            };
-            EngineLoop.AfterUpdate += flagsSetter;
             // The asset bundle downloads run one by one on a queue whose runner object a new engine
             // destroys: the app starts with its own, as a new process does.
             EngineLoop.ResetHooks -= downloadsRestarter;
@@ -65,19 +53,9 @@ namespace TaldeVik.Tests.Multiplayer
             return true;
         }
 
-        protected MultiplayerTest()
-        {
-            // The selfie builder that the profile made before the flags were set switched itself off,
-            // as a build without customization does: with them on from the start it stays on.
-            var profile = Project.Resolve<TaldeVik.Multiplayer.Customization.ProfileManager>();
-            var selfieBuilder = (Component)profile.GetType().GetField("livatarBuilderInstance", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(profile);
-            selfieBuilder.gameObject.SetActive(true);
-        }
-
         public override void Dispose()
         {
             base.Dispose();
-            EngineLoop.AfterUpdate -= flagsSetter;
             configurationField.SetValue(null, null);
         }
 
