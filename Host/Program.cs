@@ -1,7 +1,7 @@
 /*
- * The start: does what Unity does for this code and no more. It builds the ProjectContext, loads
- * the first scene from the scene table and runs the frame loop, sixty frames a second. Given
- * "--frames N" it runs N frames as fast as it can and stops (a bounded run, e.g. for a smoke check).
+ * The start: does what Unity does for this code and no more. It loads the first scene from the
+ * scene table (whose build makes the ProjectContext) and runs the frame loop, sixty frames a second.
+ * Given "--frames N" it runs N frames as fast as it can and stops (a bounded run, e.g. for a smoke check).
  * The Unity player's own "-screen-width W" and "-screen-height H" set the screen's size.
  */
 using System;

@@ -25,11 +25,10 @@ namespace TaldeVik.Host
         /// <summary>The scene the build opens first.</summary>
         public const string FirstScene = "Start";
 
-        /// <summary>Registers the prefabs and scenes, builds the ProjectContext and asks for the first scene.</summary>
+        /// <summary>Registers the prefabs and scenes and asks for the first scene (whose build makes the ProjectContext).</summary>
         public static void Start()
         {
             Register();
-            BuildProjectContext();
             SceneManager.LoadScene(FirstScene);
         }
 
@@ -128,6 +127,8 @@ namespace TaldeVik.Host
 
         static void StartScene()
         {
+            // As in the engine, the ProjectContext is made in the first scene, when its SceneContext wakes.
+            if (!ProjectContext.HasInstance) BuildProjectContext();
             SceneContext();
             var canvas = new GameObject("Canvas").AddComponent<Canvas>();
             var setup = new GameObject("ProjectSetup");

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Reflection;
+using Amazon.MobileAnalytics.MobileAnalyticsManager;
 using Redux;
 using RenderHeads.Media.AVProVideo;
 using TaldeVik.ApplicationActions;
@@ -79,13 +80,20 @@ namespace TaldeVik.Tests.Start
                     context.Response.Close();
                 }, null);
 
-                Boot();
+                SceneTable.Start();
+                EngineLoop.Step();
                 var state = ProjectContext.Instance.Container.Resolve<ApplicationState>();
                 Assert.True(EngineLoop.RunUntil(() => state.Settings.Value != null, 10));
                 EngineLoop.Step();
                 Assert.StartsWith("/api/v2/applications/taldevik-vr", asked);
                 Assert.Equal(30, state.Settings.Value.mainMenuPollInterval);
                 Assert.False(state.IsLoading.Value);
+
+                // The ProjectContext is made in scene "Start": the session's first event is logged there.
+                var events = MobileAnalyticsManager.GetOrCreateInstance(ConfigurationManager.BuildConfiguration.AmazonAnalyticsProdAppId, null, null).RecordedEvents;
+                Assert.True(EngineLoop.RunUntil(() => events.Any(e => e.EventType == "FocusSessionStart"), 10));
+                Assert.Equal("Start", events.First(e => e.EventType == "FocusSessionStart").Attributes["SceneID"]);
+                Assert.DoesNotContain(Warnings, w => w.Contains("invalid data"));
             }
         }
 
