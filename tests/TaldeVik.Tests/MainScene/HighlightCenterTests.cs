@@ -183,6 +183,8 @@ namespace TaldeVik.Tests.MainScene
             EngineLoop.Step();
             Assert.True(queued.activeSelf);
             Assert.Equal("p1-tv", Playing);
+            Assert.True(Until(() => Services.ServicesTests.AmazonEvents().Any(e => e.EventType == "VODStopped")));
+            Assert.InRange(Services.ServicesTests.AmazonEvents().Last(e => e.EventType == "VODStopped").Metrics["VideoSeconds"], 1, 10);
 
             EngineLoop.Run(SceneTable.HighlightCenterQueueWaitTime + 0.5f);
             Assert.True(Until(() => Playing == "p2-tv"));

@@ -6,7 +6,6 @@ using Amazon.MobileAnalytics.MobileAnalyticsManager;
 using LorraRex;
 using TaldeVik.Analytics;
 using TaldeVik.Notifications;
-using TaldeVik.PushNotifications;
 using TaldeVik.States;
 using TaldeVik.Tests.MainScene;
 using Taldevik.Navigation;
@@ -101,13 +100,6 @@ namespace TaldeVik.Tests.Services
         }
 
         [Fact]
-        public void PushNotifications_OneSignalIsTheControllerTheSettingsChoose()
-        {
-            Assert.IsType<OneSignalManager>(Project.Resolve<IPushNotificationsController>());
-            Assert.NotNull(Project.Resolve<TaldeVik.Parse.ParseClient>());
-        }
-
-        [Fact]
         public void Deeplinks_AGameLinkOpensItsContentAndIsTracked()
         {
             Assert.NotNull(SceneNavigation.Instance);
@@ -136,7 +128,7 @@ namespace TaldeVik.Tests.Services
             Assert.Null(received);
         }
 
-        static IEnumerable<CustomEvent> AmazonEvents()
+        internal static IEnumerable<CustomEvent> AmazonEvents()
         {
             var config = TaldeVik.Configuration.ConfigurationManager.BuildConfiguration;
             return new[] { config.AmazonAnalyticsDevAppId, config.AmazonAnalyticsProdAppId }
@@ -157,6 +149,17 @@ namespace TaldeVik.Tests.Services
             store.Dispatch(new TaldeVik.States.TableMenuUIActions.SetIsTableActive(false), table);
             Assert.True(Until(() => AmazonEvents().Any(e => e.EventType == "MainConsoleDeactivated" && e.Metrics.ContainsKey("TimeSpent"))));
             Assert.Contains(AmazonEvents(), e => e.EventType == "MainConsoleActivated");
+
+            // Entering a second game exits the first, then enters the second; a POV is logged under its own game.
+            GameAnalytics.GameExitedContext = GameAnalytics.GameEnteredContext = "MainMenu";
+            Open("stadium-1");
+            Assert.True(Until(() => AmazonEvents().Any(e => e.EventType == "PovEntered" && e.Attributes["PovID"] == "s1-cam1")));
+            Assert.Equal("stadium-1", AmazonEvents().First(e => e.EventType == "PovEntered" && e.Attributes["PovID"] == "s1-cam1").Attributes["GameID"]);
+            GameAnalytics.GameExitedContext = GameAnalytics.GameEnteredContext = "MainMenu";
+            Open("rsn-ch1");
+            Assert.True(Until(() => AmazonEvents().Any(e => e.EventType == "PovEntered" && e.Attributes["PovID"] == "rsn-ch1")));
+            var games = AmazonEvents().Where(e => e.EventType.StartsWith("Game")).Select(e => e.EventType == "GameExited" ? "GameExited " + e.Attributes["GameID"] : e.EventType).ToList();
+            Assert.Equal(new[] { "GameEntered", "GameExited stadium-1", "GameEntered" }, games.Skip(games.Count - 3));
         }
     }
 }

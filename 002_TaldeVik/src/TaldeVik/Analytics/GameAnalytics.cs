@@ -25,14 +25,14 @@ namespace TaldeVik.Analytics
 
             // Track game enter/exit
             environmentProvider.CurrentContent
-                .Where(env => env != null)
-                .Subscribe(_ => LogEvent_GameEntered())
-                .AddTo(disposables);
-
-            environmentProvider.CurrentContent
                 .SkipLatestValueOnSubscribe()
                 .Where(env => env != null)
                 .Subscribe(_ => LogEvent_GameExited(previousGameId, previousRoomType))
+                .AddTo(disposables);
+
+            environmentProvider.CurrentContent
+                .Where(env => env != null)
+                .Subscribe(_ => LogEvent_GameEntered())
                 .AddTo(disposables);
             
             SessionAnalytics.onFocusSessionStart += HandleOnFocusSessionStart;

@@ -64,9 +64,9 @@ namespace TaldeVik.Analytics
 
         private void HandlePovEntered(Data.Repositories.ContentVideo pov)
         {
-            if (environmentProvider.PreviousContent != null)
+            if (environmentProvider.CurrentContent.Value != null)
             {
-                var gameID = environmentProvider.PreviousContent.id;
+                var gameID = environmentProvider.CurrentContent.Value.id;
                 LogEvent_PovEntered(gameID, pov.VideoId);
             }
         }
