@@ -94,9 +94,10 @@ namespace TaldeVik.Tests.MainScene
             System.Func<string[]> categories = () => Shown<ResultElementItem>(tab)
                 .Select(r => Field<TextMeshProUGUI>(r, "nameText").text + " | " + Field<TextMeshProUGUI>(r, "nameText2").text).ToArray();
 
-            // Four events a page: the second page comes in when the list shows the end of the first.
-            Assert.True(Until(() => categories().Length == 3));
-            Assert.Equal(new[] { "Women's group A | Women's group B", "Men's group A | Men's group B", "Skills challenge | Penalty contest" }, categories());
+            // Four events a page: the second page comes in when the list shows the end of the first; an odd last event shows alone.
+            Assert.True(Until(() => categories().Length == 4));
+            Assert.Equal(new[] { "Women's group A | Women's group B", "Men's group A | Men's group B", "Skills challenge | Penalty contest", "Keepers' relay | " }, categories());
+            Assert.Equal(new[] { true, true, true, false }, Shown<ResultElementItem>(tab).Select(r => Field<Button>(r, "rightClick").gameObject.activeSelf));
             Assert.False(Field<GameObject>(tab, "animatorContainer").activeSelf);
 
             Field<Button>(Shown<ResultElementItem>(tab)[0], "leftClick").onClick.Invoke();
@@ -112,7 +113,7 @@ namespace TaldeVik.Tests.MainScene
 
             Field<Button>(controller, "goBack").onClick.Invoke();
 
-            Assert.Equal(3, categories().Length);
+            Assert.Equal(4, categories().Length);
             Assert.Empty(results());
         }
 

@@ -70,7 +70,8 @@ namespace TaldeVik.Tabs.ResultsTab
 
             nameText.text = item.tabLeft.name;
            
-            nameText2.text = item.tabRight.name;
+            nameText2.text = item.tabRight != null ? item.tabRight.name : string.Empty;
+            rightClick.gameObject.SetActive(item.tabRight != null);
 
             currentItem = item;
         }
