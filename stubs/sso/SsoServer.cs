@@ -10,7 +10,7 @@
 // - refusals (401/403/404/410, or an error result) for bad, unknown or expired codes, tokens,
 //   tickets and sessions.
 // The providers' authorization of a channel is a subscription check: it answers "not authorized"
-// unless Subscribed is set (only tests set it).
+// (NortaNor's account status: 0, not the active 100) unless Subscribed is set (only tests set it).
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -553,7 +553,7 @@ namespace TaldeVik.Sso
                 Reply(response, 401, Json, new JObject { ["Error"] = "invalid_token" });
                 return;
             }
-            Reply(response, 200, Json, new JObject { ["AccountDetails"] = new JObject { ["accountID"] = grant.User, ["firstName"] = grant.User, ["lastName"] = "", ["status"] = 100 } });
+            Reply(response, 200, Json, new JObject { ["AccountDetails"] = new JObject { ["accountID"] = grant.User, ["firstName"] = grant.User, ["lastName"] = "", ["status"] = Subscribed ? 100 : 0 } });
         }
 
         // ---- Telroria ---------------------------------------------------------------------------

@@ -29,6 +29,7 @@ namespace TaldeVik.Tests.SignIn
             Assert.IsType<NortaNorAuthentication>(authentication);
             Assert.False(authentication.IsAuthenticated.Value);
 
+            Sso.Subscribed = true;
             authentication.Authenticate();
             SubmitLoginForm("open-sesame");
             Assert.True(Until(() => authentication.IsAuthenticated.Value));
@@ -78,7 +79,7 @@ namespace TaldeVik.Tests.SignIn
         }
 
         [Fact]
-        public void AWrongPasswordIsRefusedWithTheProvidersMessageAndARevokedRefreshTokenIsDropped()
+        public void AWrongPasswordOrAnAccountWithoutSubscriptionIsRefusedAndARevokedRefreshTokenIsDropped()
         {
             var authentication = Boot("NortaNorSSOInstaller").Resolve<IAuthenticationService>();
             var failures = new List<AuthenticationFailed>();
@@ -91,6 +92,14 @@ namespace TaldeVik.Tests.SignIn
             Assert.False(authentication.IsAuthenticated.Value);
             Assert.False(PlayerPrefs.HasKey("dtv_refreshToken"));
 
+            // The account status is not the active 100 without a subscription.
+            authentication.Authenticate();
+            SubmitLoginForm("open-sesame");
+            Assert.True(Until(() => Sso.Log.Any(l => l.StartsWith("GET /DTVLAAccount/1.2/accountstatus 200"))));
+            EngineLoop.Run(0.5f);
+            Assert.False(authentication.IsAuthenticated.Value);
+
+            Sso.Subscribed = true;
             authentication.Authenticate();
             SubmitLoginForm("open-sesame");
             Assert.True(Until(() => authentication.IsAuthenticated.Value));
