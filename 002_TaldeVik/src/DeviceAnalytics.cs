@@ -423,8 +423,8 @@ public class DeviceAnalytics : MonoBehaviour {
 	
 	private void AddPerEventAttributesAndMetrics( CustomEvent customEvent )
 	{
-		// Reads PlatformManager.instance every time, so it must exist whenever any event is
-		// logged.
+		// Reads the platform afresh for every event; the call is static, so no PlatformManager
+		// instance is needed.
 		customEvent.AddAttribute( PlatformAttribute, PlatformManager.GetCurrentPlatformName() );
 	}
 	

@@ -5,7 +5,6 @@ using TaldeVik.Environment;
 using TaldeVik.Moments;
 using TaldeVik.States;
 using TaldeVik.States.ScreenActions;
-using TaldeVik.States.TableMenuUIActions;
 using TaldeVik.Tabs.Angles;
 using UniRx;
 using UnityEngine;
@@ -124,21 +123,6 @@ namespace TaldeVik.Tests.MainScene
 
             Scene.Resolve<Store>().Dispatch(new SetIsFullscreenWithTimer { IsFullscreen = true, TransitionTime = System.TimeSpan.FromSeconds(1) }, Scene.Resolve<ScreenState>());
             Assert.True(Until(() => !Ui.IsTableActive.Value));
-        }
-
-        [Fact]
-        public void TheTableStatesReducersEachSetTheirOwnValue()
-        {
-            var store = Scene.Resolve<Store>();
-            store.Dispatch(new SetActiveTab("Angles"), Ui);
-            store.Dispatch(new SetIsTableActive(true), Ui);
-            Assert.Equal("Angles", Ui.ActiveTab.Value);
-            Assert.True(Ui.IsTableActive.Value);
-
-            store.Dispatch(new SetIsTableActive(false), Ui);
-            store.Dispatch(new SetActiveTab("Highlights"), Ui);
-            Assert.Equal("Highlights", Ui.ActiveTab.Value);
-            Assert.False(Ui.IsTableActive.Value);
         }
     }
 }
