@@ -226,7 +226,7 @@ namespace TaldeVik.Discovery
                     ActivateButton(false);
                     loadingSpinner.SetActive(true);
 
-                    GameAnalytics.GameEnteredContext = "MainMenu";
+                    GameAnalytics.GameExitedContext = GameAnalytics.GameEnteredContext = "MainMenu";
                 })
                 .SelectMany(_ =>
                 {
