@@ -1,7 +1,7 @@
 /*
  * The older version's scenes, as their scene files hold them: "Login" (CardboardLogin, whose play
- * button opens the mode selection), "ModeSelect" (the older CardboardModeSelector: VR or magic
- * window, then the lobby "MainMenu"), and "Suite", the game scene NetworkedSceneManager loads for
+ * button opens the mode selection), "ModeSelect" (the older CardboardModeSelector: its VR or magic
+ * window button, then the lobby "MainMenu"), and "Suite", the game scene NetworkedSceneManager loads for
  * a game entered from the lobby (the suite loader, the networked-resource manager, the buffering
  * manager and the suite manager; the POV player parts are added by Host/OldGameScene.cs). The sign-in dialog
  * (AuthenticationDialog) sits under the lobby's Authenticate menu: the lobby scene asks for it.
@@ -41,7 +41,10 @@ namespace TaldeVik.Host
             Set(selector, "vrOnButton", new GameObject("VROn").Also(o => o.transform.SetParent(go.transform, false)));
             Set(selector, "vrOffButton", new GameObject("VROff").Also(o => o.transform.SetParent(go.transform, false)));
             Set(selector, "eventSystem", new GameObject("EventSystem"));
-            Set(selector, "selectExperienceUI", new GameObject("SelectExperience").Also(o => o.transform.SetParent(go.transform, false)));
+            var select = new GameObject("SelectExperience").Also(o => o.transform.SetParent(go.transform, false));
+            Child<Button>(select, "VR").onClick.AddListener(selector.SelectVRMode);
+            Child<Button>(select, "MagicWindow").onClick.AddListener(selector.SelectMagicWindowMode);
+            Set(selector, "selectExperienceUI", select);
             var countDown = new GameObject("CountDown");
             countDown.transform.SetParent(go.transform, false);
             Set(selector, "countDownUI", countDown);

@@ -112,8 +112,10 @@ namespace TaldeVik.Tests.OldVersion
         {
         }
 
-        [Fact]
-        public void PlayOpensTheModeChoiceAndTheChosenModeOpensTheLobbyAfterTheCountdown()
+        [Theory]
+        [InlineData("VR", true)]
+        [InlineData("MagicWindow", false)]
+        public void PlayOpensTheModeChoiceAndTheChosenModeOpensTheLobbyAfterTheCountdown(string button, bool vr)
         {
             Assert.Equal(ScreenOrientation.Portrait, UnityEngine.Screen.orientation);
             UnityEngine.Object.FindObjectOfType<CardboardLogin>().GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
@@ -122,23 +124,25 @@ namespace TaldeVik.Tests.OldVersion
 
             // A phone: the choice is shown, the countdown hidden.
             var selector = UnityEngine.Object.FindObjectOfType<CardboardModeSelector>();
-            Assert.True(Field<GameObject>(selector, "selectExperienceUI").activeSelf);
+            var choice = Field<GameObject>(selector, "selectExperienceUI");
+            Assert.True(choice.activeSelf);
             Assert.False(Field<GameObject>(selector, "countDownUI").activeSelf);
 
-            selector.SelectVRMode();
+            choice.transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             EngineLoop.Run(1.5f);
             Assert.True(Field<GameObject>(selector, "countDownUI").activeSelf);
-            Assert.True(Field<GameObject>(selector, "vrIcon").activeSelf);
+            Assert.Equal(vr, Field<GameObject>(selector, "vrIcon").activeSelf);
+            Assert.Equal(!vr, Field<GameObject>(selector, "phoneIcon").activeSelf);
             Assert.Equal("2", Field<UnityEngine.UI.Text>(selector, "countDownText").text);
             Assert.Equal(SceneTable.ModeSelectScene, ActiveScene);
 
-            // At the end of the countdown the lobby opens in VR mode.
+            // At the end of the countdown the lobby opens in the chosen mode.
             Assert.True(Until(() => ActiveScene == "MainMenu"));
             EngineLoop.Step();
-            Assert.True(GvrViewer.Instance.VRModeEnabled);
-            Assert.False(VRButton.IsMagicWindow);
-            Assert.True(Field<GameObject>(selector, "vrOffButton").activeSelf);
-            Assert.False(Field<GameObject>(selector, "vrOnButton").activeSelf);
+            Assert.Equal(vr, GvrViewer.Instance.VRModeEnabled);
+            Assert.Equal(!vr, VRButton.IsMagicWindow);
+            Assert.Equal(vr, Field<GameObject>(selector, "vrOffButton").activeSelf);
+            Assert.Equal(!vr, Field<GameObject>(selector, "vrOnButton").activeSelf);
         }
 
         [Fact]
