@@ -118,12 +118,13 @@ namespace TaldeVik.Host
             VideoStateDialogObject(player);
         }
 
-        /// <summary>The stadium video player and the audio source that follows it.</summary>
+        /// <summary>The stadium video player and the audio source that follows it; it runs the game's events while it plays.</summary>
         static MoviePlayer StadiumMoviePlayer()
         {
             var go = PovInactive("StadiumMoviePlayer");
             var player = go.AddComponent<MoviePlayer>();
             Set(player, "movieAudioSources", new[] { go.AddComponent<AudioSource>() });
+            Set(player, "enableEventUpdates", true);
             go.SetActive(true);
             return player;
         }

@@ -75,7 +75,7 @@ namespace TaldeVik.Host
         /// <summary>
         /// What the suites load: the rig of the POVs' "soccer" "suite" assets ("Suite_Rigs/soccer_suite": the pins
         /// the bundles hang on, a UI pin holding the table menu, the exit navigation pin), the networked table
-        /// menu ("Suite_Menus/TableMenu", a scene object of the room) and the assets the suite bundles hold.
+        /// menu ("Suite_Menus/TableMenu", a scene object of the room, with its tabs: Host/SuiteTableMenu.cs) and the assets the suite bundles hold.
         /// </summary>
         static void SuiteAssets()
         {
@@ -90,6 +90,7 @@ namespace TaldeVik.Host
             var menu = EngineLoop.NewAsset("TableMenu");
             menu.AddComponent<PhotonView>();
             menu.AddComponent<NetworkedResource>().isSceneOwned = true;
+            OldTableMenuTabs(menu);
             EngineLoop.Assets["Suite_Menus/TableMenu"] = menu;
 
             foreach (var name in new[] { "soccer-suite", "soccer-suite-window" })

@@ -2,7 +2,9 @@
 // ExoPlayer wrapper reached through JNI): made with (activity, format, uri, token), it keeps the
 // stream it was given, prepares at once, and keeps a playback position in milliseconds that runs
 // with the engine's time while playing; seekTo moves it (not before 0, nor past the stream's length
-// when test code gives one). Nothing is decoded.
+// when test code gives one). Nothing is decoded. Like the native player it reports its state
+// ("playWhenReady|state", ready once prepared, idle once stopped) as the message Exo_OnStateChanged to
+// the object "ExoCallbackHandler", delivered after the frame's updates, as UnitySendMessage is.
 using System;
 using UnityEngine;
 
@@ -44,6 +46,20 @@ namespace LLPlayerStandIn
             return Duration > 0 ? Math.Min(milliseconds, Duration) : milliseconds;
         }
 
+        const int Idle = 1, Ready = 4;
+
+        static void SendState(bool playWhenReady, int state)
+        {
+            Action send = null;
+            send = () =>
+            {
+                EngineLoop.AfterUpdate -= send;
+                var handler = GameObject.Find("ExoCallbackHandler");
+                if (handler != null) handler.SendMessage("Exo_OnStateChanged", (playWhenReady ? "true|" : "false|") + state);
+            };
+            EngineLoop.AfterUpdate += send;
+        }
+
         public bool Invoke(string methodName, object[] args, out object result)
         {
             result = null;
@@ -51,12 +67,14 @@ namespace LLPlayerStandIn
             {
                 case "prepare":
                     Prepared = true;
+                    SendState(false, Ready);
                     return true;
                 case "setPlayWhenReady":
                     var play = args.Length > 0 && args[0] is bool && (bool)args[0];
                     if (play && !Playing) playingSince = Time.time;
                     if (!play && Playing) position = Position;
                     Playing = play;
+                    SendState(play, Ready);
                     return true;
                 case "getCurrentPosition":
                     result = Position;
@@ -71,6 +89,7 @@ namespace LLPlayerStandIn
                 case "stop":
                     position = Position;
                     Playing = false;
+                    SendState(false, Idle);
                     return true;
                 case "release":
                     Released = true;

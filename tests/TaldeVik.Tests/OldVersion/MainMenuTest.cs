@@ -1,9 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Reflection;
-using System.Text;
 using TaldeVik.Backend;
 using TaldeVik.Configuration;
 using TaldeVik.Host;
@@ -21,16 +19,6 @@ namespace TaldeVik.Tests.OldVersion
     {
         protected MainMenuTest() : base("MainMenu")
         {
-        }
-
-        /// <summary>Replaces a backend document (the stand-in keeps a POSTed body under its path).</summary>
-        protected static void Post(string path, string json)
-        {
-            using (var client = new WebClient())
-            {
-                client.Headers[HttpRequestHeader.ContentType] = "application/json";
-                client.UploadData(BackendServer.DefaultPrefix + path, "POST", Encoding.UTF8.GetBytes(json));
-            }
         }
 
         /// <summary>The main menu document of the data folder, with its server placeholder filled.</summary>

@@ -58,6 +58,16 @@ namespace TaldeVik.Tests.OldVersion
             get { return SceneManager.GetActiveScene().name; }
         }
 
+        /// <summary>Replaces a backend document (the stand-in keeps a POSTed body under its path).</summary>
+        protected static void Post(string path, string json)
+        {
+            using (var client = new System.Net.WebClient())
+            {
+                client.Headers[System.Net.HttpRequestHeader.ContentType] = "application/json";
+                client.UploadData(BackendServer.DefaultPrefix + path, "POST", System.Text.Encoding.UTF8.GetBytes(json));
+            }
+        }
+
         /// <summary>Steps frames until the condition holds, for at most ten seconds and 600 frames (HTTP answers come in on later frames).</summary>
         protected static bool Until(Func<bool> condition)
         {

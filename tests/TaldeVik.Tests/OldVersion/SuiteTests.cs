@@ -61,6 +61,13 @@ namespace TaldeVik.Tests.OldVersion
             // One table menu for all the suites (it follows the POV), on the first suite's pin.
             Assert.Equal(new[] { "TableMenu(Clone)" }, Names(views[0].uiPins[0].pin));
             Assert.Empty(Names(views[1].uiPins[0].pin));
+            // Its info tab shows the game, and a goal with the score change posted to the events document while the video plays.
+            var info = views[0].uiPins[0].pin.GetComponentInChildren<InfoTab>();
+            Assert.Equal("Stadium", Field<UnityEngine.UI.Text>(info, "venueNameText").text);
+            Post("api/v2/events", @"[{""timestamp"": ""2020-01-01T20:30:00Z"", ""type"": ""goal"", ""data"": {""id"": ""g2"", ""team"": ""away"", ""playerID"": ""a7""}},
+                {""timestamp"": ""2020-01-01T20:31:00Z"", ""type"": ""pass"", ""data"": {""id"": ""p3"", ""team"": ""home"", ""score_home_goals"": ""1"", ""score_away_goals"": ""1""}}]");
+            Assert.True(Until(() => Field<UnityEngine.UI.Text>(info, "awayScore").text == "1"));
+            Assert.Equal("1", Field<UnityEngine.UI.Text>(info, "homeScore").text);
             Assert.Equal("Exit", views[1].povPins[0].pin.GetComponentInChildren<UnityEngine.UI.Text>().text);
 
             Exit(views[1]);
