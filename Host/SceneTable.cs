@@ -36,6 +36,8 @@ namespace TaldeVik.Host
         public static void Register()
         {
             EngineLoop.Assets["Prefabs/Cardboard"] = CardboardPrefab();
+            EngineLoop.Assets["Prefabs/GearVr"] = GearVrPrefab();
+            EngineLoop.Assets["Prefabs/DayDream"] = DayDreamPrefab();
             EngineLoop.Assets["Prefabs/LivatarBuilder"] = LivatarBuilderPrefab();
             EngineLoop.Assets["Prefabs/LivatarHalo"] = LivatarHaloPrefab();
             EngineLoop.Assets["Prefabs/UniWebView"] = UniWebViewPrefab();
@@ -77,6 +79,27 @@ namespace TaldeVik.Host
             prefab.AddComponent<HeadPointer>();
             Set(prefab.AddComponent<GyroCamera>(), "Camera", magicWindow.transform);
             camera.AddComponent<FadeCameraEffect>();
+            return prefab;
+        }
+
+        /// <summary>The Gear VR rig (VR only): the headset with its pointers, and its main camera.</summary>
+        static GameObject GearVrPrefab()
+        {
+            var prefab = EngineLoop.NewAsset("GearVr");
+            var camera = Child<Camera>(prefab, "Main Camera");
+            camera.tag = "MainCamera";
+            Set(prefab.AddComponent<GearVr>(), "camera", camera);
+            prefab.AddComponent<GearPointers>();
+            return prefab;
+        }
+
+        /// <summary>The Daydream rig (VR only): the headset with its controller pointer, and its main camera.</summary>
+        static GameObject DayDreamPrefab()
+        {
+            var prefab = EngineLoop.NewAsset("DayDream");
+            Child<Camera>(prefab, "Main Camera").tag = "MainCamera";
+            prefab.AddComponent<DayDream>();
+            prefab.AddComponent<ControllerPointer>();
             return prefab;
         }
 
