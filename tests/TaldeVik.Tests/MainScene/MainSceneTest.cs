@@ -26,8 +26,14 @@ namespace TaldeVik.Tests.MainScene
         protected MainSceneTest()
         {
             typeof(ConfigurationManager).GetField("_buildConfiguration", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            EventManager.RemoveAllListeners();
             Backend.Start(BackendServer.DefaultPrefix, Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "data"));
+            StartAsReturningUser();
+        }
+
+        /// <summary>Starts the app as the Host does, for a returning user on a tablet-sized screen, and waits for scene "Taldevik" with the settings.</summary>
+        protected static void StartAsReturningUser()
+        {
+            EventManager.RemoveAllListeners();
             PlayerPrefs.SetString("CONFIGURATION_HAS_BEEN_SETUP", "true");
             PlayerPrefs.SetInt("TutorialComplete", 1);
             UnityEngine.Screen.width = 2560;

@@ -1,21 +1,26 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using TaldeVik.Configuration;
+using TaldeVik.Discovery;
+using TaldeVik.Host;
 using TaldeVik.Keyboard;
 using TaldeVik.Services.VrInput;
+using TaldeVik.Sso;
 using TaldeVik.Tests.MainScene;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Zenject;
 
 namespace TaldeVik.Tests.WebViews
 {
     /// <summary>The web views as the program binds them (WebViewInstaller's factory behind WebViewProvider), on pages
     /// the backend stand-in serves: webview/page.html has a form (field "email", sent to taldevik-webview://submitted),
     /// a link into the app's scheme (taldevik-webview://done?result=ok) and a link to webview/next.html.</summary>
-    public class WebViewTests : MainSceneTest
+    public class WebViewTests : HomeTest
     {
         const string Scheme = "taldevik-webview";
 
@@ -45,10 +50,25 @@ namespace TaldeVik.Tests.WebViews
             ConfigurationManager.BuildConfiguration.Hmd = HeadsetType.Daydream;
         }
 
+        /// <summary>The headset build: the app starts again as the Host starts it, with the settings naming the Gear VR ("Hmd": "OVR").</summary>
+        static void StartInTheHeadset()
+        {
+            EngineLoop.Reset();
+            EngineLoop.Scenes.Clear();
+            // The settings are read afresh once the prefabs their installers name are there.
+            SceneTable.Register();
+            typeof(ConfigurationManager).GetField("_buildConfiguration", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            ConfigurationManager.BuildConfiguration.Hmd = HeadsetType.OVR;
+            StartAsReturningUser();
+        }
+
+        /// <summary>Clicks a key (or the shift or symbols toggle) of the keyboard's shown keys.</summary>
         static void Press(string key)
         {
-            var button = UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == key && b.transform.parent.name == "Keys");
-            button.onClick.Invoke();
+            var shown = UnityEngine.Object.FindObjectsOfType<Selectable>().Single(b => b.name == key && b.GetComponentInParent<VRKeyboardWebView>() != null);
+            if (shown is Toggle) ((Toggle)shown).OnPointerClick(null);
+            else ((Button)shown).onClick.Invoke();
+            EngineLoop.Step();
         }
 
         [Fact]
@@ -78,20 +98,30 @@ namespace TaldeVik.Tests.WebViews
         }
 
         [Fact]
-        public void TheVrKeyboardTypesIntoTheVrWebViewsFocusedField()
+        public void TheHeadsetBuildOpensTheSignInInTheVrWebViewWhoseKeyboardTypesIntoTheFocusedField()
         {
-            UseVrHeadset();
+            StartInTheHeadset();
+            Assert.IsType<GearVr>(ProjectContext.Instance.Container.Resolve<IVrHeadset>());
+
+            // A content that needs sign-in opens the TV provider's page in the VR web view.
+            using (var sso = new SsoServer())
+            {
+                sso.Start(SsoServer.DefaultPrefix);
+                Assert.True(Until(() => Titles<SpotlightView>().Contains("Hockey Night/")));
+                Tile<SpotlightView>("Hockey Night").button.onClick.Invoke();
+                Assert.IsType<VrWebViewController>(Scene.Resolve<WebViewProvider>().CurrentWebView.Value);
+                Assert.True(Until(() => CinemaFramework.Instance.Links.Any(link => link.Contains("/activate?regcode="))));
+            }
             var view = Open(WebViewActivity.FacebookLogin);
             Assert.IsType<VrWebViewController>(view);
-            EngineLoop.Step();
+            // The closed sign-in view is destroyed 3 s after it closes.
+            EngineLoop.Run(3);
 
-            // The user points into the page's field: the page's keyboard opens, and the keys type into the field.
+            // The user points into the page's field: the page's keyboard opens, and the keys type into the field;
+            // shift shows the capitals, the symbols toggle the digits and signs.
             CinemaFramework.Instance.Focus("email");
-            foreach (var key in new[] { "f", "a", "n", "@", "x", ".", "t", "v" }) Press(key);
-            Press("Backspace");
-            Press("Backspace");
-            Press("i");
-            Assert.Equal("fan@x.i", CinemaFramework.Instance.Fields["email"]);
+            foreach (var key in new[] { "Shift", "A", "Shift", "b", "SymbolsToggle", "@", "1", "2", "Backspace" }) Press(key);
+            Assert.Equal("Ab@1", CinemaFramework.Instance.Fields["email"]);
             Press("Enter");
             Assert.Null(CinemaFramework.Instance.FocusedField);
 
@@ -99,7 +129,7 @@ namespace TaldeVik.Tests.WebViews
             CinemaFramework.Instance.Submit();
             Assert.True(Until(() => messages.Count == 1));
             Assert.Equal("submitted", messages[0].Host);
-            Assert.Equal("?email=fan%40x.i", messages[0].Query);
+            Assert.Equal("?email=Ab%401", messages[0].Query);
 
             UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.name == "Close").onClick.Invoke();
             Assert.False(view.IsActive.Value);
