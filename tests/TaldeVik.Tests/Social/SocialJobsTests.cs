@@ -32,6 +32,11 @@ namespace TaldeVik.Tests.Social
             Assert.True(Shows("3", "unfriendButton"));
             Assert.True(Shows("4", "acceptFriendRequestButton") && Shows("4", "rejectFriendRequestButton"));
             Assert.False(Shows("4", "cancelFriendRequestButton"));
+            // Rejected from his row, Dan's row goes (and leaves no destroyed child in the list's layout).
+            Click("4", "rejectFriendRequestButton");
+            Assert.True(Until(() => Rows().Length == 1));
+            EngineLoop.Run(1);
+            Assert.DoesNotContain(Warnings, w => w.Contains("MissingReferenceException"));
 
             PanelButton("Friends/Logout").onClick.Invoke();
             EngineLoop.Run(2);
