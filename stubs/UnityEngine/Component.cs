@@ -122,7 +122,7 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         [NonSerialized] internal bool enabledField = true;
-        [NonSerialized] internal bool awoken, started, enableNotified;
+        [NonSerialized] internal bool awoken, started, enableNotified, retired;
 
         public bool enabled
         {

@@ -170,13 +170,18 @@ namespace UnityEngine
             behaviours.Add(b);
         }
 
+        internal static void Disable(Behaviour b)
+        {
+            if (!b.enableNotified) return;
+            b.enableNotified = false;
+            SendMessage(b, "OnDisable");
+        }
+
         internal static void Retire(Behaviour b)
         {
-            if (b.enableNotified)
-            {
-                b.enableNotified = false;
-                SendMessage(b, "OnDisable");
-            }
+            if (b.retired) return;
+            b.retired = true;
+            Disable(b);
             var mb = b as MonoBehaviour;
             if (mb != null)
             {
@@ -210,7 +215,7 @@ namespace UnityEngine
 
         internal static void RefreshBehaviour(Behaviour b)
         {
-            if (b == null || b.destroyed || Loading) return;
+            if (b == null || b.destroyed || b.retired || Loading) return;
             var go = b.gameObjectField;
             bool live = go.InLoadedScene && go.activeInHierarchy;
             if (live && !b.awoken)

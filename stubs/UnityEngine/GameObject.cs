@@ -267,6 +267,10 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (destroyed) return;
+            // As the engine: OnDisable, then OnDestroy, for every behaviour under the object while all components are still there.
+            var all = SelfAndDescendants(true).SelectMany(g => g.components.OfType<Behaviour>()).ToList();
+            foreach (var b in all) EngineLoop.Disable(b);
+            foreach (var b in all) EngineLoop.Retire(b);
             foreach (Transform child in transform.ToList()) child.gameObject.DestroyNow();
             foreach (var c in components.ToList()) c.DestroyNow();
             if (transform.parent != null) transform.SetParentRaw(null);
