@@ -41,7 +41,12 @@ namespace TaldeVik.Host
             var virtualizedList = listObject.AddComponent<VirtualizedList>();
             Set(virtualizedList, "prevButton", VirtualizedListScrollButton(listObject, "Prev"));
             Set(virtualizedList, "nextButton", VirtualizedListScrollButton(listObject, "Next"));
-            Set(virtualizedList, "listItemAnimatorTemplate", Child<Animator>(listObject, "ListItemAnimatorTemplate"));
+            // The list item's clips: the first phase of a scroll calls itemReady (the slot may be refilled), the second scrollFinished.
+            var itemAnimator = Child<Animator>(listObject, "ListItemAnimatorTemplate");
+            itemAnimator.runtimeAnimatorController = new RuntimeAnimatorController();
+            foreach (var trigger in new[] { "scrollNext", "scrollPrev" }) itemAnimator.runtimeAnimatorController.AddTriggerEvents(trigger, "itemReady");
+            foreach (var trigger in new[] { "scrollNextP2", "scrollPrevP2" }) itemAnimator.runtimeAnimatorController.AddTriggerEvents(trigger, "scrollFinished");
+            Set(virtualizedList, "listItemAnimatorTemplate", itemAnimator);
             Set(vidList, "virtualizedList", virtualizedList);
 
             var itemType = typeof(Virtualized360VidList).GetNestedType("ListItem", BindingFlags.NonPublic);

@@ -110,7 +110,11 @@ namespace TaldeVik.Host
 
             var manager = MainMenuInactive("MainMenuManager");
             Set(manager.AddComponent<MainMenuManager>(), "menuObjects", menus.ToArray());
-            Set(manager.GetComponent<MainMenuManager>(), "menuAnimatorTemplate", manager.AddComponent<Animator>());
+            // The menus' show and hide clips end with itemReady, which PlayAnim waits for.
+            var menuAnimator = manager.AddComponent<Animator>();
+            menuAnimator.runtimeAnimatorController = new RuntimeAnimatorController();
+            foreach (var trigger in new[] { "show_alpha", "hide_alpha" }) menuAnimator.runtimeAnimatorController.AddTriggerEvents(trigger, "itemReady");
+            Set(manager.GetComponent<MainMenuManager>(), "menuAnimatorTemplate", menuAnimator);
             manager.SetActive(true);
 
             // The VOD menu: the view controller fills a grid of game cards made from one card.

@@ -1,7 +1,8 @@
 // Stand-ins for Unity's rendering side: textures keep their size, format and raw bytes, materials
 // keep the values set on them, renderers, cameras and canvases keep their settings and draw
 // nothing. Camera keeps the list of live enabled cameras (allCameras, main). Animator animates
-// nothing; AnimationCurve interpolates linearly between its keys.
+// nothing, but a trigger sends the animation events of its clip (as its controller names them) to
+// the animator's object on the next frame; AnimationCurve interpolates linearly between its keys.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -446,10 +447,24 @@ namespace UnityEngine
 
         public void SetTrigger(string name)
         {
+            SetTrigger(StringToHash(name));
         }
 
+        /// <summary>The trigger's clip plays: its animation events reach the object's components on the next frame.</summary>
         public void SetTrigger(int id)
         {
+            string[] events;
+            if (runtimeAnimatorController == null || !runtimeAnimatorController.triggerEvents.TryGetValue(id, out events)) return;
+            var frame = Time.frameCount;
+            Action send = null;
+            send = () =>
+            {
+                if (Time.frameCount == frame) return;
+                EngineLoop.AfterUpdate -= send;
+                if (!this || !isActiveAndEnabled) return;
+                foreach (var e in events) gameObject.SendMessage(e);
+            };
+            EngineLoop.AfterUpdate += send;
         }
 
         public void SetBool(int id, bool value)

@@ -50,6 +50,16 @@ namespace TaldeVik.Tests.OldVersion
             Assert.Null(player.VideoPath);
             Assert.False(controller.VideoRunning);
             Assert.False(controller.transform.Find("Visual").gameObject.activeSelf);
+
+            // Next pages to the last two videos: the other slots go empty, and only Prev is left.
+            list.Find("Next/Button").GetComponent<Button>().onClick.Invoke();
+            Assert.True(Until(() => !GameObject.Find("Slot7").transform.Find("Content").gameObject.activeSelf));
+            Assert.Equal("360 replay 9", SlotText(0, "Description").text);
+            Assert.Equal("360 replay 10", SlotText(1, "Description").text);
+            Assert.False(list.Find("Next").gameObject.activeSelf);
+            Assert.True(list.Find("Prev").gameObject.activeSelf);
+            // The page counter (an Image, so with a RectTransform) took the pages without an exception.
+            Assert.DoesNotContain(Warnings, w => w.StartsWith("Exception"));
         }
     }
 }
