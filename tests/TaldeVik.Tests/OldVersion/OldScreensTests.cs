@@ -32,6 +32,8 @@ namespace TaldeVik.Tests.OldVersion
             PhotonNetwork.offlineMode = false;
             PhotonNetwork.isMessageQueueRunning = true;
             VRButton.IsMagicWindow = false;
+            // A sign-in a lobby asked for in an earlier run would otherwise still be waited on.
+            typeof(AuthManager).GetField("OnAuthComplete", Statics).SetValue(null, null);
             var queue = new CoroutineQueue("AssetBundleManagerCoroutiner");
             queue.StartLoop();
             typeof(AssetBundleManager).GetField("queue", Statics).SetValue(null, queue);
