@@ -15,6 +15,9 @@ public class DataRoomScrollList : MonoBehaviour
     
     [Inject]
     private RefreshScrollListSignal refreshScrollListSignal;
+
+    [Inject]
+    private ClearScrollListSignal clearScrollListSignal;
     
     [Inject] public Redux.Store store;
 
@@ -25,6 +28,7 @@ public class DataRoomScrollList : MonoBehaviour
             .Subscribe(
                 list =>
                 {
+                    clearScrollListSignal.Fire();
                     refreshScrollListSignal.Fire(testScrollListBuilder.Create(list));
                 }
             );

@@ -65,6 +65,24 @@ namespace TaldeVik.Tests.MainScene
         }
 
         [Fact]
+        public void AfterEachTripHomeTheRoomListsTheCurrentContentsMatchesAlone()
+        {
+            Open(Final);
+            Assert.True(Until(() => Matches().Length == 2));
+
+            // Home (the default content has no urls), then another content with its own data room, home, and the first again.
+            Input.PressKey(KeyCode.Escape);
+            Assert.True(Until(() => Environment.CurrentContent.Value.id == "DEFAULT"));
+            Open("tennis-1");
+            Assert.True(Until(() => Matches().SequenceEqual(new[] { "Spring v Centre", "Centre v Spring" })));
+
+            Input.PressKey(KeyCode.Escape);
+            Assert.True(Until(() => Environment.CurrentContent.Value.id == "DEFAULT"));
+            Open(Final);
+            Assert.True(Until(() => Matches().SequenceEqual(new[] { "Aurelia v Borealis", "Borealis v Aurelia" })));
+        }
+
+        [Fact]
         public void AMatchThatFailsToLoadShowsThePlaceholder()
         {
             using (var client = new System.Net.WebClient())

@@ -7,6 +7,7 @@ using LorraRex;
 using TaldeVik.Analytics;
 using TaldeVik.Notifications;
 using TaldeVik.States;
+using TaldeVik.Tabs.Angles;
 using TaldeVik.Tests.MainScene;
 using Taldevik.Navigation;
 using TaldeVik.Deeplinking;
@@ -160,6 +161,22 @@ namespace TaldeVik.Tests.Services
             Assert.True(Until(() => AmazonEvents().Any(e => e.EventType == "PovEntered" && e.Attributes["PovID"] == "rsn-ch1")));
             var games = AmazonEvents().Where(e => e.EventType.StartsWith("Game")).Select(e => e.EventType == "GameExited" ? "GameExited " + e.Attributes["GameID"] : e.EventType).ToList();
             Assert.Equal(new[] { "GameEntered", "GameExited stadium-1", "GameEntered" }, games.Skip(games.Count - 3));
+        }
+
+        [Fact]
+        public void Analytics_APovSwitchedWithinAGameIsExitedUnderThatGame()
+        {
+            Open("stadium-1");
+            Assert.True(Until(() => UnityEngine.Object.FindObjectsOfType<AnglesTabPOV>().Length == 2));
+            var pins = UnityEngine.Object.FindObjectsOfType<AnglesTabPOV>().ToDictionary(p => p.ID);
+            Func<string[]> exits = () => AmazonEvents().Where(e => e.EventType == "PovExited" && e.Attributes["GameID"] != "DEFAULT")
+                .Select(e => e.Attributes["GameID"] + " " + e.Attributes["PovID"]).ToArray();
+
+            pins["s1-cam2"].button.onClick.Invoke();
+            pins["s1-cam1"].button.onClick.Invoke();
+
+            Assert.True(Until(() => exits().Length == 2));
+            Assert.Equal(new[] { "stadium-1 s1-cam1", "stadium-1 s1-cam2" }, exits());
         }
     }
 }

@@ -73,9 +73,9 @@ namespace TaldeVik.Analytics
 
         private void HandlePovExited(Data.Repositories.ContentVideo pov)
         {
-            if (environmentProvider.PreviousContent != null)
+            if (pov.ContentId != null)
             {
-                var gameID = environmentProvider.PreviousContent.id;
+                var gameID = pov.ContentId;
                 LogEvent_PovExited(gameID, pov.VideoId);
             }
         }

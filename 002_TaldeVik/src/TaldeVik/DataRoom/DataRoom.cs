@@ -24,7 +24,7 @@ namespace TaldeVik.DataRoom
 				.CurrentContent
 				.Where(game => game != null)
 				.TakeUntilDestroy(this)
-				.Select(game => game.urls.FirstOrDefault(urlAsset => urlAsset.rel == "data-room-url")?.href)
+				.Select(game => game.urls?.FirstOrDefault(urlAsset => urlAsset.rel == "data-room-url")?.href)
 				.Where(url => !string.IsNullOrEmpty(url))
 				.SelectMany(url => FetchUtils<ElementData>.Fetch(url))
 				.CatchIgnore((System.Exception ex) =>
@@ -33,6 +33,7 @@ namespace TaldeVik.DataRoom
 				})
 				.Where(data => data != null)
 				.Subscribe(data => {
+					dataList = new List<Results>();
 					for (int i = 0; i < data.results.Length; ++i)
 					{
 						dataList.Add(data.results[i]);
