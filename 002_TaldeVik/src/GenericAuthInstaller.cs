@@ -8,6 +8,7 @@ public class GenericAuthInstaller : ScriptableObjectInstaller
     {
         Container.Bind<TaldeVik.Security.IAuthenticationService>().To<StubAuthenticationService>().AsSingle();
         Container.Bind<TaldeVik.Security.IAkamaiAuthorizationService>().To<StubAuthorizationService>().AsSingle();
+        Container.BindInterfacesAndSelfTo<TaldeVik.Security.BackendFoxAuthorizationService>().AsSingle();
         Container.Bind(typeof(TaldeVik.Security.IAuthViewController), typeof(System.IDisposable)).To<TaldeVik.Security.AutomaticAuthViewController>().AsSingle();
     }
 }

@@ -19,6 +19,7 @@ public class TalvirioSSOInstaller : ScriptableObjectInstaller
 
         Container.Bind<System.IDisposable, IAuthenticationService>().To<TalvirioAuthentication>().AsSingle();
         Container.Bind<IAkamaiAuthorizationService>().To<TalvirioAuthorization>().AsSingle();
+        Container.BindInterfacesAndSelfTo<BackendFoxAuthorizationService>().AsSingle();
 
         Container.BindInterfacesAndSelfTo<AuthViewController>().AsCached();
         Container.BindInterfacesAndSelfTo<AuthenticationAnalytics>().AsSingle();

@@ -14,6 +14,7 @@ public class TelroriaSSOInstaller : ScriptableObjectInstaller
         Container.Bind<TelroriaSSOConfig>().FromInstance(config).AsSingle();
         Container.BindInterfacesAndSelfTo<TelroriaAuthenticationService>().AsSingle();
         Container.Bind<IAkamaiAuthorizationService>().To<StubAuthorizationService>().AsSingle();
+        Container.BindInterfacesAndSelfTo<BackendFoxAuthorizationService>().AsSingle();
         Container.BindInterfacesAndSelfTo<AuthViewController>().AsCached();
         Container.BindInterfacesAndSelfTo<AuthenticationAnalytics>().AsSingle(); 
     }

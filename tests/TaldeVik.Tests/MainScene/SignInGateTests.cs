@@ -2,11 +2,14 @@ using System.Linq;
 using System.Reflection;
 using MiriTro.Fox;
 using TaldeVik.Discovery;
+using TaldeVik.Configuration;
+using TaldeVik.Host;
 using TaldeVik.Security;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Zenject;
 
 namespace TaldeVik.Tests.MainScene
 {
@@ -36,6 +39,27 @@ namespace TaldeVik.Tests.MainScene
 
             // The programming is fetched again (the home re-renders its tiles) and the content is loaded.
             Assert.True(Until(() => CurrentId == "rsn-ch1"));
+        }
+
+        [Fact]
+        public void ABuildNamingAnotherProviderReachesTheHomeAndItsGatedTileOpensThatProvidersPage()
+        {
+            // The settings name NortaNor's installer in Fox's place; the app starts again as the Host starts it.
+            EngineLoop.Reset();
+            EngineLoop.Scenes.Clear();
+            SceneTable.Register();
+            typeof(ConfigurationManager).GetField("_buildConfiguration", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            var installers = ConfigurationManager.BuildConfiguration.ProjectContextInstallers;
+            installers[System.Array.FindIndex(installers, i => i is FoxAuthInstaller)] = Resources.Load<ScriptableObjectInstaller>("Installers/NortaNorSSOInstaller");
+            Warnings.Clear();
+            StartAsReturningUser();
+
+            Assert.True(Until(() => Titles<SpotlightView>().Contains("Hockey Night/")));
+            Assert.DoesNotContain(Warnings, w => w.Contains("Exception"));
+            Tile<SpotlightView>("Hockey Night").button.onClick.Invoke();
+
+            Assert.True(Until(() => Object.FindObjectsOfType<UniWebView>().Any(v => v.Url != null && v.Url.EndsWith("dtv_login.html"))));
+            Assert.NotEqual("rsn-ch1", CurrentId);
         }
     
         [Fact]

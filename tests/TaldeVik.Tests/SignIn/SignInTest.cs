@@ -37,8 +37,7 @@ namespace TaldeVik.Tests.SignIn
         /// The container of the named sign-in installer: for Fox, the ProjectContext as the Host builds it;
         /// for the others, a context of the settings' project installers that sign-in rests on (store, input,
         /// localization, web views) with the provider's installer in Fox's place, and of the analytics the
-        /// manager the sign-in analytics log to. (The content repository, the environment provider and the
-        /// areas built on them inject Fox's authorization, which only the Fox build binds.)
+        /// manager the sign-in analytics log to.
         /// </summary>
         protected DiContainer Boot(string installer = "FoxAuthInstaller")
         {

@@ -15,6 +15,7 @@ namespace MiriTro.Ellezo
             Container.Bind<EllezoAuthAPI.Config>().FromInstance(config).AsSingle();
             Container.BindInterfacesAndSelfTo<EllezoAuthentication>().AsSingle();
             Container.Bind<IAkamaiAuthorizationService>().To<StubAuthorizationService>().AsSingle();
+            Container.BindInterfacesAndSelfTo<BackendFoxAuthorizationService>().AsSingle();
             Container.BindInterfacesAndSelfTo<AuthViewController>().AsCached();
             Container.BindInterfacesAndSelfTo<AuthenticationAnalytics>().AsSingle();
         }

@@ -17,6 +17,7 @@ namespace MiriTro.NortaNor
         
             Container.Bind(typeof(IAuthenticationService), typeof(System.IDisposable)).To<NortaNorAuthentication>().AsSingle();
             Container.Bind<IAkamaiAuthorizationService>().To<StubAuthorizationService>().AsSingle();
+            Container.BindInterfacesAndSelfTo<BackendFoxAuthorizationService>().AsSingle();
 
             Container.BindInterfacesAndSelfTo<AuthViewController>().AsCached();
 
