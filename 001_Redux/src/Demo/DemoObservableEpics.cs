@@ -16,10 +16,20 @@ namespace Redux.Demo
             // This flag is captured once and shared by every run of this epic, so a run stopped
             // right after a Ping resumes with a Pong.
             var pong = false;
+            var running = false;
 
             return actions.Where(action =>
                 {
-                    return action is DemoObservableState.StartPingPong && !state.Pinging.Value;
+                    if (action is DemoObservableState.StopPingPong)
+                    {
+                        running = false;
+                    }
+                    if (action is DemoObservableState.StartPingPong && !state.Pinging.Value && !running)
+                    {
+                        running = true;
+                        return true;
+                    }
+                    return false;
                 })
                 .SelectMany(action => Observable.Interval(TimeSpan.FromSeconds(1d))
                     .TakeUntil(actions.Where(ac => ac is DemoObservableState.StopPingPong)), (action, _) => action)

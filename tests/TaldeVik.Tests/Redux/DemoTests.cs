@@ -69,6 +69,8 @@ namespace TaldeVik.Tests.Redux
             Assert.Equal("", label.text);
 
             store.Dispatch(new DemoObservableState.StartPingPong(), state);
+            // A second start before the first tick is ignored as well: one interval runs.
+            store.Dispatch(new DemoObservableState.StartPingPong(), state);
             EngineLoop.Run(1.1f);
             Assert.Equal("Ping", label.text);
             Assert.True(state.Pinging.Value);
