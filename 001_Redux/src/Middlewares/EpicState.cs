@@ -18,6 +18,7 @@ namespace Redux.Middlewares
 
 		private Subject <List<Epic<T>>> EpicSubject = new Subject<List<Epic<T>>>();
 		private Subject<IAction> ActionSubject = new Subject<IAction>();
+		private IDisposable EpicSubscription;
 		
 		public void SetupEpics()
 		{
@@ -26,7 +27,7 @@ namespace Redux.Middlewares
 					epic => epic.Invoke(ActionSubject, store, (T)this)
 				)
 			).Merge().ObserveOnMainThread();
-			output.Subscribe(act =>
+			EpicSubscription = output.Subscribe(act =>
 			{
 				if (act.IsGlobalDispatch)
 				{
@@ -50,6 +51,12 @@ namespace Redux.Middlewares
 
 		public override void Dispose()
 		{
+			if (EpicSubscription != null)
+			{
+				EpicSubscription.Dispose();
+			}
+			ActionSubject.OnCompleted();
+			EpicSubject.OnCompleted();
 			ActionSubject.Dispose();
 			EpicSubject.Dispose();
 			base.Dispose();
