@@ -38,8 +38,7 @@ namespace Redux.Middlewares
 			return next => new Dispatcher((action, state) =>
 			{
 				Debug.LogFormat("[Redux] Dispatched action : {0}\n ToString:{1}", action.GetType(), action.ToString());
-				next(action, state);
-				return true;
+				return next(action, state);
 			});
 		}
 
