@@ -69,6 +69,8 @@ namespace Redux
 
             store.IsDispatching = true;
             bool atLeastOne = false;
+            try
+            {
             // Count enumerates the query, which is what runs ApplyReducer on each matching
             // reducer; the returned State is not used, so reducers must change this instance.
             if (Reducers
@@ -77,8 +79,11 @@ namespace Redux
             {
                 atLeastOne = true;
             }
-
-            store.IsDispatching = false;
+            }
+            finally
+            {
+                store.IsDispatching = false;
+            }
             return atLeastOne;
         }
 

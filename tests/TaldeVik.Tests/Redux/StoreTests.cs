@@ -172,6 +172,9 @@ namespace TaldeVik.Tests.Redux
             var c = Build();
             var state = c.Resolve<CounterState>();
             Assert.Throws<ReduxException>(() => c.Resolve<Store>().Dispatch(new Nested(), state));
+            // The failed dispatch leaves the store free for the next one.
+            c.Resolve<Store>().Dispatch(new Add { Amount = 1 }, state);
+            Assert.Equal(1, state.Total);
         }
     }
 }
