@@ -54,7 +54,7 @@ public class AmazonMobileAnalyticsService : IAnalyticsService
 
 		mobileAnalyticsManager.MobileAnalyticsErrorEvent += HandleMobileAnalyticsError;
 		// The pause subscription is held in disposables, so Dispose stops session pause and resume
-		// handling; the error handler is removed only in the finalizer.
+		// handling; Dispose also removes the error handler.
 		Observable.EveryApplicationPause().Subscribe(OnApplicationPause).AddTo(disposables);
 
 		// Set only after every step above succeeds, so an exception in setup leaves the object
@@ -83,6 +83,8 @@ public class AmazonMobileAnalyticsService : IAnalyticsService
 	public void Dispose()
 	{
 		disposables.Dispose();
+		if (mobileAnalyticsManager != null)
+			mobileAnalyticsManager.MobileAnalyticsErrorEvent -= HandleMobileAnalyticsError;
 	}
 
 	public void SendEvent(AnalyticsEvent analyticsEvent)
