@@ -178,7 +178,7 @@ public static class AssetBundleManager
                 abRef.progress = www.downloadProgress;
                 yield return null;
             }
-            if (www.isNetworkError || !connected)
+            if (www.isNetworkError || www.isHttpError || !connected)
             {
                 //Error during downloadProgress, log on stack
                 www.Abort();
@@ -226,6 +226,13 @@ public static class AssetBundleManager
                 yield return downloader.Current;
             }
         }
+        else
+        {
+            while (dictAssetBundleRefs.TryGetValue(keyName, out var pendingRef) && pendingRef.assetBundle == null && !pendingRef.isError)
+            {
+                yield return null;
+            }
+        }
 
         yield return null;
     }
@@ -236,7 +243,10 @@ public static class AssetBundleManager
 
         if (dictAssetBundleRefs.TryGetValue(key, out var abRefObj))
         {
-            abRefObj.assetBundle.Unload(allObjects);
+            if (abRefObj.assetBundle != null)
+            {
+                abRefObj.assetBundle.Unload(allObjects);
+            }
             abRefObj.assetBundle = null;
             dictAssetBundleRefs.Remove(key);
         }
@@ -312,7 +322,7 @@ public static class AssetBundleManager
             {
                 observer.OnNext(req);
                 observer.OnCompleted();
-            }, assetName, errorCallback);
+            }, assetName, errorCallback ?? (Action)(() => observer.OnError(new Exception("Failed Loading the asset bundle."))));
         }).ObserveOnMainThread();
     }
 
