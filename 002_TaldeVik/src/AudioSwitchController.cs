@@ -31,6 +31,8 @@ public class AudioSwitchController : MonoBehaviour
 
     private IDisposable feedDisposer;
 
+    private UnityEngine.Events.UnityAction[] feedActions;
+
     private void Awake()
     {
         audioSwitchUIContainer.SetActive(false);
@@ -92,10 +94,13 @@ public class AudioSwitchController : MonoBehaviour
                 FeedZone feed = feeds[i];
                 feed.gameObject.SetActive(true);
                 feed.FeedID = i;
-                feed.FeedButton.onClick.AddListener(() =>
+                if (feedActions == null) feedActions = new UnityEngine.Events.UnityAction[feedCount];
+                if (feedActions[i] != null) feed.FeedButton.onClick.RemoveListener(feedActions[i]);
+                feedActions[i] = () =>
                 {
                     this.FeedEventHandler(feed);
-                });
+                };
+                feed.FeedButton.onClick.AddListener(feedActions[i]);
 
                 var feedTitle = LocManager.LocalizeString("INFO_TAB_AUDIO_TRACK_" + i);
                 feedTitle = !string.IsNullOrWhiteSpace(feedTitle) ? feedTitle : "Audio Feed " + i;
