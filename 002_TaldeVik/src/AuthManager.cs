@@ -210,7 +210,7 @@ public class AuthManager : MonoBehaviour
         else
         {
             JSONNode jsonData = JSON.Parse(www.downloadHandler.text);
-            string message = jsonData["message"].Value;
+            string message = jsonData != null && jsonData["message"] != null ? jsonData["message"].Value : null;
             Debug.Log("De-Auth Message:" + message);
             // Only the literal message "OK" marks initialisation; any other reply leaves it unset,
             // and it is retried on the next start.
@@ -220,6 +220,8 @@ public class AuthManager : MonoBehaviour
                 initStatus = true;
             }
         }
+
+        www.Dispose();
 
         if (OnAuthInit != null)
         {
@@ -356,7 +358,9 @@ public class AuthManager : MonoBehaviour
                     activity.Call("runOnUiThread", new AndroidJavaRunnable(() =>
                     {
                         launchBrowserObj.Call("launchBrowser", registerURL);
+                        launchBrowserObj.Dispose();
                     }));
+                    activity.Dispose();
                 }
 
             }
@@ -398,7 +402,7 @@ public class AuthManager : MonoBehaviour
         else
         {
             JSONNode jsonData = JSON.Parse(www.downloadHandler.text);
-            string message = jsonData["message"].Value;
+            string message = jsonData != null && jsonData["message"] != null ? jsonData["message"].Value : null;
             Debug.Log(message);
             // Only the literal "Authorized" counts; any other reply or a network error leaves
             // authStatus false.
@@ -426,6 +430,8 @@ public class AuthManager : MonoBehaviour
                 authStatus = true;
             }
         }
+
+        www.Dispose();
 
         if (authStatus)
         {
