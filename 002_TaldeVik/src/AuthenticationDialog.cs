@@ -67,6 +67,8 @@ public class AuthenticationDialog : MonoBehaviour
     
     private LocalizedStrings localizedStrings;
 
+    private Coroutine gameCardsRoutine;
+
     public LocalizedStrings GetLocalizedStrings()
     {
         return localizedStrings;
@@ -230,7 +232,8 @@ public class AuthenticationDialog : MonoBehaviour
         // Pinned so the menu cannot be hidden until ShowGameCards releases it after the timeout.
         MainMenuManager.Instance.SetDoNotHide(MainMenuManager.MenuObject.MenuName.Authenticate, true);
         MainMenuManager.Instance.ShowMenu(MainMenuManager.MenuObject.MenuName.Authenticate);
-        StartCoroutine(ShowGameCards(Timeout));
+        if (gameCardsRoutine != null) StopCoroutine(gameCardsRoutine);
+        gameCardsRoutine = StartCoroutine(ShowGameCards(Timeout));
     }
 
 
@@ -261,14 +264,14 @@ public class AuthenticationDialog : MonoBehaviour
 
         MainMenuManager.Instance.SetDoNotHide(MainMenuManager.MenuObject.MenuName.Authenticate, true);
         MainMenuManager.Instance.Activate(MainMenuManager.MenuObject.MenuName.Authenticate);
-        StartCoroutine(ShowGameCards(timeout));
+        if (gameCardsRoutine != null) StopCoroutine(gameCardsRoutine);
+        gameCardsRoutine = StartCoroutine(ShowGameCards(timeout));
     }
 
     /// <summary>
     /// Waits roughly timout seconds in one-second steps, e.g. 5 gives five waits of one second;
     /// zero or less waits no time at all. It then unpins and closes the Authenticate menu. Starting
-    /// a second run does not cancel the first, so the earlier one can close a later message too
-    /// soon.
+    /// a second run from a timed or congratulations message cancels the first.
     /// </summary>
     IEnumerator ShowGameCards(int timout)
     {
