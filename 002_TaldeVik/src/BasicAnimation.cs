@@ -86,9 +86,9 @@ public class BasicAnimation : MonoBehaviour
 		// Reads world euler angles, not local ones, and writes them back the same way.
 		Vector3 localEuler = transform.eulerAngles;
 		
-		// Uses the position speed, not the rotation speed, and swings between -360 and 360
+		// Uses the rotation speed and swings between -360 and 360
 		// degrees.
-		float localAnim = (Mathf.Sin( Time.realtimeSinceStartup * (positionSettings.speed ) ) * 360.0f);
+		float localAnim = (Mathf.Sin( Time.realtimeSinceStartup * (rotationSettings.speed ) ) * 360.0f);
 		
 		if (rotationSettings.x)
 		{
