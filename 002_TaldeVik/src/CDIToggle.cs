@@ -54,7 +54,9 @@ public class CDIToggle : MonoBehaviour
                                  Show(isActive);
                              });
 
-        toggle.onValueChanged.AddListener((isOn) =>
+        toggle.onValueChanged.AsObservable()
+              .TakeUntilDisable(this)
+              .Subscribe(isOn =>
         {
             cdiViewState.SetIsActive(isOn);
         });
