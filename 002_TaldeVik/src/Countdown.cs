@@ -42,7 +42,7 @@ public class Countdown : MonoBehaviour
 			}
 			if (endCap != null)
 			{
-				endCap.localEulerAngles = new Vector3(0,0, -(fillImage.fillAmount * 360));
+				endCap.localEulerAngles = new Vector3(0,0, -(Mathf.Lerp(0, 1, (countdownDuration - timeRemaining) / countdownDuration) * 360));
 			}
 
 			yield return null;
