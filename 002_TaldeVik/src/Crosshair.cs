@@ -153,6 +153,7 @@ public class Crosshair : MonoBehaviour
 
         if (objectsAreTheSame)
         {
+            int countBeforeHoverStart = showCrosshairListenerCount;
             // Handle hover start events
             if (selectedObject)
             {
@@ -177,7 +178,7 @@ public class Crosshair : MonoBehaviour
 
 
             // Handle hover end events
-            int newListenerCount = listeners == null ? 1 : listeners.Count;
+            int newListenerCount = showCrosshairListenerCount - countBeforeHoverStart;
             if (lastSelectedObject != null || lastObjectWasNull)
             {
                 if (lastSelectedObject != null && CrosshairListener.TryGetListener(lastSelectedObject, out listeners))
@@ -424,7 +425,7 @@ public class Crosshair : MonoBehaviour
         Collider selectedObject = null;
 
         // Don't interact if we're over a UI element
-        if (EventSystem.current.IsPointerOverGameObject())
+        if (EventSystem.current.IsPointerOverGameObject() && !isHeldClick)
         {
             return;
         }
@@ -574,12 +575,11 @@ public class Crosshair : MonoBehaviour
             {
                 cameraHitSomething = true;
                 Vector3 shortestDistancePoint = endPoint == Vector3.zero ? Vector3.one * Mathf.Infinity : endPoint;
-                float shortestDistance = Mathf.Infinity;
+                float shortestDistance = selectedObject != null ? (endPoint - origin).sqrMagnitude : Mathf.Infinity;
                 foreach (RaycastHit hit in rayCastAllHits)
                 {
-                    // Distance is measured from the cursor's own position as last set, not from
-                    // the ray origin.
-                    float distancetoCollider = (hit.point - transform.position).sqrMagnitude;
+                    // Distance is measured from the ray origin.
+                    float distancetoCollider = (hit.point - origin).sqrMagnitude;
                     if (distancetoCollider < shortestDistance)
                     {
                         shortestDistancePoint = hit.point;
