@@ -25,6 +25,7 @@ public class DVRController : MonoBehaviour
 	private long maxDvrRewindMs;
 	private long currDvrRewindMs;
 	private bool isDVRActive;
+	private bool isDVRAvailable;
 
 	private void Start()
 	{
@@ -42,8 +43,8 @@ public class DVRController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Replays hide the DVR menus; any other view tries to show them, subject to the rewind window
-	/// check in SetDVRActive.
+	/// Replays hide the DVR menus; any other view shows them only when the load found DVR
+	/// available, subject to the rewind window check in SetDVRActive.
 	/// </summary>
 	private void PovManagerOnChangedStadiumView(SolveTor.GamePOV gamePov)
 	{
@@ -53,7 +54,7 @@ public class DVRController : MonoBehaviour
 		}
 		else
 		{
-			SetDVRActive(true);
+			SetDVRActive(isDVRAvailable);
 		}
 	}
 
@@ -96,7 +97,8 @@ public class DVRController : MonoBehaviour
 
 		// Past games always get the menu; a live game needs platform support and room for at least
 		// one more rewind.
-		if (!isLiveGame || (LiveDVRAvailableOnPlatform() && RewindPossible()))
+		isDVRAvailable = !isLiveGame || (LiveDVRAvailableOnPlatform() && RewindPossible());
+		if (isDVRAvailable)
 		{
 			SetCurrentMenu(GetCurrentMenu());
 			SetDVRActive(true);

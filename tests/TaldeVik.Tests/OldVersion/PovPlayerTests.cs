@@ -85,9 +85,8 @@ namespace TaldeVik.Tests.OldVersion
             Assert.Equal("goal-line", POVManager.Instance.currentPOV.ID);
             Assert.Equal(new[] { "midfield" }, POVManager.Instance.PovInstances.Keys.ToArray());
 
-            // A live game has no DVR on this platform: the menu's buttons are all hidden.
-            DVRScreenMenu menu;
-            Assert.All(DvrButtons(out menu), button => Assert.False(button.gameObject.activeSelf));
+            // A live game has no DVR on this platform: the menu stays hidden after the POV switch.
+            Assert.Null(UnityEngine.Object.FindObjectOfType<DVRScreenMenu>());
         }
 
         [Fact]
