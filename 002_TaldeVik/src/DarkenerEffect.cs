@@ -113,7 +113,8 @@ public class DarkenerEffect : Coroutiner
     
     private void FastFade()
     {
-	    SetAlpha(fadingToBlack ? 1 : 0);
+	    currentAlpha = fadingToBlack ? 1 : 0;
+	    SetAlpha(currentAlpha);
     }
 
     //Callback is called either when we reach above or below fade limit.
