@@ -44,12 +44,15 @@ namespace Data.Repositories
                     CurrentGame = games
                 });
 
-                GamePOV pov = povs[0];
                 BaseGameData gameData = games.game;
                 gameData.id = content.id;
                 gameDataRepository.Add(gameData);
 
-                assetBundleRepository.AddForContent(pov.unity_assets, content.id, content.id);
+                if (povs.Length > 0)
+                {
+                    GamePOV pov = povs[0];
+                    assetBundleRepository.AddForContent(pov.unity_assets, content.id, content.id);
+                }
 
                 return true;
             });
