@@ -361,6 +361,7 @@ public class DataEventsManager : Coroutiner
 
         else if (eventSourceMode == DataSourceMode.webCalls)
         {
+            replayEventsReady = false;
             WebRequestManager.Instance.RequestGameEvents(gameID, null, (success, json, error) =>
             {
                 if (success)
@@ -683,8 +684,8 @@ public class DataEventsManager : Coroutiner
                 long eventTimestamp = ParseTimestamp(gameEvent.timestamp);
                 // Scaling real time by the multiplier speeds up the replay. Example: at a
                 // multiplier of 2, 1000 ms of real time counts as 2000 ms.
-                long currentRealtime = (long)(GetRealTimeSinceStartup() * replaySpeedMultiplier);
-                long currentGrossTime = currentRealtime - gameStartRealtime;
+                long currentRealtime = GetRealTimeSinceStartup();
+                long currentGrossTime = (long)((currentRealtime - gameStartRealtime) * replaySpeedMultiplier);
                 // The event's offset from kickoff in game time, compared with the current game
                 // time mapped through the time spans.
                 long currentEventTime = eventTimestamp - gameStartTimestamp;
@@ -695,8 +696,8 @@ public class DataEventsManager : Coroutiner
                 {
                     yield return null;
 
-                    currentRealtime = (long)(GetRealTimeSinceStartup() * replaySpeedMultiplier);
-                    currentGrossTime = currentRealtime - gameStartRealtime;
+                    currentRealtime = GetRealTimeSinceStartup();
+                    currentGrossTime = (long)((currentRealtime - gameStartRealtime) * replaySpeedMultiplier);
                     currentGameTime = GetGameTime(currentGrossTime);
                 }
 
@@ -741,9 +742,9 @@ public class DataEventsManager : Coroutiner
             }
         }
 
-        // Once past all spans this returns the absolute end of the last span, not an offset; with
-        // no spans it returns 0.
-        return endTimeTotal;
+        // Once past all spans this returns the end of the last span as an offset plus the time
+        // beyond it; with no spans it returns the gross time.
+        return timeSpans.Length > 0 ? endTimeTotal - gameStartTimestamp + remainingTime : remainingTime;
     }
     #endregion //Replays
 
@@ -753,7 +754,7 @@ public class DataEventsManager : Coroutiner
 
         // Only calls with cache set use the cache; the span bounds repeat each frame, while event
         // timestamps do not.
-        if (cache && cachedTimestamps.TryGetValue(eventTimestamp, out timestampAsLong))
+        if (cache && eventTimestamp != null && cachedTimestamps.TryGetValue(eventTimestamp, out timestampAsLong))
         {
             return timestampAsLong;
         }
@@ -769,7 +770,7 @@ public class DataEventsManager : Coroutiner
             timestampAsLong = TimeUtils.ParseTimestamp(eventTimestamp);
         }
 
-        if (cache)
+        if (cache && eventTimestamp != null)
         {
             cachedTimestamps[eventTimestamp] = timestampAsLong;
         }
