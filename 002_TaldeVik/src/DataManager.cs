@@ -147,6 +147,11 @@ public abstract class DataManager : Coroutiner
     {
         ReplaceChildElement(element);
         HandleElementLoaded(element);
+
+        if (callback != null)
+        {
+            callback();
+        }
     }
 
     public static string ConvertContentPathToAbsolute(string relativeContentPath)
@@ -233,8 +238,13 @@ public abstract class DataManager : Coroutiner
         loadedElementIDs.Add(newElement.address);
 
         // Call any applicable delegates if this manager has the needed content available
-        foreach (string key in delegates.Keys)
+        foreach (string key in new List<string>(delegates.Keys))
         {
+            if (!delegates.ContainsKey(key))
+            {
+                continue;
+            }
+
             bool isOnList = false;
             // Check if the new element is one of the required elements
             string[] elements;
