@@ -95,7 +95,8 @@ public class EsportsMatchTab : TabBase
        this.dataFetcher =  Observable.Timer(TimeSpan.Zero, TimeSpan.FromSeconds(this.refreshRate))
             .SelectMany((_) =>
             {
-                return ObservableWWW.Get(json_string);
+                return ObservableWWW.Get(json_string)
+                    .CatchIgnore((WWWErrorException ex) => Debug.Log("Download Error"));
             })
             .TakeUntilDestroy(this)
             .Select(JsonUtility.FromJson<EsportsMatchData>)
