@@ -60,6 +60,7 @@ public class ExpandablePlayersTab : TabBase
     [SerializeField] private URLImage team2Display;
     
     private TextInfo cultureTextInfo;
+    private IDisposable contentAssetsSubscription;
 
     private void Start()
     {
@@ -80,7 +81,8 @@ public class ExpandablePlayersTab : TabBase
         SolveTor.SoccerTeam secondTeam = default;
         SolveTor.SoccerGameData gameDatabase = (SolveTor.SoccerGameData)gameData;
 
-        environmentProvider.CurrentContent
+        contentAssetsSubscription?.Dispose();
+        contentAssetsSubscription = environmentProvider.CurrentContent
             .Where(content => content != null)
             .TakeUntilDestroy(this)
             .SelectMany(content => contentRepository.Find(new ContentIdSpec(content.id)))
@@ -89,17 +91,17 @@ public class ExpandablePlayersTab : TabBase
                            imageAssetRepository.Add(content.image_assets);
                        });
             
-        firstTeam = gameDatabase.teams.elements.First(x => x.teamID == gameDatabase.homeTeamID);
-        secondTeam = gameDatabase.teams.elements.First(x => x.teamID == gameDatabase.awayTeamID);
+        firstTeam = gameDatabase.teams.elements.FirstOrDefault(x => x.teamID == gameDatabase.homeTeamID);
+        secondTeam = gameDatabase.teams.elements.FirstOrDefault(x => x.teamID == gameDatabase.awayTeamID);
 
         team1Display.SetImage(imageAssetRepository.GetUrl(homeTeamFlagId));
-        if (homeTeamNameText != null)
+        if (homeTeamNameText != null && firstTeam != null)
         {
             homeTeamNameText.text = firstTeam.name.ToUpper();
         }
 
         team2Display.SetImage(imageAssetRepository.GetUrl(awayTeamFlagId));
-        if (awayTeamNameText != null)
+        if (awayTeamNameText != null && secondTeam != null)
         {
             awayTeamNameText.text = secondTeam.name.ToUpper();
         }
@@ -144,6 +146,11 @@ public class ExpandablePlayersTab : TabBase
                 });
         }
         
+        if (playerElements.Length == 0)
+        {
+            return;
+        }
+
         playerElements[0].GetComponent<ExpandablePlayersTabListElement>().button.onValueChanged.Invoke(true);
         playerElements[0].GetComponent<ExpandablePlayersTabListElement>().button.isOn = true;
     }
