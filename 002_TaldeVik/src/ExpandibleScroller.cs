@@ -78,8 +78,9 @@ public class ExpandibleScroller : MonoBehaviour
         Vector3 maskTopExtentWorldSpace = this.elementsMask.TransformPoint(this.elementsMask.rect.max);
         Vector3 maskBottomExtentWorldSpace = this.elementsMask.TransformPoint(this.elementsMask.rect.min);
 
-        var lastElementBottomExtentWorldSpace =
-            scrollElementTransforms[scrollElementTransforms.Length - 1].TransformPoint(scrollElementTransforms[scrollElementTransforms.Length - 1].rect.min);
+        var lastElementBottomExtentWorldSpace = scrollElementTransforms.Length == 0
+            ? maskBottomExtentWorldSpace
+            : scrollElementTransforms[scrollElementTransforms.Length - 1].TransformPoint(scrollElementTransforms[scrollElementTransforms.Length - 1].rect.min);
 
         var maxScrollY = elementsParent.localPosition.y;
         var minScrollY = elementsParent.localPosition.y +
