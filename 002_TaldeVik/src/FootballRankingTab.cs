@@ -133,7 +133,10 @@ public class FootballRankingTab : TabBase
         {
             ranking1Data.gameObject.SetActive(true);
             ranking2Data.gameObject.SetActive(false);
-            vbConf1.selectionButton.SetIsSelected(true);
+            if (vbConf1.selectionButton != null)
+            {
+                vbConf1.selectionButton.SetIsSelected(true);
+            }
 
             if (vbConf2.selectionButton != null)
             {
@@ -148,7 +151,10 @@ public class FootballRankingTab : TabBase
             ranking2Data.gameObject.SetActive(true);
             // Needs vbConf2.selectionButton; only its own click calls this with false.
             vbConf2.selectionButton.SetIsSelected(true);
-            vbConf1.selectionButton.SetIsSelected(false);
+            if (vbConf1.selectionButton != null)
+            {
+                vbConf1.selectionButton.SetIsSelected(false);
+            }
             scrollContentRect.sizeDelta = new Vector2(scrollContentRect.sizeDelta.x, ranking2Height);
         }
 
