@@ -27,6 +27,7 @@ public class GameCardViewBasic : MonoBehaviour, IReceiver<DataSourceItem>
 	/// </summary>
 	public virtual void Receive(DataSourceItem item)
 	{
+		UnregisterLoadingEvent();
 		_dataSourceItem = item;
 		_playButton.Init( UserInitiateGame );
 		if (_dataSourceItem != null )
@@ -36,7 +37,7 @@ public class GameCardViewBasic : MonoBehaviour, IReceiver<DataSourceItem>
 	}
 	protected virtual void UserInitiateGame()
 	{
-		if (_dataSourceItem.clickAction != null)
+		if (_dataSourceItem != null && _dataSourceItem.clickAction != null)
 		{
 			_userInitiatedLoadGameAction = true;
 			_dataSourceItem.clickAction();
@@ -92,8 +93,8 @@ public class GameCardViewBasic : MonoBehaviour, IReceiver<DataSourceItem>
 		{
 			if (_progressBar != null)
 			{
-				// Subscribes on each loading update; OnEnteredGame removes only one subscription
-				// per call.
+				// Keeps a single subscription across loading updates; OnEnteredGame removes it.
+				MainMenuViewController.FinalizedEnteringGame -= OnEnteredGame;
 				MainMenuViewController.FinalizedEnteringGame += OnEnteredGame;
 				if (_dataSourceItem.isDownloading)
 				{
@@ -146,6 +147,7 @@ public class GameCardViewBasic : MonoBehaviour, IReceiver<DataSourceItem>
 	void OnDestroy()
 	{
 		StopAllCoroutines();
+		MainMenuViewController.FinalizedEnteringGame -= OnEnteredGame;
 		UnregisterLoadingEvent();
 	}
 
