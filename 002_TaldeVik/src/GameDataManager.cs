@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -351,10 +352,10 @@ public abstract class GameDataManager : DataManager
         SetLiveDatabase(updatedDatabase);
 
         foreach (string updatedAddress in updatedAddresses) {
-            foreach (string running_address in liveDelegates.Keys) {
+            foreach (string running_address in new List<string>(liveDelegates.Keys)) {
                 // The match is by substring, so a listener on "SoccerGame" fires for
                 // "SoccerGame|goals".
-                if (updatedAddress.Contains(running_address)) {
+                if (liveDelegates.ContainsKey(running_address) && updatedAddress.Contains(running_address)) {
                     liveDelegates[running_address](updatedDatabase);
                 }
             }
@@ -382,8 +383,8 @@ public abstract class GameDataManager : DataManager
         DynamicDatabaseElement liveDB = GetLiveDatabase();
         liveDB.ReplaceChildElement(element);
 
-        foreach (string running_address in liveDelegates.Keys) {
-            if (address.Contains(running_address)) {
+        foreach (string running_address in new List<string>(liveDelegates.Keys)) {
+            if (liveDelegates.ContainsKey(running_address) && address.Contains(running_address)) {
                 liveDelegates[running_address](GetLiveDatabase());
             }
         }
@@ -618,9 +619,9 @@ public abstract class GameDataManager : DataManager
     private float GetValueFloat(string key, DataEventsManager.GameEvent gameEvent) {
         string raw = GetString(key, gameEvent);
 
-        // Parsing uses the current culture, so in a culture with comma decimals "1.5" does not
-        // parse as 1.5.
-        if (float.TryParse(raw, out float result)) {
+        // Parsing uses the invariant culture, so "1.5" parses as 1.5 whatever the device culture
+        // is.
+        if (float.TryParse(raw, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float result)) {
             return result;
         }
 
@@ -642,7 +643,7 @@ public abstract class GameDataManager : DataManager
         if (arrRaw.Length >= 2) {
             float[] arrResults = new float[2];
             for (int i = 0; i < 2; i++) {
-                if (float.TryParse(arrRaw[i], out float result)) {
+                if (float.TryParse(arrRaw[i], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float result)) {
                     arrResults[i] = result;
                 }
                 else {

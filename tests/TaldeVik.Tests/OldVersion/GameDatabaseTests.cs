@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
 using SolveTor;
 using UnityEngine;
 using Xunit;
@@ -70,6 +72,24 @@ namespace TaldeVik.Tests.OldVersion
             Assert.NotSame(before, live);
             Assert.Equal(0, before.passes.Count);
             Assert.Equal(0, before.fouls.Count);
+        }
+
+        [Fact]
+        public void EventValuesWithDotDecimalsApplyTheSameOnADeviceWithCommaDecimals()
+        {
+            // On a de-DE device the pass location "3.5,-2" still lands as x = 3.5 (the worker thread takes the default culture).
+            var culture = Thread.CurrentThread.CurrentCulture;
+            var defaultCulture = CultureInfo.DefaultThreadCurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+                EventsApplyInOrderToTheirAddressesOnACopyOfTheLiveDatabase();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                CultureInfo.DefaultThreadCurrentCulture = defaultCulture;
+            }
         }
 
         [Fact]
