@@ -353,6 +353,7 @@ public class GameSelectionUI : Coroutiner
 		// The card fill counter is reset with the list so the first page starts at card 0.
 		pastGames.Clear();
 		indexOfCardToRefresh = 0;
+		indexOfFirstPastGameShown = 0;
 		bool gotLiveGame = false;
 
 		for (int i = 0; i < mainMenuDatabase.mainMenuGames.Count; i++)
@@ -390,7 +391,7 @@ public class GameSelectionUI : Coroutiner
 			ShowVODScrollerButtons(displayedArrows);
 		}
 
-		for (int i = 0; i < Mathf.Min(pastGames.Count, 3); i++)
+		for (int i = 0; i < NumberOfVODsShown; i++)
 		{
 			SetVODButtons(i);
 		}
