@@ -66,6 +66,6 @@ public class GazeFollow : MonoBehaviour
         }
 
         transform.RotateAround(camPos, axis, angleOffset);
-        transform.rotation = Quaternion.LookRotation(cWToA);
+        transform.rotation = Quaternion.LookRotation(transform.position - camPos);
     }
 }
