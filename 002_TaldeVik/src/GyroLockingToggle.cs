@@ -74,6 +74,11 @@ public class GyroLockingToggle : MonoBehaviour
         gameObject.SetActive(true);
     }
 
+    private void OnDestroy()
+    {
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded -= OnSceneLoaded;
+    }
+
     private void SetToggleButtonImage(bool isGyroLocked)
     {
         buttonImage.sprite = isGyroLocked ? enableGyroImage : disableGyroImage;
