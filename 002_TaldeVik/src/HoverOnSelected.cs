@@ -9,6 +9,10 @@ public class HoverOnSelected : Coroutiner
     [SerializeField] private float deltaZ = 30;
     [SerializeField] private float animationSpeed = 10;
 
+    private Coroutine running;
+    private bool moving;
+    private float targetZ;
+
     private enum Direction
     {
         GoUp,
@@ -19,7 +23,9 @@ public class HoverOnSelected : Coroutiner
     {
         var currentPosition = this.transform.localPosition;
         var increasingZ = ((direction == Direction.GoUp) != invertDirection) ? 1f : -1f;
-        var finalZ = currentPosition.z + (increasingZ * deltaZ);
+        var finalZ = (moving ? targetZ : currentPosition.z) + (increasingZ * deltaZ);
+        targetZ = finalZ;
+        moving = true;
 
         var currentZ = currentPosition.z;
         while (true)
@@ -38,7 +44,10 @@ public class HoverOnSelected : Coroutiner
             currentPosition.z = currentZ;
             this.transform.localPosition = currentPosition;
             if(currentZ == finalZ)
+            {
+                moving = false;
                 yield break;
+            }
 
             yield return null;
         }
@@ -46,11 +55,13 @@ public class HoverOnSelected : Coroutiner
 
     public void HoverUp()
     {
-        this.StartCoroutine(this.ChangePosition(Direction.GoUp));
+        if (this.running != null) this.StopCoroutine(this.running);
+        this.running = this.StartCoroutine(this.ChangePosition(Direction.GoUp));
     }
 
     public void HoverDown()
     {
-        this.StartCoroutine(this.ChangePosition(Direction.GoDown));
+        if (this.running != null) this.StopCoroutine(this.running);
+        this.running = this.StartCoroutine(this.ChangePosition(Direction.GoDown));
     }
 }
