@@ -120,11 +120,11 @@ public class LivatarManager : Coroutiner
 	{
 		foreach (Renderer renderer in renderers.renderers)
 		{
-			// seatNumber picks a material per seat; renderers with fewer materials keep their
-			// current one.
-			if (seatNumber < renderer.materials.Length)
+			// seatNumber picks a downloaded material per seat; seats without one keep their
+			// current material.
+			if (seatNumber < renderers.materials.Length)
 			{
-				renderer.material = renderer.materials[seatNumber];
+				renderer.material = (Material)renderers.materials[seatNumber];
 			}
 		}
 	}
@@ -166,10 +166,8 @@ public class LivatarManager : Coroutiner
 						&& int.TryParse(usedPlayer.customProperties["SEAT_NUMBER_KEY"].ToString(), out otherSeatIndex)
 						&& otherSeatIndex >= 0 && otherSeatIndex < currentStadiumView.seats.Length)
 					{
-						// seatNumber is overwritten here with another player's seat, and later
-						// reset when the local player is seated.
-						seatNumber = otherSeatIndex;
-						currentStadiumView.seats[seatNumber].isTaken = true;
+						// The other player's seat is marked taken; seatNumber stays the local seat.
+						currentStadiumView.seats[otherSeatIndex].isTaken = true;
 					}
 				}
 			}
@@ -350,8 +348,8 @@ public class LivatarManager : Coroutiner
 		if (livatarExists)
 		{
 			POVStadiumView.Seat playerSeat = new POVStadiumView.Seat();
-			// Throws if the player has never set a stadium view property.
-			bool playerInScene = player.customProperties["STADIUM_VIEW_NUMBER_KEY"].ToString() == currentStadiumView.id;
+			// A player who has never set a stadium view property is treated as not in the scene.
+			bool playerInScene = player.customProperties.ContainsKey("STADIUM_VIEW_NUMBER_KEY") && player.customProperties["STADIUM_VIEW_NUMBER_KEY"].ToString() == currentStadiumView.id;
 
 			if (playerInScene)
 			{
@@ -424,7 +422,7 @@ public class LivatarManager : Coroutiner
 				double otherPlayerSeatTime = double.Parse(propertiesThatChanged["SEATING_TIME"].ToString());
 				// Another player who sat earlier in the same seat wins; this client re-seats
 				// itself into the next free seat.
-				if (otherPlayerSeatTime < lastSeatTime)
+				if (otherPlayerSeatTime < lastSeatTime && propertiesThatChanged.ContainsKey("SEAT_NUMBER_KEY") && propertiesThatChanged["SEAT_NUMBER_KEY"].ToString() == seatNumber.ToString())
 				{
 					SeatPlayersLivatarInCurrentStadiumView();
 
