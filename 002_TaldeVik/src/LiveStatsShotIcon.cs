@@ -131,8 +131,8 @@ public class LiveStatsShotIcon : MonoBehaviour
                         // Corners run bottom-left, top-left, top-right, bottom-right, so x moves
                         // from the left edge to the right edge and y from 0 at the top to 100 at
                         // the bottom.
-                        Vector3 bottomLerp = Vector3.Lerp(corners[0], corners[1], fieldPosition.x / 100.0f);
-                        Vector3 topLerp = Vector3.Lerp(corners[3], corners[2], fieldPosition.x / 100.0f);
+                        Vector3 bottomLerp = Vector3.Lerp(corners[0], corners[3], fieldPosition.x / 100.0f);
+                        Vector3 topLerp = Vector3.Lerp(corners[1], corners[2], fieldPosition.x / 100.0f);
 
                         return Vector3.Lerp(topLerp, bottomLerp, fieldPosition.y / 100.0f);
                     };
