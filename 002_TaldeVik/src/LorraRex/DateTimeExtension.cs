@@ -14,7 +14,8 @@ namespace LorraRex
 					AndroidJavaObject tz = new AndroidJavaObject("java.util.GregorianCalendar");
 					AndroidJavaObject timezone = tz.Call<AndroidJavaObject>("getTimeZone");;
 					cachedOffset = timezone.Call<int>("getRawOffset");
-					cachedOffset += timezone.Call<int>("getDSTSavings");
+					if (timezone.Call<bool>("inDaylightTime", new AndroidJavaObject("java.util.Date")))
+						cachedOffset += timezone.Call<int>("getDSTSavings");
 					#endregion TIME-OFFSET-FIX
 				}
 				return cachedOffset;
