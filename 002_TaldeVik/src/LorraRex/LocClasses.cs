@@ -18,7 +18,7 @@ namespace LorraRex {
         public LocLine (string line) {
             var split = line.Split ('|');
             this.id = split[0];
-            this.value = split[1];
+            this.value = split.Length > 1 ? split[1] : string.Empty;
         }
 
         public string Serialize () {
