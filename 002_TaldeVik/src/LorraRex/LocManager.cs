@@ -78,11 +78,12 @@ namespace LorraRex
                 ObservableWWW.GetWWW(languageCsv).Subscribe(
                     success => {
                         var responseHeaders = success.responseHeaders;
-                        var ETag = responseHeaders["ETag"];
-                        if (ETag != GetLocFileETag())
+                        var ETag = responseHeaders?.FirstOrDefault(h =>
+                            string.Equals(h.Key, "ETag", System.StringComparison.OrdinalIgnoreCase)).Value;
+                        if (string.IsNullOrEmpty(ETag) || ETag != GetLocFileETag())
                         {
                             initialized.Value = false;
-                            SetLocFileEtag(ETag);
+                            SetLocFileEtag(ETag ?? string.Empty);
                             SaveLocFileFromWeb(success.text);
                             initialized.Value = true;
                         }
@@ -146,9 +147,9 @@ namespace LorraRex
             useDebugLanguage = TaldeVik.Configuration.ConfigurationManager.BuildConfiguration.ForceLanguage;
             
             // Available Objects
-            language = LocUtils.GetCultureInfoFromSystemLanguage(TaldeVik.Configuration.ConfigurationManager
+            var defaultLanguage = LocUtils.GetCultureInfoFromSystemLanguage(TaldeVik.Configuration.ConfigurationManager
                 .BuildConfiguration.DefaultLanguage);
-            var retval = useDebugLanguage ? language.IetfLanguageTag : 
+            var retval = useDebugLanguage ? defaultLanguage.IetfLanguageTag : 
                 LocUtils.GetCurrentCultureInfoSupportedByLocalization().IetfLanguageTag;
 
             Debug.Log(retval);
