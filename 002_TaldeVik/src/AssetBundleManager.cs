@@ -104,9 +104,10 @@ public static class AssetBundleManager
 
     public static bool GetIsError(AssetBundleMetadata.AssetBundle assetBundle)
     {
-        var keyValuePair = dictAssetBundleRefs.FirstOrDefault(pair => pair.Value.assetBundleMetadata.asset_bundle == assetBundle);
-
-        return keyValuePair.Value != null && keyValuePair.Value.isError;
+        // Found by its key, as the download stores it: a menu refreshed since then holds another
+        // copy of the same bundle.
+        AssetBundleRef abRefObj;
+        return dictAssetBundleRefs.TryGetValue(new AssetBundleMetadata(assetBundle).key, out abRefObj) && abRefObj.isError;
     }
 
     public static bool GetIsError(AssetBundleMetadata.AssetBundle[] assetBundles)

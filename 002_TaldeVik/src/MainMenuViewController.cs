@@ -85,6 +85,8 @@ public class MainMenuViewController : Coroutiner
             "mainMenuGames",
             InitVirtualizedList
         );
+
+        StartCoroutine(PredownloadFromQueueCoroutine());
     }
 
     private void OnDestroy()
@@ -118,8 +120,9 @@ public class MainMenuViewController : Coroutiner
             games = games.FindAll(game => !(game.mainMenuGameCard.isSpecial));
         }
 
-        // New items are built on every refresh; predownload coroutines queued earlier keep
-        // updating the items they were given.
+        // New items are built on every refresh; a predownload already running keeps updating
+        // the item it was given.
+        predownloadQueue.Clear();
         dataSourceItems = new DataSourceItem[games.Count];
         for (int i = 0; i < dataSourceItems.Length; i++)
         {
@@ -340,7 +343,12 @@ public class MainMenuViewController : Coroutiner
             WarningDialog.Instance.ShowErrorMessage(WarningDialog.Instance.GetLocalizedStrings().connectionError,
                 () =>
                 {
-                    MainMenuManager.Instance.Activate(MainMenuManager.MenuObject.MenuName.VOD);
+                    MainMenuManager.Instance.Activate(MainMenuManager.MenuObject.MenuName.VOD,
+                        () =>
+                        {
+                            MainMenuManager.Instance.StartRefreshDatabaseCoroutine();
+                        },
+                        true);
                 },
                 "Retry");
         }
@@ -359,7 +367,11 @@ public class MainMenuViewController : Coroutiner
 
         // Success or failure both return to the VOD menu; the game is not started, so the user
         // must select the card again.
-        MainMenuManager.Instance.Activate(MainMenuManager.MenuObject.MenuName.VOD);
+        MainMenuManager.Instance.Activate(MainMenuManager.MenuObject.MenuName.VOD,
+            () =>
+            {
+                MainMenuManager.Instance.StartRefreshDatabaseCoroutine();
+            });
 
         if (!authStatus)
         {
@@ -405,18 +417,19 @@ public class MainMenuViewController : Coroutiner
                     dataSource.RaiseAssetBundleLoadingEvent();
                 }
 
-                // A combined progress of exactly -1 fires errorCallback on that frame, and
-                // stepping continues afterward.
-                if (currentDownloadProgress == -1 && errorCallback != null)
+                // A failed bundle fires errorCallback once, and the download stops.
+                if (AssetBundleManager.GetIsError(asset_bundle) && errorCallback != null)
                 {
                     errorCallback();
+                    dataSource.isDownloading = false;
+                    yield break;
                 }
                 yield return null;
             }
             index++;
         }
-        // Cleared only after every bundle has been stepped through, which also releases
-        // StartSelectedGame's wait loop.
+        // Cleared after every bundle has been stepped through (or on a reported error), which
+        // also releases StartSelectedGame's wait loop.
         dataSource.isDownloading = false;
     }
 
@@ -455,8 +468,10 @@ public class MainMenuViewController : Coroutiner
         // Halts the preload queue after its current item, so background downloads no longer
         // compete with this game.
         InteruptOtherDownloads();
+        bool downloadFailed = false;
         Action errorCallback = () =>
           {
+              downloadFailed = true;
               WarningDialog.Instance.ShowErrorMessage(ASSET_BUNDLE_ERROR_STRING,
                   () =>
                   {
@@ -468,11 +483,16 @@ public class MainMenuViewController : Coroutiner
                   },
                   "Retry");
           };
-        // Downloads every bundle of the game again with the error dialog wired in, and waits for
-        // it before entering.
+        // Downloads every bundle of the game again with the error dialog wired in, and enters
+        // only if it completes without an error.
         yield return StartCoroutine(
             DownloadAssetBundles(game, dataSource, true, errorCallback)
         );
+        if (downloadFailed)
+        {
+            IsEnteringGame = false;
+            yield break;
+        }
         StartCoroutine(EnterGame(game, dataSource, virtualizedVODCards));
     }
 

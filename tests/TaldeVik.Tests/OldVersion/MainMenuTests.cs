@@ -46,6 +46,21 @@ namespace TaldeVik.Tests.OldVersion
         }
 
         [Fact]
+        public void AGameWhoseBundleFailsToDownloadIsNotEntered()
+        {
+            Post("api/v2/main_menus/taldevik-vr", MainMenuDocument().Replace("/bundles/stadium-venue.unity3d", "/bundles/missing.unity3d"));
+            EngineLoop.Run(61f);
+            Assert.True(Until(() => MainMenuDataManager.instance.mainMenuDatabase.mainMenuGames["soccer-classic"].asset_bundles[0].asset_bundle_files[0].file.EndsWith("missing.unity3d")
+                && CardItems().Length == 2 && AuthManager.Instance.AuthInitialised()));
+
+            ClickCard("Home FC");
+            EngineLoop.Run(10f);
+
+            Assert.False(MainMenuViewController.IsEnteringGame);
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
         public void AGameThatAsksForSignInIsNotEnteredWithoutIt()
         {
             Assert.True(Until(() => CardItems().Length == 2 && AuthManager.Instance.AuthInitialised()));
