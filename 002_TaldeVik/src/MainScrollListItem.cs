@@ -55,6 +55,7 @@ public class ElementItem : MonoBehaviour, IElementItem, IDataScrollElement<Resul
         opponentB.SetText(item.teams[1].name);
         
         DateTime tempDate;
+        dateTimeText.text = string.Empty;
         if (DateTime.TryParse(item.scheduledAt, out tempDate))
         {
             CultureInfo cultureInfo = new CultureInfo("fr-FR");
