@@ -78,10 +78,11 @@ public static class MediaCapabilityUtils {
 
     private static MediaCapabilities GetMediaCapabilitiesAndroid() {
         MediaCapabilities mc = default(MediaCapabilities);
-        AndroidJavaClass mediaUtils = new AndroidJavaClass("com.taldevikvr.mediacodecutils.MediaCodecUtils");
-        // The Java call supplies the raw MIME list. The query builder later filters it down to AVC
-        // and HEVC.
-        mc.supportedTypes = mediaUtils.CallStatic<string[]>("retrieveSupportedTypes");
+        using (AndroidJavaClass mediaUtils = new AndroidJavaClass("com.taldevikvr.mediacodecutils.MediaCodecUtils")) {
+            // The Java call supplies the raw MIME list. The query builder later filters it down to AVC
+            // and HEVC.
+            mc.supportedTypes = mediaUtils.CallStatic<string[]>("retrieveSupportedTypes");
+        }
         mc.maxWidth = -1;
         mc.maxHeight = -1;
         mc.devicePlatform = "Android";
