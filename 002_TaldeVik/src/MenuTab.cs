@@ -126,7 +126,7 @@ public class MenuTab : TabBase
             SetAsUnselectedButton(menuButtons[0], () =>
             {
                 POVManager.Instance.ChangePOV(basePOVID, true, true, "MainConsole");
-            }, 0);
+            }, 1);
             SetAsSelectedButton(menuButtons[1]);
 
             currentBackgroundIndex = defaultBackgroundIndex = 1;
@@ -174,7 +174,7 @@ public class MenuTab : TabBase
     }
 
     /// <summary>
-    /// Counts how many buttons are hovered; the hover state resets only when the count falls back
+    /// Counts how many buttons are hovered; the background resets only when the count falls back
     /// to zero, so moving straight from one button to the next does not flicker back to the
     /// default.
     /// </summary>
@@ -194,12 +194,12 @@ public class MenuTab : TabBase
             System.Action hoverEndedCallback = () =>
             {
                 downButtonCount--;
+                // Only the button whose hover just ended is un-hovered; another button set
+                // hovering while the count was above zero stays hovering.
+                menuButtons[index].rootButtonAnimator.SetBool(isHoveringHash, false);
 
                 if (downButtonCount == 0)
                 {
-                    // Only the button whose hover just ended is un-hovered; another button set
-                    // hovering while the count was above zero stays hovering.
-                    menuButtons[index].rootButtonAnimator.SetBool(isHoveringHash, false);
                     currentBackgroundIndex = defaultBackgroundIndex;
                 }
             };
