@@ -88,9 +88,10 @@ namespace MiriTro.Ellezo
                 var formDataBytes = System.Text.Encoding.UTF8.GetBytes(formData);
                 return ObservableWWW.Post(uri.Uri.AbsoluteUri, formDataBytes, headerTable)
                     .Select(JsonUtility.FromJson<Response>)
-                    .CatchIgnore((ArgumentException ex) =>
+                    .Catch<Response, ArgumentException>(ex =>
                     {
-                        Debug.LogError("[GetRegistrationCode] Failed to parse json response: " + ex.Data);
+                        Debug.LogError("[GetRegistrationCode] Failed to parse json response: " + ex.Message);
+                        return Observable.Throw<Response>(ex);
                     });
             }
         }
