@@ -72,6 +72,14 @@ namespace MiriTro.Ellezo
                                     ErrorCode = ex.StatusCode.ToString()
                                 });
                             }
+                            else
+                            {
+                                onAuthenticationFailed.OnNext(new AuthenticationFailed()
+                                {
+                                    UserMessage = LocManager.LocalizeString("AUTH_PLEASE_TRY_AGAIN"),
+                                    ErrorCode = ex.StatusCode.ToString()
+                                });
+                            }
                         });
                 })
                 .SelectMany(x =>
@@ -92,6 +100,14 @@ namespace MiriTro.Ellezo
                                     ErrorCode = ex.StatusCode.ToString()
                                 });
                             }
+                            else
+                            {
+                                onAuthenticationFailed.OnNext(new AuthenticationFailed()
+                                {
+                                    UserMessage = LocManager.LocalizeString("AUTH_PLEASE_TRY_AGAIN"),
+                                    ErrorCode = ex.StatusCode.ToString()
+                                });
+                            }
                         });
                 })
                 .CatchIgnore((WWWErrorException ex) =>
@@ -101,6 +117,13 @@ namespace MiriTro.Ellezo
                     {
                         UserMessage = LocManager.LocalizeString("AUTH_PLEASE_TRY_AGAIN"),
                         ErrorCode = ex.StatusCode.ToString()
+                    });
+                })
+                .CatchIgnore((ArgumentException ex) =>
+                {
+                    onAuthenticationFailed.OnNext(new AuthenticationFailed()
+                    {
+                        UserMessage = LocManager.LocalizeString("AUTH_PLEASE_TRY_AGAIN")
                     });
                 })
                 .Subscribe(_ =>
