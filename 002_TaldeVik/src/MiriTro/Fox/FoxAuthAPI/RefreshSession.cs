@@ -26,8 +26,13 @@ namespace MiriTro.Fox.FoxAuthAPI
                 .Where(wr => wr.isDone)
                 .Select(wr =>
                 {
+                    if (!string.IsNullOrEmpty(wr.webRequest.error))
+                    {
+                        throw new Exception(wr.webRequest.error);
+                    }
                     return wr.webRequest.GetResponseHeader("Authorization");
-                });
+                })
+                .Finally(() => request.Dispose());
         }
     }
 }
