@@ -77,9 +77,12 @@ namespace MiriTro.Fox
                         accessToken = UniWebView.GetCookie(ServerUrl, AccessTokenCookieKey);
                     }
 
-                    credentials.Value = accessToken;
-                    isAuthenticated.Value = true;
-                    SaveCredentialsToPlayerPrefs(accessToken);
+                    if (!string.IsNullOrEmpty(accessToken))
+                    {
+                        credentials.Value = accessToken;
+                        isAuthenticated.Value = true;
+                        SaveCredentialsToPlayerPrefs(accessToken);
+                    }
                     webView.Close();
                 })
                 .AddTo(disposables);
