@@ -51,21 +51,21 @@ namespace MiriTro.Fox
                         isAuthorized.Value = true;
                     
                         var refreshTriggerDuration = (currentSession.ExpiresOn - DateTime.Now).Subtract(TimeSpan.FromMinutes(10));
-                        expirationDisposable = Observable.Interval(refreshTriggerDuration).First().Subscribe(_ =>
-                        {
-                            refreshSession.MakeRequest(ServerUrl, AuthorizationToken.Value, currentSession)
-                                .Subscribe(token =>
-                                {
-                                    this.token.Value = token;
-                                    isAuthorized.Value = true;
-                                });
-                        });
+                        expirationDisposable = Observable.Interval(refreshTriggerDuration).First()
+                            .SelectMany(_ => refreshSession.MakeRequest(ServerUrl, AuthorizationToken.Value, currentSession))
+                            .Subscribe(token =>
+                            {
+                                this.token.Value = token;
+                                isAuthorized.Value = true;
+                            });
                     });
             }
         }
 
         public void ClearAuthorization()
         {
+            expirationDisposable?.Dispose();
+            expirationDisposable = null;
             token.Value = null;
             isAuthorized.Value = false;
             currentSession = null;
