@@ -30,9 +30,10 @@ namespace MiriTro.NortaNor.AuthAPI
                             Debug.LogError(DebugTag + "Failed to get validation. " + ex.StatusCode);
                         }, 4)
                         .Select(JsonUtility.FromJson<Response>)
-                        .CatchIgnore((System.ArgumentException ex) =>
+                        .Catch((System.ArgumentException ex) =>
                         {
                             Debug.LogError("Failed to parse the Json.");
+                            return Observable.Throw<Response>(ex);
                         })
                         .Select(response => response.AccountDetails);
         }
