@@ -91,6 +91,8 @@ namespace TaldeVik.Tests.SignIn
             Assert.Equal("Unauthorized", failures[0].ErrorCode);
             Assert.False(authentication.IsAuthenticated.Value);
             Assert.False(PlayerPrefs.HasKey("dtv_refreshToken"));
+            // The refused password is posted once, not again.
+            Assert.Single(Sso.Log, l => l.StartsWith("POST ") && l.EndsWith(" 401"));
 
             // The account status is not the active 100 without a subscription.
             authentication.Authenticate();

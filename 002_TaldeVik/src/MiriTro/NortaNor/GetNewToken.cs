@@ -33,7 +33,7 @@ namespace MiriTro.NortaNor.AuthAPI
 
             string user = string.Format(usernameFormat, countryCode, username);
 
-            string data = string.Format("grant_type=password&scope=PRODUCTION&username={0}&password={1}&device_id={2}", user, password, ApplicationState.DeviceID);
+            string data = string.Format("grant_type=password&scope=PRODUCTION&username={0}&password={1}&device_id={2}", Uri.EscapeDataString(user), Uri.EscapeDataString(password), ApplicationState.DeviceID);
             byte[] reqData = System.Text.Encoding.UTF8.GetBytes(data);
 
             var headers = new Dictionary<string, string>()
@@ -46,6 +46,10 @@ namespace MiriTro.NortaNor.AuthAPI
                        .OnErrorRetry((WWWErrorException ex) =>
                        {
                             Debug.LogError(DebugTag + "Failed to authenticate with user credentials. " + ex.StatusCode);
+                            if (ex.StatusCode == System.Net.HttpStatusCode.Unauthorized)
+                            {
+                                throw ex;
+                            }
                        }, 10)
                        .Select(JsonUtility.FromJson<GetNewToken.Output>)
                        .CatchIgnore((System.ArgumentException ex) =>
