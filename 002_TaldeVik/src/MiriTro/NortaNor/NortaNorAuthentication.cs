@@ -35,6 +35,7 @@ namespace MiriTro.NortaNor
         private const string Scheme = "directv-vr";
         private readonly Subject<int> expirationSeconds = new Subject<int>();
         private IDisposable authenticateDisposable;
+        private bool refreshDue;
 
         public NortaNorAuthentication(NortaNorSSOConfig config, WebViewProvider webViewProvider)
         {
@@ -55,7 +56,9 @@ namespace MiriTro.NortaNor
                 .Subscribe(_ =>
                 {
                     Debug.Log($"{DebugTag}Token has expired, attempting to refresh...");
+                    refreshDue = true;
                     AuthenticateWithRefreshTokenFromPlayerPrefs();
+                    refreshDue = false;
                 })
                 .AddTo(disposables);
         }
@@ -102,10 +105,10 @@ namespace MiriTro.NortaNor
                     };
                 
                     SaveRefreshTokenData(refreshToken);
-                    expirationSeconds.OnNext(int.Parse(deeplink.expires_at));
                 
                     credentials.Value = deeplink.access_token;
                     isAuthenticated.Value = true;
+                    expirationSeconds.OnNext(int.Parse(deeplink.expires_at));
                 })
                 .AddTo(deeplinkDisposables);
         }
@@ -169,7 +172,31 @@ namespace MiriTro.NortaNor
                                 });
                                 webView.Close();
                             })
-                            .First(x => x.accountDetails.status == 100);
+                            .CatchIgnore((ArgumentException ex) =>
+                            {
+                                Utils.GetErrorMessage(creds.countryCode, "LOGIN_SYSTEM_ERROR").Subscribe(errorMessage =>
+                                {
+                                    onAuthenticationFailed.OnNext(new AuthenticationFailed()
+                                    {
+                                        UserMessage = $"{errorMessage}",
+                                    });
+                                });
+                                webView.Close();
+                            })
+                            .Do(x =>
+                            {
+                                if (x.accountDetails.status == 100) return;
+                                Utils.GetErrorMessage(creds.countryCode, "LOGIN_ERROR").Subscribe(errorMessage =>
+                                {
+                                    onAuthenticationFailed.OnNext(new AuthenticationFailed()
+                                    {
+                                        UserMessage = $"{errorMessage}",
+                                        ErrorCode = x.accountDetails.status.ToString(),
+                                    });
+                                });
+                                webView.Close();
+                            })
+                            .Where(x => x.accountDetails.status == 100);
                     }, (creds, x) => new { credentials = creds, getNewToken = x.getNewToken })
                     .First()
                     .Subscribe(x =>
@@ -177,7 +204,6 @@ namespace MiriTro.NortaNor
                         Debug.Log($"{DebugTag}Successfully authenticated using user credentials.");
                         
                         credentials.Value = x.getNewToken.access_token;
-                        expirationSeconds.OnNext(x.getNewToken.expires_in);
 
                         refreshToken = new RefreshToken.Data
                         {
@@ -189,6 +215,7 @@ namespace MiriTro.NortaNor
                         SaveRefreshTokenData(refreshToken);
                     
                         isAuthenticated.Value = true;
+                        expirationSeconds.OnNext(x.getNewToken.expires_in);
                         webView.Close();
                     })
                     .AddTo(disposables);
@@ -205,7 +232,7 @@ namespace MiriTro.NortaNor
 
         private void AuthenticateWithRefreshToken(RefreshToken.Data refreshTokenData)
         {
-            if (isAuthenticated.Value)
+            if (isAuthenticated.Value && !refreshDue)
             {
                 Debug.Log($"{DebugTag}Already authenticated. Ignoring refresh.");
                 return;
@@ -224,8 +251,6 @@ namespace MiriTro.NortaNor
                 {
                     Debug.Log($"{DebugTag}Successfully refreshed user authentication");
 
-                    expirationSeconds.OnNext(x.refreshTokenResponse.expires_in);
-                
                     var refreshToken = new RefreshToken.Data
                     {
                         refreshToken = x.refreshTokenResponse.refresh_token,
@@ -237,6 +262,7 @@ namespace MiriTro.NortaNor
                 
                     credentials.Value = x.refreshTokenResponse.access_token;
                     isAuthenticated.Value = true;
+                    expirationSeconds.OnNext(x.refreshTokenResponse.expires_in);
                 });
         }
     
