@@ -57,7 +57,7 @@ namespace MiriTro.NortaNor.AuthAPI
             UriBuilder builder = new UriBuilder(config.serverUrl);
             builder.Path = refreshTokenPath;
 
-            string data =string.Format("grant_type=refresh_token&scope=PRODUCTION&refresh_token={0}&username={1}\\{2}",refreshToken, country, username);
+            string data =string.Format("grant_type=refresh_token&scope=PRODUCTION&refresh_token={0}&username={1}\\{2}",Uri.EscapeDataString(refreshToken), Uri.EscapeDataString(country), Uri.EscapeDataString(username));
             byte[] reqData = System.Text.Encoding.UTF8.GetBytes(data);
 
             var headers = new Dictionary<string, string>()
