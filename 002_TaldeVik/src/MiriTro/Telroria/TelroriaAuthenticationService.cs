@@ -65,9 +65,19 @@ namespace MiriTro.Telroria
                 .Select(x =>
                 {
                     var urlEncodedJsonStr = WWW.UnEscapeURL(x.Query.Replace("?msg=",""));
-                    var message = JsonUtility.FromJson<Message>(urlEncodedJsonStr);
+                    Message message;
+                    try
+                    {
+                        message = JsonUtility.FromJson<Message>(urlEncodedJsonStr);
+                    }
+                    catch (ArgumentException)
+                    {
+                        Debug.LogError("[TelroriaAuthenticationService]Failed to parse the json");
+                        return null;
+                    }
                     return new { message, messageJson = urlEncodedJsonStr};
                 })
+                .Where(x => x != null)
                 .CatchIgnore((ArgumentException e) => {
                     Debug.LogError("[TelroriaAuthenticationService]Failed to parse the json");
                 })
