@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using ExitGames.Client.Photon;
 using TaldeVik;
@@ -271,14 +272,14 @@ public class MoviePlayer : Coroutiner
         string timeString = "PLAYBACK_TIME_KEY" + networkSyncID;
 
         ExitGames.Client.Photon.Hashtable table = new ExitGames.Client.Photon.Hashtable();
-        table.Add(timeString, PhotonNetwork.time.ToString());
+        table.Add(timeString, PhotonNetwork.time.ToString(CultureInfo.InvariantCulture));
 
         NetworkUtils.room.SetCustomProperties(table);
     }
 
     long GetCurrentVideoTime()
     {
-        double propertyStartTime = double.Parse(NetworkUtils.room.customProperties[startTimeKey].ToString());
+        double propertyStartTime = double.Parse(NetworkUtils.room.customProperties[startTimeKey].ToString(), CultureInfo.InvariantCulture);
         // Photon time is in seconds; e.g. started at 100.0, now 104.25, gives 4250 ms.
         return (long)((PhotonNetwork.time - propertyStartTime) * 1000);
     }
@@ -409,7 +410,7 @@ public class MoviePlayer : Coroutiner
 			// Wraps to the first stream after the last, so a failure after playback had begun
 			// retries the list from the start.
 			currentVideoIndex = (currentVideoIndex + 1) % videoParamsList.Length;
-			PlayVideo(GetVideoData(), targetObject, null, preparedCallback);
+			PlayVideoInternal(GetVideoData(), targetObject, null, preparedCallback);
 		}
 		else if (preparedCallback != null)
 		{
