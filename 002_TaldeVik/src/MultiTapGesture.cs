@@ -23,7 +23,8 @@ public class MultiTapGesture : MonoBehaviour
             {
                 if (OnActivated != null)
                     OnActivated();
-            });
+            })
+            .AddTo(this);
 
     }
 }
