@@ -8,6 +8,7 @@ using UnityEngine.UI;
 public class MultiURLImage : URLImage 
 {	
     private CanvasGroup _canvasGroup;
+    private Coroutine _fadeCoroutine = null;
     public void SetImagedLoadedCallback(System.Action<WWW> callback)
     {
         this._onImageLoadedCallback = callback;
@@ -33,8 +34,12 @@ public class MultiURLImage : URLImage
 	
 	public override void SetImage(string pathOrURL_init)
     {
-        if(this.ImageHasBeenSet)
-            _canvasGroup.alpha = 1.0f;//make sure the previous image loading fade effect (if any was in progress) is reset
+        if (_fadeCoroutine != null)
+        {
+            StopCoroutine(_fadeCoroutine);
+            _fadeCoroutine = null;
+        }
+        _canvasGroup.alpha = 1.0f;//make sure the previous image loading fade effect (if any was in progress) is reset
         this.ImageHasBeenSet = false;
         LoadingEffect.SetActive(true);
         if (!string.IsNullOrEmpty(pathOrURL_init))
@@ -78,7 +83,7 @@ public class MultiURLImage : URLImage
         // Coroutines cannot start on an inactive object, so the fade is skipped and the spinner
         // stays on.
         if (gameObject.activeInHierarchy)
-            StartCoroutine(FadeCanvasGroup(FADE_TIME));
+            _fadeCoroutine = StartCoroutine(FadeCanvasGroup(FADE_TIME));
     }
 
     IEnumerator FadeCanvasGroup(float fadeTime)
