@@ -109,6 +109,11 @@ public class NavigationMenuTab : TabBase
     private void DeserializeAndSendToView(string json_string)
     {
         this.menuTabJson = JsonUtility.FromJson<MenuTabJson>(json_string);
+        if (this.menuButtons != null)
+        {
+            foreach (var oldButton in this.menuButtons)
+                GameObject.Destroy(oldButton.gameObject);
+        }
         this.menuButtons = new List<MenuTabItem>(this.menuTabJson.tabs.Length);
         string text;
         foreach (var tab in this.menuTabJson.tabs)
