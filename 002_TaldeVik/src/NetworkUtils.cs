@@ -19,7 +19,12 @@ public static class NetworkUtils
   private static PhotonPlayer[] _playerList = new PhotonPlayer[] { new PhotonPlayer( true, 0, new ExitGames.Client.Photon.Hashtable() ) };
 
 
-  public static bool connected {get; private set;}
+  private static bool _connected = false;
+  public static bool connected
+  {
+    get { return offlineMode ? _connected : PhotonNetwork.connected; }
+    private set { _connected = value; }
+  }
   public static bool connecting { get { return PhotonNetwork.connecting; } }
 
   public static bool inRoom
