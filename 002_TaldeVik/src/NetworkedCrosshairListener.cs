@@ -44,9 +44,8 @@ public class NetworkedCrosshairListener : CrosshairListener {
     fireLocalEventAction( curMWAction );
 
     if ( isLocal && NetworkUtils.inRoom ) {
-      // The RPC sends no arguments even though the receiving methods take one MagicWindowActions
-      // parameter.
-      photonView.RPC( rpcName, PhotonTargets.Others, new object[] { } );
+      // The RPC sends the one MagicWindowActions argument that the receiving methods take.
+      photonView.RPC( rpcName, PhotonTargets.Others, new object[] { curMWAction } );
     }
   }
 }
