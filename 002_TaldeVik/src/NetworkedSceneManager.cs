@@ -107,8 +107,8 @@ public class NetworkedSceneManager : Coroutiner
   // Photon Callbacks
   void OnConnectedToMaster()
   {
-    // The same JoinOrCreateRoom call is retried after a join or create failure, with no limit on
-    // retries.
+    // The same JoinOrCreateRoom call is retried after a create failure, with no limit on
+    // retries; a join failure returns to the lobby.
     if ( !NetworkUtils.offlineMode )
       PhotonNetwork.JoinOrCreateRoom( roomName, new RoomOptions { MaxPlayers = 4 }, null );
   }
@@ -116,7 +116,10 @@ public class NetworkedSceneManager : Coroutiner
   void OnPhotonJoinRoomFailed( object[] cause )
   {
     if ( !NetworkUtils.offlineMode )
-      PhotonNetwork.JoinOrCreateRoom( roomName, new RoomOptions { MaxPlayers = 4 }, null );
+    {
+      Debug.LogError( "Failed to join room " + roomName );
+      LoadLobby();
+    }
   }
 
   void OnPhotonCreateRoomFailed( object[] codeAndMsg )
