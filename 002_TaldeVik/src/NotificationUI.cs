@@ -87,6 +87,10 @@ public class NotificationUI : Coroutiner
                     Rect rect = new Rect(0, 0, texture.width, texture.height);
                     notificationComponents.iconImage.sprite = Sprite.Create(texture, rect, Vector2.zero, notificationComponents.iconImage.pixelsPerUnit);
                 }
+                else
+                {
+                    notificationComponents.iconImage.sprite = null;
+                }
                 notificationComponents.dialogText.text = notificationParameters.text;
 
                 notificationComponents.uiHider.Show();
@@ -100,10 +104,10 @@ public class NotificationUI : Coroutiner
                 // Removed only after its display time, so the entry stays at the head of the queue
                 // while shown.
                 notificationQueue.RemoveAt(0);
-                bool isWaitingForHide = false;
+                bool isWaitingForHide = true;
                 notificationComponents.uiHider.Hide(() =>
                 {
-                    isWaitingForHide = true;
+                    isWaitingForHide = false;
                 });
                 while (isWaitingForHide)
                 {
