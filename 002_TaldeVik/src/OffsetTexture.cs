@@ -22,6 +22,6 @@ public class OffsetTexture : MonoBehaviour
     //EventTrigger dont send floats
     public void SetSpeed(string value)
     {
-        speed = float.Parse(value);
+        speed = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
     }
 }
