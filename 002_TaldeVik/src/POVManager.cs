@@ -703,11 +703,12 @@ public class POVManager : Coroutiner
             callback();
         }
 
-        // This branch checks currentPOV before the switch completes. With a fade it is still the
-        // old POV, and without a fade callback() has already replaced it.
-        if (crowdSoundController != null && currentPOV != null)
+        // This branch checks the POV being switched to, so the crowd sound matches the new POV
+        // with or without a fade.
+        var targetPOV = database.povs[newPOVID];
+        if (crowdSoundController != null && targetPOV != null)
         {
-            if (currentPOV.isReplays)
+            if (targetPOV.isReplays)
                 crowdSoundController.MuteCrowdSound();
             else
                 crowdSoundController.PlayCrowdSound();
@@ -747,7 +748,10 @@ public class POVManager : Coroutiner
             // The position saved from the previous video is restored once the new video is ready.
             // The value 0 means nothing is saved.
             if(lastPovPosition > 0)
+            {
                 stadiumMoviePlayer.SeekTo(lastPovPosition);
+                lastPovPosition = 0;
+            }
             if (currentPOV == null || !currentPOV.isReplays)
                 FadeScreens(false);
         };
@@ -991,11 +995,15 @@ public class POVManager : Coroutiner
     //used to flush timer data in last session
     private void OnApplicationQuit()
     {
-        // This throws if quit happens before any POV was set, since currentPOV is still null.
+        // The POV exit is logged only if a POV was set.
         double povSessionTimerSeconds = (Time.realtimeSinceStartup - timeOnLastPOVChange) * 1000.0f;
-        var gameID = ((GameDatabase)GameDataManager.instance.database).baseGameData.id;
+        var gameDatabase = GameDataManager.instance.database as GameDatabase;
+        if (gameDatabase == null)
+            return;
+        var gameID = gameDatabase.baseGameData.id;
 
-        DeviceAnalytics.Instance.LogEvent_PovExited(gameID, currentPOV.ID, povSessionTimerSeconds);
+        if (currentPOV != null)
+            DeviceAnalytics.Instance.LogEvent_PovExited(gameID, currentPOV.ID, povSessionTimerSeconds);
         DeviceAnalytics.Instance.LogEvent_GameExited(gameID, povSessionTimerSeconds, "Application Quit");
     }
 }
