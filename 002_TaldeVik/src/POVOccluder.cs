@@ -67,7 +67,7 @@ public class POVOccluder : MonoBehaviour
         {
             // A base distance of zero would make the later ratio divide by zero, so the glass and
             // its end pin must start apart.
-            occluder.baseDistance = Vector3.Distance(occluder.occluderTransform.position, occluder.occluderEndPin.position);
+            occluder.baseDistance = Vector3.Distance(occluder.occluderTransform.position, EndPinOf(occluder).position);
         }
     }
 
@@ -132,7 +132,7 @@ public class POVOccluder : MonoBehaviour
                 //Grab the current distance between the occluder visible transform and the end pin, find the reatio of that
                 //distance compared to the distance between the occluder visible transform and the end pin when the scene started
                 //Pass that ratio to the shader. 
-                var newDistance = Vector3.Distance(occluder.occluderTransform.position, occluder.occluderEndPin.position);
+                var newDistance = Vector3.Distance(occluder.occluderTransform.position, EndPinOf(occluder).position);
                 // For example, a base distance of 4 and a current distance of 2 give 0.5, so the
                 // texture offset becomes (-0.5, 0).
                 var sliderMovementEffect = newDistance / occluder.baseDistance;
@@ -148,6 +148,14 @@ public class POVOccluder : MonoBehaviour
             sightRay(sight1, this.lOccluder);
             sightRay(sight2, this.rOccluder);
         }
+    }
+
+    /// <summary>
+    /// The end pin of the occluder, or this object when no end pin is assigned.
+    /// </summary>
+    private Transform EndPinOf(Occluder occluder)
+    {
+        return occluder.occluderEndPin != null ? occluder.occluderEndPin : this.transform;
     }
 
     private void SetOccluderHierarchy()
