@@ -64,21 +64,22 @@ public class ParseManager : MonoBehaviour {
         if (!string.IsNullOrEmpty(apiManagerURL)) {
             UniRx.ObservableWWW.GetWWW(apiManagerURL)
                 .TakeUntilDestroy(this)
+                .Select(url => JsonUtility.FromJson<NotificationImageCollection>(url.text))
                 .DoOnError((Exception exception) => 
                 {
                     notification.Show(NotificationTimeout);
-                }).Select(url => JsonUtility.FromJson<NotificationImageCollection>(url.text)).Subscribe(collection => 
+                }).Subscribe(collection => 
             {
-                var backgroundImage = collection.images.FirstOrDefault(data => data.name == TeamIconKey);
+                var backgroundImage = collection?.images?.FirstOrDefault(data => data.name == TeamIconKey);
                 if (backgroundImage != null) {
                    notification.ImageUrl = backgroundImage.image;
                 }
 
-                var teamIcon = collection.images.FirstOrDefault(data => data.name == TeamBackgroundKey);
+                var teamIcon = collection?.images?.FirstOrDefault(data => data.name == TeamBackgroundKey);
                 if (teamIcon != null) {
                     notification.ImageUrl = teamIcon.image;
                 }
-                notification.Title = string.Format(WantToHearAbout, collection.name);
+                notification.Title = string.Format(WantToHearAbout, collection?.name);
                 notification.Show(NotificationTimeout);
             });
         } else {
