@@ -37,6 +37,11 @@ public class PlatformManager: IDisposable
 		this.store = _store;
 		this.applicationState = _applicationState;
 
+		if (IsCardboard())
+		{
+			CardboardVRModeEnabled = UnityEngine.XR.XRSettings.enabled;
+		}
+
 		if (IsOVR())
 		{
 			store.Dispatch(new SetPlatform {Platform = Platform.GearVR}, applicationState);
@@ -52,11 +57,6 @@ public class PlatformManager: IDisposable
 		else if (IsDaydream())
 		{
 			store.Dispatch(new SetPlatform {Platform = Platform.Daydream}, applicationState);
-		}
-
-		if (IsCardboard())
-		{
-			CardboardVRModeEnabled = UnityEngine.XR.XRSettings.enabled;
 		}
 
 		magicWindowSignal.AsObservable
