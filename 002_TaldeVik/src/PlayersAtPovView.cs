@@ -23,6 +23,12 @@ public class PlayersAtPovView : MonoBehaviour
 
         public void Init(string userId)
         {
+            if (initialized && !string.IsNullOrEmpty(currentUserId))
+            {
+                profileManager.displayNameBroadcaster.UnsubscribeOther(currentUserId, HandleDisplayNameChanged);
+                profileManager.socialBroadcaster.UnsubscribeOther(currentUserId, HandleSocialData);
+                profileManager.customizationBroadcaster.UnsubscribeOther(currentUserId, HandleCustomizationData);
+            }
             initialized = true;
             currentUserId = userId;
 
@@ -114,6 +120,11 @@ public class PlayersAtPovView : MonoBehaviour
         //too complicated to set this up on an array at the moment
         switch (userIds.Count)
         {
+            case 0:
+                _topGUI.Clear();
+                _leftGUI.Clear();
+                _rightGUI.Clear();
+                break;
             case 1: //TOP
                 _topGUI.Init(userIds[0]);
                 _leftGUI.Clear();
