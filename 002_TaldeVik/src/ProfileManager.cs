@@ -91,10 +91,9 @@ public class ProfileManager : MonoBehaviour
                 this.ShowNotification(player, data);
             }
 
-            if (data != null)
+            if (data != null && profileLoaded != null)
             {
-                // This raises the event without checking for subscribers, so it throws if nobody
-                // is subscribed.
+                // This raises the event only when there is at least one subscriber.
                 profileLoaded(player, data);
             }
         }
