@@ -60,12 +60,12 @@ public class PubNubManager: MonoBehaviour
 		}
 
 		//Make sure we clear channels and stop subscribed loops before pubnub object is destroyed
-		foreach (string channel in channelsSubscribed) {
+		if (channelsSubscribed != null) foreach (string channel in channelsSubscribed) {
 			// Every subscribed channel is unsubscribed before CleanUp, so the subscribe loops stop
 			// before the client is released.
 			Unsubscribe (channel, (string msg) => { DisplayMessage (msg); });
 		}
-		pubnub.CleanUp ();
+		if (pubnub != null) pubnub.CleanUp ();
 	}
 
 	/// <summary>
