@@ -96,6 +96,10 @@ public class ReplayMenu : Coroutiner, BufferingManager.IBufferingListener {
             // Each push message carries a relative replay path, possibly in quotes; it is joined
             // to the server URL and reloaded, then the list for that channel refreshes.
             Action<string, string, string> replayChannelCallback = (replayUrl, messageType, channel) => {
+                // The menu may already be destroyed when a message arrives.
+                if (this == null) {
+                    return;
+                }
                 replayUrl = WebRequestManager.Instance.ServerURL + "/" + replayUrl.Trim('"');
                 // The channel passed in picks which category list refreshes.
                 ReplayDataManager.instance.LoadInitialData(replayUrl, (success) => RefreshReplay(channel), DataEventsManager.DataSourceMode.webCalls, true);
@@ -105,6 +109,9 @@ public class ReplayMenu : Coroutiner, BufferingManager.IBufferingListener {
     }
 
     void RefreshReplay(string replayChannel) {
+        if (this == null) {
+            return;
+        }
         virtualizedListReplay.RefreshReplay(replayChannel, database);
     }
 
