@@ -28,11 +28,13 @@ public class ScreenController : MonoBehaviour
     private ApplyToMesh applyToMesh;
 
     /// <summary>
-    /// Captured from the mesh on the first ReshapeMesh call and never refreshed. Every later
+    /// Captured per mesh on the first ReshapeMesh call for that mesh and never refreshed. Every later
     /// reshape starts from these, so remaps never stack on top of each other.
     /// </summary>
     private Vector2[] baseUVs;
     private int[] baseTriangles;
+    private readonly Dictionary<Mesh, Vector2[]> baseUVsByMesh = new Dictionary<Mesh, Vector2[]>();
+    private readonly Dictionary<Mesh, int[]> baseTrianglesByMesh = new Dictionary<Mesh, int[]>();
 
     /// <summary>
     /// Stands in for zero divisors in the fisheye math so that divisions stay finite.
@@ -88,13 +90,15 @@ public class ScreenController : MonoBehaviour
         // shared mesh asset untouched.
         Mesh mesh = GetMesh(screenData.meshType);
 
-        if(baseUVs == null)
+        if(!baseUVsByMesh.TryGetValue(mesh, out baseUVs))
         {
             baseUVs = (Vector2[])mesh.uv.Clone();
+            baseUVsByMesh[mesh] = baseUVs;
         }
-        if(baseTriangles == null)
+        if(!baseTrianglesByMesh.TryGetValue(mesh, out baseTriangles))
         {
             baseTriangles = (int[])mesh.triangles.Clone();
+            baseTrianglesByMesh[mesh] = baseTriangles;
         }
 
 
