@@ -53,6 +53,7 @@ public class ScreenTriggerToPin : MonoBehaviour
       }
     }
 
-    canvasTransform.sizeDelta = screenBoundCache[screenProvider.CurrentProjection.Value];
+    if (screenBoundCache.TryGetValue(screenProvider.CurrentProjection.Value, out var size))
+      canvasTransform.sizeDelta = size;
   }
 }
