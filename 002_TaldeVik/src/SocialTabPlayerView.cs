@@ -22,6 +22,7 @@ public class SocialTabPlayerView : MonoBehaviour
     [Inject] ProfileManager profileManager = null;
 
     private bool isMuted;
+    private Texture defaultSelfie;
 
     public string userID { get; private set; }
     public bool isTaken {
@@ -32,6 +33,7 @@ public class SocialTabPlayerView : MonoBehaviour
 
     private void Awake()
     {
+        defaultSelfie = image.texture;
         iconRoot.SetActive(false);
         nameUIRoot.SetActive(false);
         selfieUIRoot.SetActive(false);
@@ -70,6 +72,10 @@ public class SocialTabPlayerView : MonoBehaviour
         if(selfie != null)
         {
             image.texture = selfie;
+        }
+        else
+        {
+            image.texture = defaultSelfie;
         }
         selfieUIRoot.SetActive(true);
     }
