@@ -270,10 +270,12 @@ namespace SolveTor
     public class F1CarPositions : DynamicDatabaseDictionaryElement
     {
         /// <summary>
-        /// A static counter shared by all instances. Every read of elementID returns a new key, so
-        /// the getter is not stable across calls.
+        /// A static counter shared by all instances. An entry takes a new key from it on the first
+        /// read of elementID and keeps that key afterwards.
         /// </summary>
         private static int Id = 0;
+
+        private string elementKey;
         
         public string positionListString;
 
@@ -281,8 +283,8 @@ namespace SolveTor
 
         public override string elementID
         {
-            get { return (Id++).ToString(); }
-            set {}
+            get { return elementKey ?? (elementKey = (Id++).ToString()); }
+            set { elementKey = value; }
         }
         
         /// <summary>
