@@ -1,5 +1,6 @@
 using UnityEngine;
 using Newtonsoft.Json;
+using System.Globalization;
 
 namespace SolveTor
 {
@@ -26,7 +27,7 @@ namespace SolveTor
 
         public static implicit operator string(JSONVector2 jsonVector)
         {
-            return jsonVector.x.ToString() + "," + jsonVector.y.ToString();
+            return jsonVector.x.ToString(CultureInfo.InvariantCulture) + "," + jsonVector.y.ToString(CultureInfo.InvariantCulture);
         }
 
         public static implicit operator JSONVector2(string data)
@@ -34,8 +35,8 @@ namespace SolveTor
             var splitString = data.Split(',');
             var jsonVector = new JSONVector2();
 
-            jsonVector.x = float.Parse(splitString[0]);
-            jsonVector.y = float.Parse(splitString[1]);
+            jsonVector.x = float.Parse(splitString[0], CultureInfo.InvariantCulture);
+            jsonVector.y = float.Parse(splitString[1], CultureInfo.InvariantCulture);
 
             return jsonVector;
         }
