@@ -148,14 +148,16 @@ namespace SolveTor
 
         public override bool Equals(object obj)
         {
-            VideoData videoObj = (VideoData)obj;
+            VideoData videoObj = obj as VideoData;
+            if (videoObj == null)
+                return false;
 
             return uri == videoObj.uri && isLive == videoObj.isLive;
         }
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ((uri != null ? uri.GetHashCode() : 0) * 397) ^ isLive.GetHashCode();
         }
 
         public override string ToString()
