@@ -75,10 +75,22 @@ namespace SolveTor
 
         public override bool Equals(object obj)
         {
-            var video = (ReplayVideo)obj;
+            var video = obj as ReplayVideo;
 
             return video != null && video.id == id &&
                    video.name == name && video.iconURL == iconURL;
+        }
+
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                var hash = 17;
+                hash = hash * 31 + (id != null ? id.GetHashCode() : 0);
+                hash = hash * 31 + (name != null ? name.GetHashCode() : 0);
+                hash = hash * 31 + (iconURL != null ? iconURL.GetHashCode() : 0);
+                return hash;
+            }
         }
 
         public string GetContentID()
