@@ -29,9 +29,9 @@ public class SpectatorCameraController : MonoBehaviour
     {
         if (spectatorMode)
         {
-            // In spectator mode free look follows whether a controlling transform is set,
-            // overriding the Space toggle each frame.
-            mouseLook.enabled = (controllingTransform == null);
+            // In spectator mode free look, where the platform allows it, follows whether a controlling
+            // transform is set, overriding the Space toggle each frame.
+            mouseLook.enabled = enableMouseLook && (controllingTransform == null);
         }
         else if(enableMouseLook && Input.GetKeyDown(KeyCode.Space))
         {
