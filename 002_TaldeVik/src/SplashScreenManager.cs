@@ -58,6 +58,7 @@ public class SplashScreenManager : MonoBehaviour
 
 		skipButton.onClick.AddListener(() =>
 		{
+			if (!tutorialStarted) return;
 			var time = Time.realtimeSinceStartup - timeTutorialStarted;
 			analytics.LogEvent_VideoTutorialSkipped(time);
 			HandleTutorialEnded();
@@ -96,6 +97,7 @@ public class SplashScreenManager : MonoBehaviour
 
 	private void HandleTutorialEnded()
 	{
+		tutorialStarted = false;
 		PlayerPrefs.SetInt(PlayerPrefTutorialComplete, 1);
 		GoToMainScene();
 	}
