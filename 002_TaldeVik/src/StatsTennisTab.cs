@@ -162,8 +162,7 @@ public class StatsTennisTab : TabBase
 		SetStatColor(firstServes.player1FirstServeText, firstServes.player2FirstServeText, true);
 		SetStatColor(firstServePointsWon.player1FirstServePointsWonText, firstServePointsWon.player2FirstServePointsWonText, true);
 		SetStatColor(secondServePointsWon.player1SecondServePointsText, secondServePointsWon.player2SecondServePointsText, true);
-		// Break points display as "won/total", which never parses as an int, so this pair always
-		// ends up in losingColor.
+		// Break points display as "won/total"; the pair is coloured by the won count only.
 		SetStatColor(breakPointsWon.player1BreakPointsWonText, breakPointsWon.player2BreakPointsWonText, true);
 	}
 
@@ -171,15 +170,15 @@ public class StatsTennisTab : TabBase
 	//                 false = color the lower number with winningColor
 	private void SetStatColor(Text textfield1, Text textfield2, bool higherIsBetter) 
 	{
-		// Values are parsed back from the displayed text; anything that is not a plain integer,
-		// such as "3/5", fails to parse.
+		// Values are parsed back from the displayed text; for text such as "3/5" only the part
+		// before the slash is compared.
 		int player1Int = 0;
 		int player2Int = 0;
 		int.TryParse(textfield1.text, out player1Int);
 		int.TryParse(textfield2.text, out player2Int);
 
 		// equal (or can't convert to int, so things will be equal, at the least)
-		if (!int.TryParse(textfield1.text, out player1Int)  || ! int.TryParse(textfield2.text, out player2Int)
+		if (!int.TryParse(textfield1.text.Split('/')[0], out player1Int)  || ! int.TryParse(textfield2.text.Split('/')[0], out player2Int)
 			|| player1Int == player2Int) {
 			// A tie or an unparsable value paints both sides in losingColor, so neither is
 			// highlighted.
