@@ -97,12 +97,11 @@ public class SuiteLoader : MonoBehaviour
         GameObject suiteRig = null;
         if (assetBundlesMetadatas != null)
         {
-            // A rig whose name contains povID is reused and nothing is downloaded again. With the
-            // default empty povID, Contains("") is true for every name, so any rig already loaded
-            // matches.
+            // A rig whose name is povID plus Unity's "(Clone)" suffix is reused and nothing is
+            // downloaded again. With the default empty povID, any rig already loaded matches.
             foreach (GameObject loadedSuite in loadedSuites)
             {
-                if (loadedSuite.name.Contains(povID))
+                if (povID == "" || loadedSuite.name == povID + "(Clone)")
                 {
                     suiteRig = loadedSuite;
                     if (callback != null)
@@ -154,7 +153,7 @@ public class SuiteLoader : MonoBehaviour
             suiteRigString = string.Format("Suite_Rigs/{0}_{1}", sport, type);
         GameObject suiteRigObject = Resources.Load(suiteRigString) as GameObject;
         // The name is set on the prefab before Instantiate so the clone carries it; Unity then
-        // adds "(Clone)", which is why the lookup in Load uses Contains.
+        // adds "(Clone)", which is why the lookup in Load appends that suffix.
         if (!string.IsNullOrEmpty(povID))
             suiteRigObject.name = povID;
         suiteRigObject = (GameObject)Instantiate(suiteRigObject, Vector3.zero, Quaternion.identity);
