@@ -222,9 +222,13 @@ public class SuiteManager : MonoBehaviour
 
             if (pinType == POVStadiumView.POVType.Stadium || pinType == POVStadiumView.POVType.Replay)
             {
-                // This throws if the database had no POV of this type, because SetupPOVIdMap then
-                // has no entry for it.
-                var povID = this.suitePOVIdMap[pinType];
+                // If the database had no POV of this type, SetupPOVIdMap has no entry for it and
+                // the button is left without a target.
+                string povID;
+                if (!this.suitePOVIdMap.TryGetValue(pinType, out povID))
+                {
+                    continue;
+                }
                 navButtonUI.POVID = povID;
 
                 POVManager.Instance.AddNewPinnedPOVButton(navButtonUI);
