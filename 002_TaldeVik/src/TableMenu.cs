@@ -188,6 +188,8 @@ public class TableMenu : Coroutiner, IPointerEnterHandler, IPointerExitHandler
             loadingRoot.SetActive(false); 
         }
 
+        loadingRoot.SetActive(false);
+
         //Brings up the first tab
         Observable
             .EveryUpdate()
