@@ -18,6 +18,7 @@ namespace TaldeVik.Analytics
 
         private float _timePovEntered;
         private bool _povEntered;
+        private IDisposable _contentVideoSubscription;
 
         [Inject] private EnvironmentProvider environmentProvider;
         [Inject] private IAnalyticsManager analytics;
@@ -26,7 +27,7 @@ namespace TaldeVik.Analytics
 
         public void Initialize()
         {
-            environmentProvider.CurrentContentVideo
+            _contentVideoSubscription = environmentProvider.CurrentContentVideo
                 .Where(contentVideo => contentVideo != null)
                 .Subscribe((env) =>
                            {
@@ -44,7 +45,7 @@ namespace TaldeVik.Analytics
 
         void HandleFocusSessionStart()
         {
-            if (environmentProvider.CurrentContent.Value != null)
+            if (environmentProvider.CurrentContent.Value != null && environmentProvider.CurrentContentVideo.Value != null)
             {
                 var gameID = environmentProvider.CurrentContent.Value.id;
                 var povID = environmentProvider.CurrentContentVideo.Value.VideoId;
@@ -54,7 +55,7 @@ namespace TaldeVik.Analytics
 
         void HandleFocusSessionStop(bool modeSwitchPause)
         {
-            if (environmentProvider.CurrentContent.Value != null)
+            if (environmentProvider.CurrentContent.Value != null && environmentProvider.CurrentContentVideo.Value != null)
             {
                 var gameID = environmentProvider.CurrentContent.Value.id;
                 var povID = environmentProvider.CurrentContentVideo.Value.VideoId;
@@ -115,6 +116,7 @@ namespace TaldeVik.Analytics
 
         public void Dispose()
         {
+            _contentVideoSubscription?.Dispose();
             SessionAnalytics.onFocusSessionStart -= HandleFocusSessionStart;
             SessionAnalytics.onFocusSessionStop -= HandleFocusSessionStop;
         }
