@@ -269,11 +269,11 @@ namespace TaldeVik.Configuration
             get
             {
                 var apiVersion = PlayerPrefs.GetString(ApiVersionPlayerPrefsKey);
-                if(string.IsNullOrEmpty(this.apiVersion))
+                if(string.IsNullOrEmpty(apiVersion))
                 {
-                    this.apiVersion = apiVersion;
+                    apiVersion = this.apiVersion;
                 }
-                return this.apiVersion;
+                return apiVersion;
             }
             set
             {
