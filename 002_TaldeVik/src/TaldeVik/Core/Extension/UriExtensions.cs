@@ -32,7 +32,7 @@ namespace TaldeVik.Core.Extension
             string[] parameters = Regex.Split(query, "&");
             foreach (string parameter in parameters)
             {
-                string[] parts = Regex.Split(parameter, "=");
+                string[] parts = parameter.Split(new[] { '=' }, 2);
                 if (parts.Length == 2)
                 {
                     nvc.Add(Uri.UnescapeDataString(parts[0]), Uri.UnescapeDataString(parts[1]));
