@@ -117,6 +117,14 @@ namespace UniRx
         }
     }
 
+    public static class StableCompositeDisposable
+    {
+        public static IDisposable Create(IDisposable disposable1, IDisposable disposable2)
+        {
+            return System.Reactive.Disposables.StableCompositeDisposable.Create(disposable1, disposable2);
+        }
+    }
+
     public sealed class CompositeDisposable : ICollection<IDisposable>, IDisposable
     {
         readonly List<IDisposable> items = new List<IDisposable>();

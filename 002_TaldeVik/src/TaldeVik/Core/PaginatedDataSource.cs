@@ -54,7 +54,10 @@ namespace TaldeVik.Core
 
 		private void PreloadPage(string url)
 		{
-			preloadDisposable = Download(url).Subscribe();
+			var subscription = Download(url).Subscribe();
+			preloadDisposable = preloadDisposable == null
+				? subscription
+				: StableCompositeDisposable.Create(preloadDisposable, subscription);
 		}
 
 		public IObservable<Page<T>> GetCurrentPage()
