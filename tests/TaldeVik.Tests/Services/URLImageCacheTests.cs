@@ -143,5 +143,16 @@ namespace TaldeVik.Tests.Services
             Assert.Null(missing.RawImage.texture);
             Assert.DoesNotContain("missing.png", File.ReadAllText(manifest));
         }
+
+        [Fact]
+        public void TwoImagesOfAnUncachedURLStartedInTheSameFrameShowOneTexture()
+        {
+            // Both downloads run; the one that ends second takes the texture the first put in the cache.
+            var first = Image(url);
+            var second = Image(url);
+            var texture = Shown(first);
+            Assert.Same(texture, Shown(second));
+            Assert.Equal(imageFile, texture.GetRawTextureData());
+        }
     }
 }

@@ -67,6 +67,12 @@ namespace TaldeVik.Core
 				.Where(www => www.isDone)
 				.Select(www =>
 				    {
+				        if (cachedImages.ContainsKey(url))
+				        {
+				            www.Dispose();
+				            return CreateNewReference(url, cachedImages[url]);
+				        }
+
 				        var tex = www.textureNonReadable;
 
 				        var specs = new CachedImageSpecs
@@ -190,7 +196,8 @@ namespace TaldeVik.Core
 					texture.Apply();
 					isLocked = false;
 					return texture;
-				});
+				})
+				.DoOnError(_ => isLocked = false);
 		}
 
 
@@ -224,6 +231,10 @@ namespace TaldeVik.Core
 				.Subscribe(_ =>
 				{
 					isLocked = false;
+				}, ex =>
+				{
+					isLocked = false;
+					UnityEngine.Debug.LogException(ex);
 				});
 		}
 	}
