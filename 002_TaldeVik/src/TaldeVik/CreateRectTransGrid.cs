@@ -54,15 +54,30 @@ namespace TaldeVik
         /// <param name="numItems"></param>
         public void Init(RectTransform baseItem, int numItems)
         {
-            // The baseItem passed in only sets the parent; copies and cell size come from the
-            // serialized _baseItem.
+            // The baseItem passed in is used for the copies, the cell size and the parent.
+            _baseItem = baseItem;
             _baseItemsParent = baseItem.parent;
+
+            if (_items != null)
+            {
+                foreach (GameObject item in _items)
+                {
+                    if (item != null)
+                    {
+                        Destroy(item);
+                    }
+                }
+            }
 
             Create(numItems);
 
-            // A second Init adds another GridLayoutGroup, which Unity does not allow on the same
-            // object, so it returns null here.
-            _gridLayoutGroup = gameObject.AddComponent<GridLayoutGroup>();
+            // A second Init reuses the GridLayoutGroup already on this object, as Unity does not
+            // allow another one on the same object.
+            _gridLayoutGroup = gameObject.GetComponent<GridLayoutGroup>();
+            if (_gridLayoutGroup == null)
+            {
+                _gridLayoutGroup = gameObject.AddComponent<GridLayoutGroup>();
+            }
             _gridLayoutGroup.cellSize = new Vector2(_baseItem.GetComponent<RectTransform>().rect.width, _baseItem.GetComponent<RectTransform>().rect.height);
             _gridLayoutGroup.spacing = _spacing;
         }
