@@ -253,7 +253,7 @@ namespace TaldeVik.Crosshair
 
                     foreach (RaycastHit h in hits)
                     {
-                        float distanceSqr = (h.point - this.transform.position).sqrMagnitude;
+                        float distanceSqr = (h.point - position).sqrMagnitude;
                         if (distanceSqr < closestHit)
                         {
                             closestDestination = h.point;
