@@ -48,6 +48,7 @@ namespace TaldeVik.Custom
 
         //Gaze logic
         private bool isGazing, isPlaying;
+        private Coroutine gazeFadeRoutine;
         private bool sliderPowerUp = true;
         private bool sliderDirectionRight = true;
 
@@ -141,7 +142,12 @@ namespace TaldeVik.Custom
                 else
                 {
                     isGazing = true;
-                    StopCoroutine(FadeGazeOut());
+                    if (gazeFadeRoutine != null)
+                    {
+                        StopCoroutine(gazeFadeRoutine);
+                        gazeFadeRoutine = null;
+                        gazeImage.color = new Color(gazeImage.color.r, gazeImage.color.g, gazeImage.color.b, 1);
+                    }
                 }
 
                 if (gazeImage.fillAmount >= 1)
@@ -150,13 +156,13 @@ namespace TaldeVik.Custom
                     isGazing = false;
                     powerChosen = false;
                     directionChosen = false;
-                    StartCoroutine(FadeGazeOut());
+                    gazeFadeRoutine = StartCoroutine(FadeGazeOut());
                     StartCoroutine(FadePlayIn());
                 }
             }
             else if (isGazing)
             {
-                StartCoroutine(FadeGazeOut());
+                gazeFadeRoutine = StartCoroutine(FadeGazeOut());
                 isGazing = false;
             }
         }
