@@ -83,6 +83,7 @@ namespace TaldeVik.Customization
                 .DelayFrame(1)
                 .Repeat()
                 .SkipWhile(_ => !customizationItem.Anim.GetCurrentAnimatorStateInfo(0).IsName(DoneState))
+                .Take(1)
                 .Select(t =>
                 {
                     if (customizationItem != null)
