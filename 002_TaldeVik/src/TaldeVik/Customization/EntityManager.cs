@@ -54,6 +54,11 @@ namespace TaldeVik.Customization
 			EntityInfo.ValueChanged += OnEntityInfoChange;
 		}
 		
+		private void OnDestroy ()
+		{
+			EntityInfo.ValueChanged -= OnEntityInfoChange;
+		}
+		
 		//method to be triggered when an EntityInfo object has been renamed
 		private void OnEntityInfoChange (object sender, RenameEventArgs<IEntity> e)
 		{
@@ -61,9 +66,17 @@ namespace TaldeVik.Customization
 			if(e.FieldName == "Key")
 			{
 				Debug.Log("Field Name: Key");
-				// Drops the entry under the old key and then registers the item again through Add.
+				// Moves the entry from the old key to the new one. EntityInfo assigns its key after
+				// this event, so Key still gives the old value here; the new one is NewName.
 				_entities.Remove(e.OldName);
-				Add(e.Item);
+				_entities.Add(e.NewName, e.Item);
+				foreach(string category in e.Item.Categories)
+				{
+					if(!_categorizedEntities.ContainsKey(category))
+						_categorizedEntities.Add(category, new Dictionary<string, IEntity>());
+					_categorizedEntities[category].Remove(e.OldName);
+					_categorizedEntities[category].Add(e.NewName, e.Item);
+				}
 			}
 			else if (e.FieldName == "Categories")
 			{
@@ -72,9 +85,10 @@ namespace TaldeVik.Customization
 				
 				foreach(string category in oldCategories)
 				{
-					_categorizedEntities.Remove(e.Item.Key);
-					CategorizeItem(e.Item);
+					if(_categorizedEntities.ContainsKey(category))
+						_categorizedEntities[category].Remove(e.Item.Key);
 				}
+				CategorizeItem(e.Item);
 			}
 		}
 
