@@ -264,7 +264,7 @@ namespace TaldeVik.Data
             float returnvalue = 0f;
             if (keyword != null)
             {
-                float.TryParse(keyword.name, out returnvalue);
+                float.TryParse(keyword.name, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out returnvalue);
                 return returnvalue;
             }
             Debug.LogWarning("Couldn't find the entity delay_stats_by");
