@@ -25,14 +25,14 @@ namespace TaldeVik.Data.Repositories
         public static PaginationSpec<T> Next(PaginationSpec<T> spec)
         {
             var pageCount = spec.PageCount;
-            var pageIndex = ++spec.PageIndex;
+            var pageIndex = spec.PageIndex + 1;
             return new PaginationSpec<T> { PageIndex = pageIndex, PageCount = pageCount };
         }
 
         public static PaginationSpec<T> Previous(PaginationSpec<T> spec)
         {
             var pageCount = spec.PageCount;
-            var pageIndex = --spec.PageIndex;
+            var pageIndex = spec.PageIndex - 1;
             return new PaginationSpec<T> { PageIndex = pageIndex, PageCount = pageCount };
         }
 
