@@ -121,6 +121,7 @@ namespace TaldeVik.Deeplinking
                     AddValue(bundleDictionnary,bundle, "channel");
                     AddValue(bundleDictionnary,bundle, "campaign");
 
+                    intent.Call<AndroidJavaObject>("replaceExtras", new AndroidJavaObject("android.os.Bundle"));
                     ExecuteActionFromMetadata(bundleDictionnary);
                 }
             }
@@ -212,8 +213,14 @@ namespace TaldeVik.Deeplinking
                 }
             }
 
-            metadata.TryGetValue("~channel", out deeplinksArgs.channel);
-            metadata.TryGetValue("~campaign", out deeplinksArgs.campaign);
+            if (!metadata.TryGetValue("~channel", out deeplinksArgs.channel))
+            {
+                metadata.TryGetValue("channel", out deeplinksArgs.channel);
+            }
+            if (!metadata.TryGetValue("~campaign", out deeplinksArgs.campaign))
+            {
+                metadata.TryGetValue("campaign", out deeplinksArgs.campaign);
+            }
 
             metadata.TryGetValue("user_type", out deeplinksArgs.tormetro_client_id);
          
