@@ -74,7 +74,7 @@ namespace TaldeVik
                     store.Dispatch(new MediaPlayerActions.SetMediaPlayerVolume(volume), mediaPlayerState);
                 }).AddTo(disposables);
 
-            mediaPlayerState.MediaPlayerVolume.Subscribe(volume => { mediaControls.SetVolume(volume); });
+            mediaPlayerState.MediaPlayerVolume.Subscribe(volume => { mediaControls.SetVolume(volume); }).AddTo(disposables);
             mediaControls.SetVolume(mediaPlayerState.MediaPlayerVolume.Value);
             
             volumeSider.SetSliderValue(mediaPlayerState.MediaPlayerVolume.Value);
@@ -127,7 +127,7 @@ namespace TaldeVik
                                 forwardIcon.color = defaultIconColor;
                                 break;
                         }
-                    });
+                    }).AddTo(disposables);
             }
             else
             {
