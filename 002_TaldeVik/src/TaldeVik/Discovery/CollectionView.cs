@@ -15,9 +15,11 @@ namespace TaldeVik.Discovery
         [Inject] private IPageProvider collectionPageProvider;
         [Inject] private CollectionPage.Pool pagePool;
         private CollectionPage emptyPage;
+        private readonly CompositeDisposable subscriptions = new CompositeDisposable();
 
         public override void Activate()
         {
+            subscriptions.Clear();
             root.gameObject.SetActive(true);
             noContentMessage.gameObject.SetActive(false);
             if (!emptyPage) emptyPage = pagePool.Spawn();
@@ -31,7 +33,8 @@ namespace TaldeVik.Discovery
                 {
                     noContentMessage.gameObject.SetActive(true);
                     noContentMessage.SetAsLastSibling();
-                });
+                })
+                .AddTo(subscriptions);
 
             collectionPageProvider.NumberOfPages
                 .Where(numOfPages => numOfPages > 0)
@@ -44,11 +47,13 @@ namespace TaldeVik.Discovery
                     
                     pagePool.Despawn(emptyPage);
                     emptyPage = null;
-                });
+                })
+                .AddTo(subscriptions);
         }
 
         public override void Deactivate()
         {
+            subscriptions.Clear();
             collectionPageProvider.Disable();
             root.gameObject.SetActive(false);
             
