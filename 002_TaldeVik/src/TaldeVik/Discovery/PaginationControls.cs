@@ -40,9 +40,10 @@ namespace TaldeVik.Discovery
 
             contentLoadErrorSignal.AsObservable
                 .TakeUntilDestroy(gameObject)
-                .Subscribe(_ => { nextButton.interactable = prevButton.interactable = true; });
+                .Subscribe(_ => { UpdateControls(pageProvider.CurrentPageIndex.Value, pageProvider.NumberOfPages.Value); });
 
             cdiViewState.IsActive.Where(isActive => isActive)
+                .TakeUntilDestroy(gameObject)
                 .Subscribe(_ =>
                 {
                     if (pageProvider.NumberOfPages.Value > 1)
