@@ -48,7 +48,8 @@ namespace TaldeVik.Environment
 				.CurrentContentVideo
 				.Where(x => x != null)
 				.TakeUntilDestroy(this)
-				.SelectMany(x => LoadSequence(x))
+				.Select(x => LoadSequence(x))
+				.Switch()
 				.Subscribe();
 		}
 
