@@ -35,6 +35,11 @@ namespace TaldeVik.Fullscreen
         {
             if (frame != null)
             {
+                if (frame.FrameSequence != null)
+                {
+                    frame.FrameSequence.Kill(false);
+                }
+
                 if (currentSequence != null)
                 {
                     currentSequence.Kill(false);
@@ -60,7 +65,7 @@ namespace TaldeVik.Fullscreen
             var sequence = DOTween.Sequence();
 
             sequence.Append(targetCamera.DOFieldOfView(targetFOV, time));
-            sequence.Join(rotatedTransform.DOLookAt(offsetVectorToScreen, time, AxisConstraint.None, Vector3.up));
+            sequence.Join(rotatedTransform.DOLookAt(targetPostion, time, AxisConstraint.None, Vector3.up));
 
             return sequence;
         }
