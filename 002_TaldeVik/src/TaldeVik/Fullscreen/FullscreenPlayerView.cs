@@ -72,11 +72,28 @@ namespace TaldeVik.Fullscreen
             else
             {
                 PhotonNetworkEventDispatcher.onLeftRoom += RefreshIcon;
-                PhotonNetworkEventDispatcher.onPhotonPlayerConnected += _ => RefreshIcon();
-                PhotonNetworkEventDispatcher.onPhotonPlayerDisconnected += _ => RefreshIcon();
+                PhotonNetworkEventDispatcher.onPhotonPlayerConnected += OnPlayerChanged;
+                PhotonNetworkEventDispatcher.onPhotonPlayerDisconnected += OnPlayerChanged;
             }
 
             PhotonNetworkEventDispatcher.onJoinedRoom += RefreshIcon;
+        }
+
+        void OnDestroy()
+        {
+            if (slotIndex != LocalPlayerID)
+            {
+                PhotonNetworkEventDispatcher.onLeftRoom -= RefreshIcon;
+                PhotonNetworkEventDispatcher.onPhotonPlayerConnected -= OnPlayerChanged;
+                PhotonNetworkEventDispatcher.onPhotonPlayerDisconnected -= OnPlayerChanged;
+            }
+
+            PhotonNetworkEventDispatcher.onJoinedRoom -= RefreshIcon;
+        }
+
+        private void OnPlayerChanged<T>(T player)
+        {
+            RefreshIcon();
         }
 
         private void RefreshIcon()
@@ -163,7 +180,7 @@ namespace TaldeVik.Fullscreen
             }));
 
             disposables.Add(muteButtonObserver.Subscribe(showUnmute => unMuteButton.gameObject.SetActive(showUnmute)));
-            disposables.Add(muteButtonObserver.Subscribe(showMuteButton => muteButton.gameObject.SetActive(showMuteButton)));
+            disposables.Add(muteButtonObserver.Subscribe(showUnmute => muteButton.gameObject.SetActive(!showUnmute)));
 
             disposables.Add(iconSelectedObserver.CombineLatest(fullscreenUIState.SelectedIconIndex, (buttonSelected, index) => buttonSelected && index == slotIndex)
                             .Subscribe(showPopup => selectionPopupRoot.SetActive(showPopup)));
@@ -223,6 +240,7 @@ namespace TaldeVik.Fullscreen
             {
                 disposae.Dispose();
             }
+            disposables.Clear();
 
             root.SetActive(false);
         }
