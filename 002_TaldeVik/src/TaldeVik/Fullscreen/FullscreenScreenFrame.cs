@@ -64,20 +64,29 @@ namespace TaldeVik.Fullscreen
 
             screenState.IsFullscreen
                 .Where(isFullscreen => isFullscreen)
+                .TakeUntilDestroy(this)
                 .Subscribe(_ => screenController.EnableFullscreen(this));
 
             screenState.IsFullscreen
                 .Where(isFullscreen => !isFullscreen)
+                .TakeUntilDestroy(this)
                 .Subscribe(_ => screenController.DisableFullscreen(this));
 
-            PhotonNetworkEventDispatcher.onLeftRoom += () =>
+            PhotonNetworkEventDispatcher.onLeftRoom += HandleLeftRoom;
+        }
+
+        private void HandleLeftRoom()
+        {
+            store.Dispatch(new States.ScreenActions.SetIsFullscreenWithTimer
             {
-                store.Dispatch(new States.ScreenActions.SetIsFullscreenWithTimer
-                {
-                    IsFullscreen = false,
-                    TransitionTime = TimeSpan.FromSeconds(0.1f)
-                });
-            };
+                IsFullscreen = false,
+                TransitionTime = TimeSpan.FromSeconds(0.1f)
+            });
+        }
+
+        private void OnDestroy()
+        {
+            PhotonNetworkEventDispatcher.onLeftRoom -= HandleLeftRoom;
         }
 
         private void OnDrawGizmosSelected()
