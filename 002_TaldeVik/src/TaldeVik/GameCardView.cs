@@ -113,6 +113,13 @@ namespace TaldeVik
                 SetText( _monthText, GetMonthAbr( time.Month ), _forceMonthCapitalization );
             }
 
+            if (_receivedItemOnce && _dataSourceItem != item)
+            {
+                // A reused card moves its loading handler from the old item to the new one.
+                UnregisterLoadingEvent();
+                _dataSourceItem = item;
+                RegisterLoadingEvent();
+            }
             _dataSourceItem = item;
             if (_vrPlayButton != null)
             {
@@ -144,8 +151,8 @@ namespace TaldeVik
                     break;
             }
 
-            // Receive may run many times for a reused card; the handlers are hooked only the first
-            // time.
+            // Receive may run many times for a reused card; the menu handler is hooked only the
+            // first time.
             if (_dataSourceItem != null && !_receivedItemOnce)
             {
                 RegisterLoadingEvent();
