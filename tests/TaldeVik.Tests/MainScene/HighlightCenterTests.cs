@@ -212,5 +212,21 @@ namespace TaldeVik.Tests.MainScene
             Assert.True(ScrollToTheEnd());
             Assert.Equal(PointsTitles.Skip(PointsTitles.Length - ClipTitles().Length), ClipTitles());
         }
+
+        [Fact]
+        public void ACategoryWhoseClipsFailToLoadLeavesTheNextPickedCategoryLoadingItsClips()
+        {
+            // The clips feed answers 404 for a category it does not know; a category picked afterwards still loads its clips.
+            Open("tennis-1");
+            Assert.True(Until(() => Categories().Length == 2 && Playing == "p1-tv"));
+            var state = (TaldeVik.HighlightCenter.State.HighlightCenterState)typeof(HighlightCenterList)
+                .GetField("highlightCenterState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(Object.FindObjectOfType<HighlightCenterList>());
+            state.SetCategory(new Category { id = "unknown", name = "Unknown" });
+            Assert.True(Until(() => !state.Loading.Value));
+
+            Pick<HighlightCenterCatagoryItem>("Name", "Interviews");
+            Assert.True(Until(() => ClipTitles().SequenceEqual(new[] { "Berg after the final", "Pike on his season" })));
+        }
     }
 }

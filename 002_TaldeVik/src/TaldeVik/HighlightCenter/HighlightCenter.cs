@@ -59,7 +59,7 @@ namespace TaldeVik.HighlightCenter {
                 .Subscribe(list => {
                     var defaultCategory = list.FirstOrDefault();
                     if(highlightCenterState.CurrentCategory.Value != null){
-                        defaultCategory = list.FirstOrDefault(item => item.id == highlightCenterState.CurrentCategory.Value.id);
+                        defaultCategory = list.FirstOrDefault(item => item.id == highlightCenterState.CurrentCategory.Value.id) ?? defaultCategory;
                     }
                     Debug.Log("[HighLightCenter] Set Default Category to: " + defaultCategory.id);
                     highlightCenterState.SetCategory(defaultCategory);
@@ -75,13 +75,20 @@ namespace TaldeVik.HighlightCenter {
             var firstCategoryLoad = false;
 
             var categoryDataSource = categoryAvailable
-                .SelectMany(category => {
+                .Select(category => {
                     firstCategoryLoad = true;
                     highlightCenterState.SetLoading(true);
                     var videoRequestUrl = BuildURL(videoURL, category.id);
                     Debug.Log($"[HighLightCenter] Fetching : {categoryURL}");
-                    return clipDataSource.LoadPage(videoRequestUrl);
-                }, (category, clipData) => new { category, clipData });
+                    return clipDataSource.LoadPage(videoRequestUrl)
+                        .Catch((Exception ex) =>
+                        {
+                            highlightCenterState.SetLoading(false);
+                            return Observable.Empty<ClipsCenterData>();
+                        })
+                        .Select(clipData => new { category, clipData });
+                })
+                .Switch();
 
             categoryDataSource
                 .DoOnError(exception =>
