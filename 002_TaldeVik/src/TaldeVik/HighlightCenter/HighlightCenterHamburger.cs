@@ -53,6 +53,7 @@ namespace TaldeVik.HighlightCenter
 
         private void SetCategoryHeader()
         {
+            disposable?.Dispose();
             hamburgerButtonImage.sprite = backSprite;
             titleText.SetText(LocManager.LocalizeString("TL9QSFNN7X"));
             hamburgerButton.onClick.RemoveAllListeners();
