@@ -68,7 +68,7 @@ namespace TaldeVik.HighlightCenter
                 PauseVideo();
             });
 
-            var dataStream = highlightCenterState.CurrentAngle.SelectMany(angle =>
+            var dataStream = highlightCenterState.CurrentAngle.Select(angle =>
                 {
                     return applicationState.CurrentGame.Where(x => x != null && x.game != null)
                         .SelectMany(
@@ -80,7 +80,7 @@ namespace TaldeVik.HighlightCenter
                         ).Where(x => !x.game.requires_auth ||
                                     (x.game.requires_auth && x.isAuthorized))
                         .Select(x => x.angle);
-                });
+                }).Switch();
 
             dataStream.TakeUntilDestroy(this)
                 .Where(angle => !string.IsNullOrEmpty(angle?.video_url)).Subscribe(
