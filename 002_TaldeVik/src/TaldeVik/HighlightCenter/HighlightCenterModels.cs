@@ -50,7 +50,7 @@ namespace TaldeVik.HighlightCenter
         
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return id != null ? id.GetHashCode() : 0;
         }
     }
 
@@ -74,7 +74,7 @@ namespace TaldeVik.HighlightCenter
         
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return id != null ? id.GetHashCode() : 0;
         }
     }
 
@@ -103,7 +103,7 @@ namespace TaldeVik.HighlightCenter
         
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return id != null ? id.GetHashCode() : 0;
         }
     }
 
