@@ -141,13 +141,14 @@ namespace TaldeVik.MediaPlayer
             try
             {
                 mediaPlayer.Call("prepare");
-                // Stored only if prepare did not throw; on failure the callback is dropped but the
-                // timer still marks the media prepared.
+                // Stored only if prepare did not throw; on failure the callback is dropped and the
+                // media is not marked prepared.
                 prepareCallback = callback;
             }
             catch (Exception e)
             {
                 Debug.Log(e.Message);
+                return;
             }
 
             // Preparation is timed rather than event-driven; a ready state from the native player
@@ -260,6 +261,10 @@ namespace TaldeVik.MediaPlayer
 
         public override long GetDuration()
         {
+            if (mediaPlayer == null)
+            {
+                return 0;
+            }
             return mediaPlayer.Call<long>("getDuration");
         }
 
