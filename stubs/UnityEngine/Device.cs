@@ -149,6 +149,14 @@ namespace UnityEngine
         public static bool debug { get; set; }
     }
 
+    /// <summary>A Java interface implemented in C#; with no Java VM here, Java never calls it.</summary>
+    public class AndroidJavaProxy
+    {
+        public AndroidJavaProxy(string javaInterface)
+        {
+        }
+    }
+
     public partial class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args)

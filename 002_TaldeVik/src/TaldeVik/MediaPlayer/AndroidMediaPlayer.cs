@@ -23,12 +23,26 @@ namespace TaldeVik.MediaPlayer
         }
 
         /// <summary>
-        /// After 2 seconds the player is treated as prepared without waiting for the native
-        /// prepared callback.
+        /// The player is treated as prepared after 2 seconds and once the native prepared
+        /// callback has fired.
         /// </summary>
-        private const float MaxPrepareTime = 2f; //If our media player hasn't prepared by this time, "capture" the movie texture, prepare the player manually, and continue
+        private const float MaxPrepareTime = 2f; //Minimum wait before the movie texture is "captured" and the player is reported prepared
         private bool mediaPrepared;
         private AndroidJavaObject mediaPlayer;
+        private Coroutine prepareRoutine;
+        private PreparedListener preparedListener;
+
+        private class PreparedListener : AndroidJavaProxy
+        {
+            public volatile bool prepared;
+
+            public PreparedListener() : base("android.media.MediaPlayer$OnPreparedListener") { }
+
+            public void onPrepared(AndroidJavaObject mp)
+            {
+                prepared = true;
+            }
+        }
 
         private System.Action prepareCallback;
 
@@ -38,25 +52,39 @@ namespace TaldeVik.MediaPlayer
             base.Prepare(ospSources, videoParams, tokens, callback);
 
             mediaPrepared = false;
+            if (prepareRoutine != null)
+            {
+                StopCoroutine(prepareRoutine);
+                prepareRoutine = null;
+            }
 
             string uri = PathUtils.GetContentUriFromPath(videoParams.uri);
-            // Returns before creating the player or starting the timer, so the callback never
-            // fires for a null uri.
+            // Returns before creating the player or starting the timer; a null uri is reported as
+            // an error, so the caller does not wait for the callback.
             if (uri == null)
             {
+                SetState(MediaPlayerBase.PlayerState.Idle);
+                HandleOnError("No video uri");
                 return;
+            }
+
+            if (mediaPlayer != null)
+            {
+                mediaPlayer.Call("release");
+                mediaPlayer = null;
             }
 
             if (mediaPlayer == null)
             {
-                // Created once and reused; a repeated Prepare calls setDataSource again on the
-                // same instance.
+                // Created anew on each Prepare; a previous instance is released first.
                 mediaPlayer = new AndroidJavaObject("android/media/MediaPlayer");
                 SetSurface(mediaPlayer, videoParams.width, videoParams.height);
             }
 
             try
             {
+                preparedListener = new PreparedListener();
+                mediaPlayer.Call("setOnPreparedListener", preparedListener);
                 mediaPlayer.Call("setDataSource", uri);
                 mediaPlayer.Call("prepareAsync");
                 prepareCallback = callback;
@@ -66,18 +94,21 @@ namespace TaldeVik.MediaPlayer
             catch (System.Exception e)
             {
                 Debug.Log(e.Message);
-                // On failure the state drops back to Idle, but the timer below still runs and
-                // later reports Paused and prepared.
+                // On failure the state drops back to Idle and the timer below is not started.
                 SetState(MediaPlayerBase.PlayerState.Idle);
+                return;
             }
 
  
-			StartCoroutine (PrepareCoroutine ());
+			prepareRoutine = StartCoroutine (PrepareCoroutine ());
         }
 
 		private IEnumerator PrepareCoroutine() {
 
 			yield return new WaitForSeconds (MaxPrepareTime);
+
+			while (preparedListener != null && !preparedListener.prepared)
+				yield return null;
 
 			// Reports Paused instead of Playing because a prepared MediaPlayer waits for start.
 			SetState(MediaPlayerBase.PlayerState.Paused);
@@ -129,6 +160,11 @@ namespace TaldeVik.MediaPlayer
         public override void Stop()
         {
             base.Stop();
+            if (prepareRoutine != null)
+            {
+                StopCoroutine(prepareRoutine);
+                prepareRoutine = null;
+            }
             if (mediaPlayer != null)
             {
                 mediaPlayer.Call("stop");
@@ -143,7 +179,7 @@ namespace TaldeVik.MediaPlayer
 
 
         public override bool IsPlaying(){
-            return mediaPlayer.Call<bool>("isPlaying");
+            return mediaPlayer != null && mediaPlayer.Call<bool>("isPlaying");
         }
         public override void SetLooping(bool isLooping)
         {
@@ -155,11 +191,11 @@ namespace TaldeVik.MediaPlayer
         {
             // Android's MediaPlayer returns int milliseconds, widened to long for the shared
             // interface.
-            return mediaPlayer.Call<int>("getDuration");
+            return mediaPlayer != null ? mediaPlayer.Call<int>("getDuration") : 0;
         }
 
         public override long GetCurrentPosition(){
-            return mediaPlayer.Call<int>("getCurrentPosition");
+            return mediaPlayer != null ? mediaPlayer.Call<int>("getCurrentPosition") : 0;
         }
 
         public override void SeekTo(long position){
