@@ -63,6 +63,7 @@ namespace TaldeVik.MediaPlayer
             if (renderer.sharedMaterial == null || renderer.sharedMaterial.mainTexture == null)
             {
                 Debug.LogError("Can't GetNativeTexturePtr() for movie surface");
+                return;
             }
 
             mainTexture = renderer.sharedMaterial.mainTexture;
