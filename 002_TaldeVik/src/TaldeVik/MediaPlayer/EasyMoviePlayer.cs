@@ -48,12 +48,14 @@ namespace TaldeVik.MediaPlayer
         private SolveTor.VideoData videoParams;
         private long nextSeekPosition;
         private bool seekingRequested;
+        private bool isPaused;
 
         public override void Prepare(AudioSource[] ospSources, SolveTor.VideoData videoParams, TaldeVik.Security.AccountTokens tokens, System.Action callback)
         {
             base.Prepare(ospSources, videoParams, tokens, callback);
 
             isPrepared = false;
+            isPaused = false;
             this.videoParams = videoParams;
             prepareCallback = callback;
 
@@ -118,10 +120,10 @@ namespace TaldeVik.MediaPlayer
                             this.SetState(MediaPlayerBase.PlayerState.Paused);
                         }
                     }
-                } else
+                } else if (!isPaused)
                 {
-                    // Once prepared, state is overwritten every frame with Buffering or Playing,
-                    // which replaces a Paused state set elsewhere.
+                    // Once prepared and not paused, state is overwritten every frame with Buffering
+                    // or Playing.
                     this.SetState(mediaPlayer.IsBuffering ? MediaPlayerBase.PlayerState.Buffering : MediaPlayerBase.PlayerState.Playing);
                 }
 
@@ -141,6 +143,7 @@ namespace TaldeVik.MediaPlayer
             if (this.IsPrepared())
             {
                 this.mediaPlayer.Play();
+                isPaused = false;
                 this.SetState(MediaPlayerBase.PlayerState.Playing);
             }
         }
@@ -152,6 +155,7 @@ namespace TaldeVik.MediaPlayer
             if (this.IsPrepared())
             {
                 this.mediaPlayer.Pause();
+                isPaused = true;
                 this.SetState(MediaPlayerBase.PlayerState.Paused);
             }
         }
