@@ -41,7 +41,10 @@ namespace TaldeVik.MediaPlayer
 
         private void OnDestroy()
         {
-            Instance = null;
+            if (Instance == this)
+            {
+                Instance = null;
+            }
         }
 
         /// <summary>
