@@ -64,8 +64,9 @@ namespace TaldeVik.MediaPlayer
 
             }
 
-            // Subscribes on every Prepare with no matching unsubscribe here, so repeated Prepare
-            // calls add repeated ChangeFPS handlers.
+            // Any earlier handler is removed first, so repeated Prepare calls keep a single
+            // ChangeFPS handler.
+            FPSCalculator.onFPSChanged -= ChangeFPS;
             FPSCalculator.onFPSChanged += ChangeFPS;
 
             StartCoroutine(WaitForVideoLoadedCoroutine(videoURL, callback));
@@ -80,11 +81,13 @@ namespace TaldeVik.MediaPlayer
             // Waits one frame so the material and component set up above are in place before Load
             // runs.
             yield return null;
+            if (mpmp == null)
+                yield break;
 
             string uri = PathUtils.GetContentUriFromPath(videoURL);
             mpmp.Load(uri);
 
-            while (mpmp.IsLoading())
+            while (mpmp != null && mpmp.IsLoading())
             {
                 yield return null;
             }
@@ -92,6 +95,8 @@ namespace TaldeVik.MediaPlayer
             // One more frame after loading ends before the state moves to Paused and the caller is
             // told the player is ready.
             yield return null;
+            if (mpmp == null)
+                yield break;
 
             SetState(PlayerState.Paused);
             callback();
@@ -131,6 +136,7 @@ namespace TaldeVik.MediaPlayer
 
         public override void SetLooping(bool isLooping)
         {
+            base.SetLooping(isLooping);
             mpmp.looping = isLooping;
         }
 
@@ -181,6 +187,11 @@ namespace TaldeVik.MediaPlayer
         public override void SetVideoPlaybackRate (float playBackRate)
         {
             videoPlaybackRate = playBackRate;
+        }
+
+        void OnDestroy()
+        {
+            FPSCalculator.onFPSChanged -= ChangeFPS;
         }
 
         void ChangeFPS (float framerate)
