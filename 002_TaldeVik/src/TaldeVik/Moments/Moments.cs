@@ -115,6 +115,7 @@ namespace TaldeVik.Moments {
 
         private bool _add_notification;
         private bool autoplay;
+        private bool _refreshTimerStarted;
 
         private const string ANALYTICS_VOD_CATEGORY = "Moments";
 
@@ -163,8 +164,9 @@ namespace TaldeVik.Moments {
                 if (!string.IsNullOrEmpty(momentsJsonURL))
                 {
                     StartPersistentCoroutine(DownloadAndParseData());
-                    if (momentData.is_live)
+                    if (momentData.is_live && !_refreshTimerStarted)
                     {
+                        _refreshTimerStarted = true;
                         StartPersistentCoroutine(StartRefreshTimer(_refreshRate));
                     }
                 }
@@ -191,6 +193,7 @@ namespace TaldeVik.Moments {
 
             var downloadHandler = www.downloadHandler;
             momentData = downloadHandler.text;
+            www.Dispose();
 
             if (!string.IsNullOrEmpty(momentData))
             {
