@@ -10,6 +10,7 @@ namespace TaldeVik.Multiplayer.Customization
         private float originalWireOpacity;
         private float lastWireFlash;
         private float voiceEffect;
+        private float patternEffect;
 
         private bool hasCorrectedShader;
         
@@ -79,7 +80,7 @@ namespace TaldeVik.Multiplayer.Customization
         public void SetVoiceLevel(float voiceValue)
         {
             voiceEffect = Mathf.Lerp(0.82f, 0.89f, Mathf.InverseLerp(1f, 3f, voiceValue));
-            float effect = 0f;
+            float effect = patternEffect;
             if (voiceValue >= 0.01f)
             {
                 effect = Mathf.Lerp(0f, 0.8f, Mathf.InverseLerp(0f, 1f, voiceValue));
@@ -88,6 +89,7 @@ namespace TaldeVik.Multiplayer.Customization
             {
                 effect -= 0.001f;
             }
+            patternEffect = effect;
 
             if (modelRenderer != null)
             {
