@@ -43,7 +43,7 @@ namespace TaldeVik.Multiplayer.Customization
             if (randomizeColor)
             {
                 var colors = collectionsData[0].colors;
-                var randomColorIndex = Mathf.FloorToInt(colors.Length * UnityEngine.Random.value);
+                var randomColorIndex = UnityEngine.Random.Range(0, colors.Length);
                 livatarCustomizationData.color = colors[randomColorIndex];
             }
             
