@@ -35,6 +35,7 @@ namespace TaldeVik.Multiplayer.Customization
         void LoadAssetBundles(CustomizationDatabase database, Action callback)
         {
             int totalBundles = database.collectionsData.Count;
+            if (totalBundles == 0) { callback(); return; }
             int bundlesLoaded = 0;
             Action iterateBundleCount = () =>
             {
@@ -100,8 +101,8 @@ namespace TaldeVik.Multiplayer.Customization
                     return "Default Duck";
                 }
                 else {
-                    int adjIndex = Mathf.FloorToInt(nameData.possibleAdjectives.Length * UnityEngine.Random.value);
-                    int nounIndex = Mathf.FloorToInt(nameData.possibleNouns.Length * UnityEngine.Random.value);
+                    int adjIndex = UnityEngine.Random.Range(0, nameData.possibleAdjectives.Length);
+                    int nounIndex = UnityEngine.Random.Range(0, nameData.possibleNouns.Length);
                     return nameData.possibleAdjectives[adjIndex] + " " + nameData.possibleNouns[nounIndex];
                 }
             });
