@@ -59,6 +59,17 @@ namespace TaldeVik.Tests.Multiplayer
             Assert.Equal(chosenModel, Published().model.selectionID);
             Assert.True(Until(() => Other.Callbacks.Any(c => c.Key == "OnPhotonPlayerPropertiesChanged" && ((PhotonPlayer)((object[])c.Value)[0]).IsLocal)));
 
+            // The next model, then cancel: opened again and saved, the saved model is still the chosen one.
+            state.SetActive(true);
+            Find(menu, "ModelSelector/Right").onClick.Invoke();
+            var otherModel = chosenModel == "model-1" ? "model-2" : "model-1";
+            Assert.True(Until(() => ShownModel(menu) == otherModel + "(Clone)"));
+            Find(menu, "Cancel").onClick.Invoke();
+            state.SetActive(true);
+            Find(menu, "Save").onClick.Invoke();
+            saved = profile.customizationBroadcaster.ToObservableValue();
+            Assert.Equal(chosenModel, saved.model.selectionID);
+
             // Randomize, then cancel: the saved look stays, and the editor's avatar goes back to it.
             state.SetActive(true);
             Find(menu, "Randomize").onClick.Invoke();

@@ -139,7 +139,7 @@ namespace TaldeVik.Multiplayer.Customization
                 currentLivatarData.model = guiElements.modelSelector.Randomize();
                 currentLivatarData.hat = guiElements.hatSelector.Randomize();
                 currentLivatarData.logo = guiElements.logoSelector.Randomize();
-                currentLivatarData.color = buttonColors[Mathf.FloorToInt(buttonColors.Length * UnityEngine.Random.value)];
+                currentLivatarData.color = buttonColors[UnityEngine.Random.Range(0, buttonColors.Length)];
                 if (!hasSocialData) {
                     customizationManager.GenerateRandomName().First().Subscribe((randomName) =>
                     {
@@ -223,7 +223,8 @@ namespace TaldeVik.Multiplayer.Customization
 
         public void Cancel()
         {
-            livatarBuilder.Refresh(currentCustomizationData);
+            if (currentCustomizationData != null)
+                ApplyCustomizationData(currentCustomizationData);
             double secondsWatching = Time.realtimeSinceStartup - startCustomizationTimestamp;
             analytics.LogEvent_AvatarCustomizationExited(secondsWatching, "CancelButton");
         }
