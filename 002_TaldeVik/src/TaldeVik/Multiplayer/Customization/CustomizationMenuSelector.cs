@@ -165,7 +165,7 @@ namespace TaldeVik.Multiplayer.Customization
 
         public LivatarCustomizationID Randomize()
         {
-            int index = Mathf.FloorToInt(UnityEngine.Random.value * ids.Length);
+            int index = UnityEngine.Random.Range(0, ids.Length);
             Refresh(index);
             return ids[index];
         }
@@ -221,6 +221,7 @@ namespace TaldeVik.Multiplayer.Customization
                 yield return null;
             }
             loadedImages[index] = loader.texture;
+            loader.Dispose();
         }
 
         public void OnSwipe(VrEventData eventData)
