@@ -118,6 +118,11 @@ namespace TaldeVik.Multiplayer.Customization
         {
             Clear();
             var modelReferences = Refresh(newData);
+            if (modelReferences == null)
+            {
+                Clear();
+                return;
+            }
             selfieCameraObject = selfieCameraObject ?? GameObject.Instantiate(selfieCameraPrefab);
             selfieCameraObject.transform.parent = modelReferences.selfieCameraPin;
             selfieCameraObject.transform.localPosition = selfieCameraObject.transform.localEulerAngles = Vector3.zero;
@@ -149,6 +154,7 @@ namespace TaldeVik.Multiplayer.Customization
             {
                 GameObject.DestroyImmediate(currentModelRoot);
             }
+            currentModelReferences = null;
 
             initialized = false;
         }
@@ -196,9 +202,9 @@ namespace TaldeVik.Multiplayer.Customization
                 try
                 {
                     shaderController.UpdateLogo(loadedAsset as Texture2D);
+                    currentCustomizationData.logo = newData.logo;
                 }
-                catch (Exception e) { Console.WriteLine(e); }
-                currentCustomizationData.logo = newData.logo;
+                catch (Exception e) { Debug.LogException(e); }
             }
         }
 
@@ -221,7 +227,11 @@ namespace TaldeVik.Multiplayer.Customization
             if (!initialized || !currentCustomizationData.model.ValueEquals(newData.model))
             {
                 UnityEngine.Object loadedAsset;
-                customizationManager.TryLoadAsset(newData.model, out loadedAsset);
+                if (!customizationManager.TryLoadAsset(newData.model, out loadedAsset) || loadedAsset == null)
+                {
+                    Debug.LogError("Could not load model: " + newData.model);
+                    return;
+                }
                 GameObject newModelRoot = (GameObject)Instantiate(loadedAsset);
                 if (currentHat != null)
                 {
