@@ -243,7 +243,9 @@ namespace TaldeVik.Multiplayer
 				_cancelFriendRequestButton.gameObject.SetActive(friendRequestPending && !isFriendRequestSender);
 				_unfriendButton.gameObject.SetActive(socialManager.CanUnfriend(_user.Id) && !roomInvitePending && !friendRequestPending);
 				_joinButton.gameObject.SetActive(connected && !friendRequestPending && !roomInvitePending); 
-				_inviteButton.gameObject.SetActive(connected && !friendRequestPending && !roomInvitePending);
+				bool alreadyInvited = socialManager.UserAlreadyInvitedToRoom(_user.Id);
+				_inviteButton.gameObject.SetActive(connected && !friendRequestPending && !roomInvitePending && !alreadyInvited);
+				_inviteSentButton.gameObject.SetActive(connected && !friendRequestPending && !roomInvitePending && alreadyInvited);
 			}
 		}
 
