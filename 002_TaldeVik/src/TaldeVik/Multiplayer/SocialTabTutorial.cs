@@ -183,6 +183,12 @@ namespace TaldeVik.Multiplayer
 
         private void HandleTutorialDataLoaded(SocialTabTutorialData data)
         {
+            if (data == null || data.tutorialImages == null || data.tutorialImages.Length == 0)
+            {
+                HandleTutorialLoadFailed(new Exception("Tutorial image list is empty"));
+                return;
+            }
+
             tutorialImageList = data.tutorialImages;
 
             InitializeTutorialPages();
@@ -295,6 +301,7 @@ namespace TaldeVik.Multiplayer
 
                 analytics.LogEvent_SocialTabTutorialPageFlipped(oldPage, timeBetweenSwipes);
                 oldPage = pageNo;
+                currentPageStartTime = Time.time;
 
             }
 
