@@ -32,7 +32,7 @@ namespace TaldeVik
 			if (environmentProvider == null)
 				return;
 
-			environmentProvider.CurrentContent.Subscribe(_ => { HandleReachability(networkState.Reachability.Value); });
+			environmentProvider.CurrentContent.TakeUntilDestroy(this).Subscribe(_ => { HandleReachability(networkState.Reachability.Value); });
 		}
 
 		void Start()
