@@ -72,9 +72,9 @@ namespace TaldeVik.Notifications
                 .SelectMany(view => 
                 {
                     return 
-                        Observable.FromCoroutine(() => ShowThenHideSequence(view, timeout))
-                        .DoOnCompleted(onComplete);
-                });
+                        Observable.FromCoroutine(() => ShowThenHideSequence(view, timeout));
+                })
+                .DoOnCompleted(onComplete);
         }
 
         IEnumerator ShowThenHideSequence(INotificationView view, TimeSpan timeout)
