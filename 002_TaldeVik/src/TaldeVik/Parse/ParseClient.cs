@@ -125,7 +125,7 @@ namespace TaldeVik.Parse
             var installationCache = PlayerPrefs.GetString(ParseInstallationCache);
             if (!string.IsNullOrEmpty(installationCache))
                 return Observable.Return(JsonUtility.FromJson<Installation>(installationCache));
-            return CreateInstallation();
+            return CreateInstallation().Where(installation => installation != null);
         }
 
         private IObservable<bool> SubscribeAndCallsigns(List<Subscription> subscriptions, List<string> callsigns, Installation installation)
@@ -204,6 +204,8 @@ namespace TaldeVik.Parse
             var response = GetResponse<User, ParseResponse>("POST", "users", user);
             return response.Select(parseResponse =>
             {
+                if (parseResponse == null)
+                    return null;
                 var objectId = parseResponse.objectId;
                 var sessionToken = parseResponse.sessionToken;
                 // Both values are required before anything is stored. Otherwise null is returned,
@@ -269,6 +271,8 @@ namespace TaldeVik.Parse
             var response = GetResponse<Installation, ParseResponse>("POST", "classes/_Installation", installation);
             return response.Select(parseResponse =>
             {
+                if (parseResponse == null)
+                    return null;
                 installation.objectId = parseResponse.objectId;
 
                 if (!string.IsNullOrEmpty(installation.objectId))
@@ -316,6 +320,8 @@ namespace TaldeVik.Parse
                 // installation, so the next GetCurrentInstallation returns the merged lists.
                 return response.Select(parseResponse =>
                 {
+                    if (parseResponse == null)
+                        return false;
                     PlayerPrefs.SetString(ParseInstallationCache, JsonUtility.ToJson(installation));
                     return true;
                 });
@@ -422,7 +428,8 @@ namespace TaldeVik.Parse
                        Where(operation => operation.isDone).
                        First().
                        Select(_ => putUwr.downloadHandler.text).
-                       Select(JsonUtility.FromJson<TResponse>);
+                       Select(JsonUtility.FromJson<TResponse>).
+                       Finally(() => putUwr.Dispose());
             }
             else
             {
