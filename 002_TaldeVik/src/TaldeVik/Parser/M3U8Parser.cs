@@ -13,6 +13,26 @@ namespace TaldeVik.Parser
 
     public static class M3U8Parser
     {
+        private static List<string> SplitAttributes(string s)
+        {
+            var result = new List<string>();
+            bool inQuotes = false;
+            int start = 0;
+            for (int j = 0; j < s.Length; j++)
+            {
+                if (s[j] == '"')
+                {
+                    inQuotes = !inQuotes;
+                }
+                else if (s[j] == ',' && !inQuotes)
+                {
+                    result.Add(s.Substring(start, j - start));
+                    start = j + 1;
+                }
+            }
+            result.Add(s.Substring(start));
+            return result;
+        }
 
         public static List<M3U8Media> Parse(string data)
         {
@@ -38,7 +58,7 @@ namespace TaldeVik.Parser
                 {
                     string line = lines[i];
 
-                    if (line.StartsWith("#EXT-X-MEDIA"))
+                    if (line.StartsWith("#EXT-X-MEDIA:"))
                     {
                         string mediaInfo = line.Substring("#EXT-X-MEDIA:".Length);
                         addMedia = true;
@@ -46,10 +66,10 @@ namespace TaldeVik.Parser
                         // Each of these entries are added in [{KEY}={VALUE}] XML like way, meaning
                         //		the line begins with an identifier and all things following the identifier
                         //		are split by ',' where the left is the key and the right is the value.
-                        var parts = mediaInfo.Split(',');
+                        var parts = SplitAttributes(mediaInfo);
                         foreach (var part in parts)
                         {
-                            var keyValue = part.Split('=');
+                            var keyValue = part.Split(new[] { '=' }, 2);
                             if (keyValue.Any())
                             {
                                 string type = keyValue[0];
