@@ -53,7 +53,7 @@ namespace TaldeVik.ReactiveStores
             .Select(reducer =>
             {
                 return _state = reducer.ApplyReducer(_state, action);
-            });
+            }).ToList();
 
             if (!x.Any())
             {
