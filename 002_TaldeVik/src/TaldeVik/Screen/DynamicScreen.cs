@@ -278,12 +278,14 @@ namespace TaldeVik.Screen
                 videoUiParentSignal.Fire(VideoUIPin);
                 screenTriggerParentSignal.Fire(ScreenTriggerPin);
 
+                if (pauseStream != null)
+                    pauseStream.Dispose();
                 pauseStream =
                     Observable.EveryApplicationPause().Do((paused) => 
                     {
                         if (environmentProvider.CurrentContentVideo.Value.Videos.FirstOrDefault().isLive)
                         {
-                            if (!paused)
+                            if (paused)
                             {
                                 mediaPlayer.Control.Pause();
                             }
