@@ -27,7 +27,10 @@ namespace TaldeVik.Screen
 
         public void Play(ContentVideo contentVideo)
         {
-            string videoUrl = contentVideo.Videos.FirstOrDefault()?.uri;
+            string videoUrl = contentVideo.Videos?.FirstOrDefault()?.uri;
+
+            if (string.IsNullOrEmpty(videoUrl))
+                return;
 
             MediaPlayerUtils.PrepareMediaPlayer(contentVideo.TokenType, authorizationService, ref mediaPlayer, ref videoUrl);
 
