@@ -46,8 +46,14 @@ namespace TaldeVik
             });
         }
 
+        private void OnDestroy()
+        {
+            updateDisposable?.Dispose();
+        }
+
         public void OnPointerUp(PointerEventData eventData)
         {
+            updateDisposable?.Dispose();
             
         }
     }
