@@ -108,8 +108,7 @@ namespace TaldeVik.Seating
             {
                 GameObject furniturePrefab = null;
 
-                // Only Single and Double pins are given a prefab; any other type leaves
-                // furniturePrefab null.
+                // Only Single and Double pins are given a prefab; any other type is skipped.
                 switch (furnitures[i].FurnitureType)
                 {
                     case Furniture.Type.Single:
@@ -125,7 +124,7 @@ namespace TaldeVik.Seating
 
                     default:
                         {
-                            break;
+                            continue;
                         }
                 }
 
