@@ -62,11 +62,12 @@ namespace TaldeVik.Security
                 isAuthorized.Value = true;
 
                 expiresAt = DateTime.Parse(accountTokens.akamai.expiresAt);
+                expirationDisposable?.Dispose();
                 expirationDisposable = Observable.Interval(expiresAt - DateTime.Now)
                                                 .First()
                                                 .Subscribe(_ => { isAuthorized.Value = false; });
 
-            });
+            }, ex => Debug.LogException(ex));
         }
 
         public void Dispose()
