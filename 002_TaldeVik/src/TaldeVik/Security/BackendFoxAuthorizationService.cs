@@ -66,6 +66,8 @@ namespace TaldeVik.Security
                 {
                     expiresAt = DateTime.Parse(accountTokens.zentatia_epg.expiresAt);
                     token.Value = accountTokens.zentatia_epg.token;
+                    isAuthorized.Value = true;
+                    expirationDisposable?.Dispose();
                     expirationDisposable = Observable.Interval(expiresAt - DateTime.Now).First().Subscribe(_ =>
                     {
                         isAuthorized.Value = false;
