@@ -39,13 +39,21 @@ namespace Taldevik.Series
             dispose = ObservableWWW.Get(finalUrl.url1)
                                           .TakeUntilDestroy(this)
                                           .Select(JsonUtility.FromJson<RGMatchDataClass>)
-                                          .CatchIgnore((System.Exception ex) => { Debug.Log("Error exception" + ex.Message); })
+                                          .CatchIgnore((System.Exception ex) =>
+                                          {
+                                              Debug.Log("Error exception" + ex.Message);
+                                              Clear();
+                                              gameCategorySelected.loader.SetActive(false);
+                                              gameCategorySelected.root.SetActive(true);
+                                          })
                                           .Subscribe(SetItemData);
         }
 
         public void SetItemData(RGMatchDataClass data)
         {
             Clear();
+            gameCategorySelected.loader.SetActive(false);
+            gameCategorySelected.root.SetActive(true);
             if (data.teams.Length < 2)
             {
                 return;
@@ -73,9 +81,6 @@ namespace Taldevik.Series
             {
                 winner.Receive(data.teams[1]);
             }
-
-            gameCategorySelected.loader.SetActive(false);
-            gameCategorySelected.root.SetActive(true);
         }
 
         public RectTransform RectTransform => transform as RectTransform;
