@@ -57,6 +57,8 @@ namespace Taldevik.Series
         {
             if (data.teams.Length < 2)
             {
+                gameCategorySelected.loader.SetActive(false);
+                gameCategorySelected.root.SetActive(true);
                 return;
             }
             ClearMatch2Data();
@@ -133,7 +135,12 @@ namespace Taldevik.Series
 
             disposeUrl2 = UniRx.Observable.Select(UniRx.ObservableWWW.Get(matchUrl.url2), UnityEngine.JsonUtility.FromJson<RGMatchDataClass>).
                 TakeUntilDestroy(this).
-                CatchIgnore((Exception ex) => { UnityEngine.Debug.Log("Error exception" + ex.Message); }).
+                CatchIgnore((Exception ex) =>
+                {
+                    UnityEngine.Debug.Log("Error exception" + ex.Message);
+                    gameCategorySelected.loader.SetActive(false);
+                    gameCategorySelected.root.SetActive(true);
+                }).
                 Subscribe(SetMatch2Data);
         }
     }
