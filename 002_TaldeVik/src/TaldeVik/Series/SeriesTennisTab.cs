@@ -27,9 +27,9 @@ namespace Taldevik.Series
                 var tennisGameData = (SolveTor.TennisGameData)data.game;
                 Debug.Log(tennisGameData.tournamentUrl);
                 return TaldeVik.Utils.FetchUtils<RGTournamentData>.Fetch(tennisGameData.tournamentUrl)
-                .TakeUntil(applicationState.CurrentGame.Where(currentGame => currentGame != data));
+                .TakeUntil(applicationState.CurrentGame.Where(currentGame => currentGame != data))
+                .CatchIgnore((Exception ex) => { Debug.Log("Exception in parsing and downloading " + ex.Message);  });
             })
-            .CatchIgnore((Exception ex) => { Debug.Log("Exception in parsing and downloading " + ex.Message);  })
             .Subscribe(data => 
             {
                 gameCategorySelected.ReceiveCategory(data.draws);
