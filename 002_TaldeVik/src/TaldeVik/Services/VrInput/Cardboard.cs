@@ -36,6 +36,7 @@ namespace TaldeVik.Services.VrInput
 		/// OnEnable.
 		/// </summary>
 		private const float DoubleTabTimeSpan = 250.0f;
+		private IDisposable doubleTapSubscription;
 
 		public HeadsetType Type
 		{
@@ -146,9 +147,9 @@ namespace TaldeVik.Services.VrInput
 				RecenterMagicWindow();
 			}
 
-			// Every call adds another handler, so after Activate has run twice, one scene load
-			// triggers Recenter twice.
-			SceneManager.sceneLoaded += (UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode) => { Recenter(); };
+			// The handler is removed before it is added, so one scene load triggers Recenter once.
+			SceneManager.sceneLoaded -= OnSceneLoaded;
+			SceneManager.sceneLoaded += OnSceneLoaded;
 
 			// The device loads only when VR is first entered. isVRInit becomes true only inside
 			// the load callback, so until then XR is not toggled below.
@@ -188,13 +189,32 @@ namespace TaldeVik.Services.VrInput
 			// Taps are buffered until 250 ms pass with no new tap. For example, taps at 0 ms and
 			// 200 ms are emitted together at about 450 ms as two items, which triggers Recenter,
 			// while a single tap is dropped.
-			tapStream.Buffer(tapStream.Throttle(TimeSpan.FromMilliseconds(DoubleTabTimeSpan)))
+			doubleTapSubscription = tapStream.Buffer(tapStream.Throttle(TimeSpan.FromMilliseconds(DoubleTabTimeSpan)))
 					 .Where(xs => xs.Count >= 2)
 					 .Subscribe(xs =>
 			                {
                                 Recenter();
 			                })
 					 .AddTo(gameObject);
+		}
+
+		public void OnDisable()
+		{
+			if (doubleTapSubscription != null)
+			{
+				doubleTapSubscription.Dispose();
+				doubleTapSubscription = null;
+			}
+		}
+
+		private void OnDestroy()
+		{
+			SceneManager.sceneLoaded -= OnSceneLoaded;
+		}
+
+		private void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode)
+		{
+			Recenter();
 		}
 
 		private Quaternion GetRotatedForward()
