@@ -82,8 +82,9 @@ namespace TaldeVik.Services.VrInput
 
 		public void Activate()
 		{
-			// Every Activate call adds another scene-load handler.
-			SceneManager.sceneLoaded += (UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode) => { Recenter(); };
+			// Activate keeps a single scene-load handler registered.
+			SceneManager.sceneLoaded -= OnSceneLoaded;
+			SceneManager.sceneLoaded += OnSceneLoaded;
 
 			// XR is enabled and the view recentered only when the load callback runs.
 			DeviceUtils.LoadDevice(DeviceName, () =>
@@ -95,6 +96,16 @@ namespace TaldeVik.Services.VrInput
 
 		public void Deactivate()
 		{
+		}
+
+		private void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode)
+		{
+			Recenter();
+		}
+
+		private void OnDestroy()
+		{
+			SceneManager.sceneLoaded -= OnSceneLoaded;
 		}
 	}
 }
