@@ -84,8 +84,9 @@ namespace TaldeVik.Services.VrInput
 
 		public void Activate()
 		{
-			// Every Activate call adds another scene-load handler.
-			SceneManager.sceneLoaded += (UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode) => { Recenter(); };
+			// Activate keeps a single scene-load handler registered.
+			SceneManager.sceneLoaded -= OnSceneLoaded;
+			SceneManager.sceneLoaded += OnSceneLoaded;
 
 			DeviceUtils.LoadDevice(DeviceName, () =>
 			{
@@ -96,6 +97,17 @@ namespace TaldeVik.Services.VrInput
 
 		public void Deactivate()
 		{
+			SceneManager.sceneLoaded -= OnSceneLoaded;
+		}
+
+		private void OnDestroy()
+		{
+			SceneManager.sceneLoaded -= OnSceneLoaded;
+		}
+
+		private void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode)
+		{
+			Recenter();
 		}
 	}
 }
