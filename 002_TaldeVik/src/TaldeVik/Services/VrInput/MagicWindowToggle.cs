@@ -53,7 +53,13 @@ namespace TaldeVik.Services.VrInput
                 .TakeUntilDestroy(this)
                 .CombineLatest(screenState.IsTransitioning,
                     (isFullScreen, isTransitioning) => !isFullScreen && !isTransitioning)
+                .TakeUntilDestroy(this)
                 .Subscribe(ToggleVisibility);
+        }
+
+        void OnDestroy()
+        {
+            SceneManager.sceneLoaded -= OnSceneLoaded;
         }
 
         private void OnSceneLoaded(Scene scene, LoadSceneMode loadSceneMode)
