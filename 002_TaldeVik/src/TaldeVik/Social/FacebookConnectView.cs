@@ -76,7 +76,7 @@ namespace TaldeVik.Social
             else
             {
                 SetToDefaultMessage();
-				if(!e.Result.Cancelled)
+				if(e.Result == null || !e.Result.Cancelled)
 				{
 					var notification = new Notification(NotificationViewType.MainConsoleNotificationBar);
 					notification.Title = LorraRex.LocManager.LocalizeString("W95TRLL67P");
