@@ -333,10 +333,17 @@ namespace TaldeVik.Social
                 // Reads the access_token query value from the redirect URI; FirstOrDefault does
                 // not throw when that key is absent.
                 facebookAccessToken = queries.FirstOrDefault(args => args.Key == "access_token").Value;
+                if (string.IsNullOrEmpty(facebookAccessToken))
+                {
+                    Debug.LogWarning("[Facebook] No access token in web login response");
+                    webView.Close();
+                    EventManager.Raise(Events.RECEIVED_LOGIN_RESPONSE_FROM_FB, null, new FacebookLoginResponseEventArgs(false, null));
+                    return;
+                }
                 SetAccessToken(facebookAccessToken);
                 socialManager.SendLoginData(fbSessionsURL, facebookAccessToken);
 
-                // Closes the view only after the token has been handed to SocialManager.
+                // With a token, closes the view only after the token has been handed to SocialManager.
                 webView.Close();
             });
 
