@@ -49,6 +49,7 @@ namespace TaldeVik.Social
 			}
 			
 			disposable = Observable.EveryUpdate()
+				.TakeUntilDestroy(this)
 				.Where(_ => currentItem != null)
 				.Where(_ => IsScrolling)
 				.Subscribe(_ =>
