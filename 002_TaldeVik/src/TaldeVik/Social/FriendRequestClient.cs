@@ -27,13 +27,14 @@ namespace TaldeVik.Social
 
         private readonly IP2PClient p2pManager;
         private readonly IRestClient restClient;
+        private readonly IDisposable privateMessageSubscription;
 
         public FriendRequestClient(IP2PClient p2p, IRestClient restClient)
         {
             p2pManager = p2p;
             this.restClient = restClient;
 
-            p2pManager.OnPrivateMessage().Subscribe(message =>
+            privateMessageSubscription = p2pManager.OnPrivateMessage().Subscribe(message =>
             {
                 if (message.header == FriendRequestHeader)
                 {
@@ -105,9 +106,10 @@ namespace TaldeVik.Social
                 {"Authorization", "Bearer " + MultiplayerWebRequestManager.socialLoginToken}
             };
             var request = restClient.Post(targetUrl, form, headers)
-                .CatchIgnore((WWWErrorException ex) =>
+                .Catch((WWWErrorException ex) =>
                 {
                     Debug.LogError(ex.RawErrorMessage);
+                    return Observable.Throw<string>(ex);
                 });
             var response = request.Select(JsonUtility.FromJson<FriendRequestObject>);
 
@@ -200,6 +202,7 @@ namespace TaldeVik.Social
 
         public void Dispose()
         {
+            privateMessageSubscription.Dispose();
         }
     }
 
