@@ -46,7 +46,7 @@ namespace TaldeVik.Social.Matchmaking
         {
             try
             {
-                var returnCode = (int) codeAndMsg[0];
+                var returnCode = Convert.ToInt32(codeAndMsg[0]);
                 var debugMessage = (string) codeAndMsg[1];
 
                 Debug.LogError(string.Format("{0} Failed to create a room: {1} {2}", DebugTag, returnCode, debugMessage));
