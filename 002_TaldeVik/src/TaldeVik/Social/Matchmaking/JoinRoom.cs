@@ -24,7 +24,7 @@ namespace TaldeVik.Social.Matchmaking
         {
             try
             {
-                int errorCode = (int)codeAndMsg[0];
+                int errorCode = Convert.ToInt32(codeAndMsg[0]);
                 string errorMessage = (string)codeAndMsg[1];
                 Debug.LogError($"[JoinRoom] Join Room Error {errorCode}: {errorMessage}");
                 if (errorCode == ErrorCode.GameFull)
