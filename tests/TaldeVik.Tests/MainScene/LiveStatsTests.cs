@@ -72,6 +72,21 @@ namespace TaldeVik.Tests.MainScene
         }
 
         [Fact]
+        public void AVersionWhoseStatsFailToDownloadIsFetchedAgainAtTheNextPoll()
+        {
+            Open(Final);
+            Assert.True(Until(() => Stats.currentVersion == "1" && Stats.StatsList.Value != null));
+
+            PostVersion("2", "missing");
+            Wait(3f);
+            Assert.Equal("1", Stats.currentVersion);
+
+            PostVersion("2", "2");
+            Assert.True(Until(() => Stats.currentVersion == "2"));
+            Assert.True(Until(() => Shown(Object.FindObjectOfType<SoccerLiveStatsTabV2>()) == "1-1 55%/45%"));
+        }
+
+        [Fact]
         public void AnUnchangedVersionFetchesNoStatsAndAReopenedTabPollsAgain()
         {
             Open(Final);

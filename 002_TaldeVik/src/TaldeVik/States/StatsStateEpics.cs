@@ -36,11 +36,16 @@ namespace TaldeVik.States
                 .Do(a => isFetching = false)
                 .Where(statsVersion => statsVersion.version != state.currentVersion)
                 .SelectMany(statsVersion => 
-                    Observable.Concat<IAction>(
-                        Observable.Return(new SetCurrentVersion(statsVersion.version)),
-                        StatsHelpers.GetStats(statsVersion)
-                            .Select(stats => new RefreshStats(stats.stats))
-                    )
+                    StatsHelpers.GetStats(statsVersion)
+                        .SelectMany(stats => Observable.Concat<IAction>(
+                            Observable.Return(new SetCurrentVersion(statsVersion.version)),
+                            Observable.Return(new RefreshStats(stats.stats))
+                        ))
+                    .Catch<IAction, Exception>(e =>
+                    {
+                        Debug.LogException(e);
+                        return Observable.Empty<IAction>();
+                    })
                 );
         }
     }
