@@ -71,11 +71,12 @@ namespace TaldeVik.Tabs.Angles
                 {
                     anglesURL = game.urls.FirstOrDefault(urlAsset => urlAsset.rel == "angles-tab")?.href;
                 })
-                .SelectMany(game => HandleDatabaseLoaded())
+                .Select(game => HandleDatabaseLoaded()
                 .Do(a => {
                     refreshRate = a.refreshRate;
                 })
-                .SelectMany(tuple => refreshRate == DONT_REFRESH ? Observable.Timer(TimeSpan.FromSeconds(0)) : Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(refreshRate)), (t, _) => t)
+                .SelectMany(tuple => refreshRate == DONT_REFRESH ? Observable.Timer(TimeSpan.FromSeconds(0)) : Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(refreshRate)), (t, _) => t))
+                .Switch()
                 .SelectMany(game => HandleDatabaseLoaded())                
                 .Subscribe(game => {
                     _newAngleSet = game;
