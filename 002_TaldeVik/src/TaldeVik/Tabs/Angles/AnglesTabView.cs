@@ -182,6 +182,7 @@ namespace TaldeVik.Tabs.Angles
                     Destroy(item.Value.gameObject);
 
                 povPinList.Clear();
+                currentActiveId = "-1";
             }
             else
                 povPinList = new Dictionary<string, AnglesTabPOV>();
