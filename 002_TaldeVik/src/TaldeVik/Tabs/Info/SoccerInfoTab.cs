@@ -50,6 +50,8 @@ namespace TaldeVik.Tabs.Info
 		[Inject] private Store store;
 		[Inject] private StatsState statsState;
 
+		private IDisposable currentGameSubscription;
+
 		private const string homeTeamFlagId = "country-flag-home";
 		private const string awayTeamFlagId = "country-flag-away";
 		
@@ -85,7 +87,8 @@ namespace TaldeVik.Tabs.Info
 
 			SoccerGameData gameDatabase = (SoccerGameData)gameData;
 
-			applicationState.CurrentGame.Where(game => game != null)
+			currentGameSubscription?.Dispose();
+			currentGameSubscription = applicationState.CurrentGame.Where(game => game != null)
 				.TakeUntilDestroy(this)
 				.SelectMany(game => contentRepository.Find(new ContentIdSpec(game.game.id)))
 				.Where(game => game != null && game.image_assets != null)
