@@ -58,10 +58,12 @@ namespace TaldeVik.Tabs.ProgramTab
                 .TakeUntilDestroy(this)
                 .Select(game => game.urls.FirstOrDefault(urlAsset => urlAsset.rel == "olympic-competition")?.href)
                 .Where(url => !string.IsNullOrEmpty(url))
+                .Do(url => programTabState.Loading.Value = true)
                 .SelectMany(url => FetchUtils<ProgramTabData>.Fetch(url, null))
-                .Do(x => programTabState.Loading.Value = true)
+                .Do(x => programTabState.Loading.Value = false)
                 .CatchIgnore((System.Exception err) =>
                 { 
+                    programTabState.Loading.Value = false;
                     DownloadError(err.Message);
                 })
                 .Where(data => data != null)
@@ -83,7 +85,8 @@ namespace TaldeVik.Tabs.ProgramTab
             programTabState.Url
                 .TakeUntilDestroy(this)
                 .Where(url => url != null)
-                .SelectMany(url => programtabeventjson.LoadPage(url))
+                .Select(url => programtabeventjson.LoadPage(url))
+                .Switch()
                 .TakeUntilDestroy(this)
                 .Subscribe(data =>
                 {
