@@ -40,7 +40,7 @@ namespace TaldeVik.Tabs.ProgramTab
 
             string startsAt = item.starts_at.ToString();
             int hourDigit = Int32.Parse(startsAt.Substring(11, 2));
-            string hour = hourDigit + ":" + startsAt.Substring(14, 2) + " AM";
+            string hour = (hourDigit == 0 ? 12 : hourDigit) + ":" + startsAt.Substring(14, 2) + " AM";
             if (hourDigit >= 12)
             {
                 if (hourDigit > 12)
