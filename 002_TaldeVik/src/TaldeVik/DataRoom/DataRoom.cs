@@ -26,11 +26,11 @@ namespace TaldeVik.DataRoom
 				.TakeUntilDestroy(this)
 				.Select(game => game.urls?.FirstOrDefault(urlAsset => urlAsset.rel == "data-room-url")?.href)
 				.Where(url => !string.IsNullOrEmpty(url))
-				.SelectMany(url => FetchUtils<ElementData>.Fetch(url))
-				.CatchIgnore((System.Exception ex) =>
-				{
-					Debug.Log("Exception " + ex.Message);
-				})
+				.SelectMany(url => FetchUtils<ElementData>.Fetch(url)
+					.CatchIgnore((System.Exception ex) =>
+					{
+						Debug.Log("Exception " + ex.Message);
+					}))
 				.Where(data => data != null)
 				.Subscribe(data => {
 					dataList = new List<Results>();

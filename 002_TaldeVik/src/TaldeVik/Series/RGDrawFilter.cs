@@ -30,7 +30,8 @@ namespace Taldevik.Series
                           .TakeUntilDestroy(this)
                           .SelectMany(data => { gameCategorySelected.loader.SetActive(true);
                                                 gameCategorySelected.root.SetActive(false);
-                                                return FetchUtils<RGDrawDataClass>.Fetch(data).TakeUntil(rgDrawTabState.CurrentFormatUrl.Where(url => url != data)); })
+                                                return FetchUtils<RGDrawDataClass>.Fetch(data).TakeUntil(rgDrawTabState.CurrentFormatUrl.Where(url => url != data))
+                                                       .CatchIgnore((System.Exception ex) => { Debug.Log("Exception in parsing and downloading " + ex.Message); }); })
                           .Subscribe(data =>
                                      {
                                          rgDrawDataClass = data;

@@ -59,13 +59,13 @@ namespace TaldeVik.Tabs.ProgramTab
                 .Select(game => game.urls.FirstOrDefault(urlAsset => urlAsset.rel == "olympic-competition")?.href)
                 .Where(url => !string.IsNullOrEmpty(url))
                 .Do(url => programTabState.Loading.Value = true)
-                .SelectMany(url => FetchUtils<ProgramTabData>.Fetch(url, null))
+                .SelectMany(url => FetchUtils<ProgramTabData>.Fetch(url, null)
+                    .CatchIgnore((System.Exception err) =>
+                    { 
+                        programTabState.Loading.Value = false;
+                        DownloadError(err.Message);
+                    }))
                 .Do(x => programTabState.Loading.Value = false)
-                .CatchIgnore((System.Exception err) =>
-                { 
-                    programTabState.Loading.Value = false;
-                    DownloadError(err.Message);
-                })
                 .Where(data => data != null)
                 .Subscribe(data =>
                 {
