@@ -38,6 +38,12 @@ namespace Taldevik.Series
 
             match1Team1.Receive(data.teams[0], data.winner_id);
             match1Team2.Receive(data.teams[1], data.winner_id);
+
+            if (data.scores.Length < 2)
+            {
+                return;
+            }
+
             match1Score1.SetData(data.scores[0]);
             match1Score2.SetData(data.scores[1]);
             match1TieBreaker1.SetData(data.scores[0]);
@@ -65,6 +71,14 @@ namespace Taldevik.Series
 
             match2Team1.Receive(data.teams[0], data.winner_id);
             match2Team2.Receive(data.teams[1], data.winner_id);
+
+            if (data.scores.Length < 2)
+            {
+                gameCategorySelected.loader.SetActive(false);
+                gameCategorySelected.root.SetActive(true);
+                return;
+            }
+
             match2Score1.SetData(data.scores[0]);
             match2Score2.SetData(data.scores[1]);
             match2TieBreaker1.SetData(data.scores[0]);
