@@ -44,8 +44,8 @@ public class AnimationRotate : MonoBehaviour
 
     public void SetSpeed(string thisSpeed)
     {
-        // float.Parse follows the current culture and throws on non-numeric text.
-        speed = float.Parse(thisSpeed);
+        // float.Parse uses the invariant culture and throws on non-numeric text.
+        speed = float.Parse(thisSpeed, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public void SetAxis(string dir)

@@ -147,16 +147,16 @@ public class AssetBundleAnimation : MonoBehaviour {
 					for(int i = 0; i <= guiAnim.transform.childCount-1; i++){
 						AnimationItem animationItemTemp = guiAnim.transform.GetChild(i).gameObject.AddComponent<AnimationItem>();
 						// Each child of the GUI object must be named animation_time_speed. Floats
-						// are parsed with the current culture.
+						// are parsed with the invariant culture.
 						string[] parsedTempName = animationItemTemp.gameObject.name.Split('_');
 						if(parsedTempName[0] != null){
 							animationItemTemp.animationToTrigger = (AnimationItem.AnimationNames)System.Enum.Parse(typeof(AnimationItem.AnimationNames), parsedTempName[0], true);
 						}
 						if(parsedTempName[1] != null){
-							animationItemTemp.timeToTrigger = float.Parse(parsedTempName[1]);
+							animationItemTemp.timeToTrigger = float.Parse(parsedTempName[1], System.Globalization.CultureInfo.InvariantCulture);
 						}
 						if(parsedTempName[2] != null){
-							animationItemTemp.speed = float.Parse(parsedTempName[2]);
+							animationItemTemp.speed = float.Parse(parsedTempName[2], System.Globalization.CultureInfo.InvariantCulture);
 						}
 					}
 				}

@@ -33,7 +33,7 @@ namespace TaldeVik.Tabs.Stats
                 }
                 if (pieChart != null)
                 {
-                    pieChart.DOFillAmount(float.Parse(value), 1f);
+                    pieChart.DOFillAmount(float.Parse(value, System.Globalization.CultureInfo.InvariantCulture), 1f);
                 }
             }
         }

@@ -36,7 +36,7 @@ namespace TaldeVik.Tabs.Stats {
                 .Do(list => 
                     total = list.Aggregate(0f, (acc, item) => {
                     float val;
-                    if (!float.TryParse(item.value, out val))
+                    if (!float.TryParse(item.value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out val))
                         val = 0;
                     return acc + val;
                 }))
@@ -64,7 +64,7 @@ namespace TaldeVik.Tabs.Stats {
             if (total > 0)
             {
                 float val2;
-                if (!float.TryParse(val, out val2))
+                if (!float.TryParse(val, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out val2))
                     val2 = 0;
                     return val2 / total;
             }
