@@ -115,7 +115,7 @@ namespace TaldeVik.Data
         /// </summary>
         public override bool Equals(System.Object obj)
         {
-            Content p = (Content) obj;
+            Content p = obj as Content;
             if (p == null)
             {
                 return false;
