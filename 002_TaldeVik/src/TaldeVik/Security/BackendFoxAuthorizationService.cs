@@ -72,7 +72,7 @@ namespace TaldeVik.Security
                     {
                         isAuthorized.Value = false;
                     });
-                });
+                }, ex => Debug.LogException(ex));
         }
 
         public void Dispose()
