@@ -250,8 +250,8 @@ namespace TaldeVik
             {
                 if (_progressBar != null)
                 {
-                    // Subscribes on each loading update; OnEnteredGame removes only one
-                    // subscription per call.
+                    // Keeps a single subscription across loading updates; OnEnteredGame removes it.
+                    MainMenuViewController.FinalizedEnteringGame -= OnEnteredGame;
                     MainMenuViewController.FinalizedEnteringGame += OnEnteredGame;
                     if (_dataSourceItem.isDownloading)
                     {
@@ -286,6 +286,7 @@ namespace TaldeVik
 
         System.Collections.IEnumerator AnimateProgressBar( float speed )
         {
+            MainMenuViewController.FinalizedEnteringGame -= OnEnteredGame;
             MainMenuViewController.FinalizedEnteringGame += OnEnteredGame;
             while (true)
             {
@@ -306,6 +307,7 @@ namespace TaldeVik
         void OnDestroy()
         {
             StopAllCoroutines();
+            MainMenuViewController.FinalizedEnteringGame -= OnEnteredGame;
             UnregisterLoadingEvent();
             if (_receivedItemOnce)
             {
