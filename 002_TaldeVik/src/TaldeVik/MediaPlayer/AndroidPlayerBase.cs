@@ -74,6 +74,11 @@ namespace TaldeVik.MediaPlayer
         Texture initTexture;
         public override void SetInitialTexture(WWW textureWWW)
         {
+            if (renderer.sharedMaterial == null)
+            {
+                return;
+            }
+
             initTexture = textureWWW.texture;
             renderer.sharedMaterial.mainTexture = initTexture;
         }
