@@ -110,9 +110,9 @@ public class BasketballGameDataManager : GameDataManager
 
         // Subscribers fire when the changed address contains their key as a substring, so a key of
         // "teams" matches every team update.
-        foreach (string key in liveDelegates.Keys)
+        foreach (string key in new System.Collections.Generic.List<string>(liveDelegates.Keys))
         {
-            if (address.Contains(key))
+            if (liveDelegates.ContainsKey(key) && address.Contains(key))
             {
                 liveDelegates[key](gameLiveDatabase);
             }
