@@ -289,7 +289,10 @@ public class VirtualizedVODCard : Coroutiner
     private void HandleOnAuthComplete(bool authStatus)
     {
         AuthManager.OnAuthComplete -= HandleOnAuthComplete;
-        MainMenuManager.Instance.Activate(MainMenuManager.MenuObject.MenuName.VOD);
+        MainMenuManager.Instance.Activate(MainMenuManager.MenuObject.MenuName.VOD, () =>
+        {
+            MainMenuManager.Instance.StartRefreshDatabaseCoroutine();
+        });
         if (authStatus)
         {
             virtualizedList.RefreshDataSource(dataSourceItems);
@@ -339,11 +342,12 @@ public class VirtualizedVODCard : Coroutiner
                     }
                 }
 
-                // A progress of -1 signals a failed download; the callback can fire on every frame
-                // it is reported.
-                if (currentDownloadProgress == -1 && errorCallback != null)
+                // A failed bundle fires errorCallback once, and the download stops.
+                if (AssetBundleManager.GetIsError(assetBundle) && errorCallback != null)
                 {
                     errorCallback();
+                    dataSource.isDownloading = false;
+                    yield break;
                 }
 
                 yield return null;
@@ -391,8 +395,10 @@ public class VirtualizedVODCard : Coroutiner
         // Stops the predownload loop on all cards so it does not compete with the selected game.
         InteruptOtherDownloads();
 
+        bool downloadFailed = false;
         Action errorCallback = () =>
         {
+            downloadFailed = true;
             WarningDialog.Instance.ShowErrorMessage(ASSET_BUNDLE_ERROR_STRING, () =>
             {
                 MainMenuManager.Instance.Activate(MainMenuManager.MenuObject.MenuName.VOD, () =>
@@ -403,9 +409,13 @@ public class VirtualizedVODCard : Coroutiner
             }, "Retry");
         };
 
-        // Downloads the bundles again with UI updates; on error the dialog's retry unlocks the
-        // buttons and restarts refresh.
+        // Downloads the bundles again with UI updates; on error the game is not entered, and the
+        // dialog's retry unlocks the buttons and restarts refresh.
         yield return StartCoroutine(DownloadAssetBundles(game, dataSource, true, errorCallback));
+        if (downloadFailed)
+        {
+            yield break;
+        }
 
         //loaded assets, transition to game
 
