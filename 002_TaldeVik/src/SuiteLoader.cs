@@ -208,6 +208,10 @@ public class SuiteLoader : MonoBehaviour
         }
 
         AssetBundle suiteAssetBundle = AssetBundleManager.GetAssetBundle(assetBundle);
+        if (suiteAssetBundle == null)
+        {
+            yield break;
+        }
         AssetBundleRequest aBRequest;
         // The asset inside the bundle must have the same name as the metadata entry, as the Load
         // summary notes.
