@@ -64,6 +64,7 @@ namespace TaldeVik.Discovery
                 });
 
             
+            pagedScrollRect.OnActivePageChanged -= PagedScrollRectOnOnActivePageChanged;
             pagedScrollRect.OnActivePageChanged += PagedScrollRectOnOnActivePageChanged;
         }
 
