@@ -135,9 +135,9 @@ namespace TaldeVik.Fullscreen
         void Init(string userID, bool isMine = false)
         {
             var screenStateObserver = screenState.IsFullscreen.TakeUntilDestroy(this);
-            var socialPropertyObserver = profileManager.socialBroadcaster.ToObservable(userID, isMine);
-            var customizationObserver = profileManager.customizationBroadcaster.ToObservable(userID, isMine);
-            var nameObserver = profileManager.displayNameBroadcaster.ToObservable(userID, isMine);
+            var socialPropertyObserver = profileManager.socialBroadcaster.ToObservable(userID, isMine).TakeUntilDestroy(this);
+            var customizationObserver = profileManager.customizationBroadcaster.ToObservable(userID, isMine).TakeUntilDestroy(this);
+            var nameObserver = profileManager.displayNameBroadcaster.ToObservable(userID, isMine).TakeUntilDestroy(this);
             var iconSelectedObserver = fullscreenUIState.PlayerIconSelected;
 
             IObservable<bool> muteButtonObserver;
