@@ -113,6 +113,13 @@ namespace TaldeVik
                 SetText( _monthText, GetMonthAbr( time.Month ), _forceMonthCapitalization );
             }
 
+            if (_receivedItemOnce && _dataSourceItem != item)
+            {
+                // A reused card moves its loading handler from the old item to the new one.
+                UnregisterLoadingEvent();
+                _dataSourceItem = item;
+                RegisterLoadingEvent();
+            }
             _dataSourceItem = item;
             if (_vrPlayButton != null)
             {
@@ -144,8 +151,8 @@ namespace TaldeVik
                     break;
             }
 
-            // Receive may run many times for a reused card; the handlers are hooked only the first
-            // time.
+            // Receive may run many times for a reused card; the menu handler is hooked only the
+            // first time.
             if (_dataSourceItem != null && !_receivedItemOnce)
             {
                 RegisterLoadingEvent();
@@ -243,8 +250,8 @@ namespace TaldeVik
             {
                 if (_progressBar != null)
                 {
-                    // Subscribes on each loading update; OnEnteredGame removes only one
-                    // subscription per call.
+                    // Keeps a single subscription across loading updates; OnEnteredGame removes it.
+                    MainMenuViewController.FinalizedEnteringGame -= OnEnteredGame;
                     MainMenuViewController.FinalizedEnteringGame += OnEnteredGame;
                     if (_dataSourceItem.isDownloading)
                     {
@@ -279,6 +286,7 @@ namespace TaldeVik
 
         System.Collections.IEnumerator AnimateProgressBar( float speed )
         {
+            MainMenuViewController.FinalizedEnteringGame -= OnEnteredGame;
             MainMenuViewController.FinalizedEnteringGame += OnEnteredGame;
             while (true)
             {
@@ -299,6 +307,7 @@ namespace TaldeVik
         void OnDestroy()
         {
             StopAllCoroutines();
+            MainMenuViewController.FinalizedEnteringGame -= OnEnteredGame;
             UnregisterLoadingEvent();
             if (_receivedItemOnce)
             {

@@ -63,6 +63,7 @@ namespace TaldeVik.MediaPlayer
             if (renderer.sharedMaterial == null || renderer.sharedMaterial.mainTexture == null)
             {
                 Debug.LogError("Can't GetNativeTexturePtr() for movie surface");
+                return;
             }
 
             mainTexture = renderer.sharedMaterial.mainTexture;
@@ -73,6 +74,11 @@ namespace TaldeVik.MediaPlayer
         Texture initTexture;
         public override void SetInitialTexture(WWW textureWWW)
         {
+            if (renderer.sharedMaterial == null)
+            {
+                return;
+            }
+
             initTexture = textureWWW.texture;
             renderer.sharedMaterial.mainTexture = initTexture;
         }

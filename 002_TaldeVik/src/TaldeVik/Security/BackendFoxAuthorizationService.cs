@@ -66,11 +66,13 @@ namespace TaldeVik.Security
                 {
                     expiresAt = DateTime.Parse(accountTokens.zentatia_epg.expiresAt);
                     token.Value = accountTokens.zentatia_epg.token;
+                    isAuthorized.Value = true;
+                    expirationDisposable?.Dispose();
                     expirationDisposable = Observable.Interval(expiresAt - DateTime.Now).First().Subscribe(_ =>
                     {
                         isAuthorized.Value = false;
                     });
-                });
+                }, ex => Debug.LogException(ex));
         }
 
         public void Dispose()

@@ -38,6 +38,12 @@ namespace Taldevik.Series
 
             match1Team1.Receive(data.teams[0], data.winner_id);
             match1Team2.Receive(data.teams[1], data.winner_id);
+
+            if (data.scores.Length < 2)
+            {
+                return;
+            }
+
             match1Score1.SetData(data.scores[0]);
             match1Score2.SetData(data.scores[1]);
             match1TieBreaker1.SetData(data.scores[0]);
@@ -57,12 +63,22 @@ namespace Taldevik.Series
         {
             if (data.teams.Length < 2)
             {
+                gameCategorySelected.loader.SetActive(false);
+                gameCategorySelected.root.SetActive(true);
                 return;
             }
             ClearMatch2Data();
 
             match2Team1.Receive(data.teams[0], data.winner_id);
             match2Team2.Receive(data.teams[1], data.winner_id);
+
+            if (data.scores.Length < 2)
+            {
+                gameCategorySelected.loader.SetActive(false);
+                gameCategorySelected.root.SetActive(true);
+                return;
+            }
+
             match2Score1.SetData(data.scores[0]);
             match2Score2.SetData(data.scores[1]);
             match2TieBreaker1.SetData(data.scores[0]);
@@ -133,7 +149,12 @@ namespace Taldevik.Series
 
             disposeUrl2 = UniRx.Observable.Select(UniRx.ObservableWWW.Get(matchUrl.url2), UnityEngine.JsonUtility.FromJson<RGMatchDataClass>).
                 TakeUntilDestroy(this).
-                CatchIgnore((Exception ex) => { UnityEngine.Debug.Log("Error exception" + ex.Message); }).
+                CatchIgnore((Exception ex) =>
+                {
+                    UnityEngine.Debug.Log("Error exception" + ex.Message);
+                    gameCategorySelected.loader.SetActive(false);
+                    gameCategorySelected.root.SetActive(true);
+                }).
                 Subscribe(SetMatch2Data);
         }
     }

@@ -58,12 +58,14 @@ namespace TaldeVik.Tabs.ProgramTab
                 .TakeUntilDestroy(this)
                 .Select(game => game.urls.FirstOrDefault(urlAsset => urlAsset.rel == "olympic-competition")?.href)
                 .Where(url => !string.IsNullOrEmpty(url))
-                .SelectMany(url => FetchUtils<ProgramTabData>.Fetch(url, null))
-                .Do(x => programTabState.Loading.Value = true)
-                .CatchIgnore((System.Exception err) =>
-                { 
-                    DownloadError(err.Message);
-                })
+                .Do(url => programTabState.Loading.Value = true)
+                .SelectMany(url => FetchUtils<ProgramTabData>.Fetch(url, null)
+                    .CatchIgnore((System.Exception err) =>
+                    { 
+                        programTabState.Loading.Value = false;
+                        DownloadError(err.Message);
+                    }))
+                .Do(x => programTabState.Loading.Value = false)
                 .Where(data => data != null)
                 .Subscribe(data =>
                 {
@@ -83,7 +85,8 @@ namespace TaldeVik.Tabs.ProgramTab
             programTabState.Url
                 .TakeUntilDestroy(this)
                 .Where(url => url != null)
-                .SelectMany(url => programtabeventjson.LoadPage(url))
+                .Select(url => programtabeventjson.LoadPage(url))
+                .Switch()
                 .TakeUntilDestroy(this)
                 .Subscribe(data =>
                 {
