@@ -118,6 +118,28 @@ namespace TaldeVik.Tests.MainScene
         }
 
         [Fact]
+        public void AResultsPageThatFailsToLoadClearsTheLoaderAndAnotherEventsResultsStillLoad()
+        {
+            Open(Final);
+            Assert.True(Until(() => Object.FindObjectOfType<TaldeVik.Tabs.ResultsTab.Results>() != null));
+            var tab = Object.FindObjectOfType<TaldeVik.Tabs.ResultsTab.Results>();
+            Assert.True(Until(() => Shown<ResultElementItem>(tab).Length == 4));
+
+            // "Women's group B" has no results page on the backend: the loader shows, then goes.
+            var controller = tab.GetComponentInChildren<ResultInfoController>(true);
+            var loading = new System.Collections.Generic.List<bool>();
+            Field<ResultState>(controller, "resultstate").Loading.Subscribe(loading.Add);
+            Field<Button>(Shown<ResultElementItem>(tab)[0], "rightClick").onClick.Invoke();
+            Assert.True(Until(() => loading.Contains(true) && !loading.Last()));
+            Assert.False(Field<GameObject>(controller, "animatorContainer").activeSelf);
+
+            Field<Button>(controller, "goBack").onClick.Invoke();
+            Field<Button>(Shown<ResultElementItem>(tab)[0], "leftClick").onClick.Invoke();
+            Assert.True(Until(() => Shown<ResultInfoElementItem>(tab).Length == 4));
+            Assert.Equal("1", Field<TextMeshProUGUI>(Shown<ResultInfoElementItem>(tab)[0], "rank").text);
+        }
+
+        [Fact]
         public void TheMedalsTabShowsTheCompetitionsMedalTable()
         {
             Open(Final);

@@ -30,19 +30,22 @@ namespace TaldeVik.Tabs.ResultsTab
             .TakeUntilDestroy(this)
             .Where(url => url != null)
             .Do(_ => clearScrollListSignal.Fire())
-            .SelectMany(url =>
+            .Select(url =>
             {
                 Debug.Log(resultState.Loading);
                 isWaitingForRefresh = true;
                 resultState.Loading.Value = true;
                 resultState.SetEventList(new List<ResultsInfoTab>());
                 Debug.Log($"[Result Info] {url}");
-                return resultInfoJson.LoadPage(url);
+                return resultInfoJson.LoadPage(url)
+                    .CatchIgnore((System.Exception ex) => 
+                    {
+                        Debug.Log("[Results info]" + ex.Message); 
+                        isWaitingForRefresh = false;
+                        resultState.Loading.Value = false;
+                    });
             })
-            .CatchIgnore((System.Exception ex) => 
-            {
-                Debug.Log("[Results info]" + ex.Message); 
-            })
+            .Switch()
             .Subscribe(data =>
             {
                 isWaitingForRefresh = false;
@@ -59,7 +62,13 @@ namespace TaldeVik.Tabs.ResultsTab
                 {
                     isWaitingForRefresh = true;
                     resultState.Loading.Value = true;
-                    return resultInfoJson.LoadNextPage();
+                    return resultInfoJson.LoadNextPage()
+                        .CatchIgnore((System.Exception ex) =>
+                        {
+                            Debug.Log("[Results info]" + ex.Message);
+                            isWaitingForRefresh = false;
+                            resultState.Loading.Value = false;
+                        });
                 })
                 .Do(_ =>
                 {
