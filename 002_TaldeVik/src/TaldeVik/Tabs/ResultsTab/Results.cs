@@ -97,13 +97,17 @@ namespace TaldeVik.Tabs.ResultsTab
                     animatorContainer.SetActive(true);
                     eventListContainer.SetActive(true);
                     firstContainer.SetActive(true);
-                    return FetchUtils<BaseUrlJson>.Fetch(url);
+                    return FetchUtils<BaseUrlJson>.Fetch(url)
+                        .SelectMany(data =>{
+                            string baseurl = data.finished_events_url;
+                            return categoryDownloader.LoadPage(baseurl);
+                        })
+                        .CatchIgnore((System.Exception ex) =>
+                        {
+                            resultState.Loading.Value = false;
+                            DownloadError("Invalid or null json recieved: " + ex);
+                        });
                 })
-                .SelectMany(data =>{
-                    string baseurl = data.finished_events_url;
-                    return categoryDownloader.LoadPage(baseurl);
-                })
-                .CatchIgnore((System.Exception ex) => DownloadError("Invalid or null json recieved"))
                 .Subscribe(data =>
                 {
                     resultState.Loading.Value = false;
