@@ -1,3 +1,4 @@
+using System.Globalization;
 using DG.Tweening;
 using TaldeVik.Stats;
 using TMPro;
@@ -13,7 +14,8 @@ namespace TaldeVik.Tabs.Stats
 
         public void SetValue(string value)
         {
-            slider.DOValue(int.Parse(value), 1);
+            if (float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float parsed))
+                slider.DOValue(parsed, 1);
             
             sliderValue.text = value + "%";
         }
