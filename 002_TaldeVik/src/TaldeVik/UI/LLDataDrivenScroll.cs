@@ -30,6 +30,8 @@ namespace TaldeVik.UI
             {
                 if (_layoutGroup == null)
                 {
+                    if (childContainer == null)
+                        childContainer = contentContainer;
                     _layoutGroup = childContainer.GetComponent<HorizontalOrVerticalLayoutGroup>();
                     
                     if (_layoutGroup == null)
@@ -95,11 +97,11 @@ namespace TaldeVik.UI
         
         private float correctedSize { get { return totalSize > scrollComponentSize ? totalSize - scrollComponentSize : totalSize; } }
         
-        private float elementSizeWithSpacing { get { return elementDimensions + 2 * spacing; } }
+        private float elementSizeWithSpacing { get { return elementDimensions + spacing; } }
 
         private float relativeSpacing { get { return correctedSize > 0 ? spacing / correctedSize : 0; } }                           // precentage of spacing over the scroll area
         
-        private int visibleCount { get { return totalPages <= 0 ? 0 : Mathf.Min(Mathf.CeilToInt((float)(dataCount / totalPages)) + buffer, dataCount); } }
+        private int visibleCount { get { return totalPages <= 0 ? 0 : Mathf.Min(Mathf.CeilToInt((float)dataCount / totalPages) + buffer, dataCount); } }
         
 
         private int currentMinVisible;
@@ -339,6 +341,13 @@ namespace TaldeVik.UI
         private void RearrangeElements(int min)
         {
             if (min + visibleCount > dataCount) return;
+
+            while (Mathf.Abs(min - currentMinVisible) > 1)
+            {
+                int previousMin = currentMinVisible;
+                RearrangeElements(min > currentMinVisible ? currentMinVisible + 1 : currentMinVisible - 1);
+                if (currentMinVisible == previousMin) break;
+            }
             
             int datumPos = 0;                                                                                         // oldest element, depends on the direction we are going in
             if (min > currentMinVisible)
