@@ -167,17 +167,17 @@ namespace TaldeVik.UI
             for (int i = 0; i < childCount; i++)
             {
                 RectTransform child = (RectTransform) contentContainer.GetChild(i);
-                float startPoint = horizontal ? child.anchoredPosition.x : child.anchoredPosition.y;
+                float startPoint = horizontal ? child.anchoredPosition.x : -child.anchoredPosition.y;
                 float endPoint = startPoint + (horizontal ? child.sizeDelta.x : child.sizeDelta.y);
 
                 
                 float normalizedStart = Mathf.Clamp(startPoint / normalizationFactor,0,1);
-                startPoints.Add(normalizedStart);
+                startPoints.Add(horizontal ? normalizedStart : 1 - normalizedStart);
                 
                 
                 float normalizedEndPoint = (endPoint - scrollHalfSize);
                 float endSnapPoint = Mathf.Clamp(normalizedEndPoint / normalizationFactor, 0, 1);
-                endPoints.Add(endSnapPoint);
+                endPoints.Add(horizontal ? endSnapPoint : 1 - endSnapPoint);
             }     
             
             SetSnapPoints(startPoints,endPoints);
@@ -207,10 +207,10 @@ namespace TaldeVik.UI
             isScrolling = true;
 
             float time = width / scrollSpeed;
-            float pos = isGoingBack ? 0 : 1;
+            float pos = isGoingBack == horizontal ? 0 : 1;
             var finalElement = isGoingBack ? 0 : snapPoints.Count;
             float currentPosition = horizontal ? scrollRect.horizontalNormalizedPosition : scrollRect.verticalNormalizedPosition;
-            float newPos = !isGoingBack ? (1 - currentPosition) : currentPosition;
+            float newPos = Mathf.Abs(pos - currentPosition);
             if (snapTween != null)
                 snapTween.Kill(false);
 
