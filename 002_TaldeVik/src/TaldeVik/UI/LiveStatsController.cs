@@ -147,11 +147,12 @@ namespace TaldeVik.UI
 
 		public void StartLiveStatsDownload(string liveStatsUrl)
 		{
-			RSNBasketballLiveStatsDownloader.StartWebRequest(liveStatsUrl, true, intervalDelay: 10f, ResultCallBackfunction: LiveStatsDownloadCb, ErrorCallbackFunction: DownloadError);
+			RSNBasketballLiveStatsDownloader.StartWebRequest(liveStatsUrl, true, intervalDelay: LiveStatsRefreshInterval, ResultCallBackfunction: LiveStatsDownloadCb, ErrorCallbackFunction: DownloadError);
 		}
 		
 		private IEnumerator DeserializeStats(string result)
 		{
+			var targetQueue = statsQueue;
 			var job = new DeserializeJob<SolveTor.BrilaRenBasketballStatsAPI.BrileVexGameLiveStatsDataClass>(result);
 			var waitFor = job.WaitFor();
 			while (waitFor.MoveNext())
@@ -162,7 +163,7 @@ namespace TaldeVik.UI
 			var BrileVexGameLiveStatsData = job.output;
 
 			if (BrileVexGameLiveStatsData == null) yield break;
-			statsQueue.Enqueue(new StatsElement(DateTime.Now, BrileVexGameLiveStatsData));
+			targetQueue.Enqueue(new StatsElement(DateTime.Now, BrileVexGameLiveStatsData));
 		}
 
 		private void DisposeStatsDisposable()
