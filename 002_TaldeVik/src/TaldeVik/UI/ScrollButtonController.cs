@@ -43,6 +43,7 @@ namespace TaldeVik.UI
         .TakeUntilDestroy(this)
         .Subscribe(_=>
         {
+          builder = null;
           upButton.root.SetActive(false);
           downButton.root.SetActive(false);
         });
