@@ -13,7 +13,7 @@ public class ScrollDataInterfaceInstaller : MonoInstaller<ScrollDataInterfaceIns
         Container.DeclareSignal<RefreshScrollListSignal>();
         Container.DeclareSignal<ClearScrollListSignal>();
         Container.BindInstance(scroll);
-        Container.Bind<ScrollDataInterface>().AsSingle().NonLazy();
+        Container.Bind(typeof(ScrollDataInterface), typeof(System.IDisposable)).To<ScrollDataInterface>().AsSingle().NonLazy();
     }
 }
 }
