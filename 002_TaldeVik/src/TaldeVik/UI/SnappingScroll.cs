@@ -12,7 +12,7 @@ namespace TaldeVik.UI
 {
 	[RequireComponent(typeof(RectTransform))]
 	[RequireComponent(typeof(ScrollRect))]
-	public class SnappingScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IScrollHandler
+	public class SnappingScroll : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IScrollHandler, IPointerEnterHandler, IPointerExitHandler
 	{
 		private RectTransform scrollRectTransform;
 		private ScrollRect _scrollRect;
@@ -147,7 +147,7 @@ namespace TaldeVik.UI
 
 		private int elementsInOnePage
 		{
-			get { return Mathf.Clamp(_elementsInOnePage, 1, int.MaxValue); }
+			get { return Mathf.Clamp(_elementsInOnePage, 1, Mathf.Max(1, childCount)); }
 		}
 
 		private float snapSpeed
@@ -340,12 +340,6 @@ namespace TaldeVik.UI
 				throw new Exception("Need at least one child for snapping to work");
 			}
 
-			//in case childcount is smaller than elements in one page
-			if (childCount < elementsInOnePage)
-			{
-				_elementsInOnePage = childCount;
-			}
-
 			float sSize = scrollSize;
 			float cScrollSize = correctedScrollSize;
 
@@ -534,7 +528,7 @@ namespace TaldeVik.UI
 				//start switching pages
 				int direction = elementsInOnePage;
 
-				if (startPosition - scrollPosition < 0)
+				if (horizontal ? startPosition - scrollPosition < 0 : startPosition - scrollPosition > 0)
 				{
 					direction *= -1;
 				}
