@@ -171,7 +171,7 @@ namespace TaldeVik.UI
 				if (scrolling)
 				{
 					//smothstep on the timestamp of the start of scrolling (More elegant acceleration)
-					float speed = Mathf.SmoothStep(0, scrollMaxSpeed, Time.realtimeSinceStartup - startScrollTime);
+					float speed = Mathf.SmoothStep(0, scrollMaxSpeed, (Time.realtimeSinceStartup - startScrollTime) / timeTillMaxSpeed);
 
 					if (isScrollUp)
 					{
