@@ -40,6 +40,8 @@ namespace TaldeVik
             if (string.IsNullOrEmpty(url))
             {
                 Debug.LogError("[MWWW] The URL can't be null or empty, aborting the request: " + url);
+                observer.OnError(new ArgumentException("The URL can't be null or empty"));
+                yield break;
             }
 
             using (var www = new UnityWebRequest(url, "PATCH"))
@@ -54,12 +56,15 @@ namespace TaldeVik
                 }
 
                 yield return www.SendWebRequest();
-                if (www.isHttpError)
+                if (www.isNetworkError || www.isHttpError)
                 {
                     observer.OnError(new UnityWebRequestErrorException(www, www.error));
                 }
-
-                observer.OnNext(www.downloadHandler.text);
+                else
+                {
+                    observer.OnNext(www.downloadHandler.text);
+                    observer.OnCompleted();
+                }
             }
         }
         IEnumerator SendDeleteRequest(string url, Dictionary<string, string> headers, IObserver<Unit> observer)
@@ -76,16 +81,21 @@ namespace TaldeVik
                     }
 
                     yield return www.SendWebRequest();
-                    if (www.isHttpError)
+                    if (www.isNetworkError || www.isHttpError)
                     {
                         observer.OnError(new UnityWebRequestErrorException(www, www.error));
                     }
-                    observer.OnNext(Unit.Default);
+                    else
+                    {
+                        observer.OnNext(Unit.Default);
+                        observer.OnCompleted();
+                    }
                 }
             }
             else
             {
                 UnityEngine.Debug.LogError("[WWW] SendDeleteRequest: url is null or empty");
+                observer.OnError(new ArgumentException("url is null or empty"));
             }
         }
     }

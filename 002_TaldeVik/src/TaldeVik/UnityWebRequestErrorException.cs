@@ -1,6 +1,6 @@
 /*
- * A web request the server answered with an HTTP error (raised by UniRxRestClient); callers
- * branch on StatusCode.
+ * A web request the server answered with an HTTP error, or that failed to reach it (StatusCode 0)
+ * (raised by UniRxRestClient); callers branch on StatusCode.
  */
 using System;
 using System.Net;

@@ -106,6 +106,17 @@ namespace TaldeVik.Tests.Social
         }
 
         [Fact]
+        public void AnUnfriendThatCannotReachTheServerFails()
+        {
+            Exception error = null;
+            Scene.Resolve<IRestClient>().Delete("http://127.0.0.1:9/api/v2/friendships/1/", new System.Collections.Generic.Dictionary<string, string>())
+                .Subscribe(_ => { }, e => error = e);
+
+            Assert.True(Until(() => error != null));
+            Assert.Equal((System.Net.HttpStatusCode)0, ((UnityWebRequestErrorException)error).StatusCode);
+        }
+
+        [Fact]
         public void IncomingRequestsAreAnsweredFromTheRowOrTheNotificationAndThePeerHearsTheAnswer()
         {
             SignIn();
