@@ -41,7 +41,7 @@ namespace TaldeVik
 
         public void Endvideo()
         {
-            mediaPlayer.Control.SeekFast(mediaPlayer.Control.GetCurrentTimeMs() - 1000);
+            mediaPlayer.Control.SeekFast(mediaPlayer.Info.GetDurationMs() - 1000);
         }
 
         private void Update()
