@@ -22,6 +22,7 @@ namespace TaldeVik.VideoMosaic
         MediaPlayer moviePlayer;
 
         MosaicScreenSetup screenSetup;
+        MosaicScreenSetup screenSetupPrefab;
         List<VideoQuad> videoQuads;
         List<SolveTor.VideoData> videoDataList;
         Mesh heroMesh;
@@ -49,6 +50,7 @@ namespace TaldeVik.VideoMosaic
             else
             {
                 moviePlayer.CloseVideo();
+                reset = true;
 
                 if (activeScreens > 0)
                 {
@@ -98,6 +100,7 @@ namespace TaldeVik.VideoMosaic
                 UnityEngine.Object.Destroy(screenSetup.gameObject);
             }
             Debug.Log("Create new screen");
+            screenSetupPrefab = setup;
             screenSetup = Container.InstantiatePrefab(setup.gameObject).GetComponent<MosaicScreenSetup>();
             screenSetup.transform.SetParent(moviePlayer.transform);
             screenSetup.transform.Reset();
@@ -152,7 +155,7 @@ namespace TaldeVik.VideoMosaic
         void SetupScreens(MosaicScreenSetup setup, MosaicMetaData mosaicData, int screenId)
         {
             var shouldReset = false;
-            if (setup != screenSetup)
+            if (setup != screenSetupPrefab || reset)
             {
                 CreateNewScreen(setup, currentScreenId);
                 shouldReset = true;
