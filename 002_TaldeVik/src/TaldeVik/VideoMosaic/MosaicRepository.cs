@@ -48,16 +48,20 @@ namespace TaldeVik.VideoMosaic
 
             yield return request;
 
-            if (request.error != null)
+            string error = request.error;
+            string text = error == null ? request.text : null;
+            request.Dispose();
+
+            if (error != null)
             {
                 if (fail != null)
                 {
-                    fail(new System.Exception(request.error));
+                    fail(new System.Exception(error));
                 }
             }
             else
             {
-                yield return MainThreadDispatcher.StartCoroutine(ParseJson(request.text, success, fail));
+                yield return MainThreadDispatcher.StartCoroutine(ParseJson(text, success, fail));
             }
         }
 
