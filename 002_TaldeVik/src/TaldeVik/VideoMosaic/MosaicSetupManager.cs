@@ -62,7 +62,7 @@ namespace TaldeVik.VideoMosaic
 
         void SetupMosaic(BaseGameData gameData)
         {
-            mosaicUrl = $"{gameData.mosaic_url}?{MediaCapabilityUtils.GetMediaCapabilityQueryString()}";
+            mosaicUrl = string.IsNullOrEmpty(gameData.mosaic_url) ? null : $"{gameData.mosaic_url}?{MediaCapabilityUtils.GetMediaCapabilityQueryString()}";
             if (mosaicUrl != null)
             {
                 StartMosaic();
