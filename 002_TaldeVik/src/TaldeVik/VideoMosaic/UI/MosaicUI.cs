@@ -83,7 +83,7 @@ namespace TaldeVik.VideoMosaic.UI
 
         void InitUI()
         {
-            var nonheroScreens = screenSetup.screens.FindAll(x => x.id != screenSetup.heroId);
+            var nonheroScreens = screenSetup.screens.FindAll(x => x.id != screenSetup.heroId && screenUIPrefabList.Find(p => p.screenType == x.screenType) != null);
 
             for (int i = 0; i < nonheroScreens.Count; i++)
             {
