@@ -27,6 +27,7 @@ namespace TaldeVik
         public void SetSliderValue(float value, float maxValue = 1f)
         {
             var percent = isVertical ? rectTransform.rect.height : rectTransform.rect.width;
+            value /= maxValue;
 
             var position = isVertical ? new Vector3(0, percent * value - percent / 2f, 0) : new Vector3(percent * value - percent / 2f, 0, 0);
             volumeMarker.transform.localPosition = position;
