@@ -187,10 +187,10 @@ public class TrackF1Tab : TabBase {
         RectTransform markerTransform = GetMarkerTransform(carPos);
 
         // Source axes are swapped on the map: source y drives map x, source x drives map y from
-        // top to bottom. Each is divided by its range width without subtracting min, so with min
-        // 0, max 1000 and y 250 the marker lands a quarter across.
-        float relativeYPos = (float)carPos.y / (carPositionData.yRange.max - carPositionData.yRange.min);
-        float relativeXPos = (float)carPos.x / (carPositionData.xRange.max - carPositionData.xRange.min);
+        // top to bottom. Each has its range min subtracted and is divided by its range width, so
+        // with min 0, max 1000 and y 250 the marker lands a quarter across.
+        float relativeYPos = (float)(carPos.y - carPositionData.yRange.min) / (carPositionData.yRange.max - carPositionData.yRange.min);
+        float relativeXPos = (float)(carPos.x - carPositionData.xRange.min) / (carPositionData.xRange.max - carPositionData.xRange.min);
 
         float xPos = Mathf.Lerp(carPositionData.markerRoot.rect.xMin, carPositionData.markerRoot.rect.xMax, relativeYPos);
         float yPos = Mathf.Lerp(carPositionData.markerRoot.rect.yMax, carPositionData.markerRoot.rect.yMin, relativeXPos);
