@@ -70,7 +70,8 @@ public class URLImage : Coroutiner
 			Debug.LogError(string.Format("   ----   {0}\nAttempted URL: {1}\n", www.error, www.url));
             removeImageFromLoaded = true;
             resetImage = false;
-			texture = defaultTexture;
+            imageHasBeenSet = true;
+			texture = defaultTexture != null ? defaultTexture : Texture2D.blackTexture;
 		} else {
             texture = www.texture;
             // An 8x8 texture is treated as a bad load: black is shown, the entry is dropped and
@@ -98,7 +99,7 @@ public class URLImage : Coroutiner
 		}
 		
 		if (!removeImageFromLoaded) {
-		    // Only a good load marks the image as set, which ends the spinner coroutine.
+		    // A good load or a failed download marks the image as set, which ends the spinner coroutine.
 		    imageHasBeenSet = true;
 		} else {
 			URLImagesManager.RemoveLoadedImage(www.url);
