@@ -108,6 +108,10 @@ public class URLImagesManager : Coroutiner
 					// RemoveLoadedImage.
 					loadedImages.Add(justFinishedLoadingURL, loadingImages[justFinishedLoadingURL].first);
 				}
+				else
+				{
+					loadingImages[justFinishedLoadingURL].first.Dispose();
+				}
 				loadingImages.Remove(justFinishedLoadingURL);
 			}
 			
@@ -155,7 +159,7 @@ public class URLImagesManager : Coroutiner
     #region OnDestroy
     public void OnDestroy()
     {
-        if (URLImagesManager.instance == null)
+        if (URLImagesManager.instance == this)
         {
             URLImagesManager.instance = null;
         }        
