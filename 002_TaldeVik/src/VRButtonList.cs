@@ -31,6 +31,14 @@ public class VRButtonList : MonoBehaviour {
 	}
 
 	public void SetButtons(VRButton[] buttons) {
+		// The buttons being replaced stop reporting clicks to this list.
+		if(this.buttons != null) {
+			foreach(var oldButton in this.buttons) {
+				if(oldButton != null) {
+					oldButton.ClearCallback();
+				}
+			}
+		}
 		// The loop runs over the incoming array, which shadows the field, so those buttons start
 		// with no callback and no selection.
 		foreach(var button in buttons) {
