@@ -77,6 +77,7 @@ public class ValviviaPlayerIndexTab : TabBase
 
             data = www.downloadHandler.text;
             Debug.Log(www.url);
+            www.Dispose();
         }
 
 
