@@ -39,6 +39,7 @@ public class Video360Controller : MonoBehaviour
 
     private Action recordPlayAnalytics = null;
     private Action<double> recordEndAnalytics = null;
+    private IDisposable errorSubscription;
 
 
     void Start()
@@ -145,7 +146,8 @@ public class Video360Controller : MonoBehaviour
                                         }
                                     });
 
-        player.Events.AsObservable().Where(tuple => tuple.Item2 == MediaPlayerEvent.EventType.Error)
+        errorSubscription?.Dispose();
+        errorSubscription = player.Events.AsObservable().Where(tuple => tuple.Item2 == MediaPlayerEvent.EventType.Error)
             .First()
             .TakeUntilDisable(this)
             .Subscribe(tuple =>
