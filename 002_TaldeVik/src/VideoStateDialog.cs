@@ -189,6 +189,7 @@ public class VideoStateDialog : Coroutiner
             case NetworkReachability.NotReachable:
             {
                 noConnection = true;
+                wifiInaccessibleDialogShown = false;
                 // No connection also sets the mobile data flag, so the wifi warning appears once
                 // the connection returns on mobile data.
                 wifiInaccessible = true;
