@@ -79,7 +79,8 @@ public class ViewManager : MonoBehaviour
         webViewProvider
             .CurrentWebView
             .Where(webview => webview != null)
-            .SelectMany(webview => webview.IsActive)
+            .Select(webview => webview.IsActive)
+            .Switch()
             .CombineLatest(authorizationService.AuthenticationService.IsAuthenticated, (webViewActive, userIsAuthenticated) => new { webViewActive, userIsAuthenticated })
             .TakeUntilDisable(this)
             .Subscribe(x =>
