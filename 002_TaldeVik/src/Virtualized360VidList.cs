@@ -63,7 +63,7 @@ public class Virtualized360VidList : MonoBehaviour
 			{
 				listItem.description.text = description;
 			}
-			else
+			else if (listItem.description != null)
 			{
 				listItem.description.text = string.Empty;
 			}
