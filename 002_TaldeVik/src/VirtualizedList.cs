@@ -102,9 +102,9 @@ public class VirtualizedList : Coroutiner
     {
         this.dataSourceItems = dataSourceItems;
 
-        // If the page start is past the new end, step back one page; for example, with 3 slots,
+        // While the page start is past the new end, step back one page; for example, with 3 slots,
         // currIndex 6 and a new length of 5, the check 4 < 6 holds and currIndex becomes 3.
-        if (dataSourceItems.Length - 1 < currIndex)
+        while (dataSourceItems.Length - 1 < currIndex)
         {
             currIndex -= listItems.Length;
         }
@@ -323,7 +323,7 @@ public class VirtualizedList : Coroutiner
 
             if (dataAvailable)
             {
-                var curListItemData = dataSourceItems[index + i];
+                var curListItemData = dataSourceItems[currIndex + i];
                 curListItemData.Activate(curListItem);
                 // Clearing ReadyForUpdate makes the next animated scroll wait until the controller
                 // sets it again.
