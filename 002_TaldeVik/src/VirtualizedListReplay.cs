@@ -48,7 +48,7 @@ public class VirtualizedListReplay : Coroutiner
     [SerializeField]
     private ReplayScreenPlaceholder replayScreenPlaceholder;
     /// <summary>
-    /// Videos of the last category that had clips; used to auto-play its first clip when the
+    /// Videos of the category shown last, or null when it had no clips; used to auto-play its first clip when the
     /// stadium view switches to replays.
     /// </summary>
     private ReplayVideo[] lastReplayVideos;
@@ -177,6 +177,7 @@ public class VirtualizedListReplay : Coroutiner
             // An empty source still goes through Init or RefreshDataSource below, so the list
             // clears.
             dataSourceItems = new DataSourceItem[] { };
+            lastReplayVideos = null;
             replayScreenPlaceholder.replayCenterText.text = NoVideoAvalaible;
             replayScreenPlaceholder.screenArrow.SetActive(false);
         }
