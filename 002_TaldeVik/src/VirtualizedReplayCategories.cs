@@ -85,6 +85,7 @@ public class VirtualizedReplayCategories : MonoBehaviour
     public void Create(ReplayDatabase replayDatabase)
     {
         ReplayCategory[] replayCategories = replayDatabase.replayCategories.GetAllElements().ToArray();
+        DataSourceItem[] previousItems = dataSourceItems;
         dataSourceItems = new DataSourceItem[replayCategories.Length];
 
         for (int i = 0; i < dataSourceItems.Length; i++)
@@ -98,7 +99,7 @@ public class VirtualizedReplayCategories : MonoBehaviour
             var replayCategory = replayCategories[i];
 
             dataSourceItem.text = replayCategory.name;
-            dataSourceItem.isActive = false;
+            dataSourceItem.isActive = previousItems != null && previousItems.Any(p => p != null && p.isActive && p.text == replayCategory.name);
             dataSourceItem.callback = ClickAction(i, replayDatabase, dataSourceItem.text, dataSourceItem);
         }
         if (categoriesNeedInit)
@@ -139,7 +140,11 @@ public class VirtualizedReplayCategories : MonoBehaviour
     {
         foreach (var item in listItems)
         {
-            // Relies on every list item having been activated once so datasourceItem is set.
+            // Rows never activated have no datasourceItem and are skipped.
+            if (item.datasourceItem == null)
+            {
+                continue;
+            }
             item.buttonImage.sprite = item.datasourceItem.isActive ? item.active : item.inactive;
         }
     }
