@@ -124,6 +124,15 @@ public class VirtualizedScrollableList<T> : Coroutiner
 
         // The index equals currIndex, so this only re-aligns the container and updates the
         // buttons, with no animation.
+        StartCoroutine(AlignWhenIdle());
+    }
+
+    private IEnumerator AlignWhenIdle()
+    {
+        while (isScrolling)
+        {
+            yield return null;
+        }
         StartCoroutine(ScrollTo(currIndex));
     }
 
