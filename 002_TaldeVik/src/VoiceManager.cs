@@ -40,13 +40,14 @@ public static class VoiceManager
         }
         else
         {
-            return false;
+            return mutedUsers.Contains(userID);
         }
     }
 
     public static void MuteOtherUser(string userID)
     {
-        mutedUsers.Add(userID);
+        if (!mutedUsers.Contains(userID))
+            mutedUsers.Add(userID);
         VoiceStatus status;
         if (controller.TryGetOtherValue(userID, out status))
         {

@@ -29,10 +29,12 @@ namespace TaldeVik.Tests.Multiplayer
             VoiceManager.SetMuteMy(true);
             Assert.True(JsonConvert.DeserializeObject<VoiceStatus>((string)PhotonNetwork.player.CustomProperties["voiceStatus"]).isMuted);
 
-            // A user muted locally stays muted whatever they send.
+            // A user muted locally stays muted whatever they send, until one unmute, however often muted.
+            VoiceManager.MuteOtherUser("user-2");
             VoiceManager.MuteOtherUser("user-2");
             Assert.True(VoiceManager.GetOtherUserMuted("user-2"));
             VoiceManager.UnmuteOtherUser("user-2");
+            Assert.False(VoiceManager.GetOtherUserMuted("user-2"));
 
             // The player leaves: the value goes (the diff names the user with no value).
             changes.Clear();
