@@ -213,6 +213,12 @@ public class VrWebView : MonoBehaviour, IPointerClickHandler, IPointerDownHandle
         OVRPlugin.ShowUI(OVRPlugin.PlatformUI.ConfirmQuit);
     }
 
+    private void OnDestroy() {
+        if (Initialized) {
+            CinemaFramework.Instance.GoBackCallback -= GoBack;
+        }
+    }
+
     public class Factory : Zenject.Factory<VrWebView> {
     }
 }
