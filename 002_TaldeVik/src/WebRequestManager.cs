@@ -173,7 +173,7 @@ public class WebRequestManager : Coroutiner
         {
             Debug.Log("Successfully upload with response code: " + wr.responseCode);
         }
-
+        wr.Dispose();
     }
  
     private void MakeRequest(string requestURL, Action<bool, string> completionCallback,bool needAuth=false)
@@ -248,6 +248,7 @@ public class WebRequestManager : Coroutiner
                 if (successCallback != null) successCallback(wr);
             }
         }
+        wr.Dispose();
     }
 
     bool IsSuccess(long responseCode)
