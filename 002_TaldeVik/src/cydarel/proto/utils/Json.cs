@@ -207,7 +207,7 @@ namespace cydarel.proto.utils
                 {
                     json.Name( key.ToString() );
 
-                    if(depth == 1)
+                    if(depth <= 2)
                     {
                         Recurse( dictionary[key], json, depth );
                     }
