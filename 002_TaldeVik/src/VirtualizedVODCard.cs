@@ -533,6 +533,14 @@ public class VirtualizedVODCard : Coroutiner
                 listItem.parent.localPosition = new Vector3(newPositionX, positionY, positionZ);
             }
         }
+        else
+        {
+            foreach (ListItem listItem in listItems)
+            {
+                Vector3 position = listItem.parent.localPosition;
+                listItem.parent.localPosition = new Vector3(listItem.originalPositionX, position.y, position.z);
+            }
+        }
     }
 
     [Serializable]
