@@ -33,7 +33,10 @@ namespace TaldeVik.Tabs.Stats
                 }
                 if (pieChart != null)
                 {
-                    pieChart.DOFillAmount(float.Parse(value, System.Globalization.CultureInfo.InvariantCulture), 1f);
+                    if (float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float fill))
+                    {
+                        pieChart.DOFillAmount(fill, 1f);
+                    }
                 }
             }
         }
