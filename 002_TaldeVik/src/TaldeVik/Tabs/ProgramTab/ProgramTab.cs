@@ -85,7 +85,12 @@ namespace TaldeVik.Tabs.ProgramTab
             programTabState.Url
                 .TakeUntilDestroy(this)
                 .Where(url => url != null)
-                .Select(url => programtabeventjson.LoadPage(url))
+                .Select(url => programtabeventjson.LoadPage(url)
+                    .CatchIgnore((System.Exception ex) =>
+                    {
+                        programTabState.Loading.Value = false;
+                        DownloadError(ex.Message);
+                    }))
                 .Switch()
                 .TakeUntilDestroy(this)
                 .Subscribe(data =>

@@ -44,7 +44,12 @@ namespace TaldeVik.Tabs.ProgramTab
                 .SelectMany(_ => 
                 {
                     isWaitingForRefresh = true;
-                    return programtabeventjson.LoadNextPage();
+                    return programtabeventjson.LoadNextPage()
+                        .CatchIgnore((System.Exception ex) =>
+                        {
+                            Debug.Log("[Program Tab]" + ex.Message);
+                            isWaitingForRefresh = false;
+                        });
                 })
                 .Where(x => x != null)
                 .Subscribe(jsonData =>

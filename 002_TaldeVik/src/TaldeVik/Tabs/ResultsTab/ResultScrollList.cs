@@ -46,7 +46,13 @@ namespace TaldeVik.Tabs.ResultsTab
                 {
                     resultState.Loading.Value = true;
                     isWaitingForRefresh = true;
-                    return categoryDownloader.LoadNextPage();
+                    return categoryDownloader.LoadNextPage()
+                        .CatchIgnore((System.Exception ex) =>
+                        {
+                            Debug.Log("[Results]" + ex.Message);
+                            isWaitingForRefresh = false;
+                            resultState.Loading.Value = false;
+                        });
                 })
                 .Do(_ =>
                 {
