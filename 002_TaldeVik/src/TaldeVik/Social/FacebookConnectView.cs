@@ -36,7 +36,8 @@ namespace TaldeVik.Social
             this._connectButton.onClick.AddListener(TryConnectToFacebook);
 
             this.webViewProvider.CurrentWebView.Where(currentWebView => currentWebView != null)
-                    .SelectMany(webView => webView.IsActive)
+                    .Select(webView => webView.IsActive)
+                    .Switch()
                     .Where(isVisible => !isVisible)
                     .TakeUntilDestroy(this)
                     .Subscribe(_ => {
