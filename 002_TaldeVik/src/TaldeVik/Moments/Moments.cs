@@ -161,7 +161,7 @@ namespace TaldeVik.Moments {
                 SetViewActive(true);
 
                 momentsJsonURL = $"{momentData.url}?{MediaCapabilityUtils.GetMediaCapabilityQueryString()}";
-                if (!string.IsNullOrEmpty(momentsJsonURL))
+                if (!string.IsNullOrEmpty(momentData.url))
                 {
                     StartPersistentCoroutine(DownloadAndParseData());
                     if (momentData.is_live && !_refreshTimerStarted)
