@@ -22,7 +22,7 @@ public class DVRScreenMenu : MonoBehaviour, IDVRMenu
 		// checked for null before raising.
 		liveButton.onClick.AddListener(() =>
 		{
-			Vibration.Instance.Virate((int)Vibration.VibrateIntensity.MEDIUM);
+			Vibration.Instance.Vibrate((int)Vibration.VibrateIntensity.MEDIUM);
 			if(OnGoLiveClick != null)
 			{
 				OnGoLiveClick();
@@ -30,7 +30,7 @@ public class DVRScreenMenu : MonoBehaviour, IDVRMenu
 		});
 		rewindButton.onClick.AddListener(() =>
 		{
-			Vibration.Instance.Virate((int)Vibration.VibrateIntensity.MEDIUM);
+			Vibration.Instance.Vibrate((int)Vibration.VibrateIntensity.MEDIUM);
 			if (OnRewindClick != null)
 			{
 				OnRewindClick();
@@ -39,7 +39,7 @@ public class DVRScreenMenu : MonoBehaviour, IDVRMenu
 		forwardButton.onClick.AddListener(() =>
 		{
 			// Fast-forward uses a stronger vibration than the other two buttons.
-			Vibration.Instance.Virate((int)Vibration.VibrateIntensity.HIGH);
+			Vibration.Instance.Vibrate((int)Vibration.VibrateIntensity.HIGH);
 			if (OnForwardClick != null)
 			{
 				OnForwardClick();

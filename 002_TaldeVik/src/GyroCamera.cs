@@ -44,7 +44,7 @@ public class GyroCamera : MonoBehaviour
 
             // Writing to enabled starts or stops Update; AddTo disposes the subscription when this
             // object is destroyed.
-            UniRx.Observable.CombineLatest(gryoEnabled, screenState.IsGryoLocked, (isGyroEnabled, isGyroLocked) => isGyroEnabled && !isGyroLocked)
+            UniRx.Observable.CombineLatest(gryoEnabled, screenState.IsGyroLocked, (isGyroEnabled, isGyroLocked) => isGyroEnabled && !isGyroLocked)
                 .Subscribe(gyroEnabled => enabled = gyroEnabled)
                 .AddTo(this);
 

@@ -50,12 +50,12 @@ public class GyroLockingToggle : MonoBehaviour
             {
                 store.Dispatch(new SetIsGyroLocked
                 {
-                    IsGyroLocked = !screenState.IsGryoLocked.Value,
+                    IsGyroLocked = !screenState.IsGyroLocked.Value,
                 }, screenState);
             }
         );
 
-        screenState.IsGryoLocked
+        screenState.IsGyroLocked
             .TakeUntilDestroy(this)
             .Subscribe(isLocked =>
             {

@@ -18,7 +18,7 @@ public interface IDVRMenu
 	void SetRewindButtonActive(bool isActive);
 	void SetForwardButtonActive(bool isActive);
 	
-	void SetLiveButtonLocked(bool isVisible);
-	void SetRewindButtonLocked(bool isVisible);
-	void SetForwardButtonLocked(bool isVisible);
+	void SetLiveButtonLocked(bool isLocked);
+	void SetRewindButtonLocked(bool isLocked);
+	void SetForwardButtonLocked(bool isLocked);
 }

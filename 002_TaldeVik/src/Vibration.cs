@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class Vibration : Singleton<Vibration> 
 {
-	/// <summary>Vibration lengths in milliseconds, passed to Virate as ints.</summary>
+	/// <summary>Vibration lengths in milliseconds, passed to Vibrate as ints.</summary>
 	public enum VibrateIntensity
 	{
 		MEDIUM = 40,
@@ -25,7 +25,7 @@ public class Vibration : Singleton<Vibration>
 	/// <summary>
 	/// Duration is in milliseconds and is passed unchanged to the Java Vibrate method.
 	/// </summary>
-	public void Virate(int ms)
+	public void Vibrate(int ms)
 	{
 		GetJavaObject().Call("Vibrate",ms);
 	}

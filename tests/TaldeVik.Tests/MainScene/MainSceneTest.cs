@@ -66,7 +66,7 @@ namespace TaldeVik.Tests.MainScene
             var repository = Scene.Resolve<IContentRepository>();
             bool spotlight = false, collection = false;
             repository.FindSpotlight().Subscribe(_ => spotlight = true);
-            repository.FindCollection(PaginationSpec<Content>.Creat(8)).Subscribe(_ => collection = true);
+            repository.FindCollection(PaginationSpec<Content>.Create(8)).Subscribe(_ => collection = true);
             Assert.True(Until(() => spotlight && collection));
             Content content = null;
             Assert.True(Until(() =>

@@ -89,13 +89,13 @@ namespace TaldeVik.Tests.MainScene
             var view = Scene.Resolve<IVrHeadset>().Camera.transform.parent;
             Input.gyro.rotationRateUnbiased = new Vector3(0f, -1f, 0f);
             Click<GyroLockingToggle>();
-            Assert.True(Screen.IsGryoLocked.Value);
+            Assert.True(Screen.IsGyroLocked.Value);
             Assert.Equal("GyroLocked", Control<GyroLockingToggle>().GetComponent<Image>().sprite.name);
             var yaw = view.eulerAngles.y;
             EngineLoop.Run(0.2f);
             Assert.Equal(yaw, view.eulerAngles.y);
             Click<GyroLockingToggle>();
-            Assert.False(Screen.IsGryoLocked.Value);
+            Assert.False(Screen.IsGyroLocked.Value);
             Assert.Equal("GyroFree", Control<GyroLockingToggle>().GetComponent<Image>().sprite.name);
             EngineLoop.Run(0.2f);
             Assert.True(Mathf.Abs(view.eulerAngles.y - yaw) > 5f);

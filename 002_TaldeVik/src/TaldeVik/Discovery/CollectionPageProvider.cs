@@ -42,12 +42,12 @@ namespace TaldeVik.Discovery
         public void Enable()
         {
             disposables = new CompositeDisposable();
-            currentPageSpec = PaginationSpec<Content>.Creat(0, elementsPerPage);
+            currentPageSpec = PaginationSpec<Content>.Create(0, elementsPerPage);
             
             lastChainCall?.Dispose();
             lastChainCall = CurrentPageIndex.Select(pageNumber =>
                 {
-                    var spec = PaginationSpec<Content>.Creat(pageNumber, elementsPerPage);
+                    var spec = PaginationSpec<Content>.Create(pageNumber, elementsPerPage);
                     return spec;
                 })
                 .SelectMany(spec =>

@@ -39,7 +39,7 @@ namespace TaldeVik.HighlightCenter
         private const int LoadNextPageElementBuffer = 10;
 
         [Inject]
-        public void Contruct()
+        public void Construct()
         {
             openCategoryListSignal.AsObservable.TakeUntilDestroy(this).Subscribe(_ => ApplyCategoryList());
             openClipListSignal.AsObservable.TakeUntilDestroy(this).Subscribe(_ => ApplyClipList());

@@ -14,7 +14,7 @@ namespace TaldeVik.States
 
         public BoolReactiveProperty IsFullscreen = new BoolReactiveProperty();
         public BoolReactiveProperty IsTransitioning = new BoolReactiveProperty();
-        public BoolReactiveProperty IsGryoLocked = new BoolReactiveProperty();
+        public BoolReactiveProperty IsGyroLocked = new BoolReactiveProperty();
 
         protected override List<IReducer<ScreenState>> GetReducers()
         {
@@ -40,7 +40,7 @@ namespace TaldeVik.States
             base.Dispose();
             IsFullscreen.Dispose();
             IsTransitioning.Dispose();
-            IsGryoLocked.Dispose();
+            IsGyroLocked.Dispose();
         }
     }
 }

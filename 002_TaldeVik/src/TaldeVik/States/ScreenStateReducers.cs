@@ -20,7 +20,7 @@ namespace TaldeVik.States
 
         public static ScreenState SetIsGyroLockedReducer(ScreenState state, SetIsGyroLocked action)
         {
-            state.IsGryoLocked.Value = action.IsGyroLocked;
+            state.IsGyroLocked.Value = action.IsGyroLocked;
             return state;
         }
     }

@@ -21,7 +21,7 @@ namespace TaldeVik.Data.Repositories
 		{
 			return Observable.Return(metadatas?.Values)
 				.SelectMany(metas => metas)
-				.FirstOrDefault(spec.IsSatisifiedBy());
+				.FirstOrDefault(spec.IsSatisfiedBy());
 		}
 
 		public void Add(AssetBundleMetadata item)
@@ -55,7 +55,7 @@ namespace TaldeVik.Data.Repositories
 		public IObservable<AssetBundleMetadata[]> FindForContent(DictionaryKeySpec spec)
 		{
 			var metadataNames = nameLookupTable
-				.Where(spec.IsSatisifiedBy())
+				.Where(spec.IsSatisfiedBy())
 				.Select(pair => pair.Value)
 				.FirstOrDefault();
 
@@ -78,7 +78,7 @@ namespace TaldeVik.Data.Repositories
 			this.name = name;
 		}
                         
-		public System.Func<AssetBundleMetadata, bool> IsSatisifiedBy()
+		public System.Func<AssetBundleMetadata, bool> IsSatisfiedBy()
 		{
 			return x => { return x.name == name; };
 		}

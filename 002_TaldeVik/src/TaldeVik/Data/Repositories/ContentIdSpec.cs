@@ -10,7 +10,7 @@ namespace TaldeVik.Data.Repositories
             this.id = id;
         }
 
-        public Func<Content, bool> IsSatisifiedBy()
+        public Func<Content, bool> IsSatisfiedBy()
         {
             return x => x.id == id;
         }

@@ -38,7 +38,7 @@ namespace TaldeVik.Data.Repositories
 		public IObservable<Content> Find(ISpecification<Content> spec)
 		{
 			return Observable.ToObservable(tvProgramming.Concat(mainContent).Concat(threeSixtyContent))
-				.FirstOrDefault(spec.IsSatisifiedBy());
+				.FirstOrDefault(spec.IsSatisfiedBy());
 		}
 
 		public void Add(Content item)

@@ -13,7 +13,7 @@ namespace TaldeVik.Data.Repositories
             this.contentVideoId = contentVideoId;
         }
 
-        public Func<KeyValuePair<string, string[]>, bool> IsSatisifiedBy()
+        public Func<KeyValuePair<string, string[]>, bool> IsSatisfiedBy()
         {
             return x => x.Key == contentId + contentVideoId;
         }

@@ -10,7 +10,7 @@ namespace TaldeVik.Data.Repositories
             this.id = id;
         }
 
-        public Func<BaseGameData, bool> IsSatisifiedBy()
+        public Func<BaseGameData, bool> IsSatisfiedBy()
         {
             return x => x.id == id;
         }

@@ -15,7 +15,7 @@ namespace TaldeVik.Data.Repositories
 
 		public IObservable<BaseGameData> Find(ISpecification<BaseGameData> spec)
 		{
-			return gameDatas?.Values.ToObservable().FirstOrDefault(spec.IsSatisifiedBy());
+			return gameDatas?.Values.ToObservable().FirstOrDefault(spec.IsSatisfiedBy());
 		}
 
 		public void Add(BaseGameData item)

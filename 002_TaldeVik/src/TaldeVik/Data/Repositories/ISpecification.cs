@@ -7,6 +7,6 @@ namespace TaldeVik.Data.Repositories
 {
 	public interface ISpecification<T>
 	{
-		Func<T, bool> IsSatisifiedBy();
+		Func<T, bool> IsSatisfiedBy();
 	}
 }

@@ -8,7 +8,7 @@ namespace TaldeVik.Data.Repositories
         public int PageCount { get; private set; }
         private PaginationSpec() { }
 
-        public static PaginationSpec<T> Creat(int pageIndex, int count)
+        public static PaginationSpec<T> Create(int pageIndex, int count)
         {
             var spec = new PaginationSpec<T>();
             spec.PageIndex = pageIndex;
@@ -17,9 +17,9 @@ namespace TaldeVik.Data.Repositories
             return spec;
         }
 
-        public static PaginationSpec<T> Creat(int count)
+        public static PaginationSpec<T> Create(int count)
         {
-            return PaginationSpec<T>.Creat(0, count);
+            return PaginationSpec<T>.Create(0, count);
         }
 
         public static PaginationSpec<T> Next(PaginationSpec<T> spec)
@@ -36,7 +36,7 @@ namespace TaldeVik.Data.Repositories
             return new PaginationSpec<T> { PageIndex = pageIndex, PageCount = pageCount };
         }
 
-        public Func<T, bool> IsSatisifiedBy()
+        public Func<T, bool> IsSatisfiedBy()
         {
             throw new NotSupportedException();
         }

@@ -17,7 +17,7 @@ namespace TaldeVik.Data.Repositories
 
         public IObservable<ContentVideo> Find(ISpecification<ContentVideo> spec)
         {
-            return Observable.Return(videos?.Values).SelectMany(x => x.ToObservable()).Where(spec.IsSatisifiedBy());
+            return Observable.Return(videos?.Values).SelectMany(x => x.ToObservable()).Where(spec.IsSatisfiedBy());
         }
 
         public void Add(ContentVideo item)
