@@ -40,7 +40,7 @@ public class AnalyticsZoneTiming : MonoBehaviour {
                         float timeSpentOnZone = (Time.realtimeSinceStartup - timeOnHoverStart) * 1000;
                         // Frames per second over the gaze: 90 frames in 1500 ms gives 90 / 1.5 =
                         // 60.
-                        long fps = (long)((float)frames / (timeSpentOnZone / 1000f));
+                        long fps = (long)(frames / (timeSpentOnZone / 1000f));
                     }
                 }
                 else Debug.LogWarning("Define zone name !");

@@ -66,15 +66,15 @@ public class AssetBundleAnimation : MonoBehaviour {
 		// The object is turned off while the component is added and configured, then turned back
 		// on, so its startup runs after the axis is set.
 		node.gameObject.SetActive( false );
-		AnimationRotate AAA = node.gameObject.AddComponent<AnimationRotate>();
-		AAA.SetRotationAxis( dir );
+		AnimationRotate animationRotate = node.gameObject.AddComponent<AnimationRotate>();
+		animationRotate.SetRotationAxis( dir );
 		node.gameObject.SetActive( true );
-		if ( AAA )
+		if ( animationRotate )
 		{
 			// Split never returns null entries, so these checks never skip anything. A name with
 			// too few tokens throws IndexOutOfRange instead.
-			if ( parsedName[1] != null ){ AAA.SetSpeed( parsedName[1] );}
-			if ( parsedName[2] != null ){ AAA.SetAxis( parsedName[2] );}
+			if ( parsedName[1] != null ){ animationRotate.SetSpeed( parsedName[1] );}
+			if ( parsedName[2] != null ){ animationRotate.SetAxis( parsedName[2] );}
 		}
 	}
 	//animated texture

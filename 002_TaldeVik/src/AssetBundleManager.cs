@@ -44,9 +44,9 @@ public static class AssetBundleManager
         SceneManager.sceneUnloaded += SceneManagerOnSceneUnloaded;
     }
 
-    private static void SceneManagerOnSceneUnloaded(Scene arg0)
+    private static void SceneManagerOnSceneUnloaded(Scene scene)
     {
-        if (arg0.name == "Taldevik")
+        if (scene.name == "Taldevik")
         {
             UnloadAll();
         }

@@ -20,13 +20,13 @@ public static class AudioPermissionChecker
     {
 #if UNITY_ANDROID && !UNITY_EDITOR
         if(!hasSocial){
-            return 0;
+            return PermissionState.Authorized;
         }
 
-        AndroidJavaClass cls_people = new AndroidJavaClass("com.taldevikvr.permissionmanager.PermissionManager");
-        return (PermissionState)cls_people.CallStatic<int>("GetPermissionState", "android.permission.RECORD_AUDIO");
+        AndroidJavaClass permissionManager = new AndroidJavaClass("com.taldevikvr.permissionmanager.PermissionManager");
+        return (PermissionState)permissionManager.CallStatic<int>("GetPermissionState", "android.permission.RECORD_AUDIO");
 #endif
-        return 0;
+        return PermissionState.Authorized;
     }
 
     public static void OpenAudioSettings()
@@ -35,8 +35,8 @@ public static class AudioPermissionChecker
 		if(!hasSocial){
             return;
         }
-        AndroidJavaClass cls_people = new AndroidJavaClass("com.taldevikvr.permissionmanager.PermissionManager");
-        cls_people.CallStatic("OpenSoundSettings");
+        AndroidJavaClass permissionManager = new AndroidJavaClass("com.taldevikvr.permissionmanager.PermissionManager");
+        permissionManager.CallStatic("OpenSoundSettings");
 #endif
     }
 
@@ -46,8 +46,8 @@ public static class AudioPermissionChecker
 		if(!hasSocial){
             return;
         }
-        AndroidJavaClass cls_people = new AndroidJavaClass("com.taldevikvr.permissionmanager.PermissionManager");
-        cls_people.CallStatic("RequestPermission", "android.permission.RECORD_AUDIO");
+        AndroidJavaClass permissionManager = new AndroidJavaClass("com.taldevikvr.permissionmanager.PermissionManager");
+        permissionManager.CallStatic("RequestPermission", "android.permission.RECORD_AUDIO");
 #endif
     }
 }

@@ -62,7 +62,7 @@ public class AudioSwitchController : MonoBehaviour
         this.mediaPlayer.Events.RemoveListener(HandleMoviePlayerEvents);
     }
 
-    private void HandleMoviePlayerEvents(MediaPlayer arg0, MediaPlayerEvent.EventType eventType, ErrorCode errorCode)
+    private void HandleMoviePlayerEvents(MediaPlayer player, MediaPlayerEvent.EventType eventType, ErrorCode errorCode)
     {
 
         switch (eventType)

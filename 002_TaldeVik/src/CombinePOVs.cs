@@ -43,8 +43,7 @@ public class CombinePOVs : Coroutiner
             // Skips frames until InitializeCorner has supplied a player and material.
             if (cornerInitialized)
             {
-                Texture screenCornerTexture = screenMediaPlayer.GetTexture();
-                material.mainTexture = screenCornerTexture; 
+                material.mainTexture = screenMediaPlayer.GetTexture();
             }
 
             yield return null;

@@ -39,8 +39,7 @@ public class ControllerManager : IDisposable
 
     private void CheckControllerStatusAtStart()
     {
-        var actualControllerStatus = GetCurrentControllerStatus();
-        SetIsControllerConnected(actualControllerStatus);
+        SetIsControllerConnected(GetCurrentControllerStatus());
     }
 
 

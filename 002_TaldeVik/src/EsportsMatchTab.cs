@@ -88,14 +88,14 @@ public class EsportsMatchTab : TabBase
     }
 
 
-    void FetchAndSendData(string json_string)
+    void FetchAndSendData(string jsonUrl)
     {
         if (this.dataFetcher != null)
             this.dataFetcher.Dispose();
        this.dataFetcher =  Observable.Timer(TimeSpan.Zero, TimeSpan.FromSeconds(this.refreshRate))
             .SelectMany((_) =>
             {
-                return ObservableWWW.Get(json_string)
+                return ObservableWWW.Get(jsonUrl)
                     .CatchIgnore((WWWErrorException ex) => Debug.Log("Download Error"));
             })
             .TakeUntilDestroy(this)

@@ -53,8 +53,7 @@ public class FillGazeEffect : VRButtonGazeEffectBase {
 
             if (useCustomColor)
             {
-                Image gazeIndicatorImage = gazeIndicator.GetComponent<Image>();
-                gazeIndicatorImage.color = effectColor;
+                gazeIndicator.GetComponent<Image>().color = effectColor;
             }
 		}
 

@@ -73,24 +73,24 @@ public class FootballMatchUpTab : TabBase {
     void HandleDatabaseLoaded(SolveTor.Database database) {
         // The cast assumes the subscription only delivers football databases; any other type
         // throws.
-        SolveTor.FootballGameDatabase development = (SolveTor.FootballGameDatabase)database;
-        string homeTeamID = development.game.homeTeamID;
-        string awayTeamID = development.game.awayTeamID;
+        SolveTor.FootballGameDatabase footballDatabase = (SolveTor.FootballGameDatabase)database;
+        string homeTeamID = footballDatabase.game.homeTeamID;
+        string awayTeamID = footballDatabase.game.awayTeamID;
 
         // Both IDs must be keys in teams, and each team's conferenceID a key in conferences, or
         // the lookup throws.
-        SolveTor.FootballTeamStats homeTeamStats = development.game.teams[homeTeamID].teamStats;
-        SolveTor.FootballTeamStats awayTeamStats = development.game.teams[awayTeamID].teamStats;
-        string homeTeamConferenceID = development.game.teams[homeTeamID].conferenceID;
-        string awayTeamConferenceID = development.game.teams[awayTeamID].conferenceID;
-        string homeTeamConferenceName = development.game.conferences[homeTeamConferenceID].name;
-        string awayTeamConferenceName = development.game.conferences[awayTeamConferenceID].name;
+        SolveTor.FootballTeamStats homeTeamStats = footballDatabase.game.teams[homeTeamID].teamStats;
+        SolveTor.FootballTeamStats awayTeamStats = footballDatabase.game.teams[awayTeamID].teamStats;
+        string homeTeamConferenceID = footballDatabase.game.teams[homeTeamID].conferenceID;
+        string awayTeamConferenceID = footballDatabase.game.teams[awayTeamID].conferenceID;
+        string homeTeamConferenceName = footballDatabase.game.conferences[homeTeamConferenceID].name;
+        string awayTeamConferenceName = footballDatabase.game.conferences[awayTeamConferenceID].name;
 
         //Home team display
-        homeTeamDisplay.emblemImage.SetImage(development.game.teams[homeTeamID].emblemURL);
+        homeTeamDisplay.emblemImage.SetImage(footballDatabase.game.teams[homeTeamID].emblemURL);
 
         //Check if ranking is valid, if it is not we want to remove some text from the name displayed.
-        if (IsErrorNumber(development.game.teams[homeTeamID].rank)) {
+        if (IsErrorNumber(footballDatabase.game.teams[homeTeamID].rank)) {
             // The template itself is changed, so once the rank is missing the "# " is gone for
             // later loads even if a rank arrives.
             homeTeamNameDisplayTemplate = homeTeamNameDisplayTemplate.Replace("# ", string.Empty);
@@ -98,13 +98,13 @@ public class FootballMatchUpTab : TabBase {
             // @school" ends up as " School".
             homeTeamDisplay.teamSchoolText.text = homeTeamNameDisplayTemplate.Replace("@rank   ", " ");
         } else { //Set rank in name displayed
-            homeTeamDisplay.teamSchoolText.text = homeTeamNameDisplayTemplate.Replace("@rank", development.game.teams[homeTeamID].rank.ToString());
+            homeTeamDisplay.teamSchoolText.text = homeTeamNameDisplayTemplate.Replace("@rank", footballDatabase.game.teams[homeTeamID].rank.ToString());
         }
 
         //Finish define name and set texts
-        homeTeamDisplay.teamSchoolText.text = homeTeamDisplay.teamSchoolText.text.Replace("@school", development.game.teams[homeTeamID].schoolName);
-        homeTeamDisplay.teamNameText.text = development.game.teams[homeTeamID].teamName;
-        homeTeamDisplay.teamConferenceRankText.text = AddOrdinal(development.game.teams[homeTeamID].conferenceRank) + " in " + homeTeamConferenceName;
+        homeTeamDisplay.teamSchoolText.text = homeTeamDisplay.teamSchoolText.text.Replace("@school", footballDatabase.game.teams[homeTeamID].schoolName);
+        homeTeamDisplay.teamNameText.text = footballDatabase.game.teams[homeTeamID].teamName;
+        homeTeamDisplay.teamConferenceRankText.text = AddOrdinal(footballDatabase.game.teams[homeTeamID].conferenceRank) + " in " + homeTeamConferenceName;
         homeTeamDisplay.teamRecordText.text = homeTeamStats.seasonWins + "-" + homeTeamStats.seasonLosses;
         homeTeamDisplay.teamHomeRecordText.text = homeTeamStats.homeWins + "-" + homeTeamStats.homeLosses;
         homeTeamDisplay.teamRoadRecordText.text = homeTeamStats.roadWins + "-" + homeTeamStats.roadLosses;
@@ -119,21 +119,21 @@ public class FootballMatchUpTab : TabBase {
         homeTeamDisplay.teamOppRushYardsText.text = homeTeamStats.opponentRushYards.ToString("0.#");
 
         //Away team display
-        awayTeamDisplay.emblemImage.SetImage(development.game.teams[awayTeamID].emblemURL);
+        awayTeamDisplay.emblemImage.SetImage(footballDatabase.game.teams[awayTeamID].emblemURL);
 
         //Check if ranking is valid, if it is not we want to remove some text from the name displayed.
-        if (IsErrorNumber(development.game.teams[awayTeamID].rank)) {
+        if (IsErrorNumber(footballDatabase.game.teams[awayTeamID].rank)) {
             awayTeamNameDisplayTemplate = awayTeamNameDisplayTemplate.Replace("# ", string.Empty);
             awayTeamDisplay.teamSchoolText.text = awayTeamNameDisplayTemplate.Replace("@rank   ", " ");
         } else { //Set rank in name displayed
-            awayTeamDisplay.teamSchoolText.text = awayTeamNameDisplayTemplate.Replace("@rank", development.game.teams[awayTeamID].rank.ToString());
+            awayTeamDisplay.teamSchoolText.text = awayTeamNameDisplayTemplate.Replace("@rank", footballDatabase.game.teams[awayTeamID].rank.ToString());
         }
 
         //Finish define name and set texts
-        awayTeamDisplay.teamSchoolText.text = awayTeamDisplay.teamSchoolText.text.Replace("@school", development.game.teams[awayTeamID].schoolName);
-        awayTeamDisplay.teamNameText.text = development.game.teams[awayTeamID].teamName;
+        awayTeamDisplay.teamSchoolText.text = awayTeamDisplay.teamSchoolText.text.Replace("@school", footballDatabase.game.teams[awayTeamID].schoolName);
+        awayTeamDisplay.teamNameText.text = footballDatabase.game.teams[awayTeamID].teamName;
 
-        awayTeamDisplay.teamConferenceRankText.text = AddOrdinal(development.game.teams[awayTeamID].conferenceRank) + " in " + awayTeamConferenceName;
+        awayTeamDisplay.teamConferenceRankText.text = AddOrdinal(footballDatabase.game.teams[awayTeamID].conferenceRank) + " in " + awayTeamConferenceName;
         awayTeamDisplay.teamRecordText.text = awayTeamStats.seasonWins + "-" + awayTeamStats.seasonLosses;
         awayTeamDisplay.teamHomeRecordText.text = awayTeamStats.homeWins + "-" + awayTeamStats.homeLosses;
         awayTeamDisplay.teamRoadRecordText.text = awayTeamStats.roadWins + "-" + awayTeamStats.roadLosses;

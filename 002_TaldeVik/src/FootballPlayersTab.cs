@@ -403,30 +403,30 @@ public class FootballPlayersTab : TabBase
                 // players[i].
                 for (int i = 0; i < finalObjects.Length; i++)
                 {
-                    ExpandablePlayersTabListElement temp = finalObjects[i].GetComponent<ExpandablePlayersTabListElement>();
+                    ExpandablePlayersTabListElement listElement = finalObjects[i].GetComponent<ExpandablePlayersTabListElement>();
                     
                     if (!string.IsNullOrEmpty(position.players[i].number))
                     {
-                        temp.numberText.text = position.players[i].number;
+                        listElement.numberText.text = position.players[i].number;
                     }
                     else
                     {
-                        temp.numberText.text = string.Empty;
+                        listElement.numberText.text = string.Empty;
                     }
 
                     if (!string.IsNullOrEmpty(position.players[i].firstName) && !string.IsNullOrEmpty(position.players[i].lastName))
                     {
                         // Example: "john" and "Smith" give "J. Smith"; only the initial is
                         // upper-cased.
-                        temp.nameText.text = position.players[i].firstName.ToUpper()[0] + ". " + position.players[i].lastName;
+                        listElement.nameText.text = position.players[i].firstName.ToUpper()[0] + ". " + position.players[i].lastName;
                     }
                     else if (!string.IsNullOrEmpty(position.players[i].lastName))
                     {
-                        temp.nameText.text = position.players[i].lastName.ToUpper();
+                        listElement.nameText.text = position.players[i].lastName.ToUpper();
                     }
                     else
                     {
-                        temp.nameText.text = string.Empty;
+                        listElement.nameText.text = string.Empty;
                     }
                 }
                 newScroller.SetActive(false);
@@ -440,14 +440,14 @@ public class FootballPlayersTab : TabBase
     /// </summary>
     private string GetPositionByID(string positionID, bool initial)
     {
-        string posID = homeTeamID;
+        string teamID = homeTeamID;
 
         if (!homeTeamSelected)
         {
-            posID = awayTeamID;
+            teamID = awayTeamID;
         }
 
-        foreach (Platoon curPlatton in teamMap[posID].platoonMap.Values)
+        foreach (Platoon curPlatton in teamMap[teamID].platoonMap.Values)
         {
             Position foundPos;
             if (curPlatton.positionMap.TryGetValue(positionID, out foundPos))

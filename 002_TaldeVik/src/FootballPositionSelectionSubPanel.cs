@@ -76,7 +76,7 @@ public class FootballPositionSelectionSubPanel : MonoBehaviour
                 SetTeamPositionSelection(newPositionButtonInfo.positionID, newPositionButtonInfo);
             });
 
-            RectTransform scaleVector = newPositionButtonInfo.rectTran;
+            RectTransform buttonRect = newPositionButtonInfo.rectTran;
 
             if (game.platoons[position.platoonId].name == "Offense")
             {
@@ -91,10 +91,10 @@ public class FootballPositionSelectionSubPanel : MonoBehaviour
             
             // Resets the anchored position after reparenting, then keeps only the template's y; x
             // is set later by ReorgPositionButtons.
-            scaleVector.anchoredPosition3D = new Vector3(0, 0, 0);
+            buttonRect.anchoredPosition3D = new Vector3(0, 0, 0);
             
-            scaleVector.anchoredPosition = new Vector2(0, positionButtonTemplate.GetComponent<RectTransform>().anchoredPosition.y);
-            scaleVector.localRotation = Quaternion.identity;
+            buttonRect.anchoredPosition = new Vector2(0, positionButtonTemplate.GetComponent<RectTransform>().anchoredPosition.y);
+            buttonRect.localRotation = Quaternion.identity;
             newPositionButtonHolder.SetActive(true);
         }
 
@@ -113,7 +113,7 @@ public class FootballPositionSelectionSubPanel : MonoBehaviour
     /// </summary>
     private void ReorgPositionButtons(float panelWidth, List<FootballPositionSelectionButton> buttonTransforms ,List<string> positionFilter = null)
     {
-        List<FootballPositionSelectionButton> tempListParemeter = new List<FootballPositionSelectionButton>();
+        List<FootballPositionSelectionButton> visibleButtons = new List<FootballPositionSelectionButton>();
 
         foreach (FootballPositionSelectionButton fpsb in buttonTransforms)
         {
@@ -126,7 +126,7 @@ public class FootballPositionSelectionSubPanel : MonoBehaviour
             {
                 if (positionFilter.Contains(footballPosBut.positionID))
                 {
-                    tempListParemeter.Add(footballPosBut);
+                    visibleButtons.Add(footballPosBut);
                 }
                 else
                 {
@@ -136,15 +136,15 @@ public class FootballPositionSelectionSubPanel : MonoBehaviour
         }
         else
         {
-            tempListParemeter = buttonTransforms;
+            visibleButtons = buttonTransforms;
         }
 
         float originPos;
-        float totalElements = tempListParemeter.Count;
+        float totalElements = visibleButtons.Count;
         float offsetBetweenTwoElements = panelWidth / totalElements;
 
         // Example: width 300, 3 buttons gives spacing 100 and x = -100, 0, 100.
-        if (tempListParemeter.Count % 2 > 0) //means it is an odd-number
+        if (visibleButtons.Count % 2 > 0) //means it is an odd-number
         {
             //if it is an odd number, the middle one will be at 0
             originPos = -offsetBetweenTwoElements * Mathf.Floor(totalElements / 2);
@@ -157,9 +157,9 @@ public class FootballPositionSelectionSubPanel : MonoBehaviour
             originPos += (offsetBetweenTwoElements / 2);
         }
 
-        for (int i = 0; i < tempListParemeter.Count; i++)
+        for (int i = 0; i < visibleButtons.Count; i++)
         {
-            tempListParemeter[i].rectTran.anchoredPosition = new Vector2(originPos + (i * offsetBetweenTwoElements), tempListParemeter[i].rectTran.anchoredPosition.y);
+            visibleButtons[i].rectTran.anchoredPosition = new Vector2(originPos + (i * offsetBetweenTwoElements), visibleButtons[i].rectTran.anchoredPosition.y);
         }
 
     }

@@ -55,7 +55,7 @@ public class GameCardViewBasic : MonoBehaviour, IReceiver<DataSourceItem>
 	/// </summary>
 	private System.Collections.IEnumerator CompleteLoader()
 	{
-		int percent = (int) Mathf.CeilToInt(_progressBar.fillAmount* 100);
+		int percent = Mathf.CeilToInt(_progressBar.fillAmount* 100);
 		float interval = 0.0f;
 
 		if (percent != 100)
@@ -69,8 +69,7 @@ public class GameCardViewBasic : MonoBehaviour, IReceiver<DataSourceItem>
 
 		for (int x = percent; x <= 100; x++)
 		{
-			float temp = (float) x / 100f;
-			_progressBar.fillAmount = temp;
+			_progressBar.fillAmount = x / 100f;
 			yield return new WaitForSeconds(interval);
 		}
 	}

@@ -21,8 +21,8 @@ public class GameSelectionButton : MonoBehaviour
 	/// <summary>
 	/// The whole button object is shown or hidden by the flag.
 	/// </summary>
-	public void ShowPlayButton(bool gameIsOffline)
+	public void ShowPlayButton(bool gameIsActive)
 	{
-		this.gameObject.SetActive(gameIsOffline);
+		this.gameObject.SetActive(gameIsActive);
 	}
 }

@@ -5,7 +5,7 @@ using System;
 
 namespace UniRx {
 	public interface IObservableTransformer<in TUpStream, out TDownStream> {
-		IObservable<TDownStream> Transform(IObservable<TUpStream> upsteam);
+		IObservable<TDownStream> Transform(IObservable<TUpStream> upstream);
 	}
 
 }
