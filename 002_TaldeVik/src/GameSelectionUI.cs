@@ -189,7 +189,7 @@ public class GameSelectionUI : Coroutiner
 
 				// For example, with games 0 to 2 shown, going right fills cards from games 3, 4
 				// and 5.
-				int newIndexOfFirstPastGameShown = indexOfFirstPastGameShown + 3;
+				int newIndexOfFirstPastGameShown = indexOfFirstPastGameShown + NumberOfVODsShown;
 				int numberToGo = indexOfFirstPastGameShown + 6;
 				 
 				for (int i = newIndexOfFirstPastGameShown; i < numberToGo; i++)
@@ -219,7 +219,7 @@ public class GameSelectionUI : Coroutiner
 		int numberToStart = indexOfFirstPastGameShown;
 
 		// Going left refills the cards from the three games before the current page.
-		int indexOfFirstPastGameToShow = (indexOfFirstPastGameShown - 3);
+		int indexOfFirstPastGameToShow = (indexOfFirstPastGameShown - NumberOfVODsShown);
 		for (int i = indexOfFirstPastGameToShow; i < numberToStart; i++)
 		{
 			SetVODButtons(i);
@@ -244,7 +244,7 @@ public class GameSelectionUI : Coroutiner
 	{
 		// The first shown index only moves when the index is exactly three away from it, so only
 		// the first card of a page changes it.
-		if (Mathf.Abs(pastGamesIndex - indexOfFirstPastGameShown) == 3)
+		if (Mathf.Abs(pastGamesIndex - indexOfFirstPastGameShown) == NumberOfVODsShown)
 		{
 			indexOfFirstPastGameShown = pastGamesIndex;
 		}
@@ -308,7 +308,7 @@ public class GameSelectionUI : Coroutiner
 	{
 		// Limits the cards to the games left on the current page; for example 5 games with the
 		// first shown at 3 gives 2.
-		int cardsToActivate = 3;
+		int cardsToActivate = NumberOfVODsShown;
 
 		if (pastGames.Count - indexOfFirstPastGameShown < cardsToActivate)
 		{
@@ -378,14 +378,13 @@ public class GameSelectionUI : Coroutiner
 
 			liveButton.GetComponent<GameSelectionButton>().ShowPlayButton(gameActive);
 
-			GameSelectionButton gameButton = liveButton.GetComponent<GameSelectionButton>();
-			gameButton.SetImage(mainMenuGame.imageURL);
+			liveButton.GetComponent<GameSelectionButton>().SetImage(mainMenuGame.imageURL);
 		}
 
 		SetupVODCardPositions();
 
 		// The right arrow only appears once there are more than three past games.
-		if (pastGames.Count > 3)
+		if (pastGames.Count > NumberOfVODsShown)
 		{
 			displayedArrows = VODScrollerDisplayedArrows.Right;
 			ShowVODScrollerButtons(displayedArrows);

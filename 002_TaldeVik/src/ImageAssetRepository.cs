@@ -19,9 +19,9 @@ public class ImageAssetRepository
   {
     if (imageAssets != null)
     {
-      foreach(ImageAsset assets in imageAssets)
+      foreach(ImageAsset asset in imageAssets)
       {
-        assetRepository.Add(assets);
+        assetRepository.Add(asset);
       }    
     }
   }

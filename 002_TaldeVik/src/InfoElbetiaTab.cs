@@ -193,8 +193,7 @@ public class InfoElbetiaTab : TabBase
             // 1970, so the subtraction below only yields elapsed time if startTimestamp shares
             // that base.
             long currentTime = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
-            long deltaTime = (currentTime - startTime);
-            time.text = TimeToString(deltaTime);
+            time.text = TimeToString(currentTime - startTime);
 
             // Refreshes the label once per frame.
             yield return null;

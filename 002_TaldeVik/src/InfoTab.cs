@@ -140,17 +140,16 @@ public class InfoTab : TabBase
 
     private void UpdateLiveScore(GameLiveDatabase gameLiveDatabase)
     {
-        GameLiveDatabase database = gameLiveDatabase;
         if (homeScore != null)
         {
             // Reads score from the base live database, so any sport's live data works without a
             // cast.
-            homeScore.text = database.score.home.ToString();
+            homeScore.text = gameLiveDatabase.score.home.ToString();
         }
 
         if (awayScore != null)
         {
-            awayScore.text = database.score.away.ToString();
+            awayScore.text = gameLiveDatabase.score.away.ToString();
         }
     }
 }

@@ -41,7 +41,7 @@ public class ListItemReplayVideo : VirtualizedScrollableList<VirtualizedScrollab
     }
 
     public override float GetSize() {
-        return ((Graphic)image).gameObject.GetComponent<RectTransform>().rect.height;
+        return image.gameObject.GetComponent<RectTransform>().rect.height;
     }
 
     /// <summary>

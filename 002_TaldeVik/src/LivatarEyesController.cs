@@ -83,7 +83,7 @@ public class LivatarEyesController : MonoBehaviour //When creating a livatar pre
         {
             // Must run before Update moves the pupils, or the rest position would include an
             // offset.
-            pupil.centerPosition = (Vector2)pupil.pupilTransform.localPosition;
+            pupil.centerPosition = pupil.pupilTransform.localPosition;
         }
     }
 

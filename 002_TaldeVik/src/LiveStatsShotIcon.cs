@@ -85,15 +85,15 @@ public class LiveStatsShotIcon : MonoBehaviour
                 {
                     GameObject textGO = new GameObject("PlayerTextBox");
 
-                    RectTransform parentRect = textGO.AddComponent<RectTransform>();
-                    parentRect.parent = textPin;
-                    parentRect.anchorMin = Vector2.zero;
-                    parentRect.anchorMax = Vector2.one;
-                    parentRect.offsetMin = Vector2.zero;
-                    parentRect.offsetMax = Vector2.zero;
-                    parentRect.localScale = Vector3.one;
-                    parentRect.localRotation = Quaternion.identity;
-                    parentRect.localPosition = Vector3.zero;
+                    RectTransform textRect = textGO.AddComponent<RectTransform>();
+                    textRect.parent = textPin;
+                    textRect.anchorMin = Vector2.zero;
+                    textRect.anchorMax = Vector2.one;
+                    textRect.offsetMin = Vector2.zero;
+                    textRect.offsetMax = Vector2.zero;
+                    textRect.localScale = Vector3.one;
+                    textRect.localRotation = Quaternion.identity;
+                    textRect.localPosition = Vector3.zero;
 
                     textGO.AddComponent<CanvasRenderer>();
                     iconText = textGO.AddComponent<Text>();

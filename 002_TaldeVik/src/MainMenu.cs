@@ -37,8 +37,7 @@ public class MainMenu : Coroutiner
 
 			foreach (LeagueIconData iconData in leagueIconData)
 			{
-				bool isDown = iconData.vrButtonSprite.isDown;
-				if (isDown)
+				if (iconData.vrButtonSprite.isDown)
 				{
 					// Alpha moves by one per second of real time, so a full fade takes about a
 					// second either way.

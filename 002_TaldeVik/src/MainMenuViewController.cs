@@ -395,10 +395,10 @@ public class MainMenuViewController : Coroutiner
         int index = 0;
         foreach (SolveTor.AssetBundleMetadata.AssetBundle asset_bundle in game.asset_bundles)
         {
-            SolveTor.AssetBundleMetadata temp = new SolveTor.AssetBundleMetadata();
-            temp.asset_bundle = asset_bundle;
+            SolveTor.AssetBundleMetadata bundleMetadata = new SolveTor.AssetBundleMetadata();
+            bundleMetadata.asset_bundle = asset_bundle;
 
-            IEnumerator downloadAssetBundle = AssetBundleManager.DownloadAssetBundleCoroutine(temp);
+            IEnumerator downloadAssetBundle = AssetBundleManager.DownloadAssetBundleCoroutine(bundleMetadata);
             dataSource.isDownloading = true;
             // Steps the bundle enumerator by hand, one MoveNext per frame, so progress can be
             // sampled between steps; another caller setting isDownloading false ends the loop

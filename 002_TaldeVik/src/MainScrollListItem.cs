@@ -54,16 +54,14 @@ public class ElementItem : MonoBehaviour, IElementItem, IDataScrollElement<Resul
         opponentA.SetText(item.teams[0].name);
         opponentB.SetText(item.teams[1].name);
         
-        DateTime tempDate;
+        DateTime scheduledDate;
         dateTimeText.text = string.Empty;
-        if (DateTime.TryParse(item.scheduledAt, out tempDate))
+        if (DateTime.TryParse(item.scheduledAt, out scheduledDate))
         {
             CultureInfo cultureInfo = new CultureInfo("fr-FR");
-            string timeString = tempDate.ToString("h:mm tt", cultureInfo); 
-            CultureInfo t = new CultureInfo("fr-FR");
-            string val = tempDate.ToString("r", cultureInfo);
+            string val = scheduledDate.ToString("r", cultureInfo);
             string title = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(val);
-            dateTimeText.text = title.Substring(5, 11) + "   " + tempDate.ToString("h:mm tt", cultureInfo);
+            dateTimeText.text = title.Substring(5, 11) + "   " + scheduledDate.ToString("h:mm tt", cultureInfo);
         }
 
         matchDataUrl = item.matchURL;

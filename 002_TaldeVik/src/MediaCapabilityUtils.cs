@@ -36,8 +36,7 @@ public static class MediaCapabilityUtils {
     }
 
     public static string GetMediaCapabilityQueryString() {
-        MediaCapabilities mc = GetMediaCapabilities();
-        return GetMediaCapabilityQueryString(mc);
+        return GetMediaCapabilityQueryString(GetMediaCapabilities());
     }
 
     public static string GetMediaCapabilityQueryString(MediaCapabilities mc) {

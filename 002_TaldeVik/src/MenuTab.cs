@@ -24,7 +24,7 @@ public class MenuTab : TabBase
 
     private int defaultBackgroundIndex;
     private int currentBackgroundIndex;
-    private int downButtonCount;
+    private int hoveredButtonCount;
 
     private string basePOVID;
     private string replaysPOVID;
@@ -186,19 +186,19 @@ public class MenuTab : TabBase
 
             System.Action hoverCallback = () =>
             {
-                downButtonCount++;
+                hoveredButtonCount++;
                 menuButtons[index].rootButtonAnimator.SetBool(isHoveringHash, true);
                 currentBackgroundIndex = index;
             };
 
             System.Action hoverEndedCallback = () =>
             {
-                downButtonCount--;
+                hoveredButtonCount--;
                 // Only the button whose hover just ended is un-hovered; another button set
                 // hovering while the count was above zero stays hovering.
                 menuButtons[index].rootButtonAnimator.SetBool(isHoveringHash, false);
 
-                if (downButtonCount == 0)
+                if (hoveredButtonCount == 0)
                 {
                     currentBackgroundIndex = defaultBackgroundIndex;
                 }
@@ -217,10 +217,8 @@ public class MenuTab : TabBase
             {
                 bool isActive = i == currentBackgroundIndex;
                 Color menuColor = menuButtons[i].background.color;
-                float currentAlpha = menuColor.a;
                 // At FADE_SPEED 4 a background fades fully in or out in about a quarter second.
-                currentAlpha = Mathf.MoveTowards(menuColor.a, isActive ? 1 : 0, FADE_SPEED * Time.deltaTime);
-                menuColor.a = currentAlpha;
+                menuColor.a = Mathf.MoveTowards(menuColor.a, isActive ? 1 : 0, FADE_SPEED * Time.deltaTime);
                 menuButtons[i].background.color = menuColor;
             }
 

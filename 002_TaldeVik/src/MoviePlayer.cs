@@ -253,8 +253,8 @@ public class MoviePlayer : Coroutiner
 	void SetTextureScale(Renderer renderer, VideoData videoData)
 	{
         // Scales relative to a 2560x1440 frame, e.g. a 1280-wide video gives x scale 0.5.
-        float xScale = (mediaPlayer.scaleTexture) ? (float)videoData.width / 2560f : 1f;
-        float yScale = (mediaPlayer.scaleTexture) ? (float)videoData.height / 1440f : 1f;
+        float xScale = (mediaPlayer.scaleTexture) ? (float)videoData.width / CALIBRATED_SCREEN_WIDTH : 1f;
+        float yScale = (mediaPlayer.scaleTexture) ? (float)videoData.height / CALIBRATED_SCREEN_HEIGHT : 1f;
 
         yScale = (mediaPlayer.flipY) ? -yScale : yScale;
 

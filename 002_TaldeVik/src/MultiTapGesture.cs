@@ -14,10 +14,10 @@ public class MultiTapGesture : MonoBehaviour
 
     void Start()
     {
-        var m1 = Observable.EveryUpdate()
+        var taps = Observable.EveryUpdate()
             .Where(_ => Input.GetButtonUp("Tap") || Input.GetMouseButtonDown(0));
 
-        m1.Buffer(m1.Throttle(System.TimeSpan.FromMilliseconds(timeSpan)))
+        taps.Buffer(taps.Throttle(System.TimeSpan.FromMilliseconds(timeSpan)))
             .Where(xs => xs.Count >= tapCount)
             .Subscribe(xs =>
             {

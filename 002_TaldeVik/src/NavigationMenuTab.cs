@@ -91,13 +91,13 @@ public class NavigationMenuTab : TabBase
         }
     }
 
-    private void HandleGameDatabase(List<ContentVideo> database)
+    private void HandleGameDatabase(List<ContentVideo> contentVideos)
     {
         if(this.downloader == null)
         {
             this.downloader = base.gameObject.AddComponent<DownloadAndParseFromURL>();
         }
-        this.povs = database;
+        this.povs = contentVideos;
         
     }
 

@@ -72,7 +72,6 @@ public class NetworkedResourceManager : MonoBehaviour
       // increasing ID; this counter is static and shared across scenes.
       foreach (PhotonView view in GetPhotonViewsInChildrenRecursive(newGameObject))
       {
-        PhotonPlayer owner = new PhotonPlayer( true, currentOfflineViewID, new ExitGames.Client.Photon.Hashtable() );
         view.ownerId = view.viewID = currentOfflineViewID;
         currentOfflineViewID++;
       }

@@ -26,8 +26,7 @@ public class OrbitalHoverMover : Coroutiner
         {
             if (Camera.main != null)
             {
-                Vector3 cameraPos = Camera.main.transform.position;
-                UpdateTransformPosition(cameraPos);
+                UpdateTransformPosition(Camera.main.transform.position);
             }
 
             yield return null;
@@ -49,15 +48,13 @@ public class OrbitalHoverMover : Coroutiner
     private Vector3 DetermineIconPosition(Vector3 viewpoint)
     {
         Vector3 anchorPos = transform.position;
-        float sameYAsAnchor = anchorPos.y;
-        Vector3 sameYAsCamera = new Vector3(viewpoint.x, sameYAsAnchor, viewpoint.z);
+        Vector3 sameYAsCamera = new Vector3(viewpoint.x, anchorPos.y, viewpoint.z);
 
         Vector3 toCamera = (sameYAsCamera - anchorPos);
         Vector3 rotated = Quaternion.Euler(0f, (isLeft ? 90 : -90), 0f) * toCamera;
         Vector3 normalizedRotated = Vector3.Normalize(rotated);
 
-        Vector3 placed = (transform.position + normalizedRotated * radius);
-        return placed;
+        return transform.position + normalizedRotated * radius;
     }
 
     private void OnDrawGizmos()

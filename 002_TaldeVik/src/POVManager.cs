@@ -151,9 +151,9 @@ public class POVManager : Coroutiner
         if(dbNeedToBeInitialized)
         {
             database = (SolveTor.GameDatabase)newDatabase;
-            MainMenuDatabase database2 = (MainMenuDatabase)MainMenuDataManager.instance.database;
+            MainMenuDatabase mainMenuDatabase = (MainMenuDatabase)MainMenuDataManager.instance.database;
             // This throws if the main menu database has no entry for this game's id.
-            this.useSchematic = database2.mainMenuGames[database.baseGameData.id].useSchematics;
+            this.useSchematic = mainMenuDatabase.mainMenuGames[database.baseGameData.id].useSchematics;
             SubscribeToPOVChannels(database);
             StartCoroutine(DownloadPOVFrames());
             // This plays the first POV directly with no fade, as the first playback, so there is
@@ -331,8 +331,7 @@ public class POVManager : Coroutiner
         {
             if (data.meshType == meshType)
             {
-                var screen = data.targetObject.GetComponent<MeshFilter>();
-                mesh = screen.mesh;
+                mesh = data.targetObject.GetComponent<MeshFilter>().mesh;
             }
         }
         return mesh;
@@ -509,11 +508,11 @@ public class POVManager : Coroutiner
 
             if (this.useSchematic)
             {
-                pinInstance = Instantiate(povSchematicButtonPrefab, pinPosition, pinRotation) as GameObject;
+                pinInstance = Instantiate(povSchematicButtonPrefab, pinPosition, pinRotation);
             }
             else
             {
-                pinInstance = Instantiate(povButtonPrefab, pinPosition, pinRotation) as GameObject;
+                pinInstance = Instantiate(povButtonPrefab, pinPosition, pinRotation);
             }
 
             POVButtonUI povButton = pinInstance.GetComponentInChildren<POVButtonUI>();
@@ -815,8 +814,7 @@ public class POVManager : Coroutiner
                 if (povInitialFrames.ContainsKey(currentPOV.ID))
                 {
                     textureWWW = povInitialFrames[currentPOV.ID];
-                    var error = !string.IsNullOrEmpty(textureWWW.error);
-                    if (error)
+                    if (!string.IsNullOrEmpty(textureWWW.error))
                     {
                         textureWWW = null;
                     }

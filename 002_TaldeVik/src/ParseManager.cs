@@ -64,20 +64,20 @@ public class ParseManager : MonoBehaviour {
         if (!string.IsNullOrEmpty(apiManagerURL)) {
             UniRx.ObservableWWW.GetWWW(apiManagerURL)
                 .TakeUntilDestroy(this)
-                .Select(url => JsonUtility.FromJson<NotificationImageCollection>(url.text))
+                .Select(www => JsonUtility.FromJson<NotificationImageCollection>(www.text))
                 .DoOnError((Exception exception) => 
                 {
                     notification.Show(NotificationTimeout);
                 }).Subscribe(collection => 
             {
-                var backgroundImage = collection?.images?.FirstOrDefault(data => data.name == TeamIconKey);
-                if (backgroundImage != null) {
-                   notification.ImageUrl = backgroundImage.image;
+                var teamIcon = collection?.images?.FirstOrDefault(data => data.name == TeamIconKey);
+                if (teamIcon != null) {
+                   notification.ImageUrl = teamIcon.image;
                 }
 
-                var teamIcon = collection?.images?.FirstOrDefault(data => data.name == TeamBackgroundKey);
-                if (teamIcon != null) {
-                    notification.ImageUrl = teamIcon.image;
+                var teamBackground = collection?.images?.FirstOrDefault(data => data.name == TeamBackgroundKey);
+                if (teamBackground != null) {
+                    notification.ImageUrl = teamBackground.image;
                 }
                 notification.Title = string.Format(WantToHearAbout, collection?.name);
                 notification.Show(NotificationTimeout);

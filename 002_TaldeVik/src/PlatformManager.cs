@@ -89,8 +89,7 @@ public class PlatformManager: IDisposable
 	/// <returns>True, if the device is Cardboard with VR mode disabled, False otherwise</returns>
 	public static bool IsMagicWindow()
 	{
-		bool isMagicWindow = (CurrentHMDSettings == HeadsetType.Cardboard) && (!CardboardVRModeEnabled);
-		return isMagicWindow;
+		return (CurrentHMDSettings == HeadsetType.Cardboard) && (!CardboardVRModeEnabled);
 	}
 
 	/// <summary>
@@ -141,7 +140,7 @@ public class PlatformManager: IDisposable
 	void OnCardboardModeChange(bool isMagicWindow)
 	{
 		CardboardVRModeEnabled = !isMagicWindow;
-		store.Dispatch(isMagicWindow ? (IAction)new SetPlatform {Platform = Platform.MagicWindow} : (IAction) new SetPlatform {Platform = Platform.Cardboard},
+		store.Dispatch(isMagicWindow ? new SetPlatform {Platform = Platform.MagicWindow} : new SetPlatform {Platform = Platform.Cardboard},
 			applicationState);
 	}
 	#endregion

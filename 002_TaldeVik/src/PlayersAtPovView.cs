@@ -61,9 +61,9 @@ public class PlayersAtPovView : MonoBehaviour
 
         }
 
-        private void HandleDisplayNameChanged(string randomName)
+        private void HandleDisplayNameChanged(string displayName)
         {
-            playerName.text = randomName;
+            playerName.text = displayName;
         }
 
         private void HandleSocialData(SocialData socialData)

@@ -76,7 +76,6 @@ public class PubNubManager: MonoBehaviour
 		if (!pubnubIsReady) {
 			channelsSubscribed = new HashSet<string>();
 			SolveTor.MainMenuDatabase mainMenu = (SolveTor.MainMenuDatabase)database;
-			string subKey = mainMenu.applicationSettings.pubnubSubscribeKey;
 			// Initializing a Pubnub Object
 			pubnub = new Pubnub (string.Empty, mainMenu.applicationSettings.pubnubSubscribeKey);
 			pubnub.PubnubLogLevel = LoggingMethod.Level.Error;
@@ -169,9 +168,7 @@ public class PubNubManager: MonoBehaviour
 
 		var msgType = Json.Deserialize (msgTypeJSON) as Dictionary<string, object>;
 		messageType = msgType ["message_type"].ToString();
-		var messageToSend = Json.Serialize(msgType["message"]);
-
-		return messageToSend; 
+		return Json.Serialize(msgType["message"]);
 	}
 
 	private IEnumerator WaitForNetworkReachability(int waitTime, int trials){

@@ -113,8 +113,7 @@ public class RaceF1Tab : TabBase {
             if (curData.racePosition == "1") {
                 curDisplay.timeText.text = "Leader";
             }
-            bool curDarkBackgroundState = i % 2 == 0;
-            curDisplay.darkBackground.SetActive(curDarkBackgroundState);
+            curDisplay.darkBackground.SetActive(i % 2 == 0);
         }
     }
 

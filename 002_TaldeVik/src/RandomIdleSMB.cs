@@ -9,8 +9,7 @@ public class RandomIdleSMB : StateMachineBehaviour {
  
     public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
        
-        int randomIdle = Random.Range(0, numberOfStates);
-        animator.SetInteger(randomIdleHash, randomIdle);
+        animator.SetInteger(randomIdleHash, Random.Range(0, numberOfStates));
         
     }
 }

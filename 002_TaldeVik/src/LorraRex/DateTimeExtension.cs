@@ -11,8 +11,8 @@ namespace LorraRex
 				if (cachedOffset == 0)
 				{
 					#region TIME-OFFSET-FIX
-					AndroidJavaObject tz = new AndroidJavaObject("java.util.GregorianCalendar");
-					AndroidJavaObject timezone = tz.Call<AndroidJavaObject>("getTimeZone");;
+					AndroidJavaObject calendar = new AndroidJavaObject("java.util.GregorianCalendar");
+					AndroidJavaObject timezone = calendar.Call<AndroidJavaObject>("getTimeZone");;
 					cachedOffset = timezone.Call<int>("getRawOffset");
 					if (timezone.Call<bool>("inDaylightTime", new AndroidJavaObject("java.util.Date")))
 						cachedOffset += timezone.Call<int>("getDSTSavings");

@@ -32,15 +32,13 @@ namespace LorraRex {
             foreach (var line in textLines)
             {
                 if (string.IsNullOrEmpty(line.Trim())) continue;
-                var locLine = new LocLine(line);
-                locLines.Add(locLine);
+                locLines.Add(new LocLine(line));
             }
             return locLines;
         }
 
         public static List<LocLine> DeserializeLocLines (string path) {
-            var documentText = ReadFile(path);
-            return AddLocLines(documentText);
+            return AddLocLines(ReadFile(path));
         }
 
         public static void SerializeLocLines (string filePath, List<LocLine> lines) {
