@@ -30,8 +30,7 @@ public class SRDebuggerVRView : MonoBehaviour
         GraphicRaycaster[] raycasters = targetGO.GetComponentsInChildren<GraphicRaycaster>();
         foreach (GraphicRaycaster raycaster in raycasters)
         {
-          var raycasterGameObject = raycaster.gameObject;
-          raycasterGameObject.AddComponent<PointerGraphicRaycaster>();
+          raycaster.gameObject.AddComponent<PointerGraphicRaycaster>();
           Destroy(raycaster);
         }
       });
@@ -63,8 +62,7 @@ public class SRDebuggerVRView : MonoBehaviour
                   h => SRDebug.Instance.PanelVisibilityChanged -= h)
                   .Where(visible => visible).First().Subscribe(_ =>
                   {
-                    var instanceEnableWorldSpaceMode = SRDebug.Instance.EnableWorldSpaceMode();
-                    prepareMenu(instanceEnableWorldSpaceMode.gameObject);
+                    prepareMenu(SRDebug.Instance.EnableWorldSpaceMode().gameObject);
                   });
         });
   }

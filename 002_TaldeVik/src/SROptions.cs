@@ -137,8 +137,8 @@ public class SROptions
     {
         // The service is resolved on each press rather than cached, so the Auth buttons always act
         // on whatever the container currently binds.
-        var authorizationService = ProjectContext.Instance.Container.Resolve<IAuthenticationService>();
-        authorizationService.Authenticate();
+        var authenticationService = ProjectContext.Instance.Container.Resolve<IAuthenticationService>();
+        authenticationService.Authenticate();
     }
 
     [Category("Auth")]
@@ -151,8 +151,8 @@ public class SROptions
     [Category("Auth")]
     public void ClearAuthentication()
     {
-        var authorizationService = ProjectContext.Instance.Container.Resolve<IAuthenticationService>();
-        authorizationService.ClearAuthentication();
+        var authenticationService = ProjectContext.Instance.Container.Resolve<IAuthenticationService>();
+        authenticationService.ClearAuthentication();
     }
 
     [Category("Auth")]
@@ -514,9 +514,9 @@ public class SROptions
 
         // Subscriptions and callsigns go out in one call; the result is logged each time the
         // returned observable emits a value.
-        var test = parseClient.AddSubscriptionsAndCallsigns(subscriptions, callsignsStrings);
+        var addResult = parseClient.AddSubscriptionsAndCallsigns(subscriptions, callsignsStrings);
 
-        test.Subscribe(
+        addResult.Subscribe(
             b =>
             {
                 Debug.Log("Success: " + b);

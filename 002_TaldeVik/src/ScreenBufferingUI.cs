@@ -49,7 +49,7 @@ public class ScreenBufferingUI : MonoBehaviour
 		loadingSymbol.SetActive(false);
 	}
 
-	private void HandleMoviePlayerEvents(MediaPlayer arg0, MediaPlayerEvent.EventType eventType, ErrorCode errorCode)
+	private void HandleMoviePlayerEvents(MediaPlayer mediaPlayer, MediaPlayerEvent.EventType eventType, ErrorCode errorCode)
 	{
 		switch (eventType)
 		{

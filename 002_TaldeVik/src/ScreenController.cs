@@ -105,9 +105,8 @@ public class ScreenController : MonoBehaviour
         Vector2[] newUVs = (Vector2[])baseUVs.Clone();
         List<int> newTrianglesList = new List<int>();
 
-        var shaderType = screenData.shaderType;
         // Any other shader type leaves the UVs as copied, so only the bounds filter below applies.
-        switch (shaderType)
+        switch (screenData.shaderType)
         {
             case SolveTor.GamePOVScreen.ShaderType.Pano:
                 RemapUVsPano(newUVs, screenData.shaderParams);
@@ -342,10 +341,10 @@ public class ScreenController : MonoBehaviour
             // For example, the centre UV (0.5,0.5) becomes (0,0), which gives direction (1,0,0),
             // latitude π/2 and 2·latitude = π. With FOV (π, π/2) that makes tauX=1 and tauY=2;
             // longitude 0 then gives (1,0), which lands at UV (1, 0.5) after the final shift.
-            float DividyByTau = (2.0f * latitude);
+            float doubleLatitude = (2.0f * latitude);
 
-            float tauX = DividyByTau / targetFOV.x;
-            float tauY = DividyByTau / targetFOV.y;
+            float tauX = doubleLatitude / targetFOV.x;
+            float tauY = doubleLatitude / targetFOV.y;
 
             // Convert Polar Cooridinates If Longitude and Latitude back to [0, 1] cartesian in equirectangular space.
             // since these x and y coordinates are centered we should be able to just multiply by the radius r = tauX/2 and r = tauY/2 
@@ -370,8 +369,7 @@ public class ScreenController : MonoBehaviour
         {
             if (data.meshType == meshType)
             {
-                var filter = data.targetObject.GetComponent<MeshFilter>();
-                targetMesh = filter.mesh;
+                targetMesh = data.targetObject.GetComponent<MeshFilter>().mesh;
             }
         }
 

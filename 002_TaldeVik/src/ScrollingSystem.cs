@@ -119,8 +119,8 @@ public class ScrollingSystem : Coroutiner {
                 if (currentPosition > contentTop) {
                     // Moves in world space by scrollSpeed units per second, while the limits are
                     // checked against local y.
-                    var newPosition = scrollSpeed * Vector3.down * Time.deltaTime;
-                    scrollingContent.transform.Translate(newPosition, Space.World);
+                    var translation = scrollSpeed * Vector3.down * Time.deltaTime;
+                    scrollingContent.transform.Translate(translation, Space.World);
 
                     if (highlightSystemEnabled) {
                         for (int i = 0; i < rowsColliders.Length; i++) {
@@ -160,8 +160,8 @@ public class ScrollingSystem : Coroutiner {
 
                 // If already at or past the limit, the state drops to Idle without moving.
                 if (currentPosition < contentBottom) {
-                    var newPosition = scrollSpeed * Vector3.up * Time.deltaTime;
-                    scrollingContent.transform.Translate(newPosition, Space.World);
+                    var translation = scrollSpeed * Vector3.up * Time.deltaTime;
+                    scrollingContent.transform.Translate(translation, Space.World);
 
                     if (highlightSystemEnabled) {
                         for (int i = 0; i < rowsColliders.Length; i++) {

@@ -59,8 +59,7 @@ public class SplashScreenManager : MonoBehaviour
 		skipButton.onClick.AddListener(() =>
 		{
 			if (!tutorialStarted) return;
-			var time = Time.realtimeSinceStartup - timeTutorialStarted;
-			analytics.LogEvent_VideoTutorialSkipped(time);
+			analytics.LogEvent_VideoTutorialSkipped(Time.realtimeSinceStartup - timeTutorialStarted);
 			HandleTutorialEnded();
 		});
 		StartCoroutine(TrackSplashTimeout());

@@ -156,7 +156,7 @@ public class SuiteLoader : MonoBehaviour
         // adds "(Clone)", which is why the lookup in Load appends that suffix.
         if (!string.IsNullOrEmpty(povID))
             suiteRigObject.name = povID;
-        suiteRigObject = (GameObject)Instantiate(suiteRigObject, Vector3.zero, Quaternion.identity);
+        suiteRigObject = Instantiate(suiteRigObject, Vector3.zero, Quaternion.identity);
 
         // The rig is recorded before the callback runs, so a Load call made from inside the
         // callback already finds it.
@@ -224,12 +224,12 @@ public class SuiteLoader : MonoBehaviour
 
         // Loading the asset
         GameObject assetGameObject = aBRequest.asset as GameObject;
-        assetGameObject = Instantiate(assetGameObject) as GameObject;
+        assetGameObject = Instantiate(assetGameObject);
         POVStadiumView rig = rigObject.GetComponent<POVStadiumView>();
-        bool useFiexedPin = assetBundle.asset_bundle.GetAssetType() == SolveTor.AssetBundleMetadata.AssetType.fixedAsset;
+        bool useFixedPin = assetBundle.asset_bundle.GetAssetType() == SolveTor.AssetBundleMetadata.AssetType.fixedAsset;
         // Fixed assets attach to the rig's fixedObjectsPin, everything else to suitePin; the rig
         // must carry a POVStadiumView.
-        assetGameObject.transform.parent = useFiexedPin ? rig.fixedObjectsPin : rig.suitePin.transform;
+        assetGameObject.transform.parent = useFixedPin ? rig.fixedObjectsPin : rig.suitePin.transform;
         // The local transform is reset after parenting so the asset sits exactly on the pin.
         assetGameObject.transform.localPosition = Vector3.zero;
         assetGameObject.transform.localRotation = Quaternion.identity;
@@ -241,8 +241,7 @@ public class SuiteLoader : MonoBehaviour
         // Setup animations for the asset bundle
         if (assetGameObject != null)
         {
-            AssetBundleAnimation abAnimation = new AssetBundleAnimation();
-            queue.EnqueueAction(abAnimation.SetupAnimations(assetGameObject));
+            queue.EnqueueAction(new AssetBundleAnimation().SetupAnimations(assetGameObject));
         }
     }
 

@@ -170,30 +170,28 @@ namespace SolveTor
             var androidUri = string.Empty;
             var webglUri = string.Empty;
             //get all the bundles
-            foreach (var musicFile in assetBundleMetadata.asset_bundle.asset_bundle_files)
+            foreach (var bundleFile in assetBundleMetadata.asset_bundle.asset_bundle_files)
             {
-                if (!string.IsNullOrEmpty(musicFile.file))
+                if (!string.IsNullOrEmpty(bundleFile.file))
                 {
-                    var platformFileType = musicFile.GetPlatform();
-
-                    switch (platformFileType)
+                    switch (bundleFile.GetPlatform())
                     {
                         case PlatformChoices.Android:
-                            if (musicFile.GetQuality() != QualityChoices.LD)
+                            if (bundleFile.GetQuality() != QualityChoices.LD)
                             {
-                                androidUri = musicFile.file;
+                                androidUri = bundleFile.file;
                             }
                             break;
                         case PlatformChoices.iPad:
-                            ipadUri = musicFile.file;
+                            ipadUri = bundleFile.file;
                             break;
                         case PlatformChoices.iPhone:
-                            iPhoneUri = musicFile.file;
+                            iPhoneUri = bundleFile.file;
                             break;
                         case PlatformChoices.Standalone:
                             continue;
                         case PlatformChoices.WebGL:
-                            webglUri = musicFile.file;
+                            webglUri = bundleFile.file;
                             break;
                     }
                 }
@@ -228,9 +226,8 @@ namespace SolveTor
         private static string GetKeyName(AssetBundleMetadata assetBundleMetadata)
         {
             var version = assetBundleMetadata.asset_bundle.version;
-            var keyName = assetBundleMetadata.url + version;
 
-            return keyName;
+            return assetBundleMetadata.url + version;
         }
     }
 }

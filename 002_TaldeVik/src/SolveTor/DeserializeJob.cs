@@ -29,13 +29,13 @@ namespace SolveTor
 
                 JObject root = (JObject) JsonConvert.DeserializeObject( jsonText );
 
-                System.Action<JToken> processElement = delegate (JToken newJObject) {
-                string typeName = newJObject.Value<string>("type");
+                System.Action<JToken> processElement = delegate (JToken elementToken) {
+                string typeName = elementToken.Value<string>("type");
                     // The "type" value must be a full type name inside the same assembly as
                     // DynamicDatabaseElement, or GetType returns null.
                     Type t = typeof(DynamicDatabaseElement).Assembly.GetType(typeName);
                     JsonSerializer serializer = new JsonSerializer();
-                    DynamicDatabaseElement element = (DynamicDatabaseElement) serializer.Deserialize(new JTokenReader(newJObject), t);
+                    DynamicDatabaseElement element = (DynamicDatabaseElement) serializer.Deserialize(new JTokenReader(elementToken), t);
                     elements.Add(element);
                 };
 

@@ -109,7 +109,7 @@ namespace TaldeVik
                     return Observable.Start(() => JsonUtility.FromJson<PovResponse>(json));
                 })
                 .ObserveOnMainThread()
-                .Select((povs) => povs.povs.elements);
+                .Select((response) => response.povs.elements);
         }
 
         private static Dictionary<string, string> GetRequestHeaders()

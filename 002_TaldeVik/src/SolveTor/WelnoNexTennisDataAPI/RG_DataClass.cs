@@ -32,7 +32,7 @@ namespace SolveTor.WelnoNexTennisDataAPI {
 	public class RGDrawMatchDataClass {
 		public string url;
 		public RGTeamDataClass[] teams;
-		public int winner_id = -999999;
+		public int winner_id = RGGlobalConst.NOT_EXISIT;
 		public RGTeamScoreDataClass[] scores;
 	}
 

@@ -150,15 +150,12 @@ namespace TaldeVik.Analytics
 			if (SROptions.Current.AnalyticsLogsEnabled)
 			{
 				string eventLogText = "[Analytics]" + analyticsEvent.Name + "\n";
-				string key = string.Empty;
-				foreach (string _key in analyticsEvent.StringData.Keys.ToArray())
+				foreach (string key in analyticsEvent.StringData.Keys.ToArray())
 				{
-					key = _key;
 					eventLogText += string.Format("{0} : {1}\n", key, analyticsEvent.StringData[key]);
 				}
-				foreach (string _key in analyticsEvent.NumericData.Keys.ToArray())
+				foreach (string key in analyticsEvent.NumericData.Keys.ToArray())
 				{
-					key = _key;
 					eventLogText += string.Format("{0} : {1}\n", key, analyticsEvent.NumericData[key]);
 				}
 				Debug.Log(eventLogText);

@@ -91,7 +91,7 @@ namespace TaldeVik.Analytics
             AnalyticsEvent analyticsEvent = new AnalyticsEvent("RoomLeft");
             // Example: joined at 12.5 s and left at 42.5 s gives TimeSpent 30.0, widened to
             // double.
-            analyticsEvent.AddData("TimeSpent", (double)(Time.realtimeSinceStartup - roomJoinedTime));
+            analyticsEvent.AddData("TimeSpent", Time.realtimeSinceStartup - roomJoinedTime);
             analyticsEvent.AddData("RoomType", state.RoomType.ToString());
 
             analytics.LogEvent(analyticsEvent);

@@ -46,7 +46,7 @@ namespace TaldeVik.Analytics
         public void Initialize()
         {
             environmentProvider.CurrentContent
-                .Where(currentContnent => currentContnent != null)
+                .Where(currentContent => currentContent != null)
                 .Subscribe(HandleCurrentVideo)
                 .AddTo(disposables);
 
@@ -257,16 +257,16 @@ namespace TaldeVik.Analytics
                 return string.Empty;
             }
 
-            var json = new AdditionalZENTATIAVideoData();
-            json.Callsign = video.GetCallsign();
-            json.ProgramId = video.GetProgramId();
-            json.ProgramTitle = video.text_assets?.FirstOrDefault(asset => asset.key == "cdi-title-a")?.text;
-            json.FoxBroadcastingTeamId = video.GetFoxBroadcastingTeamId();
-            json.FoxLeagueId = video.GetFoxLeagueId();
-            json.FoxSportId = video.GetFoxSportId();
-            json.EventId = video.GetEventId();
+            var videoData = new AdditionalZENTATIAVideoData();
+            videoData.Callsign = video.GetCallsign();
+            videoData.ProgramId = video.GetProgramId();
+            videoData.ProgramTitle = video.text_assets?.FirstOrDefault(asset => asset.key == "cdi-title-a")?.text;
+            videoData.FoxBroadcastingTeamId = video.GetFoxBroadcastingTeamId();
+            videoData.FoxLeagueId = video.GetFoxLeagueId();
+            videoData.FoxSportId = video.GetFoxSportId();
+            videoData.EventId = video.GetEventId();
             
-            return Attribute.GenerateGenericString(json);
+            return Attribute.GenerateGenericString(videoData);
         }
 
         #endregion

@@ -31,7 +31,7 @@ namespace TaldeVik.Core
 
 		public int TotalItemCount { get; private set; }
 
-		public int TotalPageCount => Mathf.CeilToInt((float) TotalItemCount / (float) PageSize);
+		public int TotalPageCount => Mathf.CeilToInt((float) TotalItemCount / PageSize);
 
 		private IObservable<Page<T>> Download(string url)
 		{

@@ -178,14 +178,14 @@ namespace TaldeVik.Core
 		public IObservable<Texture2D> LoadImageFromDisk(string url)
 		{
 			byte[] data = null;
-			var pipe = Application.persistentDataPath;
+			var persistentDataPath = Application.persistentDataPath;
 			return Observable.First(Observable.EveryUpdate(),
 				       _ => !isLocked)
 				.Do(_ => isLocked = true)
 				.Select(_ =>
 				{
 					var metadata = fileManifest[url];
-					var path = Path.Combine(pipe, metadata.subpath);
+					var path = Path.Combine(persistentDataPath, metadata.subpath);
 					data = File.ReadAllBytes(path);
 					return metadata;
 				})
@@ -204,7 +204,7 @@ namespace TaldeVik.Core
 		public void SaveImageToDisk(string url, Texture2D texture)
 		{
 			var imageData = texture.GetRawTextureData();
-			var pipe = Application.persistentDataPath;
+			var persistentDataPath = Application.persistentDataPath;
 			var subpath = Path.Combine(CachedImageDirectory, Guid.NewGuid().ToString());
 			var metadata = new CachedImageMetadata
 			{
@@ -221,10 +221,10 @@ namespace TaldeVik.Core
 				.Do(_ => isLocked = true)
 				.Do(_ =>
 				{
-					var path = Path.Combine(pipe, subpath);
+					var path = Path.Combine(persistentDataPath, subpath);
 					File.WriteAllBytes(path, imageData);
 					fileManifest[url] = metadata;
-					var manifestPath = Path.Combine(pipe, CachedImageManifestDirectory);
+					var manifestPath = Path.Combine(persistentDataPath, CachedImageManifestDirectory);
 					var json = Newtonsoft.Json.JsonConvert.SerializeObject(fileManifest);
 					File.WriteAllText(manifestPath, json);
 				})

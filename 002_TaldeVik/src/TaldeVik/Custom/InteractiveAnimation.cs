@@ -37,7 +37,7 @@ namespace TaldeVik.Custom
         private Quaternion originalRot;
         private Material shadowMaterial;
         private Animator anim;
-        private AudioSource audioSouce;
+        private AudioSource audioSource;
         private Rigidbody rb;
 
         //Gameplay logic
@@ -85,7 +85,7 @@ namespace TaldeVik.Custom
             occlusion.GetComponent<Renderer>().sharedMaterial.shader = Shader.Find("Unlit/Alpha");
 
             anim = gameObject.GetComponent<Animator>();
-            audioSouce = gameObject.GetComponent<AudioSource>();
+            audioSource = gameObject.GetComponent<AudioSource>();
             originalPos = transform.position;
             originalRot = transform.rotation;
 
@@ -121,8 +121,8 @@ namespace TaldeVik.Custom
 
         public void PlaySound(float volume)
         {
-            audioSouce.volume = volume;
-            audioSouce.Play();
+            audioSource.volume = volume;
+            audioSource.Play();
         }
 
         //Probably over-complicated
@@ -187,10 +187,10 @@ namespace TaldeVik.Custom
             var rb = gameObject.AddComponent<Rigidbody>();
 
             //We lerp the bezier transform in this object and apply to the ball
-            var _pos = Vector3.Lerp(dirLeftTransform.position, dirRightTransform.position, sliderDirection.value);
-            var _rot = Quaternion.Lerp(dirLeftTransform.rotation, dirRightTransform.rotation, sliderDirection.value);
-            dirFinalTransform.rotation = _rot;
-            dirFinalTransform.position = _pos;
+            var lerpedPosition = Vector3.Lerp(dirLeftTransform.position, dirRightTransform.position, sliderDirection.value);
+            var lerpedRotation = Quaternion.Lerp(dirLeftTransform.rotation, dirRightTransform.rotation, sliderDirection.value);
+            dirFinalTransform.rotation = lerpedRotation;
+            dirFinalTransform.position = lerpedPosition;
 
             rb.isKinematic = false;
             rb.useGravity = true;

@@ -24,7 +24,7 @@ namespace TaldeVik.Customization
 		
 		public static void Attach<TAttaching,TFinding>() where TAttaching:Component where TFinding:Component
 		{
-			TFinding[] objects = GameObject.FindObjectsOfType<TFinding>() as TFinding[];
+			TFinding[] objects = GameObject.FindObjectsOfType<TFinding>();
 			
 			foreach (TFinding obj in objects) {
 				TAttaching existingComp = obj.GetComponent<TAttaching>();

@@ -28,7 +28,7 @@ namespace TaldeVik.Customization
                 yield return new WaitForSeconds(0.1f);
             }
 
-            var ds = environmentProvider.CurrentContent
+            environmentProvider.CurrentContent
                 .Where(content => content != null)
                 .SelectMany(GetCustomizationData)
                 .SelectMany(

@@ -41,8 +41,8 @@ namespace TaldeVik.Customization
 		
 		public bool IsCategorizedAs (string category)
 		{
-			foreach (string isCategory in Categories) {
-				if (isCategory == category) {
+			foreach (string ownCategory in Categories) {
+				if (ownCategory == category) {
 					return true;
 				}
 			}

@@ -48,17 +48,17 @@ namespace TaldeVik.Customization
 			get {
 				// Joins the names with a trailing comma and then cuts the last one off.
 				// ["red","big"] becomes "red,big", and an empty list gives an empty string.
-				string categoriesList = string.Empty;
+				string categoriesText = string.Empty;
 				
 				foreach (string category in _categories) {
-					categoriesList += (category + ",");
+					categoriesText += (category + ",");
 				}
 				
-				if (categoriesList.Length > 0) {
-					categoriesList = categoriesList.Remove (categoriesList.Length - 1);
+				if (categoriesText.Length > 0) {
+					categoriesText = categoriesText.Remove (categoriesText.Length - 1);
 				}
 				
-				return categoriesList;
+				return categoriesText;
 			}
 		}
 
@@ -134,8 +134,8 @@ namespace TaldeVik.Customization
         /// <param name="category">Category.</param>
 		public bool IsCategorizedAs (string category)
 		{
-			foreach (string isCategory in Categories) {
-				if (isCategory == category) {
+			foreach (string ownCategory in Categories) {
+				if (ownCategory == category) {
 					return true;
 				}
 			}

@@ -113,9 +113,7 @@ namespace TaldeVik.Customization
             // A missing key and an entity that isn't a T both end here and return default(T), so
             // callers can't tell the two cases apart.
             try{
-                T val = (T)_entities[key];
-
-                return val;
+                return (T)_entities[key];
             }
             catch {
                 return default(T);

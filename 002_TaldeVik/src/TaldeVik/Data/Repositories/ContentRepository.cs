@@ -101,8 +101,7 @@ namespace TaldeVik.Data.Repositories
 	   
 		private IObservable<IList<Content>> GetThreeSixty(SolveTor.ApplicationSettings settings)
 		{
-			var replay360s = Api.GetReplays(settings.replays360URL, foxAuth);
-			return replay360s.Select(Replay360ToContentAdapter.Change);
+			return Api.GetReplays(settings.replays360URL, foxAuth).Select(Replay360ToContentAdapter.Change);
 		}
 
 		public void AddTVProgramming(IEnumerable<Content> content)
