@@ -34,12 +34,12 @@ namespace TaldeVik
         private IMediaControl mediaControls;
         private readonly Subject<Unit> interactionStream = new Subject<Unit>();
         [SerializeField] private Image playPauseIcon;
-        private VolumeSlider volumeSider;
+        private VolumeSlider volumeSlider;
 
         void Awake()
         {
             scrubber = GetComponentInChildren<IMediaTimeLine>();
-            volumeSider = GetComponentInChildren<VolumeSlider>();
+            volumeSlider = GetComponentInChildren<VolumeSlider>();
         }
 
         public IObservable<Unit> InteractionStream => interactionStream;
@@ -67,7 +67,7 @@ namespace TaldeVik
                     }
                 }).AddTo(disposables);
 
-            volumeSider.Seek
+            volumeSlider.Seek
                 .Do(_ => { interactionStream.OnNext(Unit.Default); })
                 .Subscribe(volume =>
                 {
@@ -77,7 +77,7 @@ namespace TaldeVik
             mediaPlayerState.MediaPlayerVolume.Subscribe(volume => { mediaControls.SetVolume(volume); }).AddTo(disposables);
             mediaControls.SetVolume(mediaPlayerState.MediaPlayerVolume.Value);
             
-            volumeSider.SetSliderValue(mediaPlayerState.MediaPlayerVolume.Value);
+            volumeSlider.SetSliderValue(mediaPlayerState.MediaPlayerVolume.Value);
 
             if (mediaInfo.GetDurationMs() > 0f)
             {

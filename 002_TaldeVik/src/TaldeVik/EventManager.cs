@@ -49,7 +49,7 @@ namespace TaldeVik
                 _eventsDict[key] = eventHandler;
             else
             {
-                bool toRegiser = true;
+                bool toRegister = true;
                 // check to ensure listener not previously registered
                 if (!forceRegistry && _eventsDict[key] != null)
                 {
@@ -57,12 +57,12 @@ namespace TaldeVik
                     {
                         if (eventHandler == callback)
                         {
-                            toRegiser = false;
+                            toRegister = false;
                             break;
                         }
                     }
                 }
-                if (toRegiser)
+                if (toRegister)
                 {
                     _eventsDict[key] = (EventHandler<TEventArgs>)Delegate.Combine(_eventsDict[key], eventHandler);
                 }

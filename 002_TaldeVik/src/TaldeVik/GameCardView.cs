@@ -183,7 +183,7 @@ namespace TaldeVik
         private System.Collections.IEnumerator CompleteLoader()
         {
             //rounding is done here to speed up the progress if user has already made a selection
-            int percent = (int)Mathf.CeilToInt( _progressBar.fillAmount * 100 );
+            int percent = Mathf.CeilToInt( _progressBar.fillAmount * 100 );
             // Fills the rest of the bar in about two seconds, one percent a step. Example: at 60%
             // there are 40 steps of 0.05s.
             float interval = 0.0f;
@@ -200,8 +200,7 @@ namespace TaldeVik
 
             for (int x = percent; x <= 100; x++)
             {
-                float temp = x / 100f;
-                _progressBar.fillAmount = temp;
+                _progressBar.fillAmount = x / 100f;
                 yield return new WaitForSeconds( interval );
             }
         }

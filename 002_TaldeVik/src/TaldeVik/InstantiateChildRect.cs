@@ -50,7 +50,7 @@ namespace TaldeVik
             {
                 if (_childRectPrefab != null)
                 {
-                    _instantiatedChildRect = IntantiateObjectFromPrefab();
+                    _instantiatedChildRect = InstantiateObjectFromPrefab();
                     // Parenting comes before the local values are written, because those values
                     // are relative to this parent.
                     _instantiatedChildRect.transform.SetParent(this.transform);
@@ -67,7 +67,7 @@ namespace TaldeVik
         /// Instantiate the child object using the field prefab. Becomes the _instantiatedChildRect upon use. 
         /// </summary>
         /// <returns>the instantiated object of type RectTransform</returns>
-        private RectTransform IntantiateObjectFromPrefab()
+        private RectTransform InstantiateObjectFromPrefab()
         {
             // InstantiatePrefab returns the new GameObject, and the RectTransform is read from its
             // root.

@@ -164,14 +164,14 @@ namespace TaldeVik
             }
         }
 
-        private IEnumerator UpdateTimeRemainingText(System.DateTime current)
+        private IEnumerator UpdateTimeRemainingText(System.DateTime startTime)
         {
             // Re-renders against the fixed start time every 60 seconds until a later Receive marks
             // the card live; once the start passes, the parts turn negative, e.g. 30 minutes late
             // shows "-1D : -1H : -30M ".
             while (!_gameIsLive)
             {
-                SetText(_timeRemaining, GetDisplayText(GetTimeRemainingDisplay(current, System.DateTime.Now)));
+                SetText(_timeRemaining, GetDisplayText(GetTimeRemainingDisplay(startTime, System.DateTime.Now)));
                 yield return new WaitForSeconds(60);
             }
         }

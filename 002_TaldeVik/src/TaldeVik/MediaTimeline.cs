@@ -55,9 +55,9 @@ namespace TaldeVik
             this.duration = duration;
 
             var progress = duration > 0 ? currentTime / duration : 1;
-            var percent = rectTransform.rect.width * progress - rectTransform.rect.width / 2f;
+            var markerX = rectTransform.rect.width * progress - rectTransform.rect.width / 2f;
 
-            var position = new Vector3(percent, 0, 0);
+            var position = new Vector3(markerX, 0, 0);
 
             if (!isSeeking)
             {

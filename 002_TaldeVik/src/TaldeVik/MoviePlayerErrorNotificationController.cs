@@ -87,7 +87,7 @@ namespace TaldeVik
 			moviePlayer.Events.RemoveListener(HandleStateChanged);
 		}
 
-		private void HandleStateChanged(RenderHeads.Media.AVProVideo.MediaPlayer arg0, MediaPlayerEvent.EventType eventType, ErrorCode errorCode)
+		private void HandleStateChanged(RenderHeads.Media.AVProVideo.MediaPlayer player, MediaPlayerEvent.EventType eventType, ErrorCode errorCode)
 		{
 			playerState = eventType;
 

@@ -119,12 +119,11 @@ namespace TaldeVik.DataRoom
 		{
 			gameLogo.SetImage(data.gameLogoImage);
 			matchInfos.SetText(data.tournamentName);
-			DateTime tempDate;
-			if (DateTime.TryParse(data.scheduledAt, out tempDate))
+			DateTime scheduledDate;
+			if (DateTime.TryParse(data.scheduledAt, out scheduledDate))
 			{
 				CultureInfo cultureInfo = new CultureInfo("fr-FR");
-				CultureInfo t = new CultureInfo("fr-FR");
-				string val = tempDate.ToString("r", cultureInfo);
+				string val = scheduledDate.ToString("r", cultureInfo);
 				string title = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(val);
 				date.text = title.Substring(5, 11);
 			}

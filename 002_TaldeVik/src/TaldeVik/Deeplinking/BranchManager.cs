@@ -86,8 +86,7 @@ namespace TaldeVik.Deeplinking
         void AddValue(Dictionary<string, string> dictionary, System.Collections.IDictionary iDictionnary, string key)
         {
             var value = String.Empty;
-            var exists = iDictionnary.Contains(key);
-            if (exists)
+            if (iDictionnary.Contains(key))
             {
                 value = iDictionnary[key].ToString();
             }

@@ -47,8 +47,7 @@ namespace TaldeVik.Discovery
             lastChainCall?.Dispose();
             lastChainCall = CurrentPageIndex.Select(pageNumber =>
                 {
-                    var spec = PaginationSpec<Content>.Create(pageNumber, elementsPerPage);
-                    return spec;
+                    return PaginationSpec<Content>.Create(pageNumber, elementsPerPage);
                 })
                 .SelectMany(spec =>
                 {

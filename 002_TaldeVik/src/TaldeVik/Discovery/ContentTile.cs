@@ -237,8 +237,8 @@ namespace TaldeVik.Discovery
             }
             else
             {
-                var tileTime = PlayerPrefs.GetString("SUBSCRIBED_TO_PUSH_NOTIFICATION_FOR_" + content.id, "false");
-                if (tileTime == "false")
+                var subscribedToNotification = PlayerPrefs.GetString("SUBSCRIBED_TO_PUSH_NOTIFICATION_FOR_" + content.id, "false");
+                if (subscribedToNotification == "false")
                 {
                     buttonText.text = LocManager.LocalizeString("NUEH32991V"); //PUSH_NOTIFICATION_BUTTON
                     buttonImage.sprite = remindMe;

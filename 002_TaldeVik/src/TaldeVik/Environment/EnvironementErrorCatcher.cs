@@ -164,7 +164,6 @@ namespace TaldeVik.Environment
 		private void ReloadPov(GamePOV[] povList)
 		{
 			//Reload Game
-			Game gameInEndGame = applicationState.CurrentGame.Value;
 			UnityEngine.SceneManagement.SceneManager.LoadScene("Taldevik");
 		}
 

@@ -56,16 +56,14 @@ namespace TaldeVik.Fullscreen
             }
         }
 
-        static Sequence CreatePrepareCameraSequence(Camera targetCamera, Transform rotatedTransform, Vector3 targetPostion, float targetFOV)
+        static Sequence CreatePrepareCameraSequence(Camera targetCamera, Transform rotatedTransform, Vector3 targetPosition, float targetFOV)
         {
-            var offsetVectorToScreen = targetPostion - rotatedTransform.position;
-
             var time = ScreenState.TransitionTime.Seconds / 2.0f;
 
             var sequence = DOTween.Sequence();
 
             sequence.Append(targetCamera.DOFieldOfView(targetFOV, time));
-            sequence.Join(rotatedTransform.DOLookAt(targetPostion, time, AxisConstraint.None, Vector3.up));
+            sequence.Join(rotatedTransform.DOLookAt(targetPosition, time, AxisConstraint.None, Vector3.up));
 
             return sequence;
         }
@@ -73,8 +71,6 @@ namespace TaldeVik.Fullscreen
         static Sequence CreateScaleScreenToCameraSequence(FullscreenScreenFrame frame, Camera usedCamera)
         {
             var screenTransform = frame.screenFrame.screenTransform;
-
-            var quaternionRotate = Quaternion.Euler(frame.screenFrame.frameRotation);
 
             // calculate real size
 
@@ -101,22 +97,22 @@ namespace TaldeVik.Fullscreen
 
             var delta = max.x - min.x;
             var deltaFrustum = rightUp.x - leftDown.x;
-            float screenRati = Mathf.Abs(deltaFrustum / delta);
+            float widthRatio = Mathf.Abs(deltaFrustum / delta);
 
             delta = max.y - min.y;
             deltaFrustum = rightUp.y - leftDown.y;
-            var frustumRatio = Mathf.Abs(deltaFrustum / delta);
+            var heightRatio = Mathf.Abs(deltaFrustum / delta);
 
             var vertical = screenAspect > cameraAspect;
-            var resultRatio = vertical ? screenRati : frustumRatio;
+            var resultRatio = vertical ? widthRatio : heightRatio;
 
             var toScale = screenTransform.localScale * resultRatio;
             toScale.z = 0.0f;
 
-            var seqence = DOTween.Sequence();
-            seqence.Append(screenTransform.DOScale(toScale, ScreenState.TransitionTime.Seconds / 2.0f));
+            var sequence = DOTween.Sequence();
+            sequence.Append(screenTransform.DOScale(toScale, ScreenState.TransitionTime.Seconds / 2.0f));
 
-            return seqence;
+            return sequence;
         }
     }
 }

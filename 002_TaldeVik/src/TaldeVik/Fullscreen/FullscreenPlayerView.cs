@@ -117,8 +117,7 @@ namespace TaldeVik.Fullscreen
 
                     if (currentIndex == slotIndex)
                     {
-                        var userId = player.UserId;
-                        SafeInit(userId);
+                        SafeInit(player.UserId);
                         break;
                     }
 
@@ -236,9 +235,9 @@ namespace TaldeVik.Fullscreen
             defaultIcon.gameObject.SetActive(true);
             selectionPopupRoot.SetActive(false);
 
-            foreach(var disposae in disposables)
+            foreach(var disposable in disposables)
             {
-                disposae.Dispose();
+                disposable.Dispose();
             }
             disposables.Clear();
 

@@ -60,7 +60,6 @@ namespace TaldeVik.Fullscreen
                 autoHideTimer?.Dispose();
             };
 
-            var foo = environmentProvider != null ? environmentProvider.CurrentContent.Select(content => content.ContentVideos.Count > 0) : null;
             var isTransitioningObs = screenState.IsTransitioning;
             var isFullscreenObs = screenState.IsFullscreen;
             var isShowingObs = fullscreenUIState.IsShowing;
@@ -122,10 +121,10 @@ namespace TaldeVik.Fullscreen
             environmentProvider.CurrentContent
                 .Where(content => content != null)
                 .TakeUntilDestroy(this)
-                .Subscribe(video =>
+                .Subscribe(content =>
                 {
-                    channelText.text = video.GetCallsign();
-                    programmingText.text = video.text_assets?.FirstOrDefault(x => x.key == "cdi-title-a")?.text;
+                    channelText.text = content.GetCallsign();
+                    programmingText.text = content.text_assets?.FirstOrDefault(x => x.key == "cdi-title-a")?.text;
                 });
         }
     }

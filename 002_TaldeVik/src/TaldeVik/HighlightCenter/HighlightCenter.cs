@@ -35,8 +35,8 @@ namespace TaldeVik.HighlightCenter {
 
         [Inject] HighlightCenterList.Factory highlightCenterClipListFactory;
         [Inject] HighlightCenterField.Factory HighlightCenterFieldFactory;
-        [Inject] HighlightCenterMediaPlayer.Factory HighlightCenterMediaPlayer;
-        [Inject] HighlightCenterHamburger.Factory HighlightCenterHamburger;
+        [Inject] HighlightCenterMediaPlayer.Factory highlightCenterMediaPlayerFactory;
+        [Inject] HighlightCenterHamburger.Factory highlightCenterHamburgerFactory;
 
         [Inject] HighlightCenterState highlightCenterState;
         [Inject] ShowNextQueuedVideoSignal showNextQueuedVideoSignal;
@@ -114,8 +114,8 @@ namespace TaldeVik.HighlightCenter {
                 .First()
                 .Subscribe(clipList => {
                         HighlightCenterFieldFactory.Create().transform.SetParentMaintainLocals(transform);
-                        HighlightCenterMediaPlayer.Create().transform.SetParentMaintainLocals(transform);
-                        HighlightCenterHamburger.Create().transform.SetParentMaintainLocals(transform);
+                        highlightCenterMediaPlayerFactory.Create().transform.SetParentMaintainLocals(transform);
+                        highlightCenterHamburgerFactory.Create().transform.SetParentMaintainLocals(transform);
                         highlightCenterClipListFactory.Create().transform.SetParentMaintainLocals(transform);
                     PlayFirstClip(clipList);
                 });

@@ -32,7 +32,7 @@ namespace TaldeVik.HighlightCenter {
             rectTransform.anchoredPosition = position;
             highlightCenterState.CurrentAngle
                 .TakeUntilDestroy(this)
-                .Where(angle1 => angle1 != null)
+                .Where(currentAngle => currentAngle != null)
                 .Subscribe(OnAngleChanged);
             button.onClick.AsObservable()
                 .TakeUntilDestroy(this)

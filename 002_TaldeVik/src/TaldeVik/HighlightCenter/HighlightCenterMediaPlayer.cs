@@ -214,7 +214,7 @@ namespace TaldeVik.HighlightCenter
             DeactivateScreens();
             if (!string.IsNullOrEmpty(highlightCenterState?.CurrentAngle?.Value?.id) || !string.IsNullOrEmpty(highlightCenterState?.CurrentAngle?.Value?.camera_id))
             {
-                analyticsManager.LogEvent_ClipStopped(highlightCenterState?.CurrentAngle?.Value?.id, highlightCenterState?.CurrentAngle?.Value?.camera_id, (float)(mediaPlayer.Control?.GetCurrentTimeMs() ?? 0) / 1000f);
+                analyticsManager.LogEvent_ClipStopped(highlightCenterState?.CurrentAngle?.Value?.id, highlightCenterState?.CurrentAngle?.Value?.camera_id, (mediaPlayer.Control?.GetCurrentTimeMs() ?? 0) / 1000f);
             }
         }
 

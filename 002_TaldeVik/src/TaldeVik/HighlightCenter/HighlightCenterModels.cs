@@ -31,8 +31,8 @@ namespace TaldeVik.HighlightCenter
         public string GetProjectionString()
         {
             return string.Join(", ",
-                angles.Select(angle1 =>
-                    angle1.projection + (angles.Count <= 1 ? string.Empty : multiAngleText))
+                angles.Select(angle =>
+                    angle.projection + (angles.Count <= 1 ? string.Empty : multiAngleText))
                     .ToHashSet()
                     .ToArray());
         }

@@ -159,7 +159,7 @@ namespace TaldeVik.MediaPlayer
         public override void SeekTo(long position)
         {
             // Milliseconds to seconds, e.g. 90500 ms becomes 90.5 s.
-            float posInSec = (float)(position * 0.001f);
+            float posInSec = position * 0.001f;
             mpmp.SeekTo(posInSec);
             base.SeekTo(position);
         }

@@ -46,11 +46,11 @@ namespace TaldeVik.Moments
                 {
                     timeWhenSelect = Time.realtimeSinceStartup;
 
-                    bool isAcitve = IsMomentActive(activeActionMoment, mediaPlayer);
-                    if (highlightRoot.activeSelf != isAcitve)
+                    bool isActive = IsMomentActive(activeActionMoment, mediaPlayer);
+                    if (highlightRoot.activeSelf != isActive)
                     {
-                        GameObjectUtils.SetActiveSafely(highlightRoot, isAcitve);
-                        GameObjectUtils.SetActiveSafely(gOToDeactivateWhenHighlighted, !isAcitve);
+                        GameObjectUtils.SetActiveSafely(highlightRoot, isActive);
+                        GameObjectUtils.SetActiveSafely(gOToDeactivateWhenHighlighted, !isActive);
                     }
                 }
                 yield return null;

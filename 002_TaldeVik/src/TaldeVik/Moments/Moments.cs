@@ -191,8 +191,7 @@ namespace TaldeVik.Moments {
                 yield return null;
             }
 
-            var downloadHandler = www.downloadHandler;
-            momentData = downloadHandler.text;
+            momentData = www.downloadHandler.text;
             www.Dispose();
 
             if (!string.IsNullOrEmpty(momentData))
@@ -247,8 +246,7 @@ namespace TaldeVik.Moments {
                         });
                 }
 
-                var action = new ActionMoment() { moment = m, type = _type };
-                playlist.AddLast(action);
+                playlist.AddLast(new ActionMoment() { moment = m, type = _type });
                 playlist.Last.Value.playMoment = PlayMoment(playlist.Last);
             }
 
@@ -298,12 +296,12 @@ namespace TaldeVik.Moments {
 
                 var node = new LinkedListNode<ActionMoment>(actionMoment);
 
-                var moment = m.povs.FirstOrDefault(pov => pov.ID == m.pov);
-                if (moment != null)
+                var momentPov = m.povs.FirstOrDefault(pov => pov.ID == m.pov);
+                if (momentPov != null)
                 {
                     RefreshPovs(m);
                     RefreshExtraData(m);
-                    PlayMomentVideo(node, m, moment.videoDataList);
+                    PlayMomentVideo(node, m, momentPov.videoDataList);
                 }
                 else
                 {
@@ -334,13 +332,13 @@ namespace TaldeVik.Moments {
 
                 var m = actionMoment.Value.moment;
 
-                var moment = m.povs.FirstOrDefault(pov => pov.ID == m.pov);
-                if (moment != null)
+                var momentPov = m.povs.FirstOrDefault(pov => pov.ID == m.pov);
+                if (momentPov != null)
                 {
                     BroadcastPlayingMoment(actionMoment);
                     RefreshPovs(m);
                     RefreshExtraData(m);
-                    PlayMomentVideo(actionMoment, m, moment.videoDataList);
+                    PlayMomentVideo(actionMoment, m, momentPov.videoDataList);
 
                 }
 

@@ -13,8 +13,7 @@ namespace TaldeVik.Moments
         List<ActionMoment> _originalMoments;
         public void Receive(ActionMoment[] items, bool addNotification)
         {
-            var actionMoments = new List<ActionMoment>(items);
-            _originalMoments = actionMoments;
+            _originalMoments = new List<ActionMoment>(items);
             PopulateView(_originalMoments);
         }
 

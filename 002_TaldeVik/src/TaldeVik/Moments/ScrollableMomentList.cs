@@ -15,15 +15,15 @@ namespace TaldeVik.Moments
     {
         [SerializeField] private GameObject child = null;
 
-        private TaldeVik.Customization.IReceiver<ActionMoment> reciever = null;
+        private TaldeVik.Customization.IReceiver<ActionMoment> receiver = null;
 
         public void Init(ActionMoment data)
         {
-            if (reciever == null)
+            if (receiver == null)
             {
-                reciever = child.GetComponent<Customization.IReceiver<ActionMoment>>();
+                receiver = child.GetComponent<Customization.IReceiver<ActionMoment>>();
             }
-            reciever.Receive(data);
+            receiver.Receive(data);
         }
     }
 }

@@ -44,18 +44,14 @@ namespace TaldeVik.Notifications
         {
 
             // return the first view it finds
-            IObservable<List<INotificationView>> first = null;
-
-            first = Observable.EveryUpdate()
+            return Observable.EveryUpdate()
                  .Select((_) =>
                  {
                      List<INotificationView> list;
                      _notificationViews.TryGetValue(key, out list);
                      return list;
                  })
-                .First(view => view != null);
-
-            return first;
+                .First(views => views != null);
         }
 
         /// <summary>

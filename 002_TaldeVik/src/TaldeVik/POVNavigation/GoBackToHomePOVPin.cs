@@ -37,8 +37,8 @@ namespace TaldeVik.POVNavigation
             string routingId = null;
             if (this.environmentProvider.CurrentContent != null)
             {
-                var universe = this.environmentProvider.CurrentContent.Value;
-                var homePov = universe.ContentVideos.FirstOrDefault(pov => pov.VideoId.ToLower().Contains(homeAddress));
+                var currentContent = this.environmentProvider.CurrentContent.Value;
+                var homePov = currentContent.ContentVideos.FirstOrDefault(pov => pov.VideoId.ToLower().Contains(homeAddress));
                 if (homePov != null)
                 {
                     routingId = homePov.VideoId;

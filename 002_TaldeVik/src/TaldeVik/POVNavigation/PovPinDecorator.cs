@@ -60,7 +60,7 @@ namespace TaldeVik.POVNavigation
         {
             foreach (SolveTor.GamePOVPin pin in pins)
             {
-                System.Func<Vector3, Vector3> newPosition = (direction) => Headset.Root.position + Vector3.Normalize(direction) * (float)pin.distance;
+                System.Func<Vector3, Vector3> newPosition = (direction) => Headset.Root.position + Vector3.Normalize(direction) * pin.distance;
                 Vector3 position = pin.position;
 
 

@@ -12,12 +12,12 @@ namespace TaldeVik.Environment.Factories
 			diContainer = container;
 		}
 
-		public TabBase Create(string param1)
+		public TabBase Create(string tabName)
 		{
-			var tabPrefab = Resources.Load<TabBase>(param1);
+			var tabPrefab = Resources.Load<TabBase>(tabName);
 			if (tabPrefab == null)
 			{
-				Debug.LogError(string.Format("Tab '{0}' does not exist in Resources", param1));
+				Debug.LogError(string.Format("Tab '{0}' does not exist in Resources", tabName));
 				return null;
 			}
 

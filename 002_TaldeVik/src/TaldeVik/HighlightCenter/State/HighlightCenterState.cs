@@ -62,9 +62,9 @@ namespace TaldeVik.HighlightCenter.State
         {
             if (ClipList.ContainsKey(category))
             {
-                var oldList  = new List<Clip>(ClipList[category].Value);
-                oldList.AddRange(clips);
-                ClipList[category].Value = oldList;
+                var mergedList  = new List<Clip>(ClipList[category].Value);
+                mergedList.AddRange(clips);
+                ClipList[category].Value = mergedList;
             }
             else
             {

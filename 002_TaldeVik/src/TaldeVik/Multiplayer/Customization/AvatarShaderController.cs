@@ -54,9 +54,7 @@ namespace TaldeVik.Multiplayer.Customization
 
         public void UpdateColor(Color avatarColor)
         {
-            Color modifiedColor = new Color(avatarColor.r * 0.5f, avatarColor.g * 0.5f, avatarColor.b * 0.5f, 1f);
-            
-            this.avatarColor = modifiedColor;
+            this.avatarColor = new Color(avatarColor.r * 0.5f, avatarColor.g * 0.5f, avatarColor.b * 0.5f, 1f);
         }
         
         public void Apply()

@@ -14,7 +14,7 @@ namespace TaldeVik.Multiplayer.Customization
             Database = new ReactiveProperty<CustomizationDatabase>();
 
             applicationState.Settings
-                .Where(db => db != null).First()
+                .Where(settings => settings != null).First()
                 .SelectMany(
                     (SolveTor.ApplicationSettings settings) => ObservableWWW
                             .Get(settings.customizationsURL)
