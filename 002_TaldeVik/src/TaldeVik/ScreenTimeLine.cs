@@ -50,10 +50,9 @@ namespace TaldeVik
             this.duration = duration;
 
             var progress = duration > 0 ? currentTime / duration : 1;
-            var percent = rectTransform.rect.width * progress - rectTransform.rect.width / 2f;
+            var markerX = rectTransform.rect.width * progress - rectTransform.rect.width / 2f;
 
-            var position = new Vector3(percent, 0, 0);
-            currentTimeMarker.transform.localPosition = position;
+            currentTimeMarker.transform.localPosition = new Vector3(markerX, 0, 0);
             
             currentTimeFill.fillAmount = progress;
             currentTimeText.text = TimeSpan.FromMilliseconds(currentTime).ToTimeString();

@@ -76,12 +76,11 @@ namespace TaldeVik.Parse
 
         public IObservable<bool> AddSubscription(Subscription subscription)
         {
-            var curAd = 
+            return 
                 from _ in CheckExistsOrCreateUser()
                 from installation in GetCurrentInstallation()
                 from status in Subscribe(subscription, installation)
                 select status;
-            return curAd;
         }
 
         public IObservable<bool> ContainSubscription(string entity)
@@ -94,12 +93,11 @@ namespace TaldeVik.Parse
 
         public IObservable<bool> AddCallsigns(IEnumerable<string> callsigns)
         {
-            var curAd = 
+            return 
                 from _ in CheckExistsOrCreateUser()
                 from installation in GetCurrentInstallation()
                 from result in AddCallsignsToInstallation(callsigns, installation)
                 select result;
-            return curAd;
         }
 
         public Subscription CreateSubscriptionFromEntity(string entity)
@@ -108,14 +106,13 @@ namespace TaldeVik.Parse
             // entity.
             if (string.IsNullOrEmpty(entity))
                 entity = "error";//a default for bad subs
-            var sub = new Subscription()
+            return new Subscription()
             {
                 entity = entity,
                 notificationType = NotificationType,
                 provider = Fsgodata,
                 expiration = null
             };
-            return sub;
         }
 
         public IObservable<Installation> GetCurrentInstallation()
@@ -372,7 +369,7 @@ namespace TaldeVik.Parse
             return GetResponse<object, TResponse>("GET", path, null, token);
         }
 
-        IObservable<TResponse> GetResponse<TBody, TResponse>(string kHttpVerb, string path, TBody body, string token = null)
+        IObservable<TResponse> GetResponse<TBody, TResponse>(string httpVerb, string path, TBody body, string token = null)
             where TBody : class
             where TResponse : class
         {
@@ -403,18 +400,17 @@ namespace TaldeVik.Parse
             byte[] postData = new byte[0];
             if (body != null)
             {
-                var bodyStr = JsonUtility.ToJson(body);
-                postData = Encoding.UTF8.GetBytes(bodyStr);
+                postData = Encoding.UTF8.GetBytes(JsonUtility.ToJson(body));
             }
 
             // The verb is compared with Unity's "POST" and "PUT" constants, and any other string
             // falls through to GET.
-            if (kHttpVerb == UnityWebRequest.kHttpVerbPOST)
+            if (httpVerb == UnityWebRequest.kHttpVerbPOST)
             {
                 return ObservableWWW.Post(url.ToString(), postData, headers).
                        Select(JsonUtility.FromJson<TResponse>);
             }
-            else if (kHttpVerb == UnityWebRequest.kHttpVerbPUT)
+            else if (httpVerb == UnityWebRequest.kHttpVerbPUT)
             {
                 var putUwr = UnityWebRequest.Put(url.ToString(), postData);
                 foreach (var kvp in headers)

@@ -72,8 +72,7 @@ namespace TaldeVik.Parser
                             var keyValue = part.Split(new[] { '=' }, 2);
                             if (keyValue.Any())
                             {
-                                string type = keyValue[0];
-                                switch (type)
+                                switch (keyValue[0])
                                 {
                                     case "TYPE":
                                         currentMedia.Type = keyValue[1].Trim('"');

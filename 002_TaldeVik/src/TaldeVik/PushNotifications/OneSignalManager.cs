@@ -74,7 +74,7 @@ namespace TaldeVik.PushNotifications
             var actionId = result.action.actionID;
             var additionalData = osNotificationPayload.additionalData;
 
-            Dictionary<string, string> tempDictionary = new Dictionary<string, string>();
+            Dictionary<string, string> linkValues = new Dictionary<string, string>();
 
             if (additionalData == null)
             {
@@ -90,29 +90,28 @@ namespace TaldeVik.PushNotifications
             {
                 Debug.Log("[OneSignal] Adding " + item.Key + ", value: " + (item.Key == "access_token" ? "***" : item.Value.ToString()));
 
-                if (!tempDictionary.ContainsKey(item.Key))
-                    tempDictionary.Add(item.Key, (string)item.Value);
+                if (!linkValues.ContainsKey(item.Key))
+                    linkValues.Add(item.Key, (string)item.Value);
             }
 
             // if nothing in "link_type" was found, try to look for "type" instead.
-            if (!tempDictionary.TryGetValue("link_type", out data.type))
-                tempDictionary.TryGetValue("type", out data.type);
+            if (!linkValues.TryGetValue("link_type", out data.type))
+                linkValues.TryGetValue("type", out data.type);
 
-            tempDictionary.TryGetValue("game_id", out data.gameId);
-            tempDictionary.TryGetValue("access_token", out data.authToken);
-            tempDictionary.TryGetValue("friend_id", out data.friendId);
-            tempDictionary.TryGetValue("team_id", out data.teamId);
-            tempDictionary.TryGetValue("content_id", out data.contentId);
-            tempDictionary.TryGetValue("channel", out data.channel);
-            tempDictionary.TryGetValue("campaign", out data.campaign);
+            linkValues.TryGetValue("game_id", out data.gameId);
+            linkValues.TryGetValue("access_token", out data.authToken);
+            linkValues.TryGetValue("friend_id", out data.friendId);
+            linkValues.TryGetValue("team_id", out data.teamId);
+            linkValues.TryGetValue("content_id", out data.contentId);
+            linkValues.TryGetValue("channel", out data.channel);
+            linkValues.TryGetValue("campaign", out data.campaign);
 
             EventManager.Raise(Events.DEEPLINK_RECEIVED, null, new Deeplinking.DeeplinksEvent(data));
         }
 
         public bool AreNotificationsActivated()
         {
-            var state = OneSignal.GetPermissionSubscriptionState();
-            return state.subscriptionStatus.subscribed;
+            return OneSignal.GetPermissionSubscriptionState().subscriptionStatus.subscribed;
         }
 
         public bool IsOptedOut()

@@ -163,8 +163,7 @@ namespace TaldeVik.RSN
 
 		void LogRSNProgrammingErrorAnalytics(string contentId,string error)
 		{
-			var errorCode= "ZENTATIAError_"+error;
-			var analyticsEvent = new AnalyticsEvent(errorCode);
+			var analyticsEvent = new AnalyticsEvent("ZENTATIAError_"+error);
 			analyticsEvent.AddData("VodID", contentId);
 			analytics.LogEvent(analyticsEvent);
 		}

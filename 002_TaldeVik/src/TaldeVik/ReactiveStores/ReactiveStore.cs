@@ -46,7 +46,7 @@ namespace TaldeVik.ReactiveStores
             if (_reducers == null)
                 _reducers = State.GetReducers();
 
-            IEnumerable<ReactiveState> x = _reducers.Where(reducer =>
+            IEnumerable<ReactiveState> reducedStates = _reducers.Where(reducer =>
             {
                 return reducer.IsAction(action) == true;
             })
@@ -55,7 +55,7 @@ namespace TaldeVik.ReactiveStores
                 return _state = reducer.ApplyReducer(_state, action);
             }).ToList();
 
-            if (!x.Any())
+            if (!reducedStates.Any())
             {
                 Debug.LogWarning("[ReactiveStore] Store dispatch failed for " + action + ". No reducer assigned");
             }
@@ -96,8 +96,7 @@ namespace TaldeVik.ReactiveStores
             {
                 if (action is IObservableAction)
                 {
-                    var observable = (IObservableAction)action;
-                    observable.Execute(state);
+                    ((IObservableAction)action).Execute(state);
                     next(action);
                 }
                 else
@@ -116,8 +115,7 @@ namespace TaldeVik.ReactiveStores
             {
                 if (action is IThunk)
                 {
-                    var thunk = (IThunk)action;
-                    thunk.Execute(state);
+                    ((IThunk)action).Execute(state);
                 }
                 next(action);
             };

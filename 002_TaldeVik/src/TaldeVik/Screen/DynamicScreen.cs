@@ -125,8 +125,7 @@ namespace TaldeVik.Screen
 
             DOTween.To(() =>
                 {
-                    var weight = skinnedMeshRenderer.GetBlendShapeWeight(imaxBlendShapeIndex);
-                    return weight;
+                    return skinnedMeshRenderer.GetBlendShapeWeight(imaxBlendShapeIndex);
                 }, 
                 (x) => 
                 {
@@ -141,8 +140,7 @@ namespace TaldeVik.Screen
 
             DOTween.To(() =>
                 {
-                    var weight = skinnedMeshRenderer.GetBlendShapeWeight(flatBlendShapeIndex);
-                    return weight;
+                    return skinnedMeshRenderer.GetBlendShapeWeight(flatBlendShapeIndex);
                 },
                 (x) =>
                 {
@@ -175,9 +173,9 @@ namespace TaldeVik.Screen
         }
 
 
-        private void HandleMediaPlayerEvent(MediaPlayer arg0, MediaPlayerEvent.EventType arg1, ErrorCode arg2)
+        private void HandleMediaPlayerEvent(MediaPlayer player, MediaPlayerEvent.EventType eventType, ErrorCode errorCode)
         {
-            switch (arg1)
+            switch (eventType)
             {
                 case MediaPlayerEvent.EventType.FirstFrameReady:
                     if (mwSignalDisposable != null)
@@ -342,8 +340,7 @@ namespace TaldeVik.Screen
             var color = skinnedMeshRenderer.material.GetColor(shaderFadeColorName);
             color.a = alpha;
 
-            var splitScreenMaterial = skinnedMeshRenderer.material;
-            splitScreenMaterial.SetColor(shaderFadeColorName, color);
+            skinnedMeshRenderer.material.SetColor(shaderFadeColorName, color);
         }
 
         public void ResetCurrentTime()

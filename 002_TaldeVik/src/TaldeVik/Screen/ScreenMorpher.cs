@@ -48,7 +48,7 @@ namespace TaldeVik.Screen
             else if (screenData.shaderType == SolveTor.GamePOVScreen.ShaderType.FisheyeToEquiRect)
                 RemapUVsFisheyeToEquiRect(newUVs, new Vector2(Mathf.PI, Mathf.PI/2));
 
-            Func<Vector2, bool> notZeroOrOneUV = (uv => 0 <= uv.x && uv.x <= 1 && 0 <= uv.y && uv.y <= 1);
+            Func<Vector2, bool> isInsideUnitRange = (uv => 0 <= uv.x && uv.x <= 1 && 0 <= uv.y && uv.y <= 1);
 
             for (int i = 0; i < baseTriangles.Length;)
             {
@@ -57,7 +57,7 @@ namespace TaldeVik.Screen
                 int vi3 = baseTriangles[i++];
 
                 // If any UV lies outside 0..1, dont add triangle. This will stretch our remaining UVs
-                if (notZeroOrOneUV(newUVs[vi1]) && notZeroOrOneUV(newUVs[vi2]) && notZeroOrOneUV(newUVs[vi3]))
+                if (isInsideUnitRange(newUVs[vi1]) && isInsideUnitRange(newUVs[vi2]) && isInsideUnitRange(newUVs[vi3]))
                 {
                     triangles.Add(vi1);
                     triangles.Add(vi2);

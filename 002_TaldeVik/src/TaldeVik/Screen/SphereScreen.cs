@@ -37,9 +37,9 @@ namespace TaldeVik.Screen
             GetComponent<ApplyToMesh>().Player = mediaPlayer;
         }
 
-        void HandleMediaPlayerEvent(MediaPlayer arg0, MediaPlayerEvent.EventType arg1, ErrorCode arg2)
+        void HandleMediaPlayerEvent(MediaPlayer player, MediaPlayerEvent.EventType eventType, ErrorCode errorCode)
         {
-            if (arg1 == MediaPlayerEvent.EventType.FirstFrameReady)
+            if (eventType == MediaPlayerEvent.EventType.FirstFrameReady)
             {
                 mwSignalDisposable?.Dispose();
                 mwSignalDisposable = magicWindowSignal.AsObservable
@@ -51,7 +51,7 @@ namespace TaldeVik.Screen
                     });
                 activateMediaControl.Fire(mediaPlayer.Control, mediaPlayer.Info);
             }
-            if(arg1 == MediaPlayerEvent.EventType.FinishedPlaying)
+            if(eventType == MediaPlayerEvent.EventType.FinishedPlaying)
             {
                 environmentProvider.LoadDefaultEnvironment().Subscribe(_ =>
                 {

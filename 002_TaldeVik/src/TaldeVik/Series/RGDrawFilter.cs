@@ -28,10 +28,10 @@ namespace Taldevik.Series
             rgDrawTabState.CurrentFormatUrl
                           .Where(url => url != null)
                           .TakeUntilDestroy(this)
-                          .SelectMany(data => { gameCategorySelected.loader.SetActive(true);
-                                                gameCategorySelected.root.SetActive(false);
-                                                return FetchUtils<RGDrawDataClass>.Fetch(data).TakeUntil(rgDrawTabState.CurrentFormatUrl.Where(url => url != data))
-                                                       .CatchIgnore((System.Exception ex) => { Debug.Log("Exception in parsing and downloading " + ex.Message); }); })
+                          .SelectMany(formatUrl => { gameCategorySelected.loader.SetActive(true);
+                                                     gameCategorySelected.root.SetActive(false);
+                                                     return FetchUtils<RGDrawDataClass>.Fetch(formatUrl).TakeUntil(rgDrawTabState.CurrentFormatUrl.Where(url => url != formatUrl))
+                                                            .CatchIgnore((System.Exception ex) => { Debug.Log("Exception in parsing and downloading " + ex.Message); }); })
                           .Subscribe(data =>
                                      {
                                          rgDrawDataClass = data;

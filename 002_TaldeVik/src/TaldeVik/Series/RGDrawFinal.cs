@@ -29,14 +29,14 @@ namespace Taldevik.Series
 
         [Inject] GameCategorySelected gameCategorySelected;
 
-        IDisposable dispose;
+        IDisposable matchRequest;
 
         public void Receive(RGDrawMatchUrl finalUrl)
         {
             gameCategorySelected.loader.SetActive(false);
             
-            dispose?.Dispose();
-            dispose = ObservableWWW.Get(finalUrl.url1)
+            matchRequest?.Dispose();
+            matchRequest = ObservableWWW.Get(finalUrl.url1)
                                           .TakeUntilDestroy(this)
                                           .Select(JsonUtility.FromJson<RGMatchDataClass>)
                                           .CatchIgnore((System.Exception ex) =>

@@ -12,8 +12,7 @@ namespace TaldeVik.Social
 
         public void Receive(VoiceStatus voiceStatus)
         {
-            var isMutedFinal = VoiceManager.GetMutedMy();
-            if (isMutedFinal)
+            if (VoiceManager.GetMutedMy())
             {
                 SetToRegularMutedState();
             }

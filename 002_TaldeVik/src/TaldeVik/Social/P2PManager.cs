@@ -283,7 +283,7 @@ namespace TaldeVik.Social
             if (userOnlineStatusUpdated != null)
             {
                 // The Photon status integer is converted to UserStatus by numeric value.
-                userOnlineStatusUpdated((string) user, (UserStatus) status);
+                userOnlineStatusUpdated(user, (UserStatus) status);
             }
         }
 

@@ -196,9 +196,9 @@ namespace TaldeVik.Social
             if (status == UserStatus.Offline)
             {
                 // Checking if user exists before setting the IsConnected value
-                if (userManager.TryGetUser(userId, out TaldeVikUser user1))
+                if (userManager.TryGetUser(userId, out TaldeVikUser offlineUser))
                 {
-                    user1.SocialData.IsConnected = false;
+                    offlineUser.SocialData.IsConnected = false;
                 }
 
                 _mySentRoomInvitesUserIds.Remove(userId);
@@ -221,11 +221,11 @@ namespace TaldeVik.Social
                     //If this user is not cached, cache it with this social data
                     if (!userManager.UserIsCached(socialData.socialID))
                     {
-                        var user1 = new TaldeVikUser();
-                        user1.SocialData = new SocialData(socialData.IsConnected, socialData.socialID,
+                        var newUser = new TaldeVikUser();
+                        newUser.SocialData = new SocialData(socialData.IsConnected, socialData.socialID,
                             socialData.userName, socialData.displayName, socialData.profilePicURL);
-                        user1.Relationship = Relationship.Stranger;
-                        userManager.CacheUser(user1);
+                        newUser.Relationship = Relationship.Stranger;
+                        userManager.CacheUser(newUser);
                     }
                     //This user is already cached, update it.
                     else

@@ -71,8 +71,7 @@ namespace TaldeVik.UI
                 float ret;
                 if (horizontal)
                 {
-                    var rect = scrollRectTransform.rect;
-                    ret = rect.width;
+                    ret = scrollRectTransform.rect.width;
                 }
                 else
                 {
@@ -321,9 +320,9 @@ namespace TaldeVik.UI
         /// <param name="value"></param>
         private void OnScroll(Vector2 value)
         {
-            var y = horizontal ? value.x : 1f - value.y;
+            var normalizedPos = horizontal ? value.x : 1f - value.y;
 
-            var pos = y * correctedSize;
+            var pos = normalizedPos * correctedSize;
             if (pos < 0 || pos > totalSize - spacing) return;
             
             var min = Mathf.FloorToInt(pos / elementSizeWithSpacing);
@@ -357,8 +356,7 @@ namespace TaldeVik.UI
                 // shift the top element down
                 LayoutElement first = activeItems[0];
 
-                int childContainerChildren = childContainer.childCount;
-                first.transform.SetSiblingIndex(childContainerChildren - 1);
+                first.transform.SetSiblingIndex(childContainer.childCount - 1);
        
                 if (prefabHasInterface)
                 {

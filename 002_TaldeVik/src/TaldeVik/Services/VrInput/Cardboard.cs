@@ -35,7 +35,7 @@ namespace TaldeVik.Services.VrInput
 		/// This value is in milliseconds and is used as the quiet gap that ends a tap burst in
 		/// OnEnable.
 		/// </summary>
-		private const float DoubleTabTimeSpan = 250.0f;
+		private const float DoubleTapTimeSpan = 250.0f;
 		private IDisposable doubleTapSubscription;
 
 		public HeadsetType Type
@@ -189,7 +189,7 @@ namespace TaldeVik.Services.VrInput
 			// Taps are buffered until 250 ms pass with no new tap. For example, taps at 0 ms and
 			// 200 ms are emitted together at about 450 ms as two items, which triggers Recenter,
 			// while a single tap is dropped.
-			doubleTapSubscription = tapStream.Buffer(tapStream.Throttle(TimeSpan.FromMilliseconds(DoubleTabTimeSpan)))
+			doubleTapSubscription = tapStream.Buffer(tapStream.Throttle(TimeSpan.FromMilliseconds(DoubleTapTimeSpan)))
 					 .Where(xs => xs.Count >= 2)
 					 .Subscribe(xs =>
 			                {
@@ -220,8 +220,8 @@ namespace TaldeVik.Services.VrInput
 		private Quaternion GetRotatedForward()
 		{
 			var rot = Quaternion.identity;
-			var dev = Input.deviceOrientation;
-			if (dev == DeviceOrientation.LandscapeRight || dev == DeviceOrientation.PortraitUpsideDown)
+			var orientation = Input.deviceOrientation;
+			if (orientation == DeviceOrientation.LandscapeRight || orientation == DeviceOrientation.PortraitUpsideDown)
 			{
 				rot = Quaternion.Euler(0.0f, 180.0f, 0.0f);
 			}

@@ -75,11 +75,11 @@ namespace TaldeVik.Tabs.Angles
                 .Do(a => {
                     refreshRate = a.refreshRate;
                 })
-                .SelectMany(tuple => refreshRate == DONT_REFRESH ? Observable.Timer(TimeSpan.FromSeconds(0)) : Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(refreshRate)), (t, _) => t))
+                .SelectMany(anglesSet => refreshRate == DONT_REFRESH ? Observable.Timer(TimeSpan.FromSeconds(0)) : Observable.Timer(TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(refreshRate)), (t, _) => t))
                 .Switch()
                 .SelectMany(game => HandleDatabaseLoaded())                
-                .Subscribe(game => {
-                    _newAngleSet = game;
+                .Subscribe(anglesSet => {
+                    _newAngleSet = anglesSet;
                     if(_angleSet == null)
                     {
                         _angleSet = _newAngleSet;
@@ -95,13 +95,12 @@ namespace TaldeVik.Tabs.Angles
 
         private IObservable<AnglesSet> HandleDatabaseLoaded()
         {
-            var stuf = LoadFromWeb(anglesURL, LocUtils.GetLocalizationHeaders())
+            return LoadFromWeb(anglesURL, LocUtils.GetLocalizationHeaders())
                 .OnErrorRetry((WWWErrorException ex) =>
                 {
                     Debug.LogError(ex.Message);
                 }, TimeSpan.FromSeconds(1))
                 .Select(x => Parse(x));
-            return stuf;
         }
 
         AnglesSet _angleSet = null;

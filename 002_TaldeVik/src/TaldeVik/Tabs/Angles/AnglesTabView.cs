@@ -202,10 +202,10 @@ namespace TaldeVik.Tabs.Angles
         #endregion
 
         #region Button Clicks
-        void PovClicked(string i)
+        void PovClicked(string id)
         {
             if (OnPovButtonClicked != null)
-                OnPovButtonClicked(i);
+                OnPovButtonClicked(id);
         }
         #endregion 
     }

@@ -70,7 +70,7 @@ namespace TaldeVik.Tabs.MedalsTab
                 .Where(game => game != null)
                 .TakeUntilDestroy(this)
                 .Do(content => imageAssetRepository.Add(content.image_assets))
-                .Select(url => url.urls.FirstOrDefault(urlAsset => urlAsset.rel == "olympic-competition")?.href)
+                .Select(content => content.urls.FirstOrDefault(urlAsset => urlAsset.rel == "olympic-competition")?.href)
                 .Where(url => !string.IsNullOrEmpty(url))
                 .SelectMany(url =>
                 {
@@ -79,8 +79,7 @@ namespace TaldeVik.Tabs.MedalsTab
                 })
                 .SelectMany(data =>
                 {
-                    var value = data.medal_summary_url;
-                    return FetchUtils<MedalsTabJson>.Fetch(value);
+                    return FetchUtils<MedalsTabJson>.Fetch(data.medal_summary_url);
                 })
                 .CatchIgnore((Exception ex) => { DownloadError("Invalid or null json recieved"); })
                 .Subscribe(data =>

@@ -73,8 +73,7 @@ namespace TaldeVik.Tabs.ProgramTab
                     SetupDateList(data);
                     if (data.schedule.Length > 0)
                     {
-                        string firstUnitURL = data.schedule[0].units_url;
-                        programTabState.Url.Value = firstUnitURL;
+                        programTabState.Url.Value = data.schedule[0].units_url;
                     }
                     else
                         DownloadError("Json valid for schedule but is empty");

@@ -36,7 +36,7 @@ namespace TaldeVik.Tabs.ProgramTab
             button = GetComponent<Button>();
             button.onClick.AddListener(SetUrl);
 
-            programTabState.Url.TakeUntilDestroy(this).Subscribe(X =>
+            programTabState.Url.TakeUntilDestroy(this).Subscribe(_ =>
             {
                 if(programTabState.Url.Value == displayedItem.units_url)
                 {
@@ -64,8 +64,8 @@ namespace TaldeVik.Tabs.ProgramTab
         {
             displayedItem = item;
 
-            string units_date = item.date;
-            string output = units_date.Substring(8) + " " + monthArray[Int32.Parse(units_date.Substring(5, 2)) - 1];
+            string date = item.date;
+            string output = date.Substring(8) + " " + monthArray[Int32.Parse(date.Substring(5, 2)) - 1];
 
             Date.SetText(output);
         }

@@ -27,12 +27,12 @@ namespace TaldeVik.Tabs.ResultsTab
         {
             resultState
                 .refreshResultList
-                .Where(List => List != null)
+                .Where(list => list != null)
                 .TakeUntilDestroy(this)
-                .Subscribe(List =>
+                .Subscribe(list =>
                 {
                     clearScrollListSignal.Fire();
-                    refreshScrollListSignal.Fire(resultScrollListBuilder.Create(List));
+                    refreshScrollListSignal.Fire(resultScrollListBuilder.Create(list));
                 });
 
             // Paginating next page

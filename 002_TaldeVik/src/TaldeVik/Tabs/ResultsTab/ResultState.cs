@@ -31,15 +31,15 @@ namespace TaldeVik.Tabs.ResultsTab
             List<Results.ResultsTabHolder> resultsTabHolders = new List<Results.ResultsTabHolder>();
             for (int i = 0; i < data.Length; i += 2)
             {
-                var un = new Results.ResultsTabHolder();
+                var holder = new Results.ResultsTabHolder();
 
-                un.tabLeft = data[i];
+                holder.tabLeft = data[i];
                 if (i + 1 < data.Length)
                 {
-                    un.tabRight = data[i + 1];
+                    holder.tabRight = data[i + 1];
                 }
 
-                resultsTabHolders.Add(un);
+                resultsTabHolders.Add(holder);
             }
             return resultsTabHolders;
         }

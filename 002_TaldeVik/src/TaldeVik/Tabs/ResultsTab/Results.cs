@@ -88,7 +88,7 @@ namespace TaldeVik.Tabs.ResultsTab
                 .Where(game => game != null)
                 .TakeUntilDestroy(this)
                 .Do(game =>  imageAssetRepository.Add(game.image_assets))
-                .Select(url => url.urls.FirstOrDefault(urlAsset => urlAsset.rel == "olympic-competition")?.href)
+                .Select(game => game.urls.FirstOrDefault(urlAsset => urlAsset.rel == "olympic-competition")?.href)
                 .Where(url => !string.IsNullOrEmpty(url))
                 .SelectMany(url =>
                 {
@@ -99,8 +99,7 @@ namespace TaldeVik.Tabs.ResultsTab
                     firstContainer.SetActive(true);
                     return FetchUtils<BaseUrlJson>.Fetch(url)
                         .SelectMany(data =>{
-                            string baseurl = data.finished_events_url;
-                            return categoryDownloader.LoadPage(baseurl);
+                            return categoryDownloader.LoadPage(data.finished_events_url);
                         })
                         .CatchIgnore((System.Exception ex) =>
                         {

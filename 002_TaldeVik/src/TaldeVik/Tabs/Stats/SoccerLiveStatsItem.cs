@@ -63,10 +63,10 @@ namespace TaldeVik.Tabs.Stats {
         {
             if (total > 0)
             {
-                float val2;
-                if (!float.TryParse(val, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out val2))
-                    val2 = 0;
-                    return val2 / total;
+                float parsedValue;
+                if (!float.TryParse(val, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out parsedValue))
+                    parsedValue = 0;
+                    return parsedValue / total;
             }
 
             return 0.0f;
