@@ -132,8 +132,7 @@ public class URLImagesManager : Coroutiner
     #region Clearing
     public static void ClearPrecachedImages()
     {
-        Dictionary<string, Pair<WWW, List<URLImage>>>.ValueCollection loadingImageValues = loadingImages.Values;
-        foreach (Pair<WWW, List<URLImage>> curPair in loadingImageValues)
+        foreach (Pair<WWW, List<URLImage>> curPair in loadingImages.Values)
         {
             // Disposes every held download; queued urls in urlsToLoad are kept and will still be
             // loaded.

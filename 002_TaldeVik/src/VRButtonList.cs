@@ -58,8 +58,7 @@ public class VRButtonList : MonoBehaviour {
 		// An index at or past the end is ignored and raises no callback.
 		if(buttonIndex < buttons.Length) {
 			for(int i = 0; i < buttons.Length; i++) {
-				bool selected = buttonIndex == i;
-				buttons[i].SetIsSelected(selected);
+				buttons[i].SetIsSelected(buttonIndex == i);
 			}
 
 			if(selectedCallback != null) {

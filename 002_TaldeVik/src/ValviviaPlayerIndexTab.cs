@@ -113,8 +113,7 @@ public class ValviviaPlayerIndexTab : TabBase
     {
         WWW www = new WWW(url);
         yield return www;
-        string data = www.text;
-        StartPersistentCoroutine(DeserializeAndSendToView(data));
+        StartPersistentCoroutine(DeserializeAndSendToView(www.text));
     }
 
     private IEnumerator DeserializeAndSendToView(string json_string)

@@ -142,7 +142,7 @@ public class Video360Controller : MonoBehaviour
                                     {
                                         if(recordEndAnalytics != null)
                                         {
-                                            recordEndAnalytics((double)player.Control.GetCurrentTimeMs());
+                                            recordEndAnalytics(player.Control.GetCurrentTimeMs());
                                         }
                                     });
 

@@ -176,8 +176,6 @@ public class Virtualized360VidList : MonoBehaviour
 			dataSource.description = replayVideos[i].name;
 
 			VideoData videoData = replayVideos[i].povs[0].videoData;
-			ReplayVideo currentReplayVideo = replayVideos[i];
-			string currentReplayCategory = categoriesNames[i];
 
 			System.Action recordPlayAnalytics = delegate () {}; // set default value
 			System.Action<double> recordEndAnalytics = delegate(double timeSpentInVideoPlayback) {}; // set default value

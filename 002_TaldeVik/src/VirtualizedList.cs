@@ -152,10 +152,10 @@ public class VirtualizedList : Coroutiner
 
         prevButton.vrButton.onClick.AddListener(() =>
         {
-            int nextIndex = currIndex - listItems.Length;
+            int prevIndex = currIndex - listItems.Length;
 
             StartCoroutine(playScrollAnim(false));
-            StartPersistentCoroutine(ScrollTo(nextIndex));
+            StartPersistentCoroutine(ScrollTo(prevIndex));
 
             if (OnScrollPrev != null)
             {

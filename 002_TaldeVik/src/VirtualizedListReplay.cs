@@ -163,15 +163,15 @@ public class VirtualizedListReplay : Coroutiner
         // videos.
         categoryActive = replayCategoryIndex;
         replayScreenPlaceholder.placeholderRoot.SetActive(false);
-        // Despite its name this flag is true when there is nothing to show: a null database, no
-        // categories, a null category or zero videos.
-        bool videosAvalaible = true;
+        // This flag is true when there is nothing to show: a null database, no categories, a null
+        // category or zero videos.
+        bool noVideosAvailable = true;
         if (database != null && database.replayCategories.Count > 0 && database.replayCategories[replayCategoryIndex] != null
             && database.replayCategories[replayCategoryIndex].videos.Length > 0)
         {
-            videosAvalaible = false;
+            noVideosAvailable = false;
         }
-        if (videosAvalaible)
+        if (noVideosAvailable)
         {
             replayScreenPlaceholder.placeholderRoot.SetActive(true);
             // An empty source still goes through Init or RefreshDataSource below, so the list
@@ -205,8 +205,7 @@ public class VirtualizedListReplay : Coroutiner
                 // seconds gives 00:01:35; a replay with no POVs throws here.
                 dataSourceItem.duration = new DateTime(replay.povs[0].duration * TimeSpan.TicksPerSecond);
 
-                var currentVideo = replays[i];
-                dataSourceItem.clickAction = ClickAction(currentVideo, dataSourceItem);
+                dataSourceItem.clickAction = ClickAction(replay, dataSourceItem);
             }
             // After the first build, rows whose image URL matches a row of the previous list keep
             // their highlight state across refreshes.
@@ -322,8 +321,8 @@ public class VirtualizedListReplay : Coroutiner
             // gives local (0.927, 0.946).
             povButton.transform.localPosition = new Vector3(pov.pinPosition.x * 0.0927f, pov.pinPosition.y * 0.473f);
             // Left-facing pins are flipped by 180 degrees around X.
-            float yValue = pov.pinOrientation == PinOrientation.Right ? 0 : 180;
-            povButton.transform.localEulerAngles = new Vector3(yValue, 90, 90);
+            float xRotation = pov.pinOrientation == PinOrientation.Right ? 0 : 180;
+            povButton.transform.localEulerAngles = new Vector3(xRotation, 90, 90);
             povButton.transform.localScale = new Vector3(0.005f, 0.01f, 0.016f);
             var animator = povButton.GetComponent<Animator>();
             animator.SetBool(SHOW_POV_PINS_HASH, true);
@@ -343,15 +342,14 @@ public class VirtualizedListReplay : Coroutiner
                 image.color = Color.yellow;
             }
 
-            var povButtonButton = povButton.GetComponent<VRButton>();
+            var povVRButton = povButton.GetComponent<VRButton>();
             // Each pin switches the video to its POV and becomes the only yellow pin.
-            povButtonButton.Init(() =>
+            povVRButton.Init(() =>
             {
                 StartPersistentCoroutine(replayMenu.PlayVideoCoroutine(pov.videoData));
-                foreach (var povInstanceInstance in povInstances)
+                foreach (var povInstance in povInstances)
                 {
-                    var image2 = povInstanceInstance.GetComponent<Image>();
-                    image2.color = Color.white;
+                    povInstance.GetComponent<Image>().color = Color.white;
                 }
                 image.color = Color.yellow;
             });

@@ -168,7 +168,7 @@ public class VirtualizedScrollableList<T> : Coroutiner
 
         listItemObjectSize = (listItemLayoutGroup.cellSize + listItemLayoutGroup.spacing);
 
-        tempListItem = (ListItemBase)GameObject.Instantiate(listItem, listItemContainer);
+        tempListItem = GameObject.Instantiate(listItem, listItemContainer);
         tempListItem.GetRootObject().SetActive(false);
 
         this.listItems = new ListItemBase[numberOfObjects];
@@ -177,7 +177,7 @@ public class VirtualizedScrollableList<T> : Coroutiner
 
         for (int i = 1; i < numberOfObjects; i++)
         {
-            this.listItems[i] = (ListItemBase) GameObject.Instantiate(listItem, listItemContainer);
+            this.listItems[i] = GameObject.Instantiate(listItem, listItemContainer);
             GameObject rootObject = this.listItems[i].GetRootObject();
             rootObject.SetActive(false);
         }
@@ -301,7 +301,6 @@ public class VirtualizedScrollableList<T> : Coroutiner
             // - 1.
             for (int i = 0; i < listItems.Length; i++)
             {
-                var listItem = listItems[i];
                 if(currIndex + i < dataSourceItems.Length)
                 {
                     itemPositionNext = currIndex + i;
@@ -309,8 +308,6 @@ public class VirtualizedScrollableList<T> : Coroutiner
             }
 
             itemPositionNext = Mathf.Min(itemPositionNext, listItems.Length - 1);
-
-            int thisItemPos = sign > 0 ? itemPositionPrev : itemPositionNext;
 
             // Putting the spare first or last in the hierarchy makes the grid lay it out before or
             // after the visible views, on the side the entry comes from.
@@ -361,9 +358,9 @@ public class VirtualizedScrollableList<T> : Coroutiner
             // Stepping next, slot 0 has scrolled out, so Push shifts the others toward the front
             // and puts the spare last; the view taken here becomes the new spare. Stepping back,
             // the last slot leaves and the spare goes in at slot 0.
-            var copytmp = listItems[ sign < 0 ? itemPositionPrev : itemPositionNext];
+            var scrolledOutItem = listItems[ sign < 0 ? itemPositionPrev : itemPositionNext];
             listItems = Push(listItems, tempListItem, sign < 0);
-            tempListItem = copytmp;
+            tempListItem = scrolledOutItem;
 
         }
         

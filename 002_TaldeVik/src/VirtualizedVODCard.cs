@@ -446,8 +446,7 @@ public class VirtualizedVODCard : Coroutiner
                 for (int i = percent; i <= 100; i++)
                 {
                     listItem.descriptionLine2.text = string.Format("{0}%", i);
-                    float temp = (i) / 100f;
-                    listItem.loader.fillAmount = temp;
+                    listItem.loader.fillAmount = i / 100f;
                     yield return new WaitForSeconds(interval);
 
                 }
@@ -608,9 +607,9 @@ public class VirtualizedVODCard : Coroutiner
             if (dataSource.isDownloading)
             {
                 loader.fillAmount = dataSource.loading;
-                var temp = descriptionLine1.color;
-                temp.a = 1;
-                descriptionLine1.color = temp;
+                var color = descriptionLine1.color;
+                color.a = 1;
+                descriptionLine1.color = color;
                 descriptionLine1.gameObject.SetActive(true);
                 descriptionLine1.text = DOWNLOADING_STRING;
                 descriptionLine2.gameObject.SetActive(true);
@@ -674,9 +673,9 @@ public class VirtualizedVODCard : Coroutiner
             else if (!isLive && isActive)
             {
                 listItem.descriptionLine1.text = PLAYED_ON_STRING;
-                var temp = listItem.descriptionLine1.color;
-                temp.a = 0.6f;
-                listItem.descriptionLine1.color = temp;
+                var color = listItem.descriptionLine1.color;
+                color.a = 0.6f;
+                listItem.descriptionLine1.color = color;
                 listItem.descriptionLine2.text = date;
             }
             else if (!isLive && !isActive)

@@ -114,8 +114,7 @@ public class WebRequestManager : Coroutiner
 
     string BuildRequestUrl( string endpoint)
     {
-        string url = string.Format("{0}/{1}/{2}/{3}", serverURL, "api", apiVersion, endpoint);
-        return url;
+        return string.Format("{0}/{1}/{2}/{3}", serverURL, "api", apiVersion, endpoint);
     }
 
     private void RequestEndpoint( string endpoint, Action<bool, string,string> completionCallback,bool needAuth=false)

@@ -30,20 +30,17 @@ public class WebViewInstaller : ScriptableObjectInstaller
             // platform is set.
             if (Application.isEditor)
             {
-                var webview = container.InstantiatePrefabForComponent<UniWebViewController>(uniWebViewController);
-                return webview;
+                return container.InstantiatePrefabForComponent<UniWebViewController>(uniWebViewController);
             }
             
             if (PlatformManager.IsOVR() || PlatformManager.IsDaydream())
 			{
-                var webview = container.InstantiatePrefabForComponent<VrWebViewController>(vrWebViewController);
-                return webview;
+                return container.InstantiatePrefabForComponent<VrWebViewController>(vrWebViewController);
 			}
 
 			if (PlatformManager.IsCardboard() || PlatformManager.IsMagicWindow())
 			{
-                var webview = container.InstantiatePrefabForComponent<UniWebViewController>(uniWebViewController);
-                return webview;
+                return container.InstantiatePrefabForComponent<UniWebViewController>(uniWebViewController);
             }
 
 			// Any other platform gets null from the factory.

@@ -34,9 +34,9 @@ public class ZENTATIAContentSource : ITvContentSource, IDisposable
     {
 
         return programmingRequest.Execute()
-        .Do(programming =>
+        .Do(programmingInfo =>
         {
-            foreach (var content in programming.programming)
+            foreach (var content in programmingInfo.programming)
             {
                 content.ModelBuilder = zentatiaContentBuilder;
             }

@@ -49,8 +49,7 @@ namespace TaldeVik
         /// </summary>
         private void OnSwitchActivated(object sender, EventArgs e)
         {
-            ISwitchable switchable = (ISwitchable)sender;
-            DeactivateAll(switchable);
+            DeactivateAll((ISwitchable)sender);
         }
 
         private void DeactivateAll(ISwitchable exclude = null)

@@ -26,10 +26,10 @@ namespace TaldeVik
 
         public void SetSliderValue(float value, float maxValue = 1f)
         {
-            var percent = isVertical ? rectTransform.rect.height : rectTransform.rect.width;
+            var axisWidth = isVertical ? rectTransform.rect.height : rectTransform.rect.width;
             value /= maxValue;
 
-            var position = isVertical ? new Vector3(0, percent * value - percent / 2f, 0) : new Vector3(percent * value - percent / 2f, 0, 0);
+            var position = isVertical ? new Vector3(0, axisWidth * value - axisWidth / 2f, 0) : new Vector3(axisWidth * value - axisWidth / 2f, 0, 0);
             volumeMarker.transform.localPosition = position;
 
             currentFill.fillAmount = value;

@@ -132,8 +132,7 @@ namespace TaldeVik.UI
             pointerEnter.eventID = EventTriggerType.PointerEnter;
             pointerEnter.callback.AddListener(data =>
             {
-                var eventData = (PointerEventData) data;
-                OnPointerEnter(eventData);
+                OnPointerEnter((PointerEventData) data);
                 action();
             });
             return pointerEnter;
@@ -159,10 +158,10 @@ namespace TaldeVik.UI
             if (childCount < elementsInOnePage)
                 elementsInOnePage = childCount;
             
-            float contentHalfSize = horizontal ? contentContainer.sizeDelta.x : contentContainer.sizeDelta.y;
-            float scrollHalfSize = horizontal ? scrollRectTransform.sizeDelta.x : scrollRectTransform.sizeDelta.y;
+            float contentSize = horizontal ? contentContainer.sizeDelta.x : contentContainer.sizeDelta.y;
+            float scrollSize = horizontal ? scrollRectTransform.sizeDelta.x : scrollRectTransform.sizeDelta.y;
             
-            float normalizationFactor = contentHalfSize > scrollHalfSize ? (contentHalfSize - scrollHalfSize) : contentHalfSize ;
+            float normalizationFactor = contentSize > scrollSize ? (contentSize - scrollSize) : contentSize ;
 
             for (int i = 0; i < childCount; i++)
             {
@@ -175,7 +174,7 @@ namespace TaldeVik.UI
                 startPoints.Add(horizontal ? normalizedStart : 1 - normalizedStart);
                 
                 
-                float normalizedEndPoint = (endPoint - scrollHalfSize);
+                float normalizedEndPoint = (endPoint - scrollSize);
                 float endSnapPoint = Mathf.Clamp(normalizedEndPoint / normalizationFactor, 0, 1);
                 endPoints.Add(horizontal ? endSnapPoint : 1 - endSnapPoint);
             }     

@@ -98,7 +98,7 @@ namespace TaldeVik.UI
 						GameObject item = null;
 						if (unusedPageCounters.Count == 0)
 						{
-							item = Object.Instantiate(pageCounterTemplate.gameObject) as GameObject;                                                                                // new entry
+							item = Object.Instantiate(pageCounterTemplate.gameObject);                                                                                // new entry
 						}
 						else
 						{
@@ -126,7 +126,7 @@ namespace TaldeVik.UI
 					float firstAnchorPos;
 					if (totalPageNumber%2 > 0)
 					{
-						firstAnchorPos = -counterWidth*Mathf.Floor((float) (totalPageNumber/2));                            // odd number of pages, the middle counter will be at the center
+						firstAnchorPos = -counterWidth*Mathf.Floor(totalPageNumber/2);                            // odd number of pages, the middle counter will be at the center
 					}
 					else
 					{

@@ -12,7 +12,7 @@ namespace TaldeVik.UI
 
     public new IScrollElement Spawn()
     {
-      return base.Spawn() as IScrollElement;
+      return base.Spawn();
     }
 
     public void Despawn(IScrollElement element)

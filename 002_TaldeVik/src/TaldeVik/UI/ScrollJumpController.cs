@@ -60,8 +60,7 @@ namespace TaldeVik.UI
                                 var jumpTime = Mathf.Max(MinJumpTime, JumpSpeed * Mathf.Abs(jumpDistance));
                                 DOTween.To(() => currentScroll, (newScroll) =>
                                     {
-                                        var scroll = newScroll - currentScroll;
-                                        policy.AddScroll(scroll);
+                                        policy.AddScroll(newScroll - currentScroll);
                                         currentScroll = newScroll;
                                     }, jumpDistance, jumpTime)
                                     .SetEase(Ease.Linear);

@@ -93,7 +93,7 @@ namespace TaldeVik.UI
 
         private void Recycle()
         {
-            var inBounds = false;
+            var rangeChanged = false;
             var cullingBounds = cullingRectTransform.GetWorldRect();
             var contentBounds = scrollRect.content.GetWorldRect();
 
@@ -107,18 +107,18 @@ namespace TaldeVik.UI
             {
                 builder.Pool.Despawn(lastChild.GetComponent<IScrollElement>());
                 currentRange.max--;
-                inBounds = true;
+                rangeChanged = true;
             }
 
-            RectTransform firstChild2 = scrollRect.content.GetChild(0) as RectTransform;
-            Rect firstBounds = firstChild2.GetWorldRect();
+            RectTransform currentFirstChild = scrollRect.content.GetChild(0) as RectTransform;
+            Rect firstBounds = currentFirstChild.GetWorldRect();
             if (!cullingBounds.Overlaps(firstBounds))
             {
                 policy.AddScroll(-firstHeight);
 
-                builder.Pool.Despawn(firstChild2.GetComponent<IScrollElement>());
+                builder.Pool.Despawn(currentFirstChild.GetComponent<IScrollElement>());
                 currentRange.min++;
-                inBounds = true;
+                rangeChanged = true;
             }
 
             var shouldSpawnNext = currentRange.max < builder.ElementCount - 1;
@@ -133,7 +133,7 @@ namespace TaldeVik.UI
                     currentRange.max++;
                     builder.ApplyModel(currentRange.max, last);
 
-                    inBounds = true;
+                    rangeChanged = true;
                 }
             }
 
@@ -152,11 +152,11 @@ namespace TaldeVik.UI
                     currentRange.min--;
                     builder.ApplyModel(currentRange.min, first);
 
-                    inBounds = true;
+                    rangeChanged = true;
                 }
             }
 
-            if (inBounds)
+            if (rangeChanged)
                 scrollRangeUpdatedSignal.Fire(currentRange);
         }
 

@@ -236,7 +236,7 @@ namespace TaldeVik.UI
 				StopSnap();
 
 				//unused normalized scroll size per item
-				Vector2 scrollOffset = scrollRect.normalizedPosition * (1f / (float)childCount);
+				Vector2 scrollOffset = scrollRect.normalizedPosition * (1f / childCount);
 
 				//limit offset to one direction
 				Vector2 direction = (!scrollRect.horizontal) ? Vector2.up * scrollOffset.y : Vector2.right * scrollOffset.x;

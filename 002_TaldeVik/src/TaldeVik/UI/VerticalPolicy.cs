@@ -40,8 +40,8 @@ namespace TaldeVik.UI
 
         public void AddScroll(float normalizedValue)
         {
-            var totalRows = GetSize(scrollRect.content.GetWorldRect()) - GetSize(scrollRect.viewport.GetWorldRect());
-            scrollRect.verticalNormalizedPosition = Mathf.Clamp(scrollRect.verticalNormalizedPosition + ScrollDirectionMultiplier * normalizedValue / totalRows, 0, 1);
+            var totalHeight = GetSize(scrollRect.content.GetWorldRect()) - GetSize(scrollRect.viewport.GetWorldRect());
+            scrollRect.verticalNormalizedPosition = Mathf.Clamp(scrollRect.verticalNormalizedPosition + ScrollDirectionMultiplier * normalizedValue / totalHeight, 0, 1);
         }
 
         public bool IsAtEnd(Vector2 scroll)

@@ -28,7 +28,7 @@ namespace TaldeVik.Utils
         {
             DateTime dateTime = DateTime.Parse(timestamp, System.Globalization.CultureInfo.InvariantCulture,
                 System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal);
-            return dateTime.Ticks / 10000;
+            return dateTime.Ticks / TimeSpan.TicksPerMillisecond;
         }
     }
 }

@@ -57,9 +57,9 @@ namespace TaldeVik.ValviviaPlayerIndex
             // listed.
             foreach (int id in playerBios.Keys)
             {
-                Player pb = playerBios.ContainsKey(id) ? playerBios[id] : new Player();
-                RealTimePlayerData pd = playerData.ContainsKey(id) ? playerData[id] : new RealTimePlayerData();
-                PlayerInfo info = new PlayerInfo(id, pb, pd);
+                Player playerBio = playerBios.ContainsKey(id) ? playerBios[id] : new Player();
+                RealTimePlayerData realTimeData = playerData.ContainsKey(id) ? playerData[id] : new RealTimePlayerData();
+                PlayerInfo info = new PlayerInfo(id, playerBio, realTimeData);
                 _playerDict.Add(id, info);
                 _playerList.Add(info);
             }

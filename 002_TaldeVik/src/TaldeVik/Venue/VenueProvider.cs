@@ -37,10 +37,10 @@ namespace TaldeVik.Venue
 				.Select(x =>
 				{
 					List<GameObject> requestedVenueObjects = new List<GameObject>();
-					foreach (var items in x)
+					foreach (var request in x)
 					{
 						// Skip empty assets
-						if (items.asset == null)
+						if (request.asset == null)
 						{
 							Debug.LogError("[VenueProvider] Found a null asset in assetbundles. Please fix or remove.");
 							continue;
@@ -48,15 +48,15 @@ namespace TaldeVik.Venue
 
 						try
 						{
-							if (!cachedVenues.ContainsKey(items.asset.name))
+							if (!cachedVenues.ContainsKey(request.asset.name))
 							{
-								var instance = UnityEngine.Object.Instantiate(items.asset) as GameObject;
+								var instance = UnityEngine.Object.Instantiate(request.asset) as GameObject;
 								instance.SetActive(false);
 								instance.transform.SetParent(transform);
 								instance.transform.Reset();
-								cachedVenues[items.asset.name] = instance;
-								var rendrs = instance.GetComponentsInChildren<Renderer>();
-								foreach (var r in rendrs)
+								cachedVenues[request.asset.name] = instance;
+								var renderers = instance.GetComponentsInChildren<Renderer>();
+								foreach (var r in renderers)
 								{
 									r.material.shader = Shader.Find(r.material.shader.name);
 								}
@@ -64,7 +64,7 @@ namespace TaldeVik.Venue
 							}
 							else
 							{
-								requestedVenueObjects.Add(cachedVenues[items.asset.name]);
+								requestedVenueObjects.Add(cachedVenues[request.asset.name]);
 							}
 						}
 						catch (Exception e)

@@ -146,9 +146,8 @@ namespace TaldeVik.VideoMosaic
                 return;
             }
             var screenMesh = screen.renderer.GetComponent<MeshFilter>().mesh;
-            Vector2[] uvs = screenMesh.uv;
 
-            heroMesh.uv = uvs;
+            heroMesh.uv = screenMesh.uv;
             currentScreenId = id;
         }
 

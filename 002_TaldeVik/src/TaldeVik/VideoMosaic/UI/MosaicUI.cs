@@ -69,13 +69,13 @@ namespace TaldeVik.VideoMosaic.UI
                     continue;
                 }
 
-                var MosaicUIPrefab = Container.InstantiatePrefab(configuration.screenUIPrefab.gameObject).GetComponent<MosaicScreenUI>();
-                MosaicUIPrefab.transform.SetParent(uiBase, false);
+                var screenUI = Container.InstantiatePrefab(configuration.screenUIPrefab.gameObject).GetComponent<MosaicScreenUI>();
+                screenUI.transform.SetParent(uiBase, false);
 
                 //Align UI object with its respective Screen setup
-                SetAccordingToLocalBounds(MosaicUIPrefab.GetComponent<RectTransform>(), screen.renderer);
+                SetAccordingToLocalBounds(screenUI.GetComponent<RectTransform>(), screen.renderer);
 
-                screenUIList.Add(MosaicUIPrefab);
+                screenUIList.Add(screenUI);
             }
 
             magicWindowSignal.AsObservable.Subscribe(OnVrModeChange).AddTo(this);

@@ -70,11 +70,11 @@ namespace cydarel.proto.utils
             foreach( FieldInfo info in fields )
             {
                 object fieldval = info.GetValue( obj );
-                Type fielddata = info.FieldType;
+                Type fieldType = info.FieldType;
 
                 // Primitive and string fields go straight through SerialiseValueType, not through
                 // Recurse, so registered converters never apply to them.
-                if( fielddata.IsPrimitive || fielddata == typeof( string ) )
+                if( fieldType.IsPrimitive || fieldType == typeof( string ) )
                 {
                     json.Name( info.Name );
                     json.Value( JsonTypeConverters.SerialiseValueType( fieldval ) );
@@ -121,9 +121,9 @@ namespace cydarel.proto.utils
                     }
 
                     object propval = info.GetValue(obj, null);
-                    Type propdata = info.PropertyType;
+                    Type propType = info.PropertyType;
 
-                    if( propdata.IsPrimitive || propdata == typeof( string ) )
+                    if( propType.IsPrimitive || propType == typeof( string ) )
                     {
                         json.Name( info.Name );
                         json.Value( JsonTypeConverters.SerialiseValueType( propval ) );
