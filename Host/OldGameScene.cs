@@ -230,8 +230,7 @@ namespace TaldeVik.Host
         /// <summary>A gaze button on its collider (the crosshair finds buttons by their colliders).</summary>
         static VRButton GazeButton(GameObject parent, string name)
         {
-            var button = Child<BoxCollider>(parent, name).gameObject.AddComponent<VRButton>();
-            return button;
+            return Child<BoxCollider>(parent, name).gameObject.AddComponent<VRButton>();
         }
 
         static GameObject PovChild(GameObject parent, string name)

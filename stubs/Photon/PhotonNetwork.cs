@@ -257,7 +257,7 @@ public static partial class PhotonNetwork
                 Debug.LogError("[PhotonNetwork] No prefab in Resources named " + record.PrefabName);
                 return null;
             }
-            var instance = (GameObject)UnityEngine.Object.Instantiate(prefab, record.Position, record.Rotation);
+            var instance = UnityEngine.Object.Instantiate(prefab, record.Position, record.Rotation);
             var view = instance.GetComponent<PhotonView>();
             if (view != null)
             {

@@ -326,9 +326,9 @@ public class PhotonClient
         {
             PhotonServer.Instance.Leave(this);
             InsideLobby = false;
-            var was = Connected;
+            var wasConnected = Connected;
             Connected = false;
-            if (was) Deliver("OnDisconnectedFromPhoton", null);
+            if (wasConnected) Deliver("OnDisconnectedFromPhoton", null);
         });
     }
 

@@ -9,9 +9,9 @@ namespace UniRx.Toolkit
 {
     public abstract class ObjectPool<T> : IDisposable where T : Component
     {
-        readonly Queue<T> q = new Queue<T>();
+        readonly Queue<T> pooled = new Queue<T>();
 
-        public int Count { get { return q.Count; } }
+        public int Count { get { return pooled.Count; } }
 
         protected abstract T CreateInstance();
 
@@ -27,7 +27,7 @@ namespace UniRx.Toolkit
 
         public T Rent()
         {
-            var instance = q.Count > 0 ? q.Dequeue() : CreateInstance();
+            var instance = pooled.Count > 0 ? pooled.Dequeue() : CreateInstance();
             OnBeforeRent(instance);
             return instance;
         }
@@ -36,7 +36,7 @@ namespace UniRx.Toolkit
         {
             if (instance == null) throw new ArgumentNullException("instance");
             OnBeforeReturn(instance);
-            q.Enqueue(instance);
+            pooled.Enqueue(instance);
         }
 
         /// <summary>Makes instances until the pool holds preloadCount, threshold of them each frame.</summary>
@@ -47,13 +47,12 @@ namespace UniRx.Toolkit
 
         System.Collections.IEnumerator Preload(int preloadCount, int threshold)
         {
-            while (q.Count < preloadCount)
+            while (pooled.Count < preloadCount)
             {
-                var count = Math.Min(threshold, preloadCount - q.Count);
+                var count = Math.Min(threshold, preloadCount - pooled.Count);
                 for (var i = 0; i < count; i++)
                 {
-                    var instance = CreateInstance();
-                    Return(instance);
+                    Return(CreateInstance());
                 }
                 yield return null;
             }
@@ -61,9 +60,9 @@ namespace UniRx.Toolkit
 
         public void Clear()
         {
-            while (q.Count > 0)
+            while (pooled.Count > 0)
             {
-                var instance = q.Dequeue();
+                var instance = pooled.Dequeue();
                 if (instance != null) UnityEngine.Object.Destroy(instance.gameObject);
             }
         }

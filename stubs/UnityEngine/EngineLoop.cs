@@ -286,8 +286,7 @@ namespace UnityEngine
             if (m == null) return;
             try
             {
-                var result = m.Invoke(target, args);
-                var routine = result as IEnumerator;
+                var routine = m.Invoke(target, args) as IEnumerator;
                 var mb = target as MonoBehaviour;
                 if (routine != null && mb != null) mb.StartCoroutine(routine);
             }

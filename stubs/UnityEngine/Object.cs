@@ -185,11 +185,11 @@ namespace UnityEngine
             foreach (var c in source.components)
             {
                 if (c is Transform) continue;
-                var cc = (Component)Activator.CreateInstance(c.GetType(), true);
-                copy.Attach(cc, false);
-                map[c] = cc;
+                var componentCopy = (Component)Activator.CreateInstance(c.GetType(), true);
+                copy.Attach(componentCopy, false);
+                map[c] = componentCopy;
                 var b = c as Behaviour;
-                if (b != null) ((Behaviour)cc).enabledField = b.enabledField;
+                if (b != null) ((Behaviour)componentCopy).enabledField = b.enabledField;
             }
             foreach (Transform child in source.transform)
             {

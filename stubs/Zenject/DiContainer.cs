@@ -221,12 +221,12 @@ namespace Zenject
         {
             if (b.HasCached) return b.Cached;
             var concrete = b.Concrete ?? ctx.MemberType;
-            object singleKeyInstance;
-            if (b.Scope == BindScope.Single && b.Create == null && singletons.TryGetValue(concrete, out singleKeyInstance))
+            object singleton;
+            if (b.Scope == BindScope.Single && b.Create == null && singletons.TryGetValue(concrete, out singleton))
             {
-                b.Cached = singleKeyInstance;
+                b.Cached = singleton;
                 b.HasCached = true;
-                return singleKeyInstance;
+                return singleton;
             }
             if (b.Creating)
             {
@@ -440,9 +440,9 @@ namespace Zenject
                 bool fits = typed != null ? memberType.IsAssignableFrom(typed.Type) : args[i] != null && memberType.IsInstanceOfType(args[i]);
                 if (fits && (attr == null || attr.Id == null))
                 {
-                    var a = typed != null ? typed.Value : args[i];
+                    var arg = typed != null ? typed.Value : args[i];
                     args.RemoveAt(i);
-                    return a;
+                    return arg;
                 }
             }
             var ctx = new InjectContext
