@@ -41,7 +41,7 @@ namespace TaldeVik.Tests.Multiplayer
 
             // The look given at start is this user's value, and the room has it.
             LivatarCustomizationData start = null;
-            Assert.True(Until(() => (start = profile.customizationBroadcaster.ToObservableValue()) != null));
+            Assert.True(Until(() => (start = profile.customizationBroadcaster.MyValue()) != null));
             Assert.Equal(start.model.selectionID, Published().model.selectionID);
 
             // Choose: the next model and a colour, then save.
@@ -50,10 +50,10 @@ namespace TaldeVik.Tests.Multiplayer
             var chosenModel = start.model.selectionID == "model-1" ? "model-2" : "model-1";
             Find(menu, "Color2").onClick.Invoke();
             Assert.True(Until(() => ShownModel(menu) == chosenModel + "(Clone)"));
-            Assert.Equal(start.model.selectionID, profile.customizationBroadcaster.ToObservableValue().model.selectionID);
+            Assert.Equal(start.model.selectionID, profile.customizationBroadcaster.MyValue().model.selectionID);
             Find(menu, "Save").onClick.Invoke();
             Assert.False(state.IsActive.Value);
-            var saved = profile.customizationBroadcaster.ToObservableValue();
+            var saved = profile.customizationBroadcaster.MyValue();
             Assert.Equal(chosenModel, saved.model.selectionID);
             Assert.Equal("#DC143C", saved.color);
             Assert.Equal(chosenModel, Published().model.selectionID);
@@ -67,7 +67,7 @@ namespace TaldeVik.Tests.Multiplayer
             Find(menu, "Cancel").onClick.Invoke();
             state.SetActive(true);
             Find(menu, "Save").onClick.Invoke();
-            saved = profile.customizationBroadcaster.ToObservableValue();
+            saved = profile.customizationBroadcaster.MyValue();
             Assert.Equal(chosenModel, saved.model.selectionID);
 
             // Randomize, then cancel: the saved look stays, and the editor's avatar goes back to it.
@@ -75,7 +75,7 @@ namespace TaldeVik.Tests.Multiplayer
             Find(menu, "Randomize").onClick.Invoke();
             Find(menu, "Cancel").onClick.Invoke();
             Assert.False(state.IsActive.Value);
-            Assert.Same(saved, profile.customizationBroadcaster.ToObservableValue());
+            Assert.Same(saved, profile.customizationBroadcaster.MyValue());
             Assert.Equal(chosenModel + "(Clone)", ShownModel(menu));
 
             // Another user's saved look reaches this one.
@@ -90,7 +90,7 @@ namespace TaldeVik.Tests.Multiplayer
     static class BroadcasterExtensions
     {
         /// <summary>This user's current value.</summary>
-        public static T ToObservableValue<T>(this UserPropertyBroadcaster<T> broadcaster)
+        public static T MyValue<T>(this UserPropertyBroadcaster<T> broadcaster)
         {
             var value = default(T);
             System.Action<T> read = v => value = v;

@@ -203,7 +203,7 @@ namespace TaldeVik.Tests.OldVersion
             Assert.False(UnityEngine.Object.FindObjectOfType<TaldeVik.Crosshair.Crosshair>().isDummy);
 
             // The screen: "xy" moves it by the drag after a tenth of a second; the x toggle drops that axis.
-            Func<Vector3> screen = () => (Vector3)POVManager.Instance.currentPOV.screen.position;
+            Func<Vector3> screen = () => POVManager.Instance.currentPOV.screen.position;
             calibrators.Find("xy").GetComponent<VRButton>().InvokeOnClick();
             var start = screen();
             Input.SetAxis("Mouse X", 1f);
