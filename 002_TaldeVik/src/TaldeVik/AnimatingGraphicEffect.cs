@@ -62,7 +62,7 @@ namespace TaldeVik
                 GraphicAdjustAction();
                 if (_affectChildren)
                 {
-                    UpdateChilderen();
+                    UpdateChildren();
                 }
                 _timeElapsed -= Time.deltaTime;
                 yield return new WaitForEndOfFrame();
@@ -84,7 +84,7 @@ namespace TaldeVik
                 GraphicAdjustAction();
                 if (_affectChildren)
                 {
-                    UpdateChilderen();
+                    UpdateChildren();
                 }
                 _timeElapsed += Time.deltaTime;
                 yield return new WaitForEndOfFrame();
@@ -94,7 +94,7 @@ namespace TaldeVik
         /// <summary>
         /// Copies the whole colour of this graphic onto every child graphic, including this one.
         /// </summary>
-        protected virtual void UpdateChilderen()
+        protected virtual void UpdateChildren()
         {
             var graphics = GetComponentsInChildren<MaskableGraphic>();
             foreach (var item in graphics)

@@ -32,7 +32,7 @@ namespace SolveTor.WelnoNexTennisDataAPI {
 	public class RGDrawMatchDataClass {
 		public string url;
 		public RGTeamDataClass[] teams;
-		public int winner_id = RGGlobalConst.NOT_EXISIT;
+		public int winner_id = RGGlobalConst.NOT_EXIST;
 		public RGTeamScoreDataClass[] scores;
 	}
 

@@ -8,28 +8,28 @@ public class RGDrawMatchUrl {
 }
 
 public class RGGlobalConst {
-    public const int NOT_EXISIT = -999999;
+    public const int NOT_EXIST = -999999;
 }
 #region Setup
 [Serializable]
 
 public class RGLiveStatsTeamStatDataClass {
-    public int team_id = RGGlobalConst.NOT_EXISIT;
-    public int aces = RGGlobalConst.NOT_EXISIT;
-    public int double_faults = RGGlobalConst.NOT_EXISIT;
-    public float first_serve_percent = RGGlobalConst.NOT_EXISIT;
-    public int first_serve_percent_won = RGGlobalConst.NOT_EXISIT; 
-    public int second_serve_percent_won = RGGlobalConst.NOT_EXISIT; 
-    public int net_points_won = RGGlobalConst.NOT_EXISIT; 
-    public int net_points_played = RGGlobalConst.NOT_EXISIT; 
-    public int break_points_converted = RGGlobalConst.NOT_EXISIT; 
-    public int break_point_opportunities = RGGlobalConst.NOT_EXISIT;
-    public int return_points_won = RGGlobalConst.NOT_EXISIT; 
-    public int return_points_played = RGGlobalConst.NOT_EXISIT; 
-    public int points_won = RGGlobalConst.NOT_EXISIT; 
-    public int winners = RGGlobalConst.NOT_EXISIT; 
-    public int unforced_errors = RGGlobalConst.NOT_EXISIT; 
-    public float distance_covered = RGGlobalConst.NOT_EXISIT; 
+    public int team_id = RGGlobalConst.NOT_EXIST;
+    public int aces = RGGlobalConst.NOT_EXIST;
+    public int double_faults = RGGlobalConst.NOT_EXIST;
+    public float first_serve_percent = RGGlobalConst.NOT_EXIST;
+    public int first_serve_percent_won = RGGlobalConst.NOT_EXIST; 
+    public int second_serve_percent_won = RGGlobalConst.NOT_EXIST; 
+    public int net_points_won = RGGlobalConst.NOT_EXIST; 
+    public int net_points_played = RGGlobalConst.NOT_EXIST; 
+    public int break_points_converted = RGGlobalConst.NOT_EXIST; 
+    public int break_point_opportunities = RGGlobalConst.NOT_EXIST;
+    public int return_points_won = RGGlobalConst.NOT_EXIST; 
+    public int return_points_played = RGGlobalConst.NOT_EXIST; 
+    public int points_won = RGGlobalConst.NOT_EXIST; 
+    public int winners = RGGlobalConst.NOT_EXIST; 
+    public int unforced_errors = RGGlobalConst.NOT_EXIST; 
+    public float distance_covered = RGGlobalConst.NOT_EXIST; 
 }
 
 [Serializable]
@@ -41,7 +41,7 @@ public class RGLiveStatsMatchLiveStats {
 public class RGTeamDataClass {
     public int id;
     public RGPlayerDataClass[] players;
-    public int seed = RGGlobalConst.NOT_EXISIT;
+    public int seed = RGGlobalConst.NOT_EXIST;
 }
 #endregion
 }
