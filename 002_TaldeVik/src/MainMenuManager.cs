@@ -202,6 +202,9 @@ public class MainMenuManager : Coroutiner {
     }
 
     public void StartRefreshDatabaseCoroutine() {
+        if (refreshDatabaseCoroutine != null) {
+            StopCoroutine(refreshDatabaseCoroutine);
+        }
         refreshDatabaseCoroutine = StartCoroutine(RefreshDatabaseCoroutine());
     }
 

@@ -31,6 +31,33 @@ namespace TaldeVik.Tests.OldVersion
         }
 
         [Fact]
+        public void RetryingAFailedRefreshKeepsToOnePollAMinute()
+        {
+            Assert.True(Until(() => CardItems().Length == 2));
+            var back = WarningElement<Button>("warningBackButton");
+            const string menu = "/api/v2/main_menus/taldevik-vr/";
+            using (var client = new System.Net.WebClient())
+            {
+                client.UploadString(Backend.Prefix + menu.Trim('/'), "DELETE", "");
+            }
+            EngineLoop.Run(61f);
+            Assert.True(Until(() => back.gameObject.activeSelf));
+
+            // Retried twice: the menu is there again, and each retry asks at once.
+            Post(menu.Trim('/'), MainMenuDocument());
+            var asked = Backend.Requests(menu);
+            WarningDialog.Instance.InvokeCallback();
+            WarningDialog.Instance.InvokeCallback();
+            Until(() => Backend.Requests(menu) == asked + 2);
+            Assert.Equal(asked + 2, Backend.Requests(menu));
+
+            EngineLoop.Run(121f);
+            Until(() => Backend.Requests(menu) >= asked + 4);
+            EngineLoop.Run(1f);
+            Assert.Equal(asked + 4, Backend.Requests(menu));
+        }
+
+        [Fact]
         public void AGameCardEntersItsGame()
         {
             Assert.True(Until(() => CardItems().Length == 2 && AuthManager.Instance.AuthInitialised()));
