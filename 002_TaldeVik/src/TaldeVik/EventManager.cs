@@ -109,7 +109,7 @@ namespace TaldeVik
                 _eventsDict[key](sender, e);
             }
             // once
-            else if (_onceEventsDict.ContainsKey(key) && _onceEventsDict[key] != null)
+            if (_onceEventsDict.ContainsKey(key) && _onceEventsDict[key] != null)
             {
                 _onceEventsDict[key](sender, e);
                 _onceEventsDict.Remove(key);

@@ -107,6 +107,9 @@ namespace TaldeVik.Tests.Services
             Assert.NotNull(BranchManager.Instance);
             DeeplinksArgs received = null;
             EventManager.AddListener<DeeplinksEvent>(Events.DEEPLINK_RECEIVED, (s, e) => received = e.DeeplinksArgs);
+            // A once-listener beside the regular ones hears the first link only.
+            DeeplinksArgs heardOnce = null;
+            EventManager.AddListenerOnce<DeeplinksEvent>(Events.DEEPLINK_RECEIVED, (s, e) => heardOnce = e.DeeplinksArgs);
 
             var link = new BranchUniversalObject();
             link.metadata.AddCustomMetadata("link_type", "game");
@@ -118,6 +121,7 @@ namespace TaldeVik.Tests.Services
             Assert.Equal("game", received.type);
             Assert.Equal("G1", received.gameId);
             Assert.Equal("push", received.channel);
+            Assert.Same(received, heardOnce);
             Assert.Equal("Deeplink", GameAnalytics.GameEnteredContext);
             Assert.True(Until(() => AmazonEvents().Any(e => e.EventType == "DeeplinksReceived")));
 
@@ -127,6 +131,8 @@ namespace TaldeVik.Tests.Services
             plain.metadata.AddCustomMetadata("game_id", "G2");
             Branch.OpenLink(plain, new BranchLinkProperties());
             Assert.Null(received);
+            Branch.OpenLink(link, new BranchLinkProperties());
+            Assert.NotSame(received, heardOnce);
         }
 
         internal static IEnumerable<CustomEvent> AmazonEvents()
@@ -161,6 +167,8 @@ namespace TaldeVik.Tests.Services
             Assert.True(Until(() => AmazonEvents().Any(e => e.EventType == "PovEntered" && e.Attributes["PovID"] == "rsn-ch1")));
             var games = AmazonEvents().Where(e => e.EventType.StartsWith("Game")).Select(e => e.EventType == "GameExited" ? "GameExited " + e.Attributes["GameID"] : e.EventType).ToList();
             Assert.Equal(new[] { "GameEntered", "GameExited stadium-1", "GameEntered" }, games.Skip(games.Count - 3));
+            // Outside any social room.
+            Assert.Equal("None", AmazonEvents().Last(e => e.EventType == "GameExited").Attributes["RoomType"]);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using TaldeVik.Environment;
+using TaldeVik.Social.Matchmaking;
 using UniRx;
 using UnityEngine;
 
@@ -16,11 +17,13 @@ namespace TaldeVik.Analytics
         public static string GameExitedContext = "NoContext";
         readonly TaldeVik.Environment.EnvironmentProvider environmentProvider;
         readonly AnalyticsManager analytics;
+        readonly IMatchmakingClient matchmakingClient;
 
-        public GameAnalytics(AnalyticsManager analytics, EnvironmentProvider environmentProvider)
+        public GameAnalytics(AnalyticsManager analytics, EnvironmentProvider environmentProvider, IMatchmakingClient matchmakingClient)
         {
             this.analytics = analytics;
             this.environmentProvider = environmentProvider;
+            this.matchmakingClient = matchmakingClient;
             disposables = new CompositeDisposable();
 
             // Track game enter/exit
@@ -73,6 +76,7 @@ namespace TaldeVik.Analytics
             gameEnteredFlag = true;
             timeGameEntered = Time.realtimeSinceStartup;
             previousGameId = environmentProvider.CurrentContent.Value.id;
+            previousRoomType = matchmakingClient.RoomState.Value.RoomType.ToString();
 
             var analyticEvent = new AnalyticsEvent("GameEntered");
             analyticEvent.AddData("Context", GameEnteredContext);
