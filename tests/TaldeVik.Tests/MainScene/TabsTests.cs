@@ -193,6 +193,22 @@ namespace TaldeVik.Tests.MainScene
         }
 
         [Fact]
+        public void APlayerWithoutLiveDataInTheSnapshotCountsAsZero()
+        {
+            // Bea (home, id 11) has no live data in the first snapshot.
+            var index = System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "data/api/v2/games/olympic-final/player-index.json"));
+            Post("api/v2/games/olympic-final/player-index", index.Replace("\"11\": {\"index\": {\"total\": 25}}, ", ""));
+            Open(Final);
+            Assert.True(Until(() => Object.FindObjectOfType<ValviviaPlayerIndexTab>() != null));
+            var view = Object.FindObjectOfType<ValviviaMatchView>();
+
+            Assert.True(Until(() => Shown<PlayerInfoView>(view).Length == 3));
+            Assert.Equal(new[] { "Ana Reis", "Cleo Varga", "Dina Holt" }, Shown<PlayerInfoView>(view).Select(p => Field<Text>(p, "_playerName").text).ToArray());
+            Assert.Equal("40", Field<Text>(view, "_homeScore").text);
+            Assert.Equal("60", Field<Text>(view, "_awayScore").text);
+        }
+
+        [Fact]
         public void TheHighlightsTabListsTheMomentsAndPlayingOneLoadsItsPov()
         {
             Open(Final);

@@ -121,8 +121,7 @@ namespace TaldeVik.ValviviaPlayerIndex
         {
             get
             {
-                // This throws when the live data has no index, as happens with the blank
-                // RealTimePlayerData made for a player missing from the snapshot.
+                // This throws when the live data has no index.
                 return _realTimePlayerData.index.total;
             }
         }

@@ -58,7 +58,7 @@ namespace TaldeVik.ValviviaPlayerIndex
             foreach (int id in playerBios.Keys)
             {
                 Player playerBio = playerBios.ContainsKey(id) ? playerBios[id] : new Player();
-                RealTimePlayerData realTimeData = playerData.ContainsKey(id) ? playerData[id] : new RealTimePlayerData();
+                RealTimePlayerData realTimeData = playerData.ContainsKey(id) ? playerData[id] : new RealTimePlayerData { index = new PowerIndex() };
                 PlayerInfo info = new PlayerInfo(id, playerBio, realTimeData);
                 _playerDict.Add(id, info);
                 _playerList.Add(info);
