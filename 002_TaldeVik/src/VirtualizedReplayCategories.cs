@@ -165,7 +165,7 @@ public class VirtualizedReplayCategories : MonoBehaviour
             dropdown.dropdownShowCategories.SetActive(false);
             dropdown.dropdownShowVideos.SetActive(true);
             replayUIAnimator.SetBool(showCategoriesHash, false);
-            dropdown.dropdownTitle.text = "CATEGORIES";
+            dropdown.dropdownTitle.text = categoryName;
             dropdown.dropdownVrButton.Init(() =>
             {
                 hider.SetActive(true);

@@ -94,6 +94,8 @@ namespace TaldeVik.Tests.OldVersion
             // A clip with no length hides its duration badge.
             Under("ReplayMenu", "UI/Categories/Category1/Content/SelectButton").GetComponent<VRButton>().InvokeOnClick();
             Assert.True(Until(() => ShownClipRows().Length == 1));
+            // The dropdown's title names the picked category.
+            Assert.Equal("Interviews", Under("ReplayMenu", "UI/Categories/Dropdown/Title").GetComponent<Text>().text);
             Assert.Equal("The coach", ShownClipRows()[0].textObject.text);
             Assert.False(ShownClipRows()[0].duration.root.activeSelf);
             Assert.False(placeholder.activeSelf);
