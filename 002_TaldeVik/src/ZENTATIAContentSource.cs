@@ -56,7 +56,7 @@ public class ZENTATIAContentSource : ITvContentSource, IDisposable
         refreshProcess = refreshTime.DistinctUntilChanged()
             .Select(refreshHint => refreshTimer.SetRefreshHint(refreshHint))
             .Switch()
-            .SelectMany(_ => GetLatestProgramming())
+            .SelectMany(_ => GetLatestProgramming().CatchIgnore((Exception ex) => { }))
             .Subscribe();
     }
 

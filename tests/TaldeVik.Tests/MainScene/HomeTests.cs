@@ -184,5 +184,25 @@ namespace TaldeVik.Tests.MainScene
             Assert.Equal("Late Game", Find("late-ch").text_assets.First(a => a.key == "cdi-title-a").text);
             Assert.Null(Find("rsn-ch1"));
         }
+
+        [Fact]
+        public void AFailedProgrammingRequestLeavesTheNextTicksAsking()
+        {
+            Assert.True(Until(() => Titles<SpotlightView>().Contains("Hockey Night/")));
+            var asked = Backend.Requests("/api/v2/theater/replays/");
+
+            // The next programming request fails: the replays are gone for a while.
+            using (var client = new WebClient())
+            {
+                client.UploadString(Backend.Prefix + "api/v2/theater/replays", "DELETE", "");
+            }
+            EngineLoop.Run(20);
+            Assert.True(Until(() => Backend.Requests("/api/v2/theater/replays/") > asked));
+            EngineLoop.Run(1);
+
+            Post("api/v2/theater/replays", Replays(Video("late-ch", "Late Game")));
+            EngineLoop.Run(20);
+            Assert.True(Until(() => Titles<SpotlightView>().Contains("Late Game/")));
+        }
     }
 }
