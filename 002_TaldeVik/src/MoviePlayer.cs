@@ -350,8 +350,7 @@ public class MoviePlayer : Coroutiner
                 string video_id = videoParamsList[currentVideoIndex].id;
                 if (string.IsNullOrEmpty(video_id))
                     video_id = string.Empty;
-                // The value is milliseconds times 1000, despite the name.
-                double played_seconds = mediaPlayer.GetCurrentPosition() * 1000;
+                double played_seconds = mediaPlayer.GetCurrentPosition() / 1000.0;
                 DeviceAnalytics.Instance.LogEvent_VODStopped(video_id, played_seconds);
             }
 

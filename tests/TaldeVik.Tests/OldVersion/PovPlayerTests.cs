@@ -74,11 +74,14 @@ namespace TaldeVik.Tests.OldVersion
             Assert.Null(midfield.Token);
             Assert.Equal(2, midfield.Format);
 
-            // Its pin leads to the goal line: the old stream is released, the new one ("zentatia_epg")
-            // gets its token as the player's API token.
+            // Its pin leads to the goal line: the old stream is released, its played seconds are
+            // logged, the new one ("zentatia_epg") gets its token as the player's API token.
+            midfield.Invoke("seekTo", new object[] { 30000L }, out _);
             POVManager.Instance.PovInstances["goal-line"].vrButton.InvokeOnClick();
             Assert.True(Until(() => Players().Length == 2 && Players()[1].Playing));
             Assert.True(midfield.Released);
+            var stopped = Amazon.MobileAnalytics.MobileAnalyticsManager.MobileAnalyticsManager.GetOrCreateInstance("YOUR_PROD_APP_ID", null, null).RecordedEvents.Last(e => e.EventType == "VODStopped");
+            Assert.InRange(stopped.Metrics["VideoSeconds"], 30, 31);
             var goalLine = Players()[1];
             Assert.Equal(Server + "videos/soccer-classic/goal-line.m3u8", goalLine.Uri);
             Assert.Equal("epg-local-token", goalLine.Token);
