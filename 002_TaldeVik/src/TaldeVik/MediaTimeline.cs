@@ -62,10 +62,6 @@ namespace TaldeVik
             if (!isSeeking)
             {
                 currentTimeMarker.transform.localPosition = position;
-                if (lastTimelineState == TimeLineState.LIVE)
-                {
-                    timelineStateSubject.OnNext(TimeLineState.REWINDED_LIVE);
-                }
             }
             
             currentTimeText.text = TimeSpan.FromMilliseconds(currentTime).ToTimeString();
@@ -181,6 +177,11 @@ namespace TaldeVik
 
             isSeeking = false;
             seekSubject.OnNext(timestampHoveredMs);
+
+            if (lastTimelineState == TimeLineState.LIVE)
+            {
+                timelineStateSubject.OnNext(TimeLineState.REWINDED_LIVE);
+            }
         }
 
         public void SetupTimeLine(bool isLive)

@@ -46,5 +46,20 @@ namespace TaldeVik.Tests.Tools
             Assert.Equal(System.TimeSpan.FromMilliseconds(start + 15000f).ToString(@"hh\:mm\:ss"),
                 Controls.Find("Timeline/CurrentTime").GetComponent<TextMeshProUGUI>().text);
         }
+
+        [Fact]
+        public void ALiveChannelsTimelineStaysLiveWhileItPlays()
+        {
+            Open("rsn-ch1");
+            Scene.Resolve<CDIViewState>().SetIsActive(false);
+            Assert.True(Until(() => Playing("rsn-ch1")));
+            Assert.True(Until(() => Controls.gameObject.activeInHierarchy));
+            EngineLoop.Run(1f);
+
+            var liveDot = Controls.Find("Timeline/LiveDot");
+            Assert.Equal("LiveDot", liveDot.GetComponent<Image>().sprite.name);
+            Assert.False(liveDot.GetComponent<Button>().interactable);
+            Assert.False(Controls.Find("forward").GetComponent<Button>().interactable);
+        }
     }
 }
