@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using TaldeVik;
+using TaldeVik.Data;
 using TaldeVik.Data.Repositories;
 using TaldeVik.Environment;
 using TaldeVik.Utils;
@@ -50,6 +51,7 @@ public class NavigationMenuTab : TabBase
             .Where(game => game != null)
             .SelectMany(game =>
             {
+                navigationURL = game.urls?.FirstOrDefault(urlAsset => urlAsset.rel == Content.navigationURL)?.href;
                 return ObservableWWW.Get(navigationURL).CatchIgnore((WWWErrorException ex) =>
                 {
                     this.DownloadError(ex.RawErrorMessage);

@@ -25,7 +25,7 @@ public class SRDebuggerVRView : MonoBehaviour
       targetGO.transform.localPosition = Vector3.zero;
       targetGO.transform.localScale = Vector3.one;
 
-      Observable.IntervalFrame(2).Subscribe(_ =>
+      Observable.IntervalFrame(2).TakeUntilDisable(targetGO).Subscribe(_ =>
       {
         GraphicRaycaster[] raycasters = targetGO.GetComponentsInChildren<GraphicRaycaster>();
         foreach (GraphicRaycaster raycaster in raycasters)

@@ -74,12 +74,14 @@ public class URLImage : Coroutiner
 			texture = defaultTexture != null ? defaultTexture : Texture2D.blackTexture;
 		} else {
             texture = www.texture;
-            // An 8x8 texture is treated as a bad load: black is shown, the entry is dropped and
-            // the download is requested again.
+            // An 8x8 texture is what a non-image answer yields: it is treated as a failed load,
+            // black is shown and the entry is dropped without retrying.
             if (texture.width == 8 && texture.height == 8)
             {
                 texture = Texture2D.blackTexture;
                 removeImageFromLoaded = true;
+                resetImage = false;
+                imageHasBeenSet = true;
             }
 		}
 

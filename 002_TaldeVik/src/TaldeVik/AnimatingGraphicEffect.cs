@@ -54,9 +54,10 @@ namespace TaldeVik
 
         protected virtual System.Collections.IEnumerator ReverseAnimation()
         {
-            _timeElapsed = _duration;
+            _timeElapsed = Mathf.Min(_timeElapsed, _duration);
 
-            // Counts down from _duration to just below zero, applying the curve every frame.
+            // Counts down from the elapsed time (at most _duration) to just below zero, applying the
+            // curve every frame.
             while (_timeElapsed >= 0)
             {
                 GraphicAdjustAction();

@@ -18,8 +18,7 @@ namespace TaldeVik
 
         private void Awake()
         {
-            // Left yields positive x and Right negative x, the opposite sign pattern to how Up and
-            // Down map onto y. _speed is read only here, so later changes to it have no effect.
+            // _speed is read only here, so later changes to it have no effect.
             switch(_direction)
             {
                 case Direction.Down:
@@ -29,10 +28,10 @@ namespace TaldeVik
                     _directionModifier = new Vector2(0, _speed);
                     break;
                 case Direction.Left:
-                    _directionModifier = new Vector2(_speed, 0);
+                    _directionModifier = new Vector2(-1 * _speed, 0);
                     break;
                 case Direction.Right:
-                    _directionModifier = new Vector2(-1 * _speed, 0);
+                    _directionModifier = new Vector2(_speed, 0);
                     break;
             }
         }

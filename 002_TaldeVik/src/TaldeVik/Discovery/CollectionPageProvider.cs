@@ -49,7 +49,7 @@ namespace TaldeVik.Discovery
                 {
                     return PaginationSpec<Content>.Create(pageNumber, elementsPerPage);
                 })
-                .SelectMany(spec =>
+                .Select(spec =>
                 {
                     return contentRepository.FindCollection(spec)
                         .Do(_ =>
@@ -57,6 +57,7 @@ namespace TaldeVik.Discovery
                             NumberOfPages.Value = contentRepository.CollectionPageNumber(spec);
                         });
                 })
+                .Switch()
                 .Subscribe(elements =>
                 {
                     lastCreatedPage.AddElements(elements, elementsPerPage);

@@ -145,7 +145,7 @@ namespace TaldeVik.RSN
 					return string.Format(StartsLater, zentatiaContentAvailabiliy.title, start.DayOfWeek, start);
 				}
 
-				if (DateTime.TryParse(zentatiaContentAvailabiliy.start, out DateTime stop))
+				if (DateTime.TryParse(zentatiaContentAvailabiliy.end, out DateTime stop))
 				{
 					if (stop < DateTime.Now)
 					{

@@ -80,7 +80,7 @@ namespace TaldeVik.VideoMosaic
         public void StartMosaic()
         {
             loadingUI.SetBool(LOADING_ANIM_BOOl, true);
-            repository.Load(mosaicUrl, false, OnDataUpdate);
+            repository.Load(mosaicUrl, false, OnDataUpdate, error => loadingUI.SetBool(LOADING_ANIM_BOOl, false));
         }
 
         void OnDataUpdate(MosaicMetaData data)
